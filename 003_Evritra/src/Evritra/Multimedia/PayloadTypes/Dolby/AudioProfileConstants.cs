@@ -1,0 +1,9 @@
+namespace Evritra.Multimedia.PayloadTypes.Dolby
+{
+    /// <summary>
+    /// Has no members.
+    /// </summary>
+    public class AudioProfileConstants
+    {
+    }
+}

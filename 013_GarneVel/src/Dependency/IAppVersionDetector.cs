@@ -1,0 +1,7 @@
+namespace GarneVel.Dependency
+{
+    public interface IAppVersionDetector
+    {
+        string GetAppVersion();
+    }
+}

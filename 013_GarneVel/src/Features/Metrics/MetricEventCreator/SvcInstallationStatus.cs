@@ -1,0 +1,10 @@
+namespace GarneVel.Features.Metrics.MetricEventCreator
+{
+    enum SvcInstallationStatus
+    {
+        StartInstall,
+        StartUpgrade,
+        Success,
+        Fail
+    }
+}

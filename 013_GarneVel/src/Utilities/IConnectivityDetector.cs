@@ -1,0 +1,7 @@
+namespace GarneVel.Utilities
+{
+    public interface IConnectivityDetector
+    {
+        bool IsNetworkAvailable();
+    }
+}

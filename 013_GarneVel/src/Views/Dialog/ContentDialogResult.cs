@@ -1,0 +1,10 @@
+namespace GarneVel.Views.Dialog
+{
+    public enum ContentDialogResult
+    {
+        None,
+        Primary,
+        Secondary,
+        Close
+    }
+}

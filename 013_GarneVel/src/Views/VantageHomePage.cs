@@ -1,0 +1,11 @@
+using System.Windows.Controls;
+
+namespace GarneVel.Views
+{
+    public  class VantageHomePage: Page
+    {
+        public virtual void OnNavigate(string url)
+        {
+        }
+    }
+}

@@ -1,0 +1,10 @@
+using GenericMessagingAddin.Shared;
+using System.Threading.Tasks;
+
+namespace GenericMessagingAddin.Services.Repositories.Config
+{
+    public interface IConfigAgent
+    {
+        Task<AddinConfiguration> GetConfigurationAsync(); 
+    }
+}

@@ -1,0 +1,24 @@
+using Evritra.VantageService.Utilities.LogUtil;
+using Evritra.LdeApi.Core.Interfaces;
+using Newtonsoft.Json;
+using System.Threading.Tasks;
+
+namespace Evritra.LdeApi.Server.Handlers
+{
+    internal static class GetModulesInfoCommand
+    {
+        /// <summary>
+        /// The payload is ignored. Module info is returned serialized as JSON.
+        /// </summary>
+        internal static async Task<string> Handle(string payload, ILdeApi ldeApi)
+        {
+            Logger.Info("Start");
+
+            var modulesResponse = JsonConvert.SerializeObject(await ldeApi.GetModulesInfo());
+            Logger.Trace($"modulesResponse: {modulesResponse}");
+
+            Logger.Info("End");
+            return modulesResponse;
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace DeviceSettingsSystemAddin.ContractHandlers.Tag
+{
+    public interface ITag
+    {
+        void Create();
+        void Remove();
+    }
+}

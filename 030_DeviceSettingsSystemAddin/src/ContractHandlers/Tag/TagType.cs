@@ -1,0 +1,7 @@
+namespace DeviceSettingsSystemAddin.ContractHandlers.Tag
+{
+    public enum TagType
+    {
+        SuperResolution = 0
+    }
+}

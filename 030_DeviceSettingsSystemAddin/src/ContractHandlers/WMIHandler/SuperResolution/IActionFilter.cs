@@ -1,0 +1,8 @@
+namespace DeviceSettingsSystemAddin.ContractHandlers.WMIHandler.SuperResolution
+{
+    public interface IActionFilter
+    {
+        void PreAction();
+        void PostAction();
+    }
+}

@@ -1,0 +1,10 @@
+namespace DeviceSettingsSystemAddin.Helper
+{
+    public enum FirmwareType
+    {
+        FirmwareTypeUnknown  = 0,
+        FirmwareTypeBios,
+        FirmwareTypeUefi,
+        FirmwareTypeMax
+    }
+}

@@ -1,0 +1,7 @@
+namespace DeviceSettingsSystemAddin.Mock.IO
+{
+    public interface IFileSystem
+    {
+        bool Exists(string path);
+    }
+}

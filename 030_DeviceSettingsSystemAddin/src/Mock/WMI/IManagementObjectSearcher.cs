@@ -1,0 +1,9 @@
+using System.Management;
+
+namespace DeviceSettingsSystemAddin.Mock.WMI
+{
+    public interface IManagementObjectSearcher
+    {
+        ManagementObjectCollection Get();
+    }
+}

@@ -1,0 +1,15 @@
+using Evritra.VantageService.Utilities.SerializeUtil;
+using Newtonsoft.Json;
+
+namespace NormeVik.Core.DataTypes
+{
+    /// <summary>
+    /// Result flag of a create request.
+    /// </summary>
+    [JsonObject]
+    public class CreateScheduleScanResponse : Serialization<CreateScheduleScanResponse>
+    {
+        [JsonProperty("success")]
+        public bool Success { get; set; }
+    }
+}

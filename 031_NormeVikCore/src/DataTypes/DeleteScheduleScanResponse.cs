@@ -1,0 +1,15 @@
+using Evritra.VantageService.Utilities.SerializeUtil;
+using Newtonsoft.Json;
+
+namespace NormeVik.Core.DataTypes
+{
+    /// <summary>
+    /// Result flag of a delete request.
+    /// </summary>
+    [JsonObject]
+    public class DeleteScheduleScanResponse : Serialization<DeleteScheduleScanResponse>
+    {
+        [JsonProperty("success")]
+        public bool Success { get; set; }
+    }
+}

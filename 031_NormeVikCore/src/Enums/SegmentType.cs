@@ -1,0 +1,20 @@
+using Newtonsoft.Json;
+using Newtonsoft.Json.Converters;
+
+namespace NormeVik.Core.Enums
+{
+    /// <summary>
+    /// Product segment
+    /// </summary>
+    [JsonConverter(typeof(StringEnumConverter))]
+    public enum SegmentType
+    {
+        /// <summary>
+        /// Explicit values. Any (0) is what an unset Segment holds.
+        /// </summary>
+        Any = 0,
+        Commercial = 1,
+        Consumer = 2,
+        Baiying = 3,
+    }
+}

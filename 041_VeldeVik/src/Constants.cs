@@ -1,0 +1,13 @@
+namespace VeldeVik
+{
+    /// <summary>
+    /// Constants.
+    /// </summary>
+    public static class Constants
+    {
+        /// <summary>
+        /// Default error code.
+        /// </summary>
+        public static readonly int DefaultErrorCode = -1;
+    }
+}
