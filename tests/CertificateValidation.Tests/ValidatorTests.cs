@@ -1,0 +1,46 @@
+using System.IO;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
+using System.Security.Cryptography.Xml;
+using System.Xml;
+using Evritra.CertificateValidation;
+using Xunit;
+using TrustStatus = Evritra.CertificateValidation.TrustStatus;
+
+namespace CertificateValidation.Tests
+{
+    public class ValidatorTests
+    {
+        [Fact]
+        public void UnsignedOrMissingFilesAreNotTrusted()
+        {
+            var path = Path.GetTempFileName();
+            File.WriteAllText(path, "<Config><A>1</A></Config>");
+            Assert.Equal(TrustStatus.NotSigned, FileValidator.GetTrustStatus(path));
+            Assert.Equal(TrustStatus.NotSigned, new XMLFileValidator().GetTrustStatus(path));
+            Assert.Equal(TrustStatus.FileNotFound, FileValidator.GetTrustStatus(path + ".missing"));
+        }
+
+        [Fact]
+        public void AValidXmlSignatureFromAnUntrustedSignerIsNotTrusted()
+        {
+            // A self-signed certificate issued to the publisher's name: the signature is valid, the chain is not.
+            var cert = new X509Certificate2(Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "untrusted-signer.pfx"), "test", X509KeyStorageFlags.Exportable);
+            using (var rsa = cert.GetRSAPrivateKey())
+            {
+                var doc = new XmlDocument { PreserveWhitespace = true };
+                doc.LoadXml("<Config><A>1</A></Config>");
+                var signed = new SignedXml(doc) { SigningKey = rsa };
+                var reference = new Reference("");
+                reference.AddTransform(new XmlDsigEnvelopedSignatureTransform());
+                signed.AddReference(reference);
+                signed.KeyInfo = new KeyInfo();
+                signed.KeyInfo.AddClause(new KeyInfoX509Data(cert));
+                signed.ComputeSignature();
+                doc.DocumentElement.AppendChild(doc.ImportNode(signed.GetXml(), true));
+
+                Assert.Equal(TrustStatus.NotTrusted, new XMLFileValidator().GetTrustStatus(doc));
+            }
+        }
+    }
+}
