@@ -1,0 +1,8 @@
+namespace AppSelWindow.Model.Item
+{
+    public enum ItemType
+    {
+        File,
+        Directory
+    }
+}
