@@ -632,13 +632,13 @@ namespace Evritra.Account.SSO
                 {
                     if (!string.IsNullOrEmpty(dId))
                     {
-                        return new SSOResponse(false, Convert.ToInt32(ResponseStatus.InvalidDId));
+                        return new SSOResponse(false, Convert.ToInt32(ResponseStatus.InvalidUserId));
                     }
                     else
                     {
                         if (!string.IsNullOrEmpty(userId))
                         {
-                            return new SSOResponse(false, Convert.ToInt32(ResponseStatus.InvalidUserId));
+                            return new SSOResponse(false, Convert.ToInt32(ResponseStatus.InvalidDId));
                         }
                         else
                         {

@@ -170,7 +170,7 @@ namespace Evritra.Account.SSO.Utilities
                 // the bits taken from the type 0 structure.
                 if (smbiosSerialNumber == null)
                 {
-                    if (IsIdeaPad(enclosureType, brandType))
+                    if (IsIdeaPad(brandType, enclosureType))
                     {
                         //Identified SN is SN of main mainboard
                         smbiosSerialNumber = identifiedSerialNumber;

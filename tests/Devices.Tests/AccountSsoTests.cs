@@ -1,0 +1,69 @@
+using System;
+using System.Threading;
+using AdysTech.CredentialManager;
+using Evritra.Account.SSO;
+using Evritra.Account.SSO.Response;
+using SsoServerStandIn;
+using Xunit;
+
+namespace Devices.Tests
+{
+    // 004 against the sign-in stand-in, through the internal constructor that takes the environment and URL,
+    // so each test keeps its own credential names (the environment prefixes them).
+    public class AccountSsoTests
+    {
+        private static readonly Random Ports = new Random();
+
+        private static (SsoServer, EvritraIdSSO, string) SignedIn(TimeSpan udLifetime)
+        {
+            var server = new SsoServer(Ports.Next(20000, 30000), udLifetime);
+            string env = "t" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            var sso = new EvritraIdSSO("app", env, server.BaseUrl);
+            Assert.True(sso.RequestToken().success);
+            Assert.True(sso.EnableSSO("uad", "user1", "Ann", "guid1").success);
+            return (server, sso, env);
+        }
+
+        [Fact]
+        public void SilentTokenRefreshesUntilTheSessionExpiresThenAsksForALogin()
+        {
+            var (server, sso, _) = SignedIn(TimeSpan.FromSeconds(1));
+            using (server)
+            {
+                var refreshed = sso.RequestTokenSilently();
+                Assert.False(string.IsNullOrEmpty(refreshed.uadToken));
+                Assert.Equal("Ann", refreshed.userName);
+
+                Thread.Sleep(1500);
+                var expired = sso.RequestTokenSilently();
+                Assert.Null(expired.uadToken);
+                Assert.NotNull(expired.logonURL);
+                Assert.False(sso.TokenExists().tokenExists);
+                sso.ClearCredential();
+            }
+        }
+
+        [Theory]
+        [InlineData("", "{}", null, ResponseStatus.InvalidDId)]
+        [InlineData("uad", "{bad", null, ResponseStatus.InvalidUserInfo)]
+        [InlineData("uad", "{}", "EvritraSsoSdkUDToken", ResponseStatus.InvalidUserId)]
+        [InlineData("uad", "{}", "EvritraSsoSdkDidToken", ResponseStatus.InvalidDId)]
+        [InlineData("uad", "{}", "both", ResponseStatus.InvalidUnknown)]
+        [InlineData("uad", "{}", null, ResponseStatus.Success)]
+        public void ProfileWriteNamesWhatIsMissing(string uad, string info, string dropped, ResponseStatus expected)
+        {
+            var (server, sso, env) = SignedIn(TimeSpan.FromMinutes(1));
+            using (server)
+            {
+                if (dropped == "both")
+                    sso.ClearCredential();
+                else if (dropped != null)
+                    CredentialManager.RemoveCredentials(env + "-" + dropped);
+                var result = sso.SetUserProfile(uad, info);
+                Assert.Equal((int)expected, result.status);
+                Assert.Equal(expected == ResponseStatus.Success, result.success);
+                sso.ClearCredential();
+            }
+        }
+    }
+}
