@@ -1,0 +1,51 @@
+using System;
+using System.Threading;
+using Evritra.VantageService.Utilities.LogUtil;
+
+namespace Evritra.VantageService.Utilities.Addin
+{
+    /// <summary>
+    /// Ends the addin host process when no request has come for the idle timeout, unless the
+    /// addin holds a keep-alive (AddinEnvironment.RequestKeepAlive).
+    /// </summary>
+    public static class IdleTimer
+    {
+        private static Timer _timer;
+        private static int _timeoutMs;
+        private static int _keepAlive;
+
+        public static void Init(int seconds)
+        {
+            if (seconds <= 0)
+            {
+                return;
+            }
+
+            _timeoutMs = seconds * 1000;
+            _timer = new Timer(_ => OnIdle(), null, _timeoutMs, Timeout.Infinite);
+        }
+
+        internal static void Touch()
+        {
+            _timer?.Change(_timeoutMs, Timeout.Infinite);
+        }
+
+        internal static void KeepAlive(bool keep)
+        {
+            Interlocked.Add(ref _keepAlive, keep ? 1 : -1);
+            Touch();
+        }
+
+        private static void OnIdle()
+        {
+            if (Volatile.Read(ref _keepAlive) > 0)
+            {
+                Touch();
+                return;
+            }
+
+            Logger.Info($"Addin host idle for {_timeoutMs / 1000} s, exiting");
+            Environment.Exit(0);
+        }
+    }
+}
