@@ -8,3 +8,4 @@ namespace Evritra.VantageService.Utilities.Packaging { internal static class Nam
 namespace Evritra.VantageService.Utilities.CommandParams { internal static class NamespaceMarker { } }
 namespace Evritra.VantageService.Utilities.RegistryInformation { internal static class NamespaceMarker { } }
 namespace Evritra.VantageService.Utilities.DeviceInformation.DevicePlatform.SystemManagement { internal static class NamespaceMarker { } }
+namespace GarneVel.AddinInterface { internal static class NamespaceMarker { } }
