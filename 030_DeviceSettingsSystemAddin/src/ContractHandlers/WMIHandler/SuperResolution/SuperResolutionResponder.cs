@@ -149,7 +149,7 @@ namespace DeviceSettingsSystemAddin.ContractHandlers.WMIHandler.SuperResolution
             try
             {
                 var sr = SuperResolutionAgent.GetInstance();
-                string cpuPlatform = sr.GetCpuPlatform();
+                sr.GetCpuPlatform();
                 // The state is stored as the string "1" or "0", not as a number.
                 var editState = new Dictionary<string, object> { { "SRState", enable ? "1" : "0" } };
                 if (sr.SetFeatureState(editState))
