@@ -16,13 +16,10 @@ namespace VeldeVik.PayloadTypes.Response
     }
 
     /// <summary>
-    /// Get-Token / Get-TokenSilently reply ("userName", as 019 reads it).
+    /// The signed-in user ("userName", as 019 reads it).
     /// </summary>
-    public class RequestTokenResponse : SSOResponse
+    public class SSOUserResponse : SSOResponse
     {
-        [JsonProperty("logonURL")]
-        public string LogonURL { get; set; }
-
         [JsonProperty("userId")]
         public string StrUserID { get; set; }
 
@@ -31,6 +28,15 @@ namespace VeldeVik.PayloadTypes.Response
 
         [JsonProperty("userGuid")]
         public string StrUserGuid { get; set; }
+    }
+
+    /// <summary>
+    /// Get-Token / Get-TokenSilently reply.
+    /// </summary>
+    public class RequestTokenResponse : SSOUserResponse
+    {
+        [JsonProperty("logonURL")]
+        public string LogonURL { get; set; }
 
         [JsonProperty("uadToken")]
         public string UadToken { get; set; }
@@ -48,19 +54,10 @@ namespace VeldeVik.PayloadTypes.Response
         public string JsonResponse { get; set; }
     }
 
-    public class CheckTokenResponse : SSOResponse
+    public class CheckTokenResponse : SSOUserResponse
     {
         [JsonProperty("tokenExists")]
         public bool TokenExists { get; set; }
-
-        [JsonProperty("userId")]
-        public string StrUserID { get; set; }
-
-        [JsonProperty("userName")]
-        public string StrUserName { get; set; }
-
-        [JsonProperty("userGuid")]
-        public string StrUserGuid { get; set; }
 
         [JsonProperty("deviceId")]
         public string StrDeviceId { get; set; }
