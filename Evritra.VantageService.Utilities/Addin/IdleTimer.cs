@@ -6,13 +6,13 @@ namespace Evritra.VantageService.Utilities.Addin
 {
     /// <summary>
     /// Ends the addin host process when no request has come for the idle timeout, unless the
-    /// addin holds a keep-alive (AddinEnvironment.RequestKeepAlive).
+    /// addin has asked to be kept alive (AddinEnvironment.RequestKeepAlive, until CancelKeepAlive).
     /// </summary>
     public static class IdleTimer
     {
         private static Timer _timer;
         private static int _timeoutMs;
-        private static int _keepAlive;
+        private static volatile bool _keepAlive;
 
         public static void Init(int seconds)
         {
@@ -32,13 +32,13 @@ namespace Evritra.VantageService.Utilities.Addin
 
         internal static void KeepAlive(bool keep)
         {
-            Interlocked.Add(ref _keepAlive, keep ? 1 : -1);
+            _keepAlive = keep;
             Touch();
         }
 
         private static void OnIdle()
         {
-            if (Volatile.Read(ref _keepAlive) > 0)
+            if (_keepAlive)
             {
                 Touch();
                 return;
