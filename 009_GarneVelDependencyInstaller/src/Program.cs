@@ -24,7 +24,6 @@ namespace GarneVel.DependencyInstaller
                 if (args.Length < 1)
                 {
                     Logger.Warn("DependencyInstaller no args");
-                    return;
                 }
 
                 // Process commands sequentially

@@ -47,9 +47,8 @@ namespace GetConfig
             get
             {
                 // A stored setting takes precedence over any value assigned through the setter,
-                // and on every read it replaces the cached field. The key uses the raw _appName
-                // field, not Name, so it is empty until Name has been read or set.
-                var ratioNumerator = AddinSetting.CurrentUser.Read(AddSettingPrefix + _appName + RateNumeratorString);
+                // and on every read it replaces the cached field. The key holds the app's Name.
+                var ratioNumerator = AddinSetting.CurrentUser.Read(AddSettingPrefix + Name + RateNumeratorString);
                 if (!string.IsNullOrEmpty(ratioNumerator))
                 {
                     // An unparsable or negative setting keeps the previous value, which starts at
@@ -72,7 +71,7 @@ namespace GetConfig
         {
             get
             {
-                var ratioDenominator = AddinSetting.CurrentUser.Read(AddSettingPrefix + _appName + RateDenominatorString);
+                var ratioDenominator = AddinSetting.CurrentUser.Read(AddSettingPrefix + Name + RateDenominatorString);
                 if (!string.IsNullOrEmpty(ratioDenominator))
                 {
                     // Same rule as the numerator. A denominator of 0 disables sampling entirely,
