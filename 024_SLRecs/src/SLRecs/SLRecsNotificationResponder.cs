@@ -1,5 +1,4 @@
 using GenericMessagingAddin.Shared;
-using LogUtil = Evritra.VantageService.Utilities.LogUtil;
 using SLSLib;
 using System;
 using System.Collections.Generic;

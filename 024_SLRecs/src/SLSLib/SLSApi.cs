@@ -1,5 +1,4 @@
 using GarneVel;
-using LogUtil = Evritra.VantageService.Utilities.LogUtil;
 using Evritra.VantageService.Utilities.SerializeUtil;
 using Evritra.VantageService.Utilities.Contract;
 using SLRecs.Args;

@@ -16,7 +16,7 @@ namespace GenericMessagingAddin.Model
     /// Notification center entry; the JSON names are what the web app sees, while Id is the local
     /// row key and is never serialized.
     /// </summary>
-    public class WebAppNotification : Serialization<WebAppNotification>
+    public class WebAppNotification : Serialization<WebAppNotification>, WebAppNotificationRequest
     {
         private WebAppNotification(int? id, Guid messageId, string title, string content, string initiative, long timestamp, bool read,
             string launch, string image = null, Constants.WebAppNotificationMessageType messageType = Constants.WebAppNotificationMessageType.OnlyText,
