@@ -1,5 +1,6 @@
 using System;
 using Evritra.VantageService.Utilities;
+using Evritra.VantageService.Utilities.LogUtil;
 using Evritra.VantageService.Utilities.Contract;
 using GarneVel;
 using Newtonsoft.Json.Linq;
@@ -23,7 +24,7 @@ namespace GenericMessagingAddin.Shared
             }
             catch (Exception ex)
             {
-                LogUtil.Logger.Error($"GetHypothesisGroup({name}) failed. ErrMsg: {ex.Message}");
+                Logger.Error($"GetHypothesisGroup({name}) failed. ErrMsg: {ex.Message}");
                 return null;
             }
         }

@@ -16,7 +16,7 @@ namespace GenericMessagingAddin
     /// <summary>
     ///     Configuration for dependency injection and service registration.
     /// </summary>
-    public class AddinConfiguration
+    public class AddinIocConfiguration
     {
         /// <summary>
         /// Process-wide flag. It is not synchronized, so two threads entering at once could both

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Xml;
-using Constants;
 using GenericMessagingAddin.Model;
 using GenericMessagingAddin.PayloadTypes.Messaging;
 using GenericMessagingAddin.PayloadTypes.Messaging.ForwardMessageInvocationCommand;
@@ -1239,7 +1238,7 @@ namespace GenericMessagingAddin
             // A missing association preference list counts as allowed. Only the first preference
             // whose Type matches the category (ignoring case) is checked.
             IEnumerable<PreferenceItem> messagePreferences = mpr.GetPreferencesByApp(message.Association).Where(p => p.Type.Equals(message.Category, StringComparison.OrdinalIgnoreCase));
-            if (messagePreferences.Any() && messagePreferences.FirstOrDefault().IsEnabled == PreferenceItem.IsEnable.Disable)
+            if (messagePreferences.Any() && messagePreferences.FirstOrDefault().IsEnabled == 0)
             {
                 LogUtil.Logger.Info($"CategoryEvaluationAgent: Message: {message.Title}-{message.Id} not allowed because category: {message.Category} is disabled from settings");
                 return new MergedEvalResult(EvaluationResult.Fail, ReasonType.Category, $"category: {message.Category} is disabled from settings");

@@ -1,6 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using Evritra.VantageService.Utilities;
+using Evritra.VantageService.Utilities.LogUtil;
 using Evritra.VantageService.Utilities.TelemetryClient;
 using Microsoft.Win32;
 
@@ -37,7 +38,7 @@ namespace GenericMessagingAddin.Shared.Telemetry
         {
             if (evt == null || !_isAllowCollectMetrics)
             {
-                LogUtil.Logger.Info($"EventLogger: {evt?.EventName} not sent (no consent or no event).");
+                Logger.Info($"EventLogger: {evt?.EventName} not sent (no consent or no event).");
                 return;
             }
 
@@ -45,12 +46,12 @@ namespace GenericMessagingAddin.Shared.Telemetry
             {
                 if (!await _telemetryLogger.LogEvent(evt.EventName, evt.EData).ConfigureAwait(false))
                 {
-                    LogUtil.Logger.Info($"EventLogger: {evt.EventName} was NOT logged");
+                    Logger.Info($"EventLogger: {evt.EventName} was NOT logged");
                 }
             }
             catch (Exception ex)
             {
-                LogUtil.Logger.Error("EventLogger: Exception while logging a telemetry event. Msg: " + ex.Message);
+                Logger.Error("EventLogger: Exception while logging a telemetry event. Msg: " + ex.Message);
             }
         }
 

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using Evritra.VantageService.Utilities;
+using Evritra.VantageService.Utilities.LogUtil;
 using GenericMessagingAddin.Shared.CoreTypes.Contracts.Messaging;
 
 namespace GenericMessagingAddin.Shared.Utilities
@@ -25,11 +26,11 @@ namespace GenericMessagingAddin.Shared.Utilities
                 "Evritra", "ImController", "Plugins", plugin, "x86", plugin + ".dll");
             if (!File.Exists(pluginDll) || !ExternalSignatureValidator.IsFileSigned(new FileInfo(pluginDll)))
             {
-                LogUtil.Logger.Info($"ImcRequestAgent: plugin {plugin} is not installed or not signed; {contract}/{command} not sent.");
+                Logger.Info($"ImcRequestAgent: plugin {plugin} is not installed or not signed; {contract}/{command} not sent.");
                 return null;
             }
 
-            LogUtil.Logger.Info($"ImcRequestAgent: no ImController broker on this machine; {contract}/{command} for {plugin} not sent.");
+            Logger.Info($"ImcRequestAgent: no ImController broker on this machine; {contract}/{command} for {plugin} not sent.");
             return null;
         }
     }

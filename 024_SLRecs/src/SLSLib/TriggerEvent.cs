@@ -7,6 +7,10 @@ namespace SLSLib {
         SessionUnlock,
         SessionLogon,
         PowerResume,
-        Other
+        Other,
+        EvtTimer = ScheduledTask,
+        EvtSessionChange = SessionUnlock,
+        EvtLogon = SessionLogon,
+        EvtPowerChange = PowerResume,
     }
 }

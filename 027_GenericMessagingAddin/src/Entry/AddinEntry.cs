@@ -9,7 +9,7 @@ namespace GenericMessagingAddin.Entry
     using GenericMessagingAddin.Model;
     using GenericMessagingAddin.Services;
     using GenericMessagingAddin.Shared;
-    using static Evritra.VantageService.Utilities.LogUtil;
+    using Evritra.VantageService.Utilities.LogUtil;
     using GenericMessagingAddin.Utilities;
     using Evritra.VantageService.Utilities.Util;
     using Evritra.VantageService.Utilities.EventHub.EventArgs;
@@ -29,7 +29,7 @@ namespace GenericMessagingAddin.Entry
             // Assembly redirects and configuration are set up before anything else in the add-in
             // loads.
             BindingRedirector.Redirect();
-            AddinConfiguration.EnsureConfigured();
+            AddinIocConfiguration.EnsureConfigured();
         }
 
         public override string Name => "GenericMessagingAddin";

@@ -9,6 +9,7 @@ namespace GenericMessagingAddin.Model
         Alarm,
         Reminder,
         IncomingCall,
-        Urgent
+        Urgent,
+        SameTimeAllowed
     }
 }

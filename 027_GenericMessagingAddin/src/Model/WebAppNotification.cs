@@ -10,7 +10,7 @@ namespace GenericMessagingAddin.Model
     using System.IO;
     using System.Linq;
     using System.Xml.Serialization;
-    using static Evritra.VantageService.Utilities.LogUtil;
+    using Evritra.VantageService.Utilities.LogUtil;
 
     /// <summary>
     /// Notification center entry; the JSON names are what the web app sees, while Id is the local

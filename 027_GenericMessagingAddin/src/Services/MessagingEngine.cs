@@ -67,7 +67,7 @@ namespace GenericMessagingAddin.Services
         private volatile bool _isHandlingNonRequestedMessagesTriggerByEvent = false;
         private MessagingEngine()
         {
-            AddinConfiguration.EnsureConfigured();
+            AddinIocConfiguration.EnsureConfigured();
             var globalContainer = InstanceContainer.GetInstance();
             _messageRepository = globalContainer.Resolve<IMessageRespository>();
             _transactionAgent = globalContainer.Resolve<IMessageTransactionAgent>();

@@ -1,7 +1,6 @@
 using GenericMessagingAddin.Services.Repositories.Config;
 using GenericMessagingAddin.Shared;
 using GenericMessagingAddin.Shared.Utilities.Patterns.Ioc;
-using GenericMessagingAddin.Shared.Utilities.Types;
 using System;
 using System.Linq;
 using System.Threading.Tasks;

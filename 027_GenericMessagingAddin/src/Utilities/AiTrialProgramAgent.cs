@@ -151,7 +151,7 @@ namespace GenericMessagingAddin.Utilities
 
                     // A transport-level success is not enough; the payload result must also be
                     // NoError, otherwise the next entry is tried.
-                    if (MessageRequestResult.FromJson(queueResponse.Payload).Result == MessageRequestResult.ErrorType.NoError)
+                    if (MessageRequestResult.FromJson(queueResponse.Payload).Result == Result.Success)
                     {
                         LogUtil.Logger.Info($"Queue AITrialProgram message {kv.Key} successfully. Skip other AI trial messages.");
                         break;

@@ -5,7 +5,7 @@ namespace GenericMessagingAddin.ContractHandlers.NotificationCenter
     using GenericMessagingAddin.Utilities;
     using Evritra.VantageService.Utilities.Contract;
     using Evritra.VantageService.Utilities.SerializeUtil;
-    using static Evritra.VantageService.Utilities.LogUtil;
+    using Evritra.VantageService.Utilities.LogUtil;
 
     public class EnableSystemStateCommand
     {

@@ -1,5 +1,4 @@
 using System.Threading.Tasks;
-using UserDeviceDataAgent;
 
 namespace GenericMessagingAddin.Services.Cloud
 {
@@ -12,6 +11,6 @@ namespace GenericMessagingAddin.Services.Cloud
         /// Provide access to user device data such as location, OS language, ...
         /// </summary>
         /// <returns></returns>
-        Task<UserDeviceData> GetUserDeviceDataAsync();
+        Task<UserDeviceDataAgent.UserDeviceData> GetUserDeviceDataAsync();
     }
 }

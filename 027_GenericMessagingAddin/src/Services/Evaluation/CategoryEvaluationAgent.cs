@@ -114,7 +114,7 @@ namespace GenericMessagingAddin.Services.Evaluation
 					// Only the first matching preference counts, so an explicit Services entry
 					// wins over the one appended from Marketing.
 					var isEnabled = categoryPrefs.FirstOrDefault().IsEnabled;
-					if (isEnabled == false)
+					if (isEnabled == 0)
 					{
 						LogUtil.Logger.Info($"CategoryEvaluationAgent: Message: {message.Title}-{message.Id} not allowed because category: {categoryName} is disabled from settings");
 						return new CategoryResult(EvaluationResult.Fail, ReasonType.CategoryDisableBySettings, $"category settings: {selectedCategory.ToString()}");

@@ -11,7 +11,6 @@ using Evritra.VantageService.Utilities.Jsonlogic;
 
 using GenericMessagingAddin.Services.Repositories.Transaction;
 using GenericMessagingAddin.Services.Evaluation.DataSource;
-using GenericMessagingAddin.Services.Repositories.Message;
 using GenericMessagingAddin.Shared.CoreTypes.Contracts.SystemInformation.MachineInformation;
 using GenericMessagingAddin.Model;
 

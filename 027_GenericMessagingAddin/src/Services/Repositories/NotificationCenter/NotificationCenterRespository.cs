@@ -3,11 +3,9 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-using GenericMessagingAddin.Interfaces;
 using GenericMessagingAddin.Model;
 using GenericMessagingAddin.Services.Repositories.SQLite;
 using Evritra.VantageService.Utilities;
-using NotificationCenter;
 
 namespace GenericMessagingAddin.Services.Repositories.NotificationCenter
 {
