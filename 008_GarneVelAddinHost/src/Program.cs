@@ -10,7 +10,7 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using GarneVel.AddinHost;
 using GarneVel.Utilities.CVHelper;
-using GarneVel.Utilities.CVHelper.Validation;
+using GenericMessagingAddin.Utilities;
 using Evritra.VantageService.Utilities;
 using Evritra.VantageService.Utilities.CryptographyUtil;
 using Evritra.VantageService.Utilities.ExceptionUtil;
@@ -72,7 +72,7 @@ namespace GarneVel.AddinHost
                         LogUtil.Logger.Setup(endpoint);
                         LogUtil.Logger.Trace($"Commandline: {endpoint}, {addinPath}, {eventname}, {rpcMutex} {idleTimeout}");
 
-                        Vantage.Utilities.CVHelper.Validation.CvHelper.SetBypassCv(Vantage.Utilities.CVHelper.Validation.CvHelper.ShouldBypassCv());
+                        CvHelper.SetBypassCv(CvHelper.ShouldBypassCv());
                         // Must run before the RPC server starts so no call is accepted from an
                         // untrusted parent.
                         if (!Process.GetCurrentProcess().IsParentProcessTrusted())
@@ -90,7 +90,7 @@ namespace GarneVel.AddinHost
                         // the dispatcher until the add-in loads.
                         notifyEvent?.Set();
 
-                        VantageService.Utilities.Addin.IdleTimer.Init(int.Parse(idleTimeout));
+                        Evritra.VantageService.Utilities.Addin.IdleTimer.Init(int.Parse(idleTimeout));
 
                         AddinInstance.Instance.LoadAddin(addinPath);
                         MessageDispatcher.Activate();

@@ -1,0 +1,95 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+using GarneVel;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Pipeline.Tests
+{
+    /// <summary>
+    /// Requests through the start (examples/AddinStart): the addin host 008 in the start's process, 036 loaded in it.
+    /// </summary>
+    public class PipelineTests
+    {
+        private static readonly string Dir = AppDomain.CurrentDomain.BaseDirectory;
+
+        private static Process Start(string eventName, string request)
+        {
+            var args = $"\"{Path.Combine(Dir, "AddinStart.exe")}\" SEHeartBeatAddin \"{Path.Combine(Dir, "SEHeartBeatAddin.dll")}\" {eventName} {eventName}.mutex 60";
+            var info = new ProcessStartInfo("mono", request == null ? args : $"{args} \"{request.Replace("\"", "\\\"")}\"")
+            {
+                UseShellExecute = false,
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+            };
+            return Process.Start(info);
+        }
+
+        private static JObject Answer(Process start)
+        {
+            var line = start.StandardOutput.ReadLine();
+            return JObject.Parse(line);
+        }
+
+        [Fact]
+        public void AnAddinCommandAnswersThroughTheStart()
+        {
+            const string request = "{\"contract\":\"SystemManagement.SEMetrics\",\"command\":\"Get-SEHeartBeatMetrics\",\"payload\":\"\"}";
+            using (var start = Start("pipeline-test-" + Guid.NewGuid().ToString("N"), request))
+            {
+                // The addin writes lines of its own; the start prints the response last.
+                var lines = start.StandardOutput.ReadToEnd().Trim().Split('\n');
+                var response = JObject.Parse(lines[lines.Length - 1]);
+                Assert.True(start.WaitForExit(60000));
+                Assert.Equal(0, (int)response["errorcode"]);
+                Assert.NotNull(JObject.Parse((string)response["payload"])["settingList"]);
+                Assert.Equal(0, start.ExitCode);
+            }
+        }
+
+        [Fact]
+        public void RefusesAnotherCallerAndAnswersAnUnknownOrMalformedRequestWithAnError()
+        {
+            var eventName = "pipeline-test-" + Guid.NewGuid().ToString("N");
+            using (var start = Start(eventName, null))
+            {
+                try
+                {
+                    // This test's process did not start the host: 403, as 008's dispatcher says.
+                    var refused = JObject.Parse(SendFromHere(eventName, "{\"contract\":\"SystemManagement.SEMetrics\",\"command\":\"Get-SEHeartBeatMetrics\",\"payload\":\"\"}"));
+                    Assert.Equal(403, (int)refused["errorcode"]);
+
+                    start.StandardInput.WriteLine("{\"contract\":\"No.Such\",\"command\":\"Get-Nothing\",\"payload\":\"\"}");
+                    Assert.Equal(404, (int)Answer(start)["errorcode"]);
+                    start.StandardInput.WriteLine("{\"command\":\"Get-SEHeartBeatMetrics\"}");
+                    var malformed = Answer(start);
+                    Assert.NotEqual(0, (int)malformed["errorcode"]);
+                    Assert.False(string.IsNullOrEmpty((string)malformed["errordesc"]));
+                }
+                finally
+                {
+                    start.StandardInput.Close();
+                    start.WaitForExit(60000);
+                }
+            }
+        }
+
+        // The host's endpoint appears once the start has run it: try until it answers.
+        private static string SendFromHere(string endpoint, string request)
+        {
+            for (var attempt = 0; ; attempt++)
+            {
+                try
+                {
+                    return new RpcClient(endpoint).MakeRequest(request);
+                }
+                catch (TimeoutException) when (attempt < 60)
+                {
+                    Thread.Sleep(500);
+                }
+            }
+        }
+    }
+}
