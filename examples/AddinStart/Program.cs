@@ -39,7 +39,12 @@ namespace AddinStart
             using (var readyEvent = new EventWaitHandle(false, EventResetMode.ManualReset, "Global\\VantageAddin" + eventName))
             {
                 var hostExe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "GarneVel.AddinHost.exe");
-                var hostDomain = AppDomain.CreateDomain(args[0]);
+                // The host's domain reads the host's own config file (its binding redirects), as its process would.
+                var hostDomain = AppDomain.CreateDomain(args[0], null, new AppDomainSetup
+                {
+                    ApplicationBase = AppDomain.CurrentDomain.BaseDirectory,
+                    ConfigurationFile = hostExe + ".config",
+                });
                 var hostArgs = new[] { args[0], Path.GetFullPath(args[1]), eventName, args[3], args[4] };
                 new Thread(() => hostDomain.ExecuteAssembly(hostExe, hostArgs)) { IsBackground = true, Name = "AddinHost" }.Start();
                 if (!readyEvent.WaitOne(HostReadyTimeoutMs))
