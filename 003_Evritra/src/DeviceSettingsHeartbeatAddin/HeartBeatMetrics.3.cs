@@ -3,7 +3,6 @@ using Evritra.Modern.Contracts.OLED;
 using Evritra.Modern.Contracts.PowerProfile;
 using Evritra.Modern.Plugins.Core.PicoProjectorPlugin;
 using Evritra.VantageService.Utilities;
-using DeviceInformation = Evritra.VantageService.Utilities.DeviceInformation;
 using Newtonsoft.Json;
 using System;
 using System.Linq;
@@ -260,7 +259,7 @@ namespace DeviceSettingsHeartbeatAddin
                     var payload = responsePayLoad.Payload;
                     if (payload != null)
                     {
-                        var capabilityesResponse = JsonConvert.DeserializeObject<CapabilityResponse>(payload);
+                        var capabilityesResponse = JsonConvert.DeserializeObject<Evritra.Modern.Contracts.Display.CapabilityResponse>(payload);
                         if (capabilityesResponse != null && capabilityesResponse.List != null)
                         {
                             // Lock-screen brightness counts as supported only when the capability

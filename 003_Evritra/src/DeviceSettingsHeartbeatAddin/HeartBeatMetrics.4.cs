@@ -7,20 +7,9 @@ using Evritra.Multimedia.PayloadTypes.Camera;
 using Evritra.Multimedia.PayloadTypes.Dolby;
 using Evritra.Multimedia.PayloadTypes.Microphone;
 using GarneVel;
-using GarneVel.Power.Contracts.Features.Battery;
 using Evritra.VantageService.Utilities.LogUtil;
-using GarneVel.PowerRpcClient;
-using Evritra.Watson.DeviceSettingsHeartbeat.HardwareSettingsAddin.Contract.Microphone;
 using Newtonsoft.Json;
 using Environment=System.Environment;
-using Setting = Evritra.Multimedia.PayloadTypes.Setting;
-using SettingList = Evritra.Multimedia.PayloadTypes.SettingList;
-using static Evritra.Multimedia.PayloadTypes.Camera.AttentionAwarenessPayload;
-using Evritra.Multimedia.PayloadTypes.KeyboardBacklight;
-using GarneVel.Basefeature.Contracts.Hardware.Audio;
-using Evritra.Multimedia.PayloadTypes.VolumeControl;
-using Evritra.Watson.DeviceSettingsHeartbeat.HardwareSettingsAddin.Contracts;
-using Evritra.Aitherm.Contracts;
 
 
 namespace DeviceSettingsHeartbeatAddin
@@ -31,12 +20,12 @@ namespace DeviceSettingsHeartbeatAddin
         {
             try
             {
-                Setting setting = new Setting
+                Evritra.Multimedia.PayloadTypes.Setting setting = new Evritra.Multimedia.PayloadTypes.Setting
                 {
                     Key = "APIFirst",
                     Value = "True",
                 };
-                var settingList = new SettingList();
+                var settingList = new Evritra.Multimedia.PayloadTypes.SettingList();
                 settingList.Setting.Add(setting);
                 // The same request body, carrying the APIFirst setting, is sent with both the
                 // capability query and the state query.
@@ -71,13 +60,13 @@ namespace DeviceSettingsHeartbeatAddin
                     var payload = Serialization<Response>.FromJson(res).Payload;
                     if (payload != null)
                     {
-                        var dolbyResult = JsonConvert.DeserializeObject<CapabilityResponse>(payload);
+                        var dolbyResult = JsonConvert.DeserializeObject<Evritra.Multimedia.PayloadTypes.CapabilityResponse>(payload);
                         // Only the first capability list is inspected. A null result or a null
                         // CapabilityList makes the comparison false, so no exception is thrown
                         // there.
                         if (dolbyResult?.CapabilityList.Count > 0 && dolbyResult.CapabilityList[0].Capability != null)
                         {
-                            Capability isDolbySupportItem = dolbyResult.CapabilityList[0].Capability.Find(i => i.Key == "IsDolbyAudioProfile");
+                            Evritra.Multimedia.PayloadTypes.Capability isDolbySupportItem = dolbyResult.CapabilityList[0].Capability.Find(i => i.Key == "IsDolbyAudioProfile");
                             // The value is lowered before comparison, so "True" and "TRUE" both
                             // count; a null Value throws and ends up in the catch block.
                             if (isDolbySupportItem != null && isDolbySupportItem.Value.ToLower() == "true")
@@ -120,7 +109,7 @@ namespace DeviceSettingsHeartbeatAddin
                             {
                                 if (dolbyResult.SettingList[0].Setting != null)
                                 {
-                                    foreach (Setting s in dolbyResult.SettingList[0].Setting)
+                                    foreach (Evritra.Multimedia.PayloadTypes.Setting s in dolbyResult.SettingList[0].Setting)
                                     {
                                         if (EqualOrdinalIgnoreCase(s.Key, "IsAudioProfileEnabled"))
                                         {
@@ -228,7 +217,7 @@ namespace DeviceSettingsHeartbeatAddin
                             {
                                 if(micResult.SettingList[0].Setting != null)
                                 {
-                                    foreach (Setting s in micResult.SettingList[0].Setting)
+                                    foreach (Evritra.Multimedia.PayloadTypes.Setting s in micResult.SettingList[0].Setting)
                                     {
                                         // A mode of "NotSupported" (case ignored) means the device
                                         // has no optimized mode, so no entry is made.

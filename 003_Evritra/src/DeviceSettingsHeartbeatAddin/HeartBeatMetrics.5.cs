@@ -2,7 +2,6 @@ namespace DeviceSettingsHeartbeatAddin
 {
     using HeartbeatMetrics.Model.ThinkKBDManager;
     using Evritra.Modern.Contracts.SmartSense;
-    using GarneVel.Addins;
     using Evritra.VantageService.Utilities.LogUtil;
     using Microsoft.Win32;
     using Newtonsoft.Json;

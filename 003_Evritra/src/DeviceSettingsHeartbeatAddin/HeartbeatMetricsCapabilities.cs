@@ -13,7 +13,6 @@ using Windows.ApplicationModel;
 using DeviceSettingsHeartbeatAddin;
 using Microsoft.Win32;
 using Newtonsoft.Json;
-using DeviceInformation = Evritra.VantageService.Utilities.DeviceInformation;
 namespace DeviceSettingsHeartbeatAddin
 {
     public partial class HeartBeatMetrics

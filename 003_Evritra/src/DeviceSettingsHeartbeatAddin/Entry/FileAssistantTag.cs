@@ -1,11 +1,10 @@
-using GarneVel.RpcClient;
 using Evritra.VantageService.Utilities.Contract;
 using Evritra.VantageService.Utilities.LogUtil;
 using Evritra.VantageService.Utilities.SerializeUtil;
 using Microsoft.Win32;
 using System;
 using DeviceSettingsHeartbeatAddin.Model;
-using RpcClient = GarneVel.RpcClient.RpcClient;
+using RpcClient = GarneVel.RpcClient;
 
 namespace DeviceSettingsHeartbeatAddin.Entry
 {

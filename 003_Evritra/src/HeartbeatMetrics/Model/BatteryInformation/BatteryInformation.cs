@@ -192,10 +192,10 @@ namespace HeartbeatMetrics.Model.BatteryInformation
                 // nullable; a real minimum date would also be left out.
                 if (this.FirstUsedDate != DateTimeOffset.MinValue)
                 {
-                    // The format comes from Common.Constants.DateFormat, so the setter's
+                    // The format comes from Constants.DateFormat, so the setter's
                     // DateTimeOffset.Parse must be able to read that format back for a round trip
                     // to work.
-                    xmlValue = this.FirstUsedDate.ToString(Common.Constants.DateFormat);
+                    xmlValue = this.FirstUsedDate.ToString(Constants.DateFormat);
                 }
 
                 return xmlValue;
@@ -266,7 +266,7 @@ namespace HeartbeatMetrics.Model.BatteryInformation
                 // MinValue marks an unset manufacture date, as with FirstUsedDate.
                 if (this.ManufactureDate != DateTimeOffset.MinValue)
                 {
-                    xmlValue = this.ManufactureDate.ToString(Common.Constants.DateFormat);
+                    xmlValue = this.ManufactureDate.ToString(Constants.DateFormat);
                 }
 
                 return xmlValue;

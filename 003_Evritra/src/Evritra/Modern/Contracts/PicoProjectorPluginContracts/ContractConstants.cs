@@ -1,4 +1,3 @@
-using Evritra.Modern.Utilities.Logging;
 using System.Diagnostics.CodeAnalysis;
 using System.Xml.Serialization;
 

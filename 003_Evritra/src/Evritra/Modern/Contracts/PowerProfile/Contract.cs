@@ -1,4 +1,3 @@
-using GarneVel.AddinInterface;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

@@ -400,8 +400,8 @@ namespace Evritra.Modern.Contracts.PowerProfile
                         // GetRuntimeField takes the member name from obj.ToString(). If an enum
                         // value has no field of that name, the ?. leaves att null, and the plain
                         // name is used instead.
-                        FieldInfo field = typeof(PowerPlanActionType).GetRuntimeField(obj.ToString());
-                        XmlEnumAttribute att = field?.GetCustomAttribute<XmlEnumAttribute>();
+                        FieldInfo @field = typeof(PowerPlanActionType).GetRuntimeField(obj.ToString());
+                        XmlEnumAttribute att = @field?.GetCustomAttribute<XmlEnumAttribute>();
                         // An [XmlEnum] name on the member takes precedence over the C# member
                         // name, so the incoming text is matched against the wire name where one is
                         // declared.
@@ -427,8 +427,8 @@ namespace Evritra.Modern.Contracts.PowerProfile
                     // key.
                     foreach (object obj in Enum.GetValues(typeof(USBChargingModeStatusType)))
                     {
-                        FieldInfo field = typeof(USBChargingModeStatusType).GetRuntimeField(obj.ToString());
-                        XmlEnumAttribute att = field?.GetCustomAttribute<XmlEnumAttribute>();
+                        FieldInfo @field = typeof(USBChargingModeStatusType).GetRuntimeField(obj.ToString());
+                        XmlEnumAttribute att = @field?.GetCustomAttribute<XmlEnumAttribute>();
                         string name = att == null ? obj.ToString() : att.Name;
 
                         if (setting2.Value.Trim().Equals(name))
@@ -445,8 +445,8 @@ namespace Evritra.Modern.Contracts.PowerProfile
                 {
                     foreach (object obj in Enum.GetValues(typeof(USBChargingModeStatusType)))
                     {
-                        FieldInfo field = typeof(USBChargingModeStatusType).GetRuntimeField(obj.ToString());
-                        XmlEnumAttribute att = field?.GetCustomAttribute<XmlEnumAttribute>();
+                        FieldInfo @field = typeof(USBChargingModeStatusType).GetRuntimeField(obj.ToString());
+                        XmlEnumAttribute att = @field?.GetCustomAttribute<XmlEnumAttribute>();
                         string name = att == null ? obj.ToString() : att.Name;
 
                         if (setting20.Value.Trim().Equals(name))
@@ -463,8 +463,8 @@ namespace Evritra.Modern.Contracts.PowerProfile
                 {
                     foreach (object obj in Enum.GetValues(typeof(USBChargingInBatteryModeStatusType)))
                     {
-                        FieldInfo field = typeof(USBChargingInBatteryModeStatusType).GetRuntimeField(obj.ToString());
-                        XmlEnumAttribute att = field?.GetCustomAttribute<XmlEnumAttribute>();
+                        FieldInfo @field = typeof(USBChargingInBatteryModeStatusType).GetRuntimeField(obj.ToString());
+                        XmlEnumAttribute att = @field?.GetCustomAttribute<XmlEnumAttribute>();
                         string name = att == null ? obj.ToString() : att.Name;
 
                         if (setting3.Value.Trim().Equals(name))
@@ -527,8 +527,8 @@ namespace Evritra.Modern.Contracts.PowerProfile
                 {
                     foreach (object obj in Enum.GetValues(typeof(CpuSpeedType)))
                     {
-                        FieldInfo field = typeof(CpuSpeedType).GetRuntimeField(obj.ToString());
-                        XmlEnumAttribute att = field?.GetCustomAttribute<XmlEnumAttribute>();
+                        FieldInfo @field = typeof(CpuSpeedType).GetRuntimeField(obj.ToString());
+                        XmlEnumAttribute att = @field?.GetCustomAttribute<XmlEnumAttribute>();
                         string name = att == null ? obj.ToString() : att.Name;
 
                         if (setting9.Value.Trim().Equals(name))
@@ -552,8 +552,8 @@ namespace Evritra.Modern.Contracts.PowerProfile
                 {
                     foreach (object obj in Enum.GetValues(typeof(PowerButtonActionType)))
                     {
-                        FieldInfo field = typeof(PowerButtonActionType).GetRuntimeField(obj.ToString());
-                        XmlEnumAttribute att = field?.GetCustomAttribute<XmlEnumAttribute>();
+                        FieldInfo @field = typeof(PowerButtonActionType).GetRuntimeField(obj.ToString());
+                        XmlEnumAttribute att = @field?.GetCustomAttribute<XmlEnumAttribute>();
                         string name = att == null ? obj.ToString() : att.Name;
 
                         if (setting11.Value.Trim().Equals(name))
@@ -572,8 +572,8 @@ namespace Evritra.Modern.Contracts.PowerProfile
                     // a member name or its [XmlEnum] name exactly after trimming.
                     foreach (object obj in Enum.GetValues(typeof(YesNoType)))
                     {
-                        FieldInfo field = typeof(YesNoType).GetRuntimeField(obj.ToString());
-                        XmlEnumAttribute att = field?.GetCustomAttribute<XmlEnumAttribute>();
+                        FieldInfo @field = typeof(YesNoType).GetRuntimeField(obj.ToString());
+                        XmlEnumAttribute att = @field?.GetCustomAttribute<XmlEnumAttribute>();
                         string name = att == null ? obj.ToString() : att.Name;
 
                         if (setting12.Value.Trim().Equals(name))
@@ -589,8 +589,8 @@ namespace Evritra.Modern.Contracts.PowerProfile
                 {
                     foreach (object obj in Enum.GetValues(typeof(YesNoType)))
                     {
-                        FieldInfo field = typeof(YesNoType).GetRuntimeField(obj.ToString());
-                        XmlEnumAttribute att = field?.GetCustomAttribute<XmlEnumAttribute>();
+                        FieldInfo @field = typeof(YesNoType).GetRuntimeField(obj.ToString());
+                        XmlEnumAttribute att = @field?.GetCustomAttribute<XmlEnumAttribute>();
                         string name = att == null ? obj.ToString() : att.Name;
 
                         if (setting120.Value.Trim().Equals(name))
@@ -606,8 +606,8 @@ namespace Evritra.Modern.Contracts.PowerProfile
                 {
                     foreach (object obj in Enum.GetValues(typeof(YesNoType)))
                     {
-                        FieldInfo field = typeof(YesNoType).GetRuntimeField(obj.ToString());
-                        XmlEnumAttribute att = field?.GetCustomAttribute<XmlEnumAttribute>();
+                        FieldInfo @field = typeof(YesNoType).GetRuntimeField(obj.ToString());
+                        XmlEnumAttribute att = @field?.GetCustomAttribute<XmlEnumAttribute>();
                         string name = att == null ? obj.ToString() : att.Name;
 
                         if (setting121.Value.Trim().Equals(name))

@@ -5,7 +5,6 @@ namespace Evritra.Modern.Contracts.PowerProfile
     using System.Linq;
     using System.Reflection;
     using System.Xml.Serialization;
-    using GarneVelService;
     using Evritra.VantageService.Utilities;
     using Newtonsoft.Json;
 

@@ -1,4 +1,3 @@
-using Evritra.Modern.Utilities.Xml;
 using Evritra.Multimedia.PayloadTypes;
 using Newtonsoft.Json;
 using System;
