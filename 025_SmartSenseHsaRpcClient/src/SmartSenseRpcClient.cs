@@ -97,7 +97,9 @@ namespace SmartSenseHsaRpcClient
         Unknown,
         VL53L1 = 1,
         VL53L5 = 2,
-        CVDSP = 4
+        CVDSP = 4,
+        ForwardingOnly = 8,
+        Camera = 0x10
     }
 
     public enum VideoAutoPauseResumeVersionType
@@ -117,7 +119,10 @@ namespace SmartSenseHsaRpcClient
         Clamshell,
         Stand = 2,
         Tent = 4,
-        Pad = 8
+        Pad = 8,
+        TabletPC = Stand,
+        ModeTent = Tent,
+        ModePad = Pad
     }
 
 }

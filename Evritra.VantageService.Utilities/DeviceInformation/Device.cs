@@ -120,6 +120,8 @@ namespace Evritra.VantageService.Utilities.DeviceInformation
             public string CurrentLocale => CultureInfo.CurrentUICulture.Name is var name && name.Length > 0 ? name : "en-US";
             public string CurrentGeo => Registry.QueryValue(@"HKEY_CURRENT_USER\Control Panel\International\Geo", "Name") ?? GetRegion();
             public bool IsSMode => false;
+            // "Win11" from build 22000 on, else "Win10".
+            public string OsSku => (int.TryParse(Registry.QueryValue(CurrentVersionKey, "CurrentBuildNumber"), out var build) ? build : Environment.OSVersion.Version.Build) >= 22000 ? "Win11" : "Win10";
 
             public DateTime FirstRunDate { get; } =
                 long.TryParse(Registry.QueryValue(CurrentVersionKey, "InstallDate"), out var seconds)

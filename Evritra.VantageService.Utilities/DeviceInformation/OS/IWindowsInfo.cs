@@ -10,6 +10,7 @@ namespace Evritra.VantageService.Utilities.DeviceInformation.OS
         string CurrentLocale { get; }
         string CurrentGeo { get; }
         bool IsSMode { get; }
+        string OsSku { get; }
         DateTime FirstRunDate { get; }
     }
 }
