@@ -7,7 +7,6 @@ using Evritra.VantageService.Utilities;
 using Evritra.VantageService.Utilities.SerializeUtil;
 using Evritra.VantageService.Utilities.WinRTHelper;
 using GarneVel;
-using GarneVel.InjectionObject.WindowNotification;
 using GarneVel.Utilities;
 
 namespace GarneVel

@@ -8,6 +8,7 @@ using System;
 using System.Threading;
 using System.Windows;
 
+using MetricEventCreator = GarneVel.Features.Metrics.MetricEventCreator;
 namespace GarneVel
 {
     /// <summary>

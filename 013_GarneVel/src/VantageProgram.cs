@@ -17,6 +17,7 @@ using System.Threading.Tasks;
 using Windows.ApplicationModel;
 using GarneVel.Resources;
 using GarneVel.Views.Dialog;
+using DeviceInformation = Evritra.VantageService.Utilities.DeviceInformation;
 
 namespace GarneVel
 {
@@ -227,7 +228,7 @@ namespace GarneVel
                     .FirstOrDefault(it => it.StartsWith("activationType"));
                 if (hasActivationType != null)
                 {
-                    var elements = hasActivationType.Split('=', StringSplitOptions.TrimEntries);
+                    var elements = hasActivationType.Split('=').Select(x => x.Trim()).ToArray();
 
                     // A missing value is treated as background.
                     if (elements.Length <= 1 || elements[1].Equals("background"))

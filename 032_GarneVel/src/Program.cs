@@ -4,7 +4,6 @@ namespace GarneVel
     using System.Runtime.InteropServices;
     using System.Threading;
     using System.Windows.Threading;
-    using Evritra.CommonVantage.Shared.WindowUtil;
     using Evritra.VantageService.Utilities.LogUtil;
 
     public class Program : VantageProgram

@@ -551,7 +551,7 @@ namespace ThinkPowerClient
             return 0;
         }
 
-        public int ClientGetAcDischarge(ref int support_Inhibit_If_ACR, ref bool enabled)
+        public int ClientGetAcDischarge(ref bool support_Inhibit_If_ACR, ref bool enabled)
         {
             if (!Installed()) return NotInstalled;
             support_Inhibit_If_ACR = Read("AcDischarge.supportinhibitifacr", support_Inhibit_If_ACR);

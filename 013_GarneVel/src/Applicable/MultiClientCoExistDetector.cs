@@ -10,6 +10,7 @@ using System.Xml;
 using Windows.ApplicationModel;
 using Windows.Management.Deployment;
 
+using RegistryUtil = Evritra.VantageService.Utilities.RegistryUtil;
 namespace GarneVel.Applicable
 {
     /// <summary>

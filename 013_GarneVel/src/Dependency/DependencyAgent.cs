@@ -7,11 +7,9 @@ using Features.Metrics.Helper;
 using GarneVel;
 using GarneVel.RpcCommon;
 using Evritra.VantageService.Utilities;
-using GarneVel.Authorization;
 using GarneVel.Config;
 using GarneVel.Features.Metrics.MetricEventCreator;
 using GarneVel.InjectionObject;
-using GarneVel.Plugin.SystemUpdate;
 using GarneVel.Protocol;
 using GarneVel.Utilities;
 using Windows.Data.Json;
@@ -667,7 +665,7 @@ public sealed class DependencyAgent
             {
                 var metrics = SvcInstallationMetricsCreator.ConstructInstallationMetrics(installationStatus, userConsent, "");
                 if (metrics == null) return;
-                DeliveryHelper.SendWithShell(metrics, isMetricsManual: true);
+                DeliveryHelper.SendWithShell(metrics, enforced: true);
             }
             else
             {
@@ -680,9 +678,9 @@ public sealed class DependencyAgent
                     {
                         Task.Run(() =>
                         {
-                            var metrics = SvcInstallationMetricsCreator.ConstructInstallationMetrics(installationStatus, userConsent, "");
+                            var metrics = SvcInstallationMetricsCreator.ConstructInstallationMetrics(installationStatus, userAllow, "");
                             if (metrics == null) return;
-                            DeliveryHelper.SendWithShell(metrics, isMetricsManual: true);
+                            DeliveryHelper.SendWithShell(metrics, enforced: true);
                         });
                     }
                 });

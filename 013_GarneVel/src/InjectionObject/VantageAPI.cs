@@ -13,6 +13,7 @@ using Evritra.VantageService.Utilities.WinRTHelper;
 using GarneVel.Features.Network;
 using GarneVel.Features.Metrics.Services;
 using GarneVel.InjectionObject.Components.RpcClients;
+using GarneVel.VantageX.InjectionObject;
 
 namespace GarneVel.InjectionObject
 {

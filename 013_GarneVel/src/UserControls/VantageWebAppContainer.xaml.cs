@@ -40,6 +40,7 @@ using Windows.System;
 using Windows.Web.Http;
 using WpfAnimatedGif;
 using IOPath = System.IO.Path;
+using MetricEventCreator = GarneVel.Features.Metrics.MetricEventCreator;
 
 namespace GarneVel.UserControls
 {
@@ -122,16 +123,16 @@ namespace GarneVel.UserControls
         private readonly List<string> _disallowList = new List<string>
         {
             Uri.UriSchemeFtp,
-            Uri.UriSchemeSftp,
-            Uri.UriSchemeFtps,
+            "sftp",
+            "ftps",
             Uri.UriSchemeGopher,
             Uri.UriSchemeHttp,
-            Uri.UriSchemeWs,
-            Uri.UriSchemeWss,
+            "ws",
+            "wss",
             Uri.UriSchemeNews,
             Uri.UriSchemeNntp,
-            Uri.UriSchemeSsh,
-            Uri.UriSchemeTelnet,
+            "ssh",
+            "telnet",
             Uri.UriSchemeNetTcp,
             Uri.UriSchemeNetPipe
         };

@@ -10,7 +10,7 @@ using System.Xml;
 using Evritra.CertificateValidation;
 using Evritra.VantageService.Utilities;
 using Microsoft.Win32;
-using static GarneVel.InjectionObject;
+using GarneVel.InjectionObject;
 
 namespace GarneVel.Utilities
 {

@@ -2,7 +2,7 @@ using Evritra.VantageService.Utilities;
 using System;
 using System.Threading.Tasks;
 using Windows.System;
-using static GarneVel.InjectionObject;
+using GarneVel.InjectionObject;
 
 namespace GarneVel.Utilities
 {

@@ -100,8 +100,8 @@ namespace GarneVel.Utilities
                 Kernel32.PROCESS_POWER_THROTTLING_STATE throttlingState = new Kernel32.PROCESS_POWER_THROTTLING_STATE
                 {
                     Version = 1,
-                    ControlMask = Kernel32.PROCESS_POWER_THROTTLING_MASK.POWER_THROTTLING_PROCESS_EXECUTION_SPEED,
-                    StateMask = flag ? Kernel32.PROCESS_POWER_THROTTLING_MASK.POWER_THROTTLING_PROCESS_EXECUTION_SPEED : 0
+                    ControlMask = Kernel32.PROCESS_POWER_THROTTLING_MASK.PROCESS_POWER_THROTTLING_EXECUTION_SPEED,
+                    StateMask = flag ? Kernel32.PROCESS_POWER_THROTTLING_MASK.PROCESS_POWER_THROTTLING_EXECUTION_SPEED : 0
                 };
 
                 int dwSize = Marshal.SizeOf(throttlingState);

@@ -2,6 +2,7 @@ using GarneVel;
 using GarneVel.Config;
 using Windows.Data.Json;
 
+using DeviceInformation = Evritra.VantageService.Utilities.DeviceInformation;
 namespace GarneVel.Utilities
 {
     using System.Threading.Tasks;

@@ -94,7 +94,7 @@ namespace GarneVel.Utilities
                 Kernel32.PROCESS_POWER_THROTTLING_STATE throttlingState = new Kernel32.PROCESS_POWER_THROTTLING_STATE
                 {
                     Version = 1,
-                    ControlMask = Kernel32.PROCESS_POWER_THROTTLING_MASK.POWER_THROTTLING_PROCESS_EXECUTION_SPEED,
+                    ControlMask = Kernel32.PROCESS_POWER_THROTTLING_MASK.PROCESS_POWER_THROTTLING_EXECUTION_SPEED,
                 };
 
                 int dwSize = Marshal.SizeOf(throttlingState);

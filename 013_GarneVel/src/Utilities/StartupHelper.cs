@@ -3,7 +3,6 @@ using GarneVel.Dependency;
 using Features.Metrics.Helper;
 using GarneVel.Features.Metrics.MetricEventCreator;
 using Evritra.VantageService.Utilities.LogUtil;
-using GarneVel.Protocol.Activation;
 using GarneVel.Protocol.Launch;
 using GarneVel.Protocol.Protocol;
 using Evritra.VantageService.Utilities.WinRTHelper;

@@ -139,7 +139,7 @@ namespace GarneVel.Utilities
                 // Two-call pattern: a zero-length first call fails and reports the needed size in
                 // cbSize, then the buffer is allocated.
                 if (token != IntPtr.Zero && 
-                    !GetTokenInformation(token, type, IntPtr.Zero, 0, out uint cbSize)) // called to get buffer size
+                    !NativeMethods.GetTokenInformation(token, type, IntPtr.Zero, 0, out uint cbSize)) // called to get buffer size
                 {
                     int lastErr = GetLastError();
                     // Any other error on the sizing call skips the lookup and falls through to
@@ -149,7 +149,7 @@ namespace GarneVel.Utilities
                         var localAlloc = Marshal.AllocHGlobal((int)cbSize);
                         try
                         {
-                            if (!GetTokenInformation(token, type, localAlloc, cbSize, out _))
+                            if (!NativeMethods.GetTokenInformation(token, type, localAlloc, cbSize, out _))
                             {
                                 LogUtil.Logger.Error($"Failed to {nameof(GetTokenInformation)}. ErrCode: {GetLastError().ToString()}");
                                 throw new Win32Exception((int)GetLastError());

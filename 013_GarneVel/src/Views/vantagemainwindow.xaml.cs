@@ -65,6 +65,40 @@ public partial class VantageMainWindow : Window
         args.Continue = true;
     }
 
+    /// <summary>
+    /// The page that hosts the web app; the program's window gives its own.
+    /// </summary>
+    public virtual VantageHomePage CreateHomePageInstance()
+    {
+        return new VantageHomePage();
+    }
+
+    /// <summary>
+    /// Shows a page in the window; the program's window puts it in its frame.
+    /// </summary>
+    public virtual bool OnNavigate(object content)
+    {
+        Content = content;
+        return true;
+    }
+
+    /// <summary>
+    /// Takes away the splash shown until the first page is ready.
+    /// </summary>
+    public virtual void HideSplashAnimation()
+    {
+    }
+
+    /// <summary>
+    /// The app does not apply to this device: it tells so and closes.
+    /// </summary>
+    public virtual void NavigateToNotApplicablePage()
+    {
+        LogUtil.Logger.Info("NavigateToNotApplicablePage");
+        VantageMessageBox.Show(GarneVel.Resources.Resources.NotApplicable_Content, AppIdentify.GetProductName(), MessageBoxButton.OK, MessageBoxImage.None);
+        Application.Current.Shutdown();
+    }
+
     public void NavigateToInstallPage(string url)
     {
         LogUtil.Logger.Info($"NavigateToInstallPage: Url: {url}");
@@ -193,14 +227,14 @@ public partial class VantageMainWindow : Window
 
             _ = ThreadPool.QueueUserWorkItem(_ =>
             {
-                _ = DeliveryHelper.SendWithShell(VantageShellMetricsCreator.CreatePinToTaskbarPromotionItemViewMetrics());
+                DeliveryHelper.SendWithShell(VantageShellMetricsCreator.CreatePinToTaskbarPromotionItemViewMetrics());
             });
             var result = PinVantageToTaskbarConfirmationDialog.Show(GarneVel.Resources.Resources.PinToTaskbarPromotionDialog_Title, GarneVel.Resources.Resources.PinToTaskbarPromotionDialog_Content, GarneVel.Resources.Resources.SureBtnTxt, GarneVel.Resources.Resources.LaterBtnTxt);
             if (result == ContentDialogResult.Primary)
             {
                 _ = ThreadPool.QueueUserWorkItem(_ =>
                 {
-                    _ = DeliveryHelper.SendWithShell(VantageShellMetricsCreator.CreatePinToTaskbarPromotionSureFeatureClickMetrics());
+                    DeliveryHelper.SendWithShell(VantageShellMetricsCreator.CreatePinToTaskbarPromotionSureFeatureClickMetrics());
                 });
                 await TaskbarManagerHelper.PinVantage();
             }
@@ -208,14 +242,14 @@ public partial class VantageMainWindow : Window
             {
                 _ = ThreadPool.QueueUserWorkItem(_ =>
                 {
-                    _ = DeliveryHelper.SendWithShell(VantageShellMetricsCreator.CreatePinToTaskbarPromotionLaterFeatureClickMetrics());
+                    DeliveryHelper.SendWithShell(VantageShellMetricsCreator.CreatePinToTaskbarPromotionLaterFeatureClickMetrics());
                 });
             }
             else if (result == ContentDialogResult.Close)
             {
                 _ = ThreadPool.QueueUserWorkItem(_ =>
                 {
-                    _ = DeliveryHelper.SendWithShell(VantageShellMetricsCreator.CreatePinToTaskbarPromotionCloseFeatureClickMetrics());
+                    DeliveryHelper.SendWithShell(VantageShellMetricsCreator.CreatePinToTaskbarPromotionCloseFeatureClickMetrics());
                 });
             }
         }
@@ -238,7 +272,7 @@ public partial class VantageMainWindow : Window
             string memoryUsage = $"{MemoryUsageHelper.GetVantageShellMemoryUsage() / 1024 / 1024}";
             if (AppConfiguration.Instance.MainWindow != null)
             {
-                _ = DeliveryHelper.SendWithGTA(AppLaunchMetricsCreator.CreateShellExitEvent(AppConfiguration.Instance.WebAppContainer?.NavigationUrl, memoryUsage, AppConfiguration.Instance.MainWindow.AdjustedDurationtime));
+                DeliveryHelper.SendWithGTA(AppLaunchMetricsCreator.CreateShellExitEvent(AppConfiguration.Instance.WebAppContainer?.NavigationUrl, memoryUsage, AppConfiguration.Instance.MainWindow.AdjustedDurationtime));
             }
         }
 

@@ -80,7 +80,7 @@ public partial class WebView2ExceptionPage : Page, INotifyPropertyChanged
             this.BtnGroupVisibility = Visibility.Visible;
             ThreadPool.QueueUserWorkItem(_ =>
             {
-                _ = DeliveryHelper.SendWithGTA(VantageShellMetricsCreator.CreateWebView2ExceptionCodeIntegrityPageViewMetrics());
+                DeliveryHelper.SendWithGTA(VantageShellMetricsCreator.CreateWebView2ExceptionCodeIntegrityPageViewMetrics());
             });
         }
         else if (!string.IsNullOrWhiteSpace(parameter) && parameter.Contains("renderProcessUnresponsive=true", StringComparison.OrdinalIgnoreCase))
@@ -94,7 +94,7 @@ public partial class WebView2ExceptionPage : Page, INotifyPropertyChanged
             this.BtnGroupVisibility = Visibility.Collapsed;
             ThreadPool.QueueUserWorkItem(_ =>
             {
-                _ = DeliveryHelper.SendWithGTA(VantageShellMetricsCreator.CreateWebView2ExceptionPageViewMetrics());
+                DeliveryHelper.SendWithGTA(VantageShellMetricsCreator.CreateWebView2ExceptionPageViewMetrics());
             });
         }
     }
@@ -114,7 +114,7 @@ public partial class WebView2ExceptionPage : Page, INotifyPropertyChanged
         VantageAPI.Instance.Launcher.LaunchUriAsync("evritra-vantage3:", AppConfiguration.Instance.AppId, null);
         ThreadPool.QueueUserWorkItem(_ =>
         {
-            _ = DeliveryHelper.SendWithGTA(VantageShellMetricsCreator.CreateCodeIntegrityFeatureClickMetrics("OK"));
+            DeliveryHelper.SendWithGTA(VantageShellMetricsCreator.CreateCodeIntegrityFeatureClickMetrics("OK"));
         });
     }
 
@@ -122,7 +122,7 @@ public partial class WebView2ExceptionPage : Page, INotifyPropertyChanged
     {
         // Unlike the other sends, this one runs on the UI thread; Shutdown follows at once, so the
         // send may not complete.
-        _ = DeliveryHelper.SendWithGTA(VantageShellMetricsCreator.CreateCodeIntegrityFeatureClickMetrics("NoThanks"));
+        DeliveryHelper.SendWithGTA(VantageShellMetricsCreator.CreateCodeIntegrityFeatureClickMetrics("NoThanks"));
         Application.Current.Shutdown();
     }
 }

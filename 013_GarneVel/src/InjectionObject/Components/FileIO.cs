@@ -330,13 +330,13 @@ public sealed class FileIO
     private string ShowSaveFileDialog(string title, string fileName, string filter)
     {
         //filter eg. "JPEG|*.jpg;*.jpe;*.jpeg|PNG|*.png" => JPEG|*.jpg;*.jpe;*.jpeg|PNG|*.png
-        var filterArray = filter.Split('|', StringSplitOptions.TrimEntries);
+        var filterArray = filter.Split('|').Select(x => x.Trim()).ToArray();
         for (var i = 0; i < filterArray.Length; i++)
         {
             // Even indexes are display labels and odd ones are patterns. Only patterns get '*'
             // prefixed: "Text|txt;.log" becomes "Text|*txt;*.log".
             if (i % 2 == 0) continue;
-            var exts = filterArray[i].Split(';', StringSplitOptions.TrimEntries);
+            var exts = filterArray[i].Split(';').Select(x => x.Trim()).ToArray();
             filterArray[i] = string.Join(';', exts.Select(it => it.StartsWith('*') ? it : '*' + it));
         }
 

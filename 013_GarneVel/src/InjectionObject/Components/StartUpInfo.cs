@@ -1,4 +1,5 @@
 using Evritra.VantageService.Utilities;
+using SerializeUtil = Evritra.VantageService.Utilities.SerializeUtil;
 using Newtonsoft.Json;
 using System.Runtime.InteropServices;
 

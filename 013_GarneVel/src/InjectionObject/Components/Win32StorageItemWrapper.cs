@@ -59,10 +59,10 @@ public class Win32StorageItemWrapper : IStorageItemWrapper
                 switch (option)
                 {
                     case (int)NameCollisionOption.ReplaceExisting:
-                        _fileInfo.MoveTo(_fileInfo.Directory.FullName + "\\" + desiredName, true);
+                        File.Delete(_fileInfo.Directory.FullName + "\\" + desiredName); _fileInfo.MoveTo(_fileInfo.Directory.FullName + "\\" + desiredName);
                         break;
                     case (int)NameCollisionOption.FailIfExists:
-                        _fileInfo.MoveTo(_fileInfo.Directory.FullName + "\\" + desiredName, false);
+                        _fileInfo.MoveTo(_fileInfo.Directory.FullName + "\\" + desiredName);
                         break;
                     default:
                         {

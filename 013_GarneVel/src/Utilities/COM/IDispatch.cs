@@ -2,6 +2,8 @@ using System;
 using System.Runtime.InteropServices;
 using System.Runtime.InteropServices.ComTypes;
 using System.Security;
+using INVOKEKIND = System.Runtime.InteropServices.ComTypes.INVOKEKIND;
+using DISPPARAMS = System.Runtime.InteropServices.ComTypes.DISPPARAMS;
 
 namespace GarneVel.Utilities.COM
 {

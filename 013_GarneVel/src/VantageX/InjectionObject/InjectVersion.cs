@@ -1,4 +1,5 @@
 using System.Reflection;
+using GarneVel.InjectionObject;
 using System.Runtime.InteropServices;
 using Evritra.VantageService.Utilities.LogUtil;
 

@@ -5,7 +5,7 @@ using GarneVel.Features.Storage;
 using GarneVel.Utilities;
 using Evritra.VantageService.Utilities;
 using Evritra.VantageService.Utilities.DeviceInformation;
-using GarneVel.VantageX.InjectionObject.Constants;
+using GarneVel.InjectionObject;
 
 namespace GarneVel.VantageX.InjectionObject
 {

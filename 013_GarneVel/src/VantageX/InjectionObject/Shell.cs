@@ -1,5 +1,4 @@
 using System.Windows;
-using GarneVel.HyenaUwpInterop;
 using GarneVel.Dependency;
 using GarneVel.Features.Storage;
 using GarneVel.Themes;

@@ -233,7 +233,7 @@ namespace GarneVel.Views.Dependency
 
                 DeliveryHelper.SendWithShell(VantageShellMetricsCreator.CreateDependencyTryAgainFeatureClickMetrics(context));
 
-                await DependencyAgent.ForceManualInstallDependencies(trayUpgrade: false).AsAsyncAction();
+                await DependencyAgent.ForceManualInstallDependencies(skipAllowInstall: false).AsAsyncAction();
             });
         }
 

@@ -121,9 +121,9 @@ namespace GarneVel.Views.Dependency
                 }
 
                 DeliveryHelper.SendWithShell(VantageShellMetricsCreator.CreateFeatureClickMetric(viewContext, parentViewKey));
-                // trayUpgrade is true here, unlike the dependency page's retry, which passes
+                // skipAllowInstall is true here, unlike the dependency page's retry, which passes
                 // false.
-                await DependencyAgent.ForceManualInstallDependencies(trayUpgrade: true).AsAsyncAction();
+                await DependencyAgent.ForceManualInstallDependencies(skipAllowInstall: true).AsAsyncAction();
             });
         }
 

@@ -10,6 +10,7 @@ using System.Collections.Generic;
 
 
 
+using DeviceInformation = Evritra.VantageService.Utilities.DeviceInformation;
 namespace GarneVel.Features.Metrics.MetricEventCreator
 {
     public sealed class AppLaunchMetricsCreator
@@ -109,7 +110,7 @@ namespace GarneVel.Features.Metrics.MetricEventCreator
 
             // Unlike the other events this one is packed as a full package and sent through the
             // enforced path.
-            return new MetricEvent("AppLaunch-Shell", ludp, nameof(MetricsDeliveryService.LogEnforcedFullPackageEvent), true, appId);
+            return new MetricEvent("AppLaunch-Shell", ludp, GTACommand.LogEnforcedFullPackageEvent, true, appId);
         }
 
         public static MetricEvent CreateShellExitEvent(string targetUrl, string memoryUsage, double adjustedDuration)
@@ -138,7 +139,7 @@ namespace GarneVel.Features.Metrics.MetricEventCreator
             // read it to fill Host and UriPath.
             Utils.LastLaunchUrl = targetUrl;
 
-            return new MetricEvent(MetricEventName, eventData, nameof(MetricsDeliveryService.LogEvent));
+            return new MetricEvent(MetricEventName, eventData, GTACommand.LogEvent);
         }
     }
 }

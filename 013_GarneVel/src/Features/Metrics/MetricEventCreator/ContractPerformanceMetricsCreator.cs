@@ -64,7 +64,7 @@ namespace GarneVel.Features.Metrics.MetricEventCreator
                     { "UriPath", uriPath }
                 };
 
-                return new MetricEvent("ContractPerformance", data, nameof(MetricsDeliveryService.LogEvent));
+                return new MetricEvent("ContractPerformance", data, GTACommand.LogEvent);
             }
 
             catch (Exception ex)

@@ -31,7 +31,7 @@ namespace GarneVel.Features.Metrics.MetricEventCreator
                         }
                     }
                 };
-            return new MetricEvent(DiagnosticsEvent, data, nameof(MetricsDeliveryService.LogEvent));
+            return new MetricEvent(DiagnosticsEvent, data, GTACommand.LogEvent);
         }
     }
 }

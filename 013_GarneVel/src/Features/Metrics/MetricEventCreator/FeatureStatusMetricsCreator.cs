@@ -17,7 +17,7 @@ namespace GarneVel.Features.Metrics.MetricEventCreator
                 { "FeatureName", feature },
                 { "FeatureStatus", status }
             };
-            return new MetricEvent("FeatureStatus", eventData, nameof(MetricsDeliveryService.LogEvent));
+            return new MetricEvent("FeatureStatus", eventData, GTACommand.LogEvent);
         }
     }
 }

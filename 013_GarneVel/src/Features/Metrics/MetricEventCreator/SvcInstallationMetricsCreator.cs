@@ -3,6 +3,7 @@ using GarneVel.Dependency;
 using GarneVel.Features.Metrics.Services;
 using GarneVel.Features.Storage;
 using Evritra.VantageService.Utilities;
+using SerializeUtil = Evritra.VantageService.Utilities.SerializeUtil;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -50,11 +51,11 @@ namespace GarneVel.Features.Metrics.MetricEventCreator
             var endEvent = CreateEvent(status, message);
             // The end event takes the original version and start time from the start event,
             // because the service version may have changed since then.
-            endEvent.EventData["OriginVersion"] = ev.EventData["OriginVersion"];
-            endEvent.EventData["StartTime"] = ev.EventData["StartTime"];
-            endEvent.EventData["AskForReportError"] = askForConsent;
+            ((dynamic)endEvent.EventData)["OriginVersion"] = ((dynamic)ev.EventData)["OriginVersion"];
+            ((dynamic)endEvent.EventData)["StartTime"] = ((dynamic)ev.EventData)["StartTime"];
+            ((dynamic)endEvent.EventData)["AskForReportError"] = askForConsent;
             // Both events carry the same consent flag so they are reported the same way.
-            ev.EventData["AskForReportError"] = askForConsent;
+            ((dynamic)ev.EventData)["AskForReportError"] = askForConsent;
 
             return new[] { ev, endEvent };
         }
@@ -95,7 +96,7 @@ namespace GarneVel.Features.Metrics.MetricEventCreator
                 eventData["ExceptionMessage"] = DependencyAgent.LastExceptionMessage ?? string.Empty;
             }
 
-            return new MetricEvent(InstallOrUpgradeEvent, eventData, nameof(MetricsDeliveryService.LogEvent));
+            return new MetricEvent(InstallOrUpgradeEvent, eventData, GTACommand.LogEvent);
         }
     }
 }

@@ -1,4 +1,3 @@
-using LogUtil = Evritra.VantageService.Utilities.LogUtil;
 using CoreAudio;
 using System;
 using System.Runtime.InteropServices;

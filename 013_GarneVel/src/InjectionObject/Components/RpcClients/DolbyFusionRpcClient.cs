@@ -1,4 +1,3 @@
-using LogUtil = Evritra.VantageService.Utilities.LogUtil;
 using GarneVel.InjectionObject.Components.Shared;
 using System;
 using System.Runtime.InteropServices;

@@ -1,6 +1,5 @@
 using DolbyClient;
 using GarneVel.InjectionObject.Components.Shared;
-using LogUtil = Evritra.VantageService.Utilities.LogUtil;
 using System;
 using System.Runtime.InteropServices;
 using Windows.Foundation;
@@ -21,12 +20,12 @@ namespace GarneVel.InjectionObject.Components.RpcClients
 
         public event EventHandler<string> Callback;
 
-        private RpcClient _rpcClient;
+        private DolbyClient.RpcClient _rpcClient;
         /// <summary>
         /// The delegate is kept in a field so it stays alive as long as the native client may call
         /// it; a temporary delegate could be collected while still in use.
         /// </summary>
-        private RpcClient.DolbyIntermediateResponseHandler _callbackDelegate;
+        private DolbyClient.RpcClient.DolbyIntermediateResponseHandler _callbackDelegate;
 
         private bool _bSupported;
         private int _errorCode;
@@ -55,7 +54,7 @@ namespace GarneVel.InjectionObject.Components.RpcClients
             {
                 try
                 {
-                    _rpcClient = new RpcClient();
+                    _rpcClient = new DolbyClient.RpcClient();
                     _callbackDelegate = TheCallback;
                     _errorCode = _rpcClient.Initialize(_callbackDelegate);
                     if (_errorCode == 0)

@@ -1,4 +1,3 @@
-using LogUtil = Evritra.VantageService.Utilities.LogUtil;
 using System;
 using System.Runtime.InteropServices;
 using GarneVel.InjectionObject.Components.Shared;

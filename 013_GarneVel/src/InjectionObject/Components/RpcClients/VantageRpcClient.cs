@@ -8,6 +8,7 @@ using GarneVel.Features.Metrics;
 using GarneVel.Utilities;
 using GarneVel.Utilities.COM;
 
+using MetricEventCreator = GarneVel.Features.Metrics.MetricEventCreator;
 namespace GarneVel.InjectionObject.Components.RpcClients
 {
     [ClassInterface(ClassInterfaceType.None)]

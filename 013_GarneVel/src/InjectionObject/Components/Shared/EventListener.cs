@@ -3,7 +3,6 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
-using LogUtil = Evritra.VantageService.Utilities.LogUtil;
 using Evritra.VantageService.Utilities.StringUtil;
 
 namespace GarneVel.InjectionObject.Components.Shared
