@@ -77,7 +77,7 @@ namespace Evritra.LdeApi.Launcher
             catch (Exception e)
             {
                 LogUtil.Logger.Error("Message: " + e.Message);
-                return e.HResult * -1;
+                return -Math.Abs(e.HResult);
             }
             finally
             {

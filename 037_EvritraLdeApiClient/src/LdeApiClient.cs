@@ -4,6 +4,7 @@ using Evritra.LdeApi.Core.Exceptions;
 using Evritra.LdeApi.Core.Interfaces;
 using Evritra.LdeApi.Core.JsonObjects;
 using Evritra.LdeApi.Core.Models;
+using LogHistory = Evritra.LdeApi.Core.Models.LogHistory;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -233,7 +234,7 @@ namespace Evritra.LdeApi.Client
             return Task.FromResult(JsonConvert.DeserializeObject<EstimatedTime>(serverResponseString));
         }
 
-        public Task<bool> StartExecution(Action<Result> callback, List<Module> modulesForExecution, bool isToolExecution, bool isParallelMode)
+        public Task<bool> StartExecution(Action<Result> callback, List<Module> modulesForExecution, bool isToolExecution = false, bool isParallelMode = false)
         {
             _logger?.Log(LogLevel.Trace, "Start");
 

@@ -32,7 +32,7 @@ namespace Evritra.LdeApi.Client
         private readonly string _rpcEndpoint = $"lde-api-server-endpoint-{Guid.NewGuid()}";
         private readonly object _lockServerStarts = new object();
         protected Process _process;
-        protected Vantage.RpcClient _client;
+        protected GarneVel.RpcClient _client;
         protected ServerInitMode _ldeApiServerInitMode;
         protected bool _uacDeniedByUser;
         private readonly string _openProcessError;
@@ -134,7 +134,7 @@ namespace Evritra.LdeApi.Client
             return response?.Payload;
         }
 
-        private Vantage.RpcClient GetClient()
+        private GarneVel.RpcClient GetClient()
         {
             _logger?.Log(LogLevel.Trace, "Start");
 
@@ -161,7 +161,7 @@ namespace Evritra.LdeApi.Client
         {
             if (_client == null)
             {
-                _client = new Vantage.RpcClient(_rpcEndpoint);
+                _client = new GarneVel.RpcClient(_rpcEndpoint);
             }
         }
 
@@ -227,7 +227,14 @@ namespace Evritra.LdeApi.Client
                 {
                     // Readiness means only that the named mutex exists. The opened handle is not
                     // kept, and any exception, not just "not found", is taken as not ready.
-                    Mutex.OpenExisting(_ldeApiServerReadyMutex);
+                    if (!_namedMutexesAreLocal)
+                    {
+                        Mutex.OpenExisting(_ldeApiServerReadyMutex);
+                    }
+                    else if (!EndpointIsServed())
+                    {
+                        throw new WaitHandleCannotBeOpenedException(_ldeApiServerReadyMutex);
+                    }
                     _logger?.Log(LogLevel.Debug, "LdeApiServer is ready.");
                     return true;
                 }
@@ -236,6 +243,34 @@ namespace Evritra.LdeApi.Client
                     _logger?.Log(LogLevel.Debug, "LdeApiServer is not ready.");
                     return false;
                 }
+            }
+        }
+
+        /// <summary>
+        /// Mono's named mutexes do not cross processes, so there the ready mutex of LdeApi.Server is never
+        /// seen; the server's RPC endpoint, which it opens just before it releases that mutex, tells instead.
+        /// </summary>
+        private static readonly bool _namedMutexesAreLocal = Type.GetType("Mono.Runtime") != null;
+
+        /// <summary>
+        /// The name under which another process sees this one under Mono (the runtime's, not the program's),
+        /// for LdeApi.Server to watch this process by.
+        /// </summary>
+        private static string MonoProcessName() => Path.GetFileNameWithoutExtension(Process.GetCurrentProcess().MainModule.FileName);
+
+        private bool EndpointIsServed()
+        {
+            try
+            {
+                using (var probe = new System.IO.Pipes.NamedPipeClientStream(".", _rpcEndpoint, System.IO.Pipes.PipeDirection.InOut))
+                {
+                    probe.Connect(100);
+                    return true;
+                }
+            }
+            catch (Exception)
+            {
+                return false;
             }
         }
 
@@ -291,7 +326,7 @@ namespace Evritra.LdeApi.Client
                 if (launcherProcess.ExitCode < 0)
                 {
                     throw new Exception("Something went wrong when launching " + Path.GetFileName(serverPath) + ". " +
-                                        $"Error code: ${launcherProcess.ExitCode * -1}");
+                                        $"Error code: {launcherProcess.ExitCode * -1}");
                 }
 
                 _logger?.Log(LogLevel.Trace, "End");
@@ -329,7 +364,7 @@ namespace Evritra.LdeApi.Client
             // The log path and process name may contain spaces, so they are Base64-encoded. The
             // endpoint and mutex names are built from "-" and a GUID, so they go as plain words.
             var encodedLogFilePath = logFilePath.ToBase64String();
-            var encodedProcessMonitorProcessName = processMonitorProcessName.ToBase64String();
+            var encodedProcessMonitorProcessName = (_namedMutexesAreLocal ? MonoProcessName() : processMonitorProcessName).ToBase64String();
 
             // The server executable and lsdk.dll are signature-checked before any launch path is
             // taken. The launcher path adds its own check on the launcher.
@@ -454,12 +489,12 @@ namespace Evritra.LdeApi.Client
 
             try
             {
-                Mutex mutex;
+                Mutex mutex = null;
                 // Polls every 500 ms for the ready mutex the server creates under the name passed
                 // on its command line. With 20 attempts that gives about 10 s before giving up,
                 // and the check for zero runs before each sleep, so the last failed open throws
                 // without sleeping again.
-                while (!Mutex.TryOpenExisting(mutexName, out mutex))
+                while (!(_namedMutexesAreLocal ? EndpointIsServed() : Mutex.TryOpenExisting(mutexName, out mutex)))
                 {
                     if (attempts == 0)
                     {

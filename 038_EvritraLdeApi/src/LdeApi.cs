@@ -5,6 +5,9 @@ using Evritra.LdeApi.Core.JsonObjects;
 using Evritra.LdeApi.Core.Models;
 using Evritra.LdeApi.Core.Services;
 using Evritra.LdeApi.JsonObjects;
+using AvailableModules = Evritra.LdeApi.Core.Models.AvailableModules;
+using LogHistory = Evritra.LdeApi.Core.Models.LogHistory;
+using Module = Evritra.LdeApi.Core.Models.Module;
 
 using Evritra.LdeApi.Marshal.Core;
 

@@ -433,6 +433,19 @@ namespace Evritra.LdeApi.JsonObjects {
 		/// </summary>
 		[JsonProperty("device_ids")]
 		public string[] DevicesId { get; set; }
+
+		/// <summary>The body of a supported tests or tools query.</summary>
+		[JsonObject]
+		internal class PayloadBase<T>
+		{
+			public PayloadBase(T modules)
+			{
+				Modules = modules;
+			}
+
+			[JsonProperty("modules")]
+			public T Modules { get; set; }
+		}
 	}
 
 	[JsonObject]

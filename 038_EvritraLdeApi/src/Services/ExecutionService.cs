@@ -4,6 +4,7 @@ namespace Evritra.LdeApi.Services
     using Evritra.LdeApi.Core.Interfaces;
     using Evritra.LdeApi.Core.Models;
     using Evritra.LdeApi.JsonObjects;
+    using Module = Evritra.LdeApi.Core.Models.Module;
     using Evritra.LdeApi.Marshal.Core;
     using Evritra.LdeApi.Marshal.Core.Interfaces;
     using Evritra.LdeApi.Utils;

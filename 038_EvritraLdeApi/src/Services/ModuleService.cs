@@ -5,7 +5,6 @@ using Evritra.LdeApi.JsonObjects;
 using Evritra.LdeApi.Logger;
 using Evritra.LdeApi.Mappers;
 using Evritra.LdeApi.Marshal.Core.Interfaces;
-using Evritra.LdeApi.Models;
 using Evritra.LdeApi.Utils;
 using Evritra.VantageService.Utilities.SerializeUtil;
 using Evritra.VantageService.Utilities.TypedWrapper;

@@ -100,7 +100,7 @@ namespace Evritra.LdeApi.Server
                 // the folder the process was launched from.
                 Directory.SetCurrentDirectory(path);
 
-                _ldeApi = new global::LdeApi(ffiLogPath, new LdeApiLogger());
+                _ldeApi = new global::Evritra.LdeApi.LdeApi(ffiLogPath, new LdeApiLogger());
 
                 Logger.Trace("Starting RPC Server.");
 
