@@ -17,7 +17,7 @@ namespace GarneVel.GamingAddin.GamingUtilities
             }
             catch (Exception e)
             {
-                VantageService.Utilities.LogUtil.Logger.Trace($"PathConstants Exception {e.Message}");
+                Evritra.VantageService.Utilities.LogUtil.Logger.Trace($"PathConstants Exception {e.Message}");
                 return "";
             }
         }
@@ -39,7 +39,7 @@ namespace GarneVel.GamingAddin.GamingUtilities
             // Adds this folder to the process DLL search path so the handler's own dependencies
             // resolve from it; the result is only logged.
             bool _bre = SetDllDirectoryW(_dllPath);
-            VantageService.Utilities.LogUtil.Logger.Trace($"SetDllDirectoryW return bret={_bre},  path={_dllPath}");
+            Evritra.VantageService.Utilities.LogUtil.Logger.Trace($"SetDllDirectoryW return bret={_bre},  path={_dllPath}");
         }
     }
 
