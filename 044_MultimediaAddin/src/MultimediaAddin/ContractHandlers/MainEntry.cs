@@ -134,8 +134,9 @@ namespace MultimediaAddin.ContractHandlers
             int nRet = 0;
             var psi = new ProcessStartInfo();
             psi.Arguments = param;
-            // Quoting keeps a path containing spaces intact.
-            psi.FileName = exe.StartsWith("\"") ? exe : "\"" + exe + "\"";
+            // The path goes as it is: FileName is no command line, so spaces need no quotes, and
+            // Mono cannot start a quoted name.
+            psi.FileName = exe;
             psi.WindowStyle = ProcessWindowStyle.Hidden;
 
             try

@@ -31,7 +31,8 @@ namespace MultimediaAddin.Entry
                     ["Set-MicrophoneSettings"] = MicrophoneResponder.HandleCommand,
                     ["AppPromotionSet"] = MicrophoneResponder.HandleCommand,
                     ["Get-MicMuteCapability"] = MicrophoneResponder.HandleCommand,
-                    ["LaunchSettingPanel"] = MicrophoneResponder.HandleCommand
+                    ["LaunchSettingPanel"] = MicrophoneResponder.HandleCommand,
+                    ["Get-MicrophoneSettingsChanged"] = MicrophoneResponder.HandleCommand
                 },
                 ["SystemManagement.Camera"] = new Dictionary<string, CommandHandler>
                 {
@@ -50,7 +51,8 @@ namespace MultimediaAddin.Entry
                     ["Get-AudioProfileStateChange"] = DolbyResponder.HandleCommand,
                     ["Set-AudioProfileState"] = DolbyResponder.HandleCommand,
                     ["Get-CapabilityMetrics"] = DolbyResponder.HandleCommand,
-                    ["Get-DolbyConnection"] = DolbyResponder.HandleCommand
+                    ["Get-DolbyConnection"] = DolbyResponder.HandleCommand,
+                    ["Handle-AppUninstall"] = DolbyResponder.HandleCommand
                 },
                 [AppScenarioContractConstants.Get.EvritraAppScenarioPluginContractName] = new Dictionary<string, CommandHandler>
                 {

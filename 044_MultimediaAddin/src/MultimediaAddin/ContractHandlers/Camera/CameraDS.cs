@@ -8,7 +8,7 @@ using Windows.Security.Authorization.AppCapabilityAccess;
 using Evritra.Multimedia.Native.Dispatch;
 using Evritra.VantageService.Utilities;
 using static MultimediaAddin.PayloadTypes.Camera.CameraRuntimeDefs;
-using static CameraPermissionCheck;
+using static MultimediaAddin.ContractHandlers.Camera.CameraPermissionCheck;
 using System.Management;
 
 namespace MultimediaAddin.ContractHandlers.Camera

@@ -6,7 +6,6 @@ using Windows.Media.Capture;
 using Windows.Media.Devices;
 using Windows.Storage;
 using Windows.Graphics.Imaging;
-using Windows.UI.Xaml.Media.Imaging;
 using Windows.Devices.Enumeration;
 
 using MultimediaAddin.PayloadTypes.Camera;

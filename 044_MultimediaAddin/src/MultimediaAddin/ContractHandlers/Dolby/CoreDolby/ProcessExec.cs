@@ -15,7 +15,7 @@ namespace MultimediaAddin.ContractHandlers.Dolby.CoreDolby
 
             ProcessStartInfo si = new ProcessStartInfo();
             si.Arguments = param;
-            si.FileName = exe.StartsWith("\"") ? exe : "\"" + exe + "\"";
+            si.FileName = exe;
             si.WindowStyle = winStyle;
 
             try

@@ -3,7 +3,6 @@ using Microsoft.Win32;
 using MultimediaAddin.ContractHandlers.Dolby.CoreDolby;
 using MultimediaAddin.PayloadTypes;
 using MultimediaAddin.PayloadTypes.Dolby;
-using MultimediaAddin.Settings;
 using System;
 
 namespace MultimediaAddin.ContractHandlers.Dolby.DolbyAudio

@@ -7,7 +7,6 @@ using System.Threading;
 
 namespace MultimediaAddin.ContractHandlers.Dolby.DolbyAudio
 {
-    public delegate void CallbackHandler(int type, int value);
     internal class DolbyHSAControl
     {
         private DolbyHSASupport.DolbyHSAClient _client;

@@ -7,7 +7,6 @@ using Microsoft.Win32;
 using MultimediaAddin.ContractHandlers.Dolby.CoreDolby;
 using MultimediaAddin.PayloadTypes;
 using MultimediaAddin.PayloadTypes.Dolby;
-using MultimediaAddin.Settings;
 using System;
 using System.Management;
 using System.Runtime.InteropServices;
