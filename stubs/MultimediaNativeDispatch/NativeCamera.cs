@@ -1,6 +1,7 @@
-// Stand-in for the camera driver layer (the product's native dispatch assembly): the built-in cameras named in
-// coreinfo.xml, each with a privacy shutter state kept in HKCU\Software\Evritra\StandIn\Camera (value per
-// friendly name, 0 = off, 1 = on), so a set is seen by the next get, also from another process.
+// Stand-in for the camera driver layer (the product's native dispatch assembly). The machine's cameras are the
+// subkeys of HKCU\Software\Evritra\StandIn\Camera, named by friendly name (as the WinRT stand-in enumerates them;
+// when the key is absent, one front camera "Integrated Camera"); each keeps its privacy shutter state in "Privacy"
+// (0 = off, 1 = on), so a set is seen by the next get, also from another process.
 using Microsoft.Win32;
 
 namespace Evritra.Multimedia.Native.Dispatch
@@ -8,10 +9,19 @@ namespace Evritra.Multimedia.Native.Dispatch
     public class NativeCamera
     {
         private const string KeyPath = @"Software\Evritra\StandIn\Camera";
+        private const string DefaultCamera = "Integrated Camera";
 
         public bool IsCamera(string friendlyName)
         {
-            return !string.IsNullOrEmpty(friendlyName) && friendlyName != "NULL";
+            if (string.IsNullOrEmpty(friendlyName))
+                return false;
+            using (RegistryKey cameras = Registry.CurrentUser.OpenSubKey(KeyPath))
+            {
+                if (cameras == null)
+                    return friendlyName == DefaultCamera;
+                using (RegistryKey camera = cameras.OpenSubKey(friendlyName))
+                    return camera != null;
+            }
         }
 
         public string GetCameraProvider(string friendlyName)
@@ -29,9 +39,11 @@ namespace Evritra.Multimedia.Native.Dispatch
         {
             if (!IsCamera(friendlyName) || (state != 0 && state != 1))
                 return -1;
-            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(KeyPath))
+            using (RegistryKey camera = Registry.CurrentUser.CreateSubKey(KeyPath + @"\" + friendlyName))
             {
-                key.SetValue(friendlyName, state);
+                if (friendlyName == DefaultCamera && camera.GetValue("Panel") == null)
+                    camera.SetValue("Panel", "Front");
+                camera.SetValue("Privacy", state);
             }
             return 0;
         }
@@ -41,9 +53,9 @@ namespace Evritra.Multimedia.Native.Dispatch
         {
             if (!IsCamera(friendlyName))
                 return -1;
-            using (RegistryKey key = Registry.CurrentUser.OpenSubKey(KeyPath))
+            using (RegistryKey camera = Registry.CurrentUser.OpenSubKey(KeyPath + @"\" + friendlyName))
             {
-                state = key == null ? 0 : (int)key.GetValue(friendlyName, 0);
+                state = camera == null ? 0 : (int)camera.GetValue("Privacy", 0);
             }
             return 0;
         }
