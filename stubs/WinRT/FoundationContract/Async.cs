@@ -21,15 +21,18 @@ namespace Windows.Foundation
 
     public delegate void AsyncOperationCompletedHandler<TResult>(IAsyncOperation<TResult> asyncInfo, AsyncStatus asyncStatus);
 
+    // WinRT names a property setter put_X; code compiled against the winmd calls get_Completed/put_Completed.
     public interface IAsyncAction : IAsyncInfo
     {
-        AsyncActionCompletedHandler Completed { get; set; }
+        AsyncActionCompletedHandler get_Completed();
+        void put_Completed(AsyncActionCompletedHandler handler);
         void GetResults();
     }
 
     public interface IAsyncOperation<TResult> : IAsyncInfo
     {
-        AsyncOperationCompletedHandler<TResult> Completed { get; set; }
+        AsyncOperationCompletedHandler<TResult> get_Completed();
+        void put_Completed(AsyncOperationCompletedHandler<TResult> handler);
         TResult GetResults();
     }
 }
@@ -58,16 +61,20 @@ namespace WinRTStandIn
 
         public void Close() { }
 
-        AsyncActionCompletedHandler IAsyncAction.Completed
+        AsyncActionCompletedHandler IAsyncAction.get_Completed() => _actionCompleted;
+
+        void IAsyncAction.put_Completed(AsyncActionCompletedHandler handler)
         {
-            get { return _actionCompleted; }
-            set { _actionCompleted = value; _task.ContinueWith(t => value?.Invoke(this, Status)); }
+            _actionCompleted = handler;
+            _task.ContinueWith(t => handler?.Invoke(this, Status));
         }
 
-        AsyncOperationCompletedHandler<TResult> IAsyncOperation<TResult>.Completed
+        AsyncOperationCompletedHandler<TResult> IAsyncOperation<TResult>.get_Completed() => _operationCompleted;
+
+        void IAsyncOperation<TResult>.put_Completed(AsyncOperationCompletedHandler<TResult> handler)
         {
-            get { return _operationCompleted; }
-            set { _operationCompleted = value; _task.ContinueWith(t => value?.Invoke(this, Status)); }
+            _operationCompleted = handler;
+            _task.ContinueWith(t => handler?.Invoke(this, Status));
         }
 
         void IAsyncAction.GetResults() => _task.GetAwaiter().GetResult();

@@ -78,12 +78,18 @@ namespace Windows.Media.Capture
 
     public enum PhotoCaptureSource { Auto = 0, VideoPreview = 1, Photo = 2 }
 
+    /// <summary>WinRT names a property setter put_X; the code compiled against the winmd calls these.</summary>
     public sealed class MediaCaptureInitializationSettings
     {
-        public string AudioDeviceId { get; set; }
-        public string VideoDeviceId { get; set; }
-        public StreamingCaptureMode StreamingCaptureMode { get; set; }
-        public PhotoCaptureSource PhotoCaptureSource { get; set; }
+        public string AudioDeviceId { get; private set; }
+        public string VideoDeviceId { get; private set; }
+        public StreamingCaptureMode StreamingCaptureMode { get; private set; }
+        public PhotoCaptureSource PhotoCaptureSource { get; private set; }
+
+        public void put_AudioDeviceId(string value) => AudioDeviceId = value;
+        public void put_VideoDeviceId(string value) => VideoDeviceId = value;
+        public void put_StreamingCaptureMode(StreamingCaptureMode value) => StreamingCaptureMode = value;
+        public void put_PhotoCaptureSource(PhotoCaptureSource value) => PhotoCaptureSource = value;
     }
 
     public sealed class MediaCapture
