@@ -45,9 +45,6 @@ namespace MultimediaAddin.ContractHandlers.Dolby
         /// </summary>
         private void TransferConfig()
         {
-            // The old plug-in entries are removed before any value is read, yet the values below
-            // are still read from the PluginData keys.
-            CommonRequest.DeletedPluginsRegKey();
             // Read before the Transfer check so it is taken on every start, though it is only used
             // when the migration runs.
             int VoipEnabledItem = CommonRequest.ReadRegDword("SOFTWARE\\Evritra\\ImController\\PluginData\\EvritraAudioPlugin", "Enabled", -1);
@@ -57,6 +54,7 @@ namespace MultimediaAddin.ContractHandlers.Dolby
             // defaults to 0 and lets it run.
             if (CommonRequest.ReadRegDword("Software\\Evritra\\VantageService\\AddinData\\MultimediaAddin\\Dolby", "Transfer", 0) != 0)
             {
+                CommonRequest.DeletedPluginsRegKey();
                 return;
             }
             else
@@ -118,6 +116,8 @@ namespace MultimediaAddin.ContractHandlers.Dolby
                     LogUtil.Logger.Info("VoipEnabledItem " + VoipEnabledItem);
                 }
 
+                // The old plug-in entries go only once every value has been read from them.
+                CommonRequest.DeletedPluginsRegKey();
                 // The flag is set only after all copies, so a failure midway lets the next start
                 // retry the whole migration.
                 CommonRequest.WriteRegDword("Software\\Evritra\\VantageService\\AddinData\\MultimediaAddin\\Dolby", "Transfer", 1);
