@@ -51,22 +51,14 @@ namespace DAX
 
         public bool DolbyEnable
         {
-            get { return DolbyDriverState.Get("Enabled", 1) != 0; }
-            set
-            {
-                DolbyDriverState.Set("Enabled", value ? 1 : 0);
-                lock (Callbacks) Callbacks.ForEach(c => c.OnDolbyEnableChanged(value));
-            }
+            get { return DolbyDriverState.Enabled; }
+            set { DolbyDriverState.Enabled = value; lock (Callbacks) Callbacks.ForEach(c => c.OnDolbyEnableChanged(value)); }
         }
 
         public int ActiveProfile
         {
-            get { return DolbyDriverState.Get("Profile", 0); }
-            set
-            {
-                DolbyDriverState.Set("Profile", value);
-                lock (Callbacks) Callbacks.ForEach(c => c.OnActiveProfileChanged(value));
-            }
+            get { return DolbyDriverState.Profile; }
+            set { DolbyDriverState.Profile = value; lock (Callbacks) Callbacks.ForEach(c => c.OnActiveProfileChanged(value)); }
         }
 
         /// <summary>The firmware release type is 1 (HDAudio build) when the Dynamic profile exists, else 0 (DSP build).</summary>

@@ -21,6 +21,18 @@ namespace DolbyStandIn
             }
         }
 
+        public static bool Enabled
+        {
+            get { return Get("Enabled", 1) != 0; }
+            set { Set("Enabled", value ? 1 : 0); }
+        }
+
+        public static int Profile
+        {
+            get { return Get("Profile", 0); }
+            set { Set("Profile", value); }
+        }
+
         public static int Get(string name, int defaultValue)
         {
             using (RegistryKey key = Registry.CurrentUser.OpenSubKey(KeyPath))

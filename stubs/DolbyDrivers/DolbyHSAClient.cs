@@ -42,19 +42,19 @@ namespace DolbyHSASupport
             developer = 0;
         }
 
-        public bool GetDolbyEnabled() => DolbyDriverState.Get("Enabled", 1) != 0;
+        public bool GetDolbyEnabled() => DolbyDriverState.Enabled;
 
         public void SetDolbyEnabled(bool enabled)
         {
-            DolbyDriverState.Set("Enabled", enabled ? 1 : 0);
+            DolbyDriverState.Enabled = enabled;
             _callback?.Invoke(0, enabled ? 1 : 0);
         }
 
-        public int GetActiveProfile() => DolbyDriverState.Get("Profile", 0);
+        public int GetActiveProfile() => DolbyDriverState.Profile;
 
         public void SetActiveProfile(int profile)
         {
-            DolbyDriverState.Set("Profile", profile);
+            DolbyDriverState.Profile = profile;
             _callback?.Invoke(1, profile);
         }
 

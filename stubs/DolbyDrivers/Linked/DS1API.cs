@@ -64,19 +64,19 @@ namespace DDPASL
             lock (Callbacks) Callbacks.Clear();
         }
 
-        public void GetActiveProfile(out int pProfileID) => pProfileID = DolbyDriverState.Get("Profile", 0);
+        public void GetActiveProfile(out int pProfileID) => pProfileID = DolbyDriverState.Profile;
 
         public void SetActiveProfile(int profileID)
         {
-            DolbyDriverState.Set("Profile", profileID);
+            DolbyDriverState.Profile = profileID;
             lock (Callbacks) Callbacks.ForEach(c => c.OnActiveProfileChange(profileID));
         }
 
-        public void GetDolbyEnable(out int pDolbyEnable) => pDolbyEnable = DolbyDriverState.Get("Enabled", 1);
+        public void GetDolbyEnable(out int pDolbyEnable) => pDolbyEnable = DolbyDriverState.Enabled ? 1 : 0;
 
         public void SetDolbyEnable(int DolbyEnable)
         {
-            DolbyDriverState.Set("Enabled", DolbyEnable);
+            DolbyDriverState.Enabled = DolbyEnable != 0;
             lock (Callbacks) Callbacks.ForEach(c => c.OnEnableStateChange(DolbyEnable));
         }
 
