@@ -32,7 +32,7 @@ namespace Devices.Tests
             {
                 var refreshed = sso.RequestTokenSilently();
                 Assert.False(string.IsNullOrEmpty(refreshed.uadToken));
-                Assert.Equal("Ann", refreshed.userName);
+                Assert.Equal("user1", refreshed.userId);
 
                 Thread.Sleep(1500);
                 var expired = sso.RequestTokenSilently();

@@ -36,8 +36,9 @@ namespace Devices.Tests
         private bool OnServiceRequest(string request, out string response, uint callerPid)
         {
             var req = Request.FromJson(request);
-            if (req.Command == "FireCustomEvent")
-                lock (events) events.Add(Event.FromJson(req.Payload).EventArgs);
+            var e = req.Command == "FireCustomEvent" ? Event.FromJson(req.Payload) : null;
+            if (e?.Name == "EvritraSmartLock_NotificationEvent")
+                lock (events) events.Add(e.EventArgs);
             response = new Response().ToJson();
             return true;
         }
