@@ -33,7 +33,7 @@ namespace GarneVel.Protocol.Protocol
         /// The web app URL a deep link opens: its path and query under the route root. A link with
         /// no path gives null, the root itself.
         /// </summary>
-        internal static string GetNavigationUrl(Uri uri, string routeRoot)
+        public static string GetNavigationUrl(Uri uri, string routeRoot)
         {
             var page = uri?.AbsolutePath.Trim('/');
             if (string.IsNullOrEmpty(page) || string.IsNullOrEmpty(routeRoot))

@@ -1,0 +1,66 @@
+using System;
+using System.Reflection;
+using GarneVel;
+using GarneVel.Protocol.Protocol;
+using Windows.ApplicationModel.Activation;
+using Xunit;
+
+namespace DesktopApp.Tests
+{
+    /// <summary>
+    /// The desktop app's start without its WPF: what the command line asks for, where a deep link leads, and one
+    /// instance per user session.
+    /// </summary>
+    public class ActivationTests
+    {
+        private static readonly Type AppInstance = typeof(VantageProgram).Assembly.GetType("GarneVel.VantageAppInstance");
+
+        private static VantageActivationArgs GetActivationArgs(string[] args)
+        {
+            var method = typeof(VantageProgram).GetMethod("GetActivationArgs", BindingFlags.NonPublic | BindingFlags.Static);
+            return (VantageActivationArgs)method.Invoke(null, new object[] { args });
+        }
+
+        [Theory]
+        [InlineData(new string[0], ActivationKind.Launch, "")]
+        [InlineData(new[] { "-TaskDef", "Vantage" }, ActivationKind.Launch, "-TaskDef Vantage")]
+        [InlineData(new[] { "evritra-vantage3:device-settings?shopbatteries=1&activationType=protocol" }, ActivationKind.Protocol, null)]
+        [InlineData(new[] { "evritra-vantage3:" }, ActivationKind.Protocol, null)]
+        public void TheCommandLineGivesTheActivationKind(string[] args, ActivationKind kind, string arguments)
+        {
+            var activation = GetActivationArgs(args);
+
+            Assert.Equal(kind, activation.Kind);
+            Assert.Equal(arguments, activation.Arguments);
+            Assert.Equal(kind == ActivationKind.Protocol ? args[0] : null, activation.Uri?.OriginalString);
+        }
+
+        [Theory]
+        [InlineData("evritra-vantage3:device-settings?shopbatteries=1&src=CompanionMessageCenter", "https://app.portal.example/v1/web/main/default/device-settings?shopbatteries=1&src=CompanionMessageCenter")]
+        [InlineData("evritra-vantage3:device", "https://app.portal.example/v1/web/main/default/device")]
+        [InlineData("evritra-vantage3:", null)]
+        [InlineData("evritra-vantage3:?launchMode=AutoLaunch", null)]
+        public void ADeepLinkOpensItsPageUnderTheRouteRoot(string link, string expected)
+        {
+            Assert.Equal(expected, ProtocolManager.GetNavigationUrl(new Uri(link), "https://app.portal.example/v1/web/main/default/"));
+        }
+
+        [Fact]
+        public void OnlyTheFirstInstanceOfASessionRunsUntilItUnregisters()
+        {
+            var key = "desktop-test-" + Guid.NewGuid().ToString("N");
+            object Register() => AppInstance.GetMethod("FindOrRegisterInstanceForKey").Invoke(null, new object[] { key });
+            bool IsCurrent(object instance) => (bool)AppInstance.GetProperty("IsCurrentInstance").GetValue(instance);
+
+            var first = Register();
+            var second = Register();
+            Assert.True(IsCurrent(first));
+            Assert.False(IsCurrent(second));
+
+            AppInstance.GetMethod("UnRegister").Invoke(first, null);
+            var third = Register();
+            Assert.True(IsCurrent(third));
+            AppInstance.GetMethod("UnRegister").Invoke(third, null);
+        }
+    }
+}
