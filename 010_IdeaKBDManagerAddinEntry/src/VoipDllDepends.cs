@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 using System.Runtime.InteropServices;
-using Evritra.RuntimeFullPathDllImport;
+using MultimediaAddin.ContractHandlers;
 using System.Reflection;
 
 namespace IdeaKBDManagerAddin.Entry
