@@ -23,7 +23,12 @@ namespace Devices.Tests
         public SmartLockTests()
         {
             AddinSetting.LocalMachine.Write("ProductionServerUrl", Cloud.BaseUrl);
-            Assert.True(service.Start(OnServiceRequest));
+            // Heartbeat.Tests serves the same endpoint for a few seconds at a time: wait for it.
+            for (int i = 0; !service.Start(OnServiceRequest); i++)
+            {
+                Assert.True(i < 300, "the service endpoint is served by another process");
+                System.Threading.Thread.Sleep(200);
+            }
         }
 
         public void Dispose()

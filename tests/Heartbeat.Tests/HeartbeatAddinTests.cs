@@ -59,14 +59,14 @@ namespace Heartbeat.Tests
 
         /// <summary>
         /// Serves the service endpoint the addin calls, as the service would where no addin answers: the device
-        /// filter answers the given result, any other contract 404.
+        /// filter answers the given result, any other contract 404. Devices.Tests serves it too: wait for it.
         /// </summary>
         private static RpcServer ServeService(string filterResult = "true")
         {
             var server = new RpcServer(ServiceEndpoint);
             for (int i = 0; !server.Start(Answer); i++)
             {
-                Assert.True(i < 50, "the service endpoint is served by another process");
+                Assert.True(i < 300, "the service endpoint is served by another process");
                 Thread.Sleep(200);
             }
             return server;
