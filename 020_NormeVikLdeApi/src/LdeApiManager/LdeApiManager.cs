@@ -29,6 +29,7 @@ using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using EstimatedTimeModel = NormeVik.Core.Models.EstimatedTimeModel;
+using Module = Evritra.LdeApi.Core.Models.Module;
 
 namespace NormeVik.LdeApi.LdeApiManager
 {

@@ -17,6 +17,7 @@ namespace NormeVik.Engine.Extensions
             {ServerInitMode.MODE_LDE_ONLY, ServerInitModeType.ModeLdeOnly },
             {ServerInitMode.MODE_NON_SYSTEM, ServerInitModeType.ModeNonSystem },
             {ServerInitMode.MODE_USER_INTERACTIVE, ServerInitModeType.ModeUserInteractive },
+            {ServerInitMode.None, ServerInitModeType.AsParentProcess },
         };
 
         /// <summary>

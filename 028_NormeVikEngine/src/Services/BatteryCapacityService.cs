@@ -5,6 +5,7 @@ using System.Text.RegularExpressions;
 using NormeVik.Core.DataTypes;
 using NormeVik.Core.Enums;
 using NormeVik.Core.Factories;
+using Group = NormeVik.Core.DataTypes.Group;
 
 namespace NormeVik.Engine.Services
 {

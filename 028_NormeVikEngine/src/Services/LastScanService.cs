@@ -1,5 +1,4 @@
 using System;
-using NormeVik.Core.Classes;
 using NormeVik.Core.DataTypes;
 using NormeVik.Core.Factories;
 using NormeVik.Core.Services;

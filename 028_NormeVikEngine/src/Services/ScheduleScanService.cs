@@ -171,7 +171,7 @@ namespace NormeVik.Engine.Services
                 LogUtil.Logger.Info(payload);
                 // Only the common request fields are checked here; the frequency-specific fields
                 // are validated inside GenerateScheduleTriggers.
-                PayloadValidation.ThrowIfNotValid<CreateScheduleScanRequest>(payload, isRequest: true);
+                PayloadValidation.ThrowIfNotValid<CreateScheduleScanRequest>(payload, allowAdditionalFields: true);
 
                 var scheduleScan = new CreateScheduleScanResponse { Success = false };
 
@@ -213,7 +213,7 @@ namespace NormeVik.Engine.Services
             {
                 LogUtil.Logger.Info(payload);
 
-                PayloadValidation.ThrowIfNotValid<GetScheduleScanRequest>(payload, isRequest: false);
+                PayloadValidation.ThrowIfNotValid<GetScheduleScanRequest>(payload, allowAdditionalFields: false);
 
                 var getScheduleScanRequest = Serialization<GetScheduleScanRequest>.FromJson(payload);
 
@@ -247,7 +247,7 @@ namespace NormeVik.Engine.Services
             try
             {
                 LogUtil.Logger.Info(payload);
-                PayloadValidation.ThrowIfNotValid<DeleteScheduleScanRequest>(payload, isRequest: false);
+                PayloadValidation.ThrowIfNotValid<DeleteScheduleScanRequest>(payload, allowAdditionalFields: false);
 
                 var scheduleScan = new DeleteScheduleScanResponse { Success = false };
 
@@ -342,28 +342,28 @@ namespace NormeVik.Engine.Services
                     {
                         // Each frequency validates the payload again against its own request shape
                         // before deserializing it.
-                        PayloadValidation.ThrowIfNotValid<ScheduleScanWeekRequest>(payloadJson,isRequest:true);
+                        PayloadValidation.ThrowIfNotValid<ScheduleScanWeekRequest>(payloadJson,allowAdditionalFields:true);
                         scheduleTriggers.Add(GenerateDailyTriggers(Serialization<ScheduleScanWeekRequest>.FromJson(payloadJson)));
                     }
                 },
                 {
                     ScheduleScanIntervalFrequency.Week, payloadJson =>
                     {
-                        PayloadValidation.ThrowIfNotValid<ScheduleScanWeekRequest>(payloadJson,isRequest:true);
+                        PayloadValidation.ThrowIfNotValid<ScheduleScanWeekRequest>(payloadJson,allowAdditionalFields:true);
                         scheduleTriggers.Add(GenerateWeeklyTriggers(Serialization<ScheduleScanWeekRequest>.FromJson(payloadJson)));
                     }
                 },
                 {
                     ScheduleScanIntervalFrequency.Month, payloadJson =>
                     {
-                        PayloadValidation.ThrowIfNotValid<ScheduleScanMonthRequest>(payloadJson,isRequest:true);
+                        PayloadValidation.ThrowIfNotValid<ScheduleScanMonthRequest>(payloadJson,allowAdditionalFields:true);
                         scheduleTriggers.AddRange(GenerateMonthlyTriggers(Serialization<ScheduleScanMonthRequest>.FromJson(payloadJson)));
                     }
                 },
                 {
                     ScheduleScanIntervalFrequency.Quarter, payloadJson =>
                     {
-                        PayloadValidation.ThrowIfNotValid<ScheduleScanMonthRequest>(payloadJson,isRequest:true);
+                        PayloadValidation.ThrowIfNotValid<ScheduleScanMonthRequest>(payloadJson,allowAdditionalFields:true);
                         scheduleTriggers.Add(GenerateQuarterlyTriggers(Serialization<ScheduleScanMonthRequest>.FromJson(payloadJson)));
                     }
                 }

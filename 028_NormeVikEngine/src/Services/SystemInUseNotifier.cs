@@ -8,7 +8,6 @@ using Evritra.VantageService.Utilities.Impersonate;
 using Evritra.VantageService.Utilities.ProcessUtil;
 using NormeVik.Core.Utils;
 using NormeVik.Engine.Utils;
-using LogUtil = Evritra.VantageService.Utilities.LogUtil;
 
 namespace NormeVik.Engine.Services
 {

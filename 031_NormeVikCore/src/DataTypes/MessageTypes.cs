@@ -57,7 +57,10 @@ namespace NormeVik.Core.DataTypes
         /// <summary>
         /// Last mode to connect, when the two previous modes did not work. Value reserved for starting the server using data elevation.
         /// </summary>
-        AsElevatedUser
+        AsElevatedUser,
+        ModeLdeOnly = AsElevatedUser,
+        ModeNonSystem = AsDeElevatedUser,
+        ModeUserInteractive = 3
     }
 
     /// <summary>
@@ -71,6 +74,7 @@ namespace NormeVik.Core.DataTypes
         InProgress,
         [JsonProperty(PropertyName = "pass")]
         Pass,
+        Success = Pass,
         [JsonProperty(PropertyName = "fail")]
         Fail,
         [JsonProperty(PropertyName = "warning")]

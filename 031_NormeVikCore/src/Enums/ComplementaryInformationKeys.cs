@@ -15,7 +15,10 @@ namespace NormeVik.Core.Enums
         /// Serializable value for ComplementaryInformationKeys.BatteryHealth.
         /// </summary>
         [EnumMember(Value = "BATTERY_HEALTH")]
-        BatteryHealth
+        BatteryHealth,
+
+        [EnumMember(Value = "BATTERY_HEALTH")]
+        BatteryCapacity = BatteryHealth
     }
 
     /// <summary>
@@ -34,6 +37,12 @@ namespace NormeVik.Core.Enums
         /// Serializable value for ComplementaryInformationEntryKeys.BatteryDegraded.
         /// </summary>
         [EnumMember(Value = "degraded")]
-        BatteryDegraded
+        BatteryDegraded,
+
+        [EnumMember(Value = "capacity")]
+        BatteryHealth = BatteryCapacity,
+
+        [EnumMember(Value = "degraded")]
+        IsBatteryDegraded = BatteryDegraded
     }
 }

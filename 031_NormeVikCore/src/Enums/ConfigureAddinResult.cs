@@ -15,6 +15,8 @@ namespace NormeVik.Core.Enums
         /// </summary>
         Success,
 
+        ConfiguredSuccessfully = Success,
+
         /// <summary>
         /// Addin for this page has been configured once.
         /// </summary>
@@ -23,6 +25,8 @@ namespace NormeVik.Core.Enums
         /// <summary>
         /// Addin configuration failed.
         /// </summary>
-        Fail
+        Fail,
+
+        ConfigurationFailed = Fail
     }
 }

@@ -16,5 +16,10 @@ namespace NormeVik.Core.Enums
         Commercial = 1,
         Consumer = 2,
         Baiying = 3,
+        Default = Any,
+        Classic = 4,
+        Hybrid = 5,
+        Modern = 6,
+        S4Thin = 7,
     }
 }

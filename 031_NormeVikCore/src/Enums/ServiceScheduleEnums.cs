@@ -11,7 +11,11 @@ namespace NormeVik.Core.Enums
         /// Non-Privileged Scheduled Task to run Schedule Scan
         /// </summary>
         [TaskScheduleName("GarneVel.HardwareScan.SScan")]
-        ScheduleScan
+        ScheduleScan,
+        [TaskScheduleName("GarneVel.HardwareScan.SScan")]
+        SystemScan = ScheduleScan,
+        [TaskScheduleName("GarneVel.HardwareScan.FirstDailyScan")]
+        FirstDailyScan
     }
 
     /// <summary>
@@ -70,7 +74,8 @@ namespace NormeVik.Core.Enums
         /// <summary>
         /// Set to sScan on all days
         /// </summary>
-        AllDays
+        AllDays,
+        Everyday = AllDays
     }
 
     /// <summary>

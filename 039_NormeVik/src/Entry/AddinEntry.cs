@@ -33,7 +33,7 @@ namespace NormeVik.Entry
             var metricsRecorder = new MetricsRecorder();
             // The start metric is sent before any settings access, so it is recorded even if
             // schedule correction fails.
-            metricsRecorder.SendGenericActionMetricsData("ReportaddinDAU", "AddinStart");
+            metricsRecorder.SendGenericActionMetricsData("ReportaddinDAU", "AddinStart", null);
             _addinSettingsManager = new VantageServiceSettingsUtils();
 
             try

@@ -88,6 +88,10 @@ namespace Evritra.VantageService.Utilities.EventHub.Subscription.SubArgs
         [JsonProperty("monthsOfYear")]
         public MonthsOfYear MonthsOfYear { get; set; }
 
+        /// <summary>The first run as a time (StartBoundary read).</summary>
+        [JsonIgnore]
+        public DateTime TriggerTime => DateTime.Parse(StartBoundary, System.Globalization.CultureInfo.InvariantCulture);
+
         public static ScheduleTrigger CreateDailyTrigger(string startBoundary, string randomDelay, short? daysInterval)
         {
             return new ScheduleTrigger { Type = ScheduleTypes.Daily, StartBoundary = startBoundary, RandomDelay = randomDelay, Interval = daysInterval };
