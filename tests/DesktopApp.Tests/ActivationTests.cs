@@ -1,5 +1,6 @@
 using System;
 using System.Reflection;
+using System.Threading;
 using GarneVel;
 using GarneVel.Protocol.Protocol;
 using Windows.ApplicationModel.Activation;
@@ -11,6 +12,7 @@ namespace DesktopApp.Tests
     /// The desktop app's start without its WPF: what the command line asks for, where a deep link leads, and one
     /// instance per user session.
     /// </summary>
+    [Collection("DesktopApp")]
     public class ActivationTests
     {
         private static readonly Type AppInstance = typeof(VantageProgram).Assembly.GetType("GarneVel.VantageAppInstance");
@@ -48,6 +50,8 @@ namespace DesktopApp.Tests
         [Fact]
         public void OnlyTheFirstInstanceOfASessionRunsUntilItUnregisters()
         {
+            // As the program does: UnRegister kills the process when its pool work item waits over 1 s.
+            ThreadPool.SetMinThreads(10, 10);
             var key = "desktop-test-" + Guid.NewGuid().ToString("N");
             object Register() => AppInstance.GetMethod("FindOrRegisterInstanceForKey").Invoke(null, new object[] { key });
             bool IsCurrent(object instance) => (bool)AppInstance.GetProperty("IsCurrentInstance").GetValue(instance);

@@ -33,7 +33,7 @@ namespace GarneVel.Features.Metrics.MetricEventCreator
 
                 response.Performance ??= new Dictionary<string, string>();
                 // Only failed calls or calls whose service time is 2000 ms or more are reported.
-                if (IsExpectedResult(response.Performance))
+                if (IsExpectedResult(response.ErrorCode, response.Performance))
                 {
                     return null;
                 }
@@ -75,11 +75,9 @@ namespace GarneVel.Features.Metrics.MetricEventCreator
             return null;
         }
 
-        private static bool IsExpectedResult(Dictionary<string, string> dic)
+        private static bool IsExpectedResult(int errorCode, Dictionary<string, string> dic)
         {
-            // A missing or unparseable value counts as 0, so a missing ErrorCode looks like
-            // success.
-            var errorCode = ExtractPropertyAsLong(dic, "ErrorCode");
+            // A missing or unparseable service time counts as 0.
             var service = ExtractPropertyAsLong(dic, "service");
             const int upperBoundForExpectedServiceDuration = 2000;
             // Both conditions must hold, e.g. ErrorCode 0 with service 1999 is skipped but 2000 is
