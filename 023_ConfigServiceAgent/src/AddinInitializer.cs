@@ -1,5 +1,5 @@
 using GarneVel.Utilities.CVHelper;
-using GarneVel.Utilities.CVHelper.Validation;
+using GenericMessagingAddin.Utilities;
 using Evritra.VantageService.Utilities;
 using Evritra.VantageService.Utilities.Addin;
 using Evritra.VantageService.Utilities.SerializeUtil;

@@ -1,5 +1,5 @@
 using GarneVel.ConfigService.ConfigService;
-using GarneVel.Utilities.CVHelper.Validation;
+using GenericMessagingAddin.Utilities;
 using Evritra.VantageService.Utilities;
 using System;
 using GarneVel.ConfigService.InteractivePipe;

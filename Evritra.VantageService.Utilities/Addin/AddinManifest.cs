@@ -34,6 +34,7 @@ namespace Evritra.VantageService.Utilities.Addin
         [XmlAttribute("forceRollback")] public bool IsRollback { get; set; }
         [XmlAttribute("fromSecondaryServer")] public bool FromSecondaryServer { get; set; }
         [XmlAttribute("licenseHash")] public string LicenseHash { get; set; }
+        [XmlAttribute("manifestHash")] public string ManifestHash { get; set; }
 
         [XmlArray("PatchPackages")]
         [XmlArrayItem("patchPackage")]
@@ -45,21 +46,11 @@ namespace Evritra.VantageService.Utilities.Addin
     /// names are those of the cloud config's component entries.
     /// </summary>
     [XmlRoot("Addin")]
-    public class AddinManifest : Serialization<AddinManifest>
+    public class AddinManifest : UpdateComponent
     {
-        [XmlAttribute("name")] public string Name { get; set; }
-        [XmlAttribute("version")] public string Version { get; set; }
-        [XmlAttribute("file")] public string File { get; set; }
-        [XmlAttribute("hash")] public string Hash { get; set; }
-        [XmlAttribute("manifestHash")] public string ManifestHash { get; set; }
         [XmlAttribute("runAs")] public RunAs RunAs { get; set; }
-        [XmlAttribute("forceRollback")] public bool IsRollback { get; set; }
-        [XmlAttribute("fromSecondaryServer")] public bool FromSecondaryServer { get; set; }
-        [XmlAttribute("licenseHash")] public string LicenseHash { get; set; }
 
-        [XmlArray("PatchPackages")]
-        [XmlArrayItem("patchPackage")]
-        public DeltaPackage[] DeltaPackages { get; set; }
+        public static AddinManifest FromXml(string xml) => Serialization<AddinManifest>.FromXml(xml);
     }
 
     /// <summary>

@@ -1,4 +1,4 @@
-using GarneVel.Utilities.CVHelper.Validation;
+using GenericMessagingAddin.Utilities;
 using Evritra.VantageService.Utilities;
 using Evritra.VantageService.Utilities.Jsonlogic.Model;
 using Evritra.VantageService.Utilities.SerializeUtil;

@@ -6,7 +6,7 @@ using GarneVel.ConfigService.ConfigService.Algorithm;
 using GarneVel.ConfigService.ConfigService.Entity;
 using GarneVel.ConfigService.Configurations;
 using GarneVel.ConfigService.WMITag;
-using GarneVel.Utilities.CVHelper.Validation;
+using GenericMessagingAddin.Utilities;
 using Evritra.VantageService.Utilities;
 using Evritra.VantageService.Utilities.DeviceInformation;
 using Evritra.VantageService.Utilities.Jsonlogic.Model;

@@ -1,4 +1,4 @@
-using GarneVel.Utilities.CVHelper.Validation;
+using GenericMessagingAddin.Utilities;
 using Evritra.VantageService.Utilities;
 using Evritra.VantageService.Utilities.DeviceInformation;
 using Evritra.VantageService.Utilities.RegistryUtil;

@@ -1,6 +1,6 @@
 using GarneVel.ConfigService.Configurations;
 using GarneVel.ConfigService.RESX;
-using GarneVel.Utilities.CVHelper.Validation;
+using GenericMessagingAddin.Utilities;
 using Evritra.VantageService.ContractHandler.DeviceFilter.Hypothesis;
 using Evritra.VantageService.ContractHandler.DeviceFilter.Hypothesis.Diff;
 using Evritra.VantageService.ContractHandler.DeviceFilter.Hypothesis.Model;

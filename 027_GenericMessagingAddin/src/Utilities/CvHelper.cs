@@ -110,7 +110,7 @@ namespace GenericMessagingAddin.Utilities
             return fileHash.Equals(GetFileHash(filePath), StringComparison.InvariantCultureIgnoreCase);
         }
 
-        public static bool IsXmlStringTrusted(string xmlContent, out string debugInfo)
+        public static bool IsXmlStringTrusted(this string xmlContent, out string debugInfo)
         {
             debugInfo = string.Empty;
 
@@ -140,6 +140,33 @@ namespace GenericMessagingAddin.Utilities
             // Only the first 50 characters go into the debug text.
             debugInfo = $"fileTrust status to {xmlContent.Substring(0, Math.Min(50, xmlContent.Length))}:{fileTrustStatus}";
             return fileTrustStatus == ValidationRet.Trusted;
+        }
+
+        /// <summary>
+        /// A missing file never matches; otherwise the bypass passes any file, else the SHA-256
+        /// must equal hash, ignoring case.
+        /// </summary>
+        public static bool CheckFileHash(string filePath, string hash)
+        {
+            if (!File.Exists(filePath))
+            {
+                return false;
+            }
+
+            return _bypass || (GetFileHash(filePath)?.Equals(hash, StringComparison.InvariantCultureIgnoreCase) ?? false);
+        }
+
+        /// <summary>
+        /// The SHA-256, in hex, of the parts joined in order (a null part counts as empty), e.g. to
+        /// name a filter and version pair.
+        /// </summary>
+        public static string GetStringHash(params string[] parts)
+        {
+            using (var sha256 = System.Security.Cryptography.SHA256.Create())
+            {
+                var bytes = Encoding.UTF8.GetBytes(string.Concat(parts));
+                return BitConverter.ToString(sha256.ComputeHash(bytes)).Replace("-", string.Empty);
+            }
         }
 
         private static string GetFileHash(string filePath)

@@ -4,7 +4,7 @@ using GarneVel.ConfigService.ConfigService.Entity;
 using Evritra.VantageService.ContractHandler.DeviceFilter.Hypothesis.Roll;
 using Evritra.VantageService.Utilities;
 using Evritra.VantageService.Utilities.LogUtil;
-using GarneVel.Utilities.CVHelper.Validation;
+using GenericMessagingAddin.Utilities;
 
 namespace GarneVel.ConfigService.ConfigService.Algorithm
 {

@@ -1,7 +1,7 @@
 using GarneVel.ConfigService.Configurations;
 using GarneVel.SetupUtility.Utilities;
 using GarneVel.Utilities.CVHelper.Catalog;
-using GarneVel.Utilities.CVHelper.Validation;
+using GenericMessagingAddin.Utilities;
 using Evritra.VantageService.Utilities;
 using Evritra.VantageService.Utilities.Addin;
 using System;
