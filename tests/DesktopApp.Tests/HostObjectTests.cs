@@ -30,50 +30,84 @@ namespace DesktopApp.Tests
         [Fact]
         public void TheWebAppsRpcClientReachesTheMultimediaAddin()
         {
-            // The missing service's part: requests to the app's endpoint go to 044, run by the start (examples/AddinStart).
-            var name = "desktop-test-" + Guid.NewGuid().ToString("N");
-            var info = new ProcessStartInfo("mono", $"\"{Path.Combine(Root, "examples/AddinStart", Build, "AddinStart.exe")}\" MultimediaAddin \"{Path.Combine(Root, "044_MultimediaAddin", Build, "MultimediaAddin.dll")}\" {name} {name}.mutex 60")
+            using (new AddinService("<RPC_SECRET_KEY>", "MultimediaAddin", "044_MultimediaAddin"))
             {
-                UseShellExecute = false,
-                RedirectStandardInput = true,
-                RedirectStandardOutput = true,
-            };
-            using (var start = Process.Start(info))
+                string result = null, error = null;
+                var done = new ManualResetEventSlim();
+                new VantageRpcClientWrapper().MakeRequestAsync(
+                    "{\"contract\":\"SystemManagement.Audio\",\"command\":\"Get-Capability\",\"payload\":\"\"}",
+                    new Action<string>(r => { result = r; done.Set(); }),
+                    new Action<string>(e => { error = e; done.Set(); }),
+                    null);
+
+                Assert.True(done.Wait(60000));
+                Assert.Null(error);
+                var response = JObject.Parse(result);
+                Assert.Equal(0, (int)response["errorcode"]);
+                Assert.Contains("MicrophoneFeatureSupported", (string)response["payload"]);
+            }
+        }
+
+        [Theory]
+        [InlineData("evritra-vantage3:device-settings?shopbatteries=1&notificationId=ABC1A4B3&buttonclicked=content", true)]
+        [InlineData("evritra-vantage3:device-settings?shopbatteries=1", false)]
+        public void ANotificationLinkIsForwardedToTheMessagingAddin(string link, bool forwarded)
+        {
+            using (var service = new AddinService("8EEFA2E8-D033-4A08-A484-139C0B09371D", "GenericMessagingAddin", "027_GenericMessagingAddin"))
             {
-                var service = new RpcServer("<RPC_SECRET_KEY>");
-                Assert.True(service.Start((string request, out string response, uint caller) =>
-                {
-                    start.StandardInput.WriteLine(request);
-                    string line;
-                    while (!(line = start.StandardOutput.ReadLine()).StartsWith("{\"type\""))
-                    {
-                    }
+                var handled = GarneVel.Protocol.GenericTaskHandler.GenericMessageHandler.GetInstance().HandleForegroundRequest(
+                    new VantageActivationArgs { Kind = Windows.ApplicationModel.Activation.ActivationKind.Protocol, Uri = new Uri(link) });
 
-                    response = line;
-                    return true;
-                }));
-                try
-                {
-                    string result = null, error = null;
-                    var done = new ManualResetEventSlim();
-                    new VantageRpcClientWrapper().MakeRequestAsync(
-                        "{\"contract\":\"SystemManagement.Audio\",\"command\":\"Get-Capability\",\"payload\":\"\"}",
-                        new Action<string>(r => { result = r; done.Set(); }),
-                        new Action<string>(e => { error = e; done.Set(); }),
-                        null);
+                Assert.Equal(forwarded, handled);
+                Assert.Equal(forwarded ? "Success" : null, (string)JObject.Parse((string)service.LastResponse?["payload"] ?? "{}")["result"]);
+            }
+        }
 
-                    Assert.True(done.Wait(60000));
-                    Assert.Null(error);
-                    var response = JObject.Parse(result);
-                    Assert.Equal(0, (int)response["errorcode"]);
-                    Assert.Contains("MicrophoneFeatureSupported", (string)response["payload"]);
-                }
-                finally
+        /// <summary>
+        /// The missing service's part for one endpoint: its requests go to one addin, run by the start
+        /// (examples/AddinStart) in its own process. Other tests may serve the endpoint for a while: wait for them.
+        /// </summary>
+        private sealed class AddinService : IDisposable
+        {
+            private readonly Process _start;
+            private readonly RpcServer _server;
+
+            public AddinService(string endpoint, string addin, string folder)
+            {
+                var name = "desktop-test-" + Guid.NewGuid().ToString("N");
+                _start = Process.Start(new ProcessStartInfo("mono", $"\"{Path.Combine(Root, "examples/AddinStart", Build, "AddinStart.exe")}\" {addin} \"{Path.Combine(Root, folder, Build, addin + ".dll")}\" {name} {name}.mutex 60")
                 {
-                    service.Stop();
-                    start.StandardInput.Close();
-                    start.WaitForExit(60000);
+                    UseShellExecute = false,
+                    RedirectStandardInput = true,
+                    RedirectStandardOutput = true,
+                });
+                _server = new RpcServer(endpoint);
+                for (var i = 0; !_server.Start(Forward); i++)
+                {
+                    Assert.True(i < 300, "the endpoint is served by another process");
+                    Thread.Sleep(200);
                 }
+            }
+
+            public JObject LastResponse { get; private set; }
+
+            public void Dispose()
+            {
+                _server.Stop();
+                _start.StandardInput.Close();
+                _start.WaitForExit(60000);
+                _start.Dispose();
+            }
+
+            private bool Forward(string request, out string response, uint caller)
+            {
+                _start.StandardInput.WriteLine(request);
+                while (!(response = _start.StandardOutput.ReadLine()).StartsWith("{\"type\""))
+                {
+                }
+
+                LastResponse = JObject.Parse(response);
+                return true;
             }
         }
 
