@@ -9,11 +9,18 @@ namespace GarneVel
     /// <summary>
     /// Sends one JSON request to the RpcServer listening on an endpoint and returns its response.
     /// Progress and heartbeat messages go to the callbacks while the request runs; a callback that
-    /// answers Cancel ends the request with an OperationCanceledException.
+    /// answers Cancel ends the request with an OperationCanceledException. With no server on the
+    /// endpoint the response is ServerUnavailable.
     /// </summary>
     public class RpcClient
     {
         private const int ConnectTimeoutMs = 3000;
+
+        /// <summary>
+        /// The response when no server listens on the endpoint: the RPC status 1722 (the RPC
+        /// server is unavailable), which callers check for in the 1700-2000 range.
+        /// </summary>
+        public const string ServerUnavailable = "{\"type\":0,\"errorcode\":1722,\"errordesc\":\"The RPC server is unavailable.\",\"payload\":null}";
         private readonly string _endpoint;
 
         public RpcClient(string endpoint)
@@ -38,7 +45,15 @@ namespace GarneVel
         {
             using (var pipe = new NamedPipeClientStream(".", RpcFrame.PipeName(_endpoint), PipeDirection.InOut))
             {
-                pipe.Connect(ConnectTimeoutMs);
+                try
+                {
+                    pipe.Connect(ConnectTimeoutMs);
+                }
+                catch (TimeoutException)
+                {
+                    return ServerUnavailable;
+                }
+
                 using (var reader = RpcFrame.Reader(pipe))
                 using (var writer = RpcFrame.Writer(pipe))
                 {

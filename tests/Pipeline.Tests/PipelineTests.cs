@@ -81,14 +81,12 @@ namespace Pipeline.Tests
         {
             for (var attempt = 0; ; attempt++)
             {
-                try
+                var response = new RpcClient(endpoint).MakeRequest(request);
+                if (response != RpcClient.ServerUnavailable || attempt >= 60)
                 {
-                    return new RpcClient(endpoint).MakeRequest(request);
+                    return response;
                 }
-                catch (TimeoutException) when (attempt < 60)
-                {
-                    Thread.Sleep(500);
-                }
+                Thread.Sleep(500);
             }
         }
     }
