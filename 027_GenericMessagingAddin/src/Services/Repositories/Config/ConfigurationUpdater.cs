@@ -13,6 +13,7 @@ namespace GenericMessagingAddin.Services.Repositories.Config
 
     using Evritra.CertificateValidation;
     using Evritra.VantageService.Utilities;
+    using Evritra.VantageService.Utilities.Addin;
 
     /// <summary>
     /// Downloads config.xml into a temp folder, checks that it is well-formed and signed, and then
@@ -151,13 +152,15 @@ namespace GenericMessagingAddin.Services.Repositories.Config
 
         private string GetConfigDownloadUrl()
         {
+            // The addin setting ConfigDownloadServer points the download at another server (e.g. one on this machine).
+            var server = AddinSetting.LocalMachine.Read("ConfigDownloadServer") ?? "https://filedownload.vendor.example";
             if (NeedUseSlaveConfig())
             {
-                return "https://filedownload.vendor.example/enm/sift/msgs/config-3.4-slave.xml";
+                return server + "/enm/sift/msgs/config-3.4-slave.xml";
             }
             else
             {
-                return "https://filedownload.vendor.example/enm/sift/msgs/config-3.4.xml";
+                return server + "/enm/sift/msgs/config-3.4.xml";
             }
         }
 

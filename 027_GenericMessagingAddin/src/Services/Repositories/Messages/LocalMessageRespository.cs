@@ -262,7 +262,7 @@ namespace GenericMessagingAddin.Services.Repositories.Messages
                 // loses that digest's messages.
                 try
                 {
-                    var envelopedDigest = SerializeUtil.Serialization<CmsMessageDigest>.FromJson(File.ReadAllText(GetPathToDigestFiles() + "\\" + $"{digestName}"));
+                    var envelopedDigest = SerializeUtil.Serialization<CmsMessageDigest>.FromJson(File.ReadAllText(Path.Combine(GetPathToDigestFiles(), digestName)));
                     if (JwtHelper.IsJsonSigned(envelopedDigest.Payload.Metadata.Token, envelopedDigest.Payload.Issuer, envelopedDigest.Payload.Audience, config.CloudConfiguration.MessagePublicKey))
                     {
                         // The messages are taken from the decoded token, not from the unsigned

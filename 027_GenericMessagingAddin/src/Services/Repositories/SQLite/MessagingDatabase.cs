@@ -49,7 +49,7 @@ namespace GenericMessagingAddin.Services.Repositories.SQLite
             this._dbPath = this.GetPathToDatabaseDir();
             // The file name here repeats DBNAME, and CreateDBfile uses that same constant to find
             // the file, so the two must stay the same.
-            this.ConnectionString = "Data Source = " + this._dbPath + "\\MessagingHistory.sqlite; Version = 3;";
+            this.ConnectionString = "Data Source = " + Path.Combine(this._dbPath, DBNAME) + "; Version = 3;";
 
             // The order matters: InitializeConnection reads IsDbFileExists, and CreateDBfile is
             // the method that sets it.
