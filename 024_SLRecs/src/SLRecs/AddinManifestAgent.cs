@@ -22,7 +22,7 @@ namespace SLRecs
             // Reading or parsing failures are not caught here and reach the caller; a manifest
             // without a Settings element makes SettingList null and ToList throw.
             var list = Serialization<AddinManifest>.FromXml(
-                _fileReader.ReadAllText(VantageConfigUtil.AddinRootFolder + @"\GenericMessagingAddin\AddinManifest.xml")).SettingList.ToList();
+                _fileReader.ReadAllText(System.IO.Path.Combine(VantageConfigUtil.AddinRootFolder, "GenericMessagingAddin", "AddinManifest.xml"))).SettingList.ToList();
 
             AnlysisSLRecsSettings(list);
 
