@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Evritra.VantageService.Utilities.Contract;
@@ -12,6 +14,8 @@ using GenericMessagingAddin.Services.Preferences;
 using GenericMessagingAddin.Services.Repositories.Config;
 using GenericMessagingAddin.Shared;
 using GenericMessagingAddin.Shared.Utilities.Patterns.Ioc;
+using Microsoft.Win32;
+using Newtonsoft.Json.Linq;
 
 namespace Messaging.Tests
 {
@@ -23,21 +27,30 @@ namespace Messaging.Tests
     {
         internal static readonly List<Message> Campaigns = new List<Message>();
 
+        /// <summary>Categories of this test run, so limits and preferences never meet earlier runs' data.</summary>
+        internal static readonly string Marketing = "Marketing-" + Guid.NewGuid().ToString("N");
+        internal static readonly string Services = "Services-" + Guid.NewGuid().ToString("N");
+        internal const string App = "Messaging.Tests";
+        internal static readonly Guid Revoked = Guid.NewGuid();
+
         internal static readonly AddinConfiguration Config = new AddinConfiguration
         {
             CloudConfiguration = new CloudConfiguration(),
             Configuration = new Configuration { QueuePaddingTimespan = "0:0:00:00", ScheduleMessagePaddingTimeSpan = "0:0:00:00" },
             CategoryList = new[]
             {
-                new Category { CategoryId = "Marketing", SessionDuration = "1:0:00:00", SessionSpacing = "0:0:00:00", PerSession = "1" },
-                new Category { CategoryId = "Services", SessionDuration = "1:0:00:00", SessionSpacing = "0:0:00:00", PerSession = "5" },
+                new Category { CategoryId = Marketing, SessionDuration = "1:0:00:00", SessionSpacing = "0:0:00:00", PerSession = "1" },
+                new Category { CategoryId = Services, SessionDuration = "1:0:00:00", SessionSpacing = "0:0:00:00", PerSession = "50" },
             },
-            RevokedItemList = new[] { new Item { ItemId = "0c1f5d3e-1111-4d6a-9a33-000000000001" } },
-            LocalizationList = new[] { new Text { Id = "Category.Name.Marketing", AppId = "TestApp", Lang = "en", Data = "Offers" } },
+            RevokedItemList = new[] { new Item { ItemId = Revoked.ToString() } },
+            LocalizationList = new[] { new Text { Id = "Category.Name." + Marketing, AppId = App, Lang = "en", Data = "Offers" } },
         };
 
         static Addin()
         {
+            // The addin's database and message folders go to this run's own folder.
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Path.GetTempPath(), "Messaging.Tests-" + Guid.NewGuid().ToString("N")));
+            Registry.ClassesRoot.CreateSubKey(@"AppUserModelId\" + App + "!App").Dispose();
             new AddinEntry();
             var container = InstanceContainer.GetInstance();
             container.RegisterInstance<IConfigAgent>(new ConfigStub());
@@ -46,10 +59,32 @@ namespace Messaging.Tests
             container.RegisterInstance<IMessageEvaluationAgent>(new MergedEvaluationAgent());
         }
 
+        /// <summary>A toast message of this app in a category, shown from yesterday to tomorrow, available from UPE.</summary>
+        internal static Message Toast(string category, Guid? id = null, string formatVersion = "1.2.0", int startInDays = -1)
+        {
+            var message = new Message
+            {
+                Id = id ?? Guid.NewGuid(), Title = "Test toast", Category = category, Association = App, FormatVersion = formatVersion,
+                RequestRequired = "true", MessageType = "WindowsToastMessage", AppUserModelId = App + "!App", Timespan = "0:0:00:05",
+                TemplateData = "<toast><visual><binding template=\"ToastGeneric\"><text>Hello</text><text>World</text></binding></visual></toast>",
+                DisplayStartDate = Date(startInDays), DisplayEndDate = Date(startInDays + 2), Initiative = "Marketing",
+            };
+            Campaigns.Add(message);
+            return message;
+        }
+
+        internal static JObject Queue(Guid id, string command = "Queue-Message")
+        {
+            var response = Send("SystemManagement.Messaging", command, new JObject { ["id"] = id.ToString(), ["associatedApp"] = App, ["requestingComponent"] = "test" }.ToString());
+            return JObject.Parse(response.Payload);
+        }
+
         internal static Response Send(string contract, string command, string payload)
         {
             return RequestDispatcher.HandleRequest(new Request { Contract = contract, Command = command, Payload = payload });
         }
+
+        private static string Date(int days) => DateTime.Now.AddDays(days).ToString("MM/dd/yyyy", CultureInfo.InvariantCulture);
 
         private class ConfigStub : IConfigAgent
         {

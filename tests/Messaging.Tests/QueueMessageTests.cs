@@ -1,35 +1,78 @@
 using System;
-using Microsoft.Win32;
-using GenericMessagingAddin.Model;
+using GenericMessagingAddin.Services.Repositories.Transaction;
+using GenericMessagingAddin.Shared.Utilities.Patterns.Ioc;
 using Newtonsoft.Json.Linq;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace Messaging.Tests
 {
     public class QueueMessageTests
     {
-        private readonly ITestOutputHelper _out;
-
-        public QueueMessageTests(ITestOutputHelper output)
+        [Fact]
+        public void AnApplicableMessageIsQueued()
         {
-            _out = output;
+            var message = Addin.Toast(Addin.Services);
+
+            var result = Addin.Queue(message.Id);
+
+            Assert.Equal("Success", (string)result["result"]);
+        }
+
+        [Theory]
+        [InlineData("{}")]
+        [InlineData("{\"id\":\"not-a-guid\",\"associatedApp\":\"Messaging.Tests\"}")]
+        [InlineData("{\"id\":\"0f8fad5b-d9cb-469f-a165-70867728950e\"}")]
+        public void AnInvalidRequestIsErrorCode1(string payload)
+        {
+            Assert.Equal(1, Addin.Send("SystemManagement.Messaging", "Queue-Message", payload).ErrorCode);
+        }
+
+        [Theory]
+        [InlineData("revoked", "Revoked")]
+        [InlineData("future", "DisplayDate-TimeNotInDisplayRange")]
+        [InlineData("format", "IncompatibleFormatVersion")]
+        [InlineData("unknown", "An error occured")]
+        public void AMessageThatFailsEvaluationIsNotQueued(string kind, string reason)
+        {
+            var id = kind == "unknown" ? Guid.NewGuid()
+                : Addin.Toast(Addin.Services, kind == "revoked" ? Addin.Revoked : (Guid?)null, kind == "format" ? "9.0" : "1.2.0", kind == "future" ? 3 : -1).Id;
+
+            var result = Addin.Queue(id);
+
+            Assert.Equal("Fail", (string)result["result"]);
+            Assert.StartsWith(reason, (string)result["description"]);
         }
 
         [Fact]
-        public void Explore()
+        public void TheCategorySessionLimitAndTheUserPreferenceStopMessages()
         {
-            Registry.ClassesRoot.CreateSubKey(@"AppUserModelId\Messaging.Tests!App").Dispose();
-            var id = Guid.NewGuid();
-            Addin.Campaigns.Add(new Message
-            {
-                Id = id, Title = "Test toast", Category = "Services", Association = "Messaging.Tests", FormatVersion = "1.2.0",
-                RequestRequired = "true", MessageType = "WindowsToastMessage", AppUserModelId = "Messaging.Tests!App", Timespan = "0:0:00:05",
-                TemplateData = "<toast><visual><binding template=\"ToastGeneric\"><text>Hello</text><text>World</text></binding></visual></toast>",
-                DisplayStartDate = DateTime.Now.AddDays(-1).ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture), DisplayEndDate = DateTime.Now.AddDays(1).ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture), Initiative = "Marketing",
-            });
-            var r = Addin.Send("SystemManagement.Messaging", "Queue-Message", "{\"id\":\"" + id + "\",\"associatedApp\":\"Messaging.Tests\",\"requestingComponent\":\"test\"}");
-            _out.WriteLine(r?.ToJson());
+            var shown = Addin.Toast(Addin.Marketing).Id;
+            Assert.Equal("Success", (string)Addin.Queue(shown)["result"]);
+            InstanceContainer.GetInstance().Resolve<IMessageTransactionAgent>().RecordTransaction(shown, TransactionType.Displayed);
+            Assert.StartsWith("Category-ExceedMaxAllowedPerSession", (string)Addin.Queue(Addin.Toast(Addin.Marketing).Id)["description"]);
+
+            var set = Addin.Send("SystemManagement.Messaging", "Set-MessagingPreference",
+                new JObject { ["appId"] = Addin.App, ["categoryList"] = new JArray(new JObject { ["id"] = Addin.Services, ["settingValue"] = 2 }) }.ToString());
+            var get = JObject.Parse(Addin.Send("SystemManagement.Messaging", "Get-MessagingPreference", "{\"appId\":\"" + Addin.App + "\",\"Lang\":\"en\"}").Payload);
+
+            Assert.Equal("Success", (string)JObject.Parse(set.Payload)["result"]);
+            Assert.Equal(2, (int)get.SelectToken($"appPreference.categoryList[?(@.id=='{Addin.Services}')].settingValue"));
+            Assert.Equal("Offers", (string)get.SelectToken($"appPreference.categoryList[?(@.id=='{Addin.Marketing}')].displayName"));
+            Assert.StartsWith("Category-CategoryDisableBySettings", (string)Addin.Queue(Addin.Toast(Addin.Services).Id)["description"]);
+            Addin.Send("SystemManagement.Messaging", "Set-MessagingPreference",
+                new JObject { ["appId"] = Addin.App, ["categoryList"] = new JArray(new JObject { ["id"] = Addin.Services, ["settingValue"] = 1 }) }.ToString());
+        }
+
+        [Fact]
+        public void AClickIsForwardedAndAnUnknownToastIsNotDismissed()
+        {
+            var message = Addin.Toast(Addin.Services);
+            var forward = Addin.Send("SystemManagement.Messaging", "Forward-MessageInvocation",
+                new JObject { ["arguments"] = $"notificationId={message.Id}&buttonclicked=content&telemetry_sessionId=1" }.ToString());
+            var dismiss = Addin.Send("SystemManagement.Messaging", "Dismiss-Message", "{\"toastDialogId\":\"" + Guid.NewGuid() + "\"}");
+
+            Assert.Equal("Success", (string)JObject.Parse(forward.Payload)["result"]);
+            Assert.Equal("Fail", (string)JObject.Parse(dismiss.Payload)["result"]);
         }
     }
 }
