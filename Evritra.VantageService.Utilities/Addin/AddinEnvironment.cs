@@ -21,7 +21,7 @@ namespace Evritra.VantageService.Utilities.Addin
         /// <summary>
         /// Null when no settings were found for the addin.
         /// </summary>
-        public static Dictionary<string, string> CloudSettings { get; private set; }
+        public static CloudSettingCollection CloudSettings { get; private set; }
 
         public static void Setup(string addinName)
         {
@@ -33,7 +33,7 @@ namespace Evritra.VantageService.Utilities.Addin
 
         public static void CancelKeepAlive() => IdleTimer.KeepAlive(false);
 
-        private static Dictionary<string, string> LoadCloudSettings(string addinName)
+        private static CloudSettingCollection LoadCloudSettings(string addinName)
         {
             try
             {
@@ -50,15 +50,30 @@ namespace Evritra.VantageService.Utilities.Addin
                 }
 
                 var content = settings.Type == JTokenType.String ? JObject.Parse((string)settings) : (JObject)settings;
-                return content.Properties().ToDictionary(
+                return new CloudSettingCollection(content.Properties().ToDictionary(
                     p => p.Name,
-                    p => p.Value.Type == JTokenType.String ? (string)p.Value : p.Value.ToString(Formatting.None));
+                    p => p.Value.Type == JTokenType.String ? (string)p.Value : p.Value.ToString(Formatting.None)));
             }
             catch (Exception e)
             {
                 Logger.Warn($"Cloud settings of {addinName} not loaded: {e.Message}");
                 return null;
             }
+        }
+    }
+
+    /// <summary>An addin's cloud settings by key; a key that is not there reads as null.</summary>
+    public class CloudSettingCollection : Dictionary<string, string>
+    {
+        public CloudSettingCollection(IDictionary<string, string> settings)
+            : base(settings)
+        {
+        }
+
+        public new string this[string key]
+        {
+            get => TryGetValue(key, out var value) ? value : null;
+            set => base[key] = value;
         }
     }
 }
