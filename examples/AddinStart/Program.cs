@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Threading;
 using GarneVel;
@@ -61,10 +62,23 @@ namespace AddinStart
                 else
                 {
                     string request;
+                    var alongside = new List<Thread>();
                     while ((request = Console.ReadLine()) != null)
                     {
+                        if (request.StartsWith("&"))
+                        {
+                            // Sent without waiting for its answer, so the next lines run alongside it
+                            // (a status or a cancel during a scan).
+                            var concurrent = request.Substring(1);
+                            alongside.Add(new Thread(() => Console.WriteLine(client.MakeRequest(concurrent, PrintProgress, KeepWaiting))));
+                            alongside[alongside.Count - 1].Start();
+                            continue;
+                        }
+
                         Console.WriteLine(client.MakeRequest(request, PrintProgress, KeepWaiting));
                     }
+
+                    alongside.ForEach(thread => thread.Join());
                 }
 
                 // Ends the process with the host in it while this start still holds the mutex.

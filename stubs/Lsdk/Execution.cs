@@ -157,7 +157,7 @@ namespace Lsdk
                 Fire("ToolStart", new { module = module.Json, tool_group_id = groupId, tool_execution_id = executionJson, timestamp = toolStart.ToString("o") });
                 Fire("ToolProgress", new { module = module.Json, tool_group_id = groupId, tool_execution_id = executionJson, tool_progress = 50 });
                 Wait(tool.DurationMs);
-                var result = _aborted ? 5 : tool.Result;
+                var result = _aborted ? 5 : tool.FixedSectors < tool.BadSectors ? 3 : tool.Result;
                 var sectors = new { sectors = tool.Sectors, bad_sectors = tool.BadSectors, fixed_sectors = _aborted ? 0 : tool.FixedSectors, elapsed_time = (DateTime.Now - toolStart).ToString(@"hh\:mm\:ss") };
                 Fire("ToolMessage", new { module = module.Json, tool_group_id = groupId, tool_execution_id = executionJson, tool_message = new Dictionary<string, object> { ["message_text"] = JsonConvert.SerializeObject(new { type = "OnSectorsUpdate", sectors.sectors, sectors.bad_sectors, sectors.fixed_sectors, sectors.elapsed_time }), ["msg_type "] = 0 } });
                 Fire("ToolProgress", new { module = module.Json, tool_group_id = groupId, tool_execution_id = executionJson, tool_progress = 100 });

@@ -24,7 +24,8 @@ namespace Diagnostics.Tests
             var modules = Path.Combine(Folder, "modules.json");
             File.WriteAllText(modules, @"{""modules"":[
                 {""name"":""lde_module_storage"",""devices"":[{""id"":""disk0"",""name"":""Disk"",""infos"":{""UDI"":""U0""},
-                  ""tests"":[{""id"":""1"",""name"":""SMART_STATUS_TEST"",""type"":1,""result"":1,""duration_ms"":50}]}]},
+                  ""tests"":[{""id"":""1"",""name"":""SMART_STATUS_TEST"",""type"":1,""result"":3,""duration_ms"":50},
+                             {""id"":""2"",""name"":""TARGETED_READ_TEST"",""type"":2,""result"":1,""duration_ms"":5000}]}]},
                 {""name"":""lde_module_wireless"",""fail"":""adapter gone""}]}");
             Environment.SetEnvironmentVariable("LSDK_MODULES", modules);
             var root = AppDomain.CurrentDomain.BaseDirectory;
@@ -38,7 +39,13 @@ namespace Diagnostics.Tests
         public void Dispose() => Directory.Delete(Folder, true);
     }
 
-    public class EngineApiTests : IClassFixture<SignedEngine>
+    [CollectionDefinition("engine")]
+    public class EngineCollection : ICollectionFixture<SignedEngine>
+    {
+    }
+
+    [Collection("engine")]
+    public class EngineApiTests
     {
         private readonly SignedEngine _engine;
 
@@ -65,7 +72,7 @@ namespace Diagnostics.Tests
 
                     var storage = modules.Single(m => m.Name == "storage");
                     Assert.Equal(ModuleLoadingStatus.MODULE_LOAD_SUCCESS, storage.LoadingStatus);
-                    Assert.Equal("SMART_STATUS_TEST", storage.Devices.Single().Tests.Single().Name);
+                    Assert.Equal("SMART_STATUS_TEST", storage.Devices.Single().Tests.First().Name);
                     Assert.Equal(ModuleLoadingStatus.Failed, modules.Single(m => m.Name == "wireless").LoadingStatus);
 
                     // The server's handler fails on a missing criteria: the client gets the server's exception.

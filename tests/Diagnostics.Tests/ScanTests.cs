@@ -1,0 +1,65 @@
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using Evritra.LdeApi.Core.Enums;
+using Evritra.VantageService.Utilities.Contract;
+using Newtonsoft.Json.Linq;
+using NormeVik.Entry;
+using NormeVik.LdeApi.LdeApiManager;
+using Xunit;
+
+namespace Diagnostics.Tests
+{
+    /// <summary>Scans through the addin's dispatcher, the engine server and the engine stand-in of SignedEngine.</summary>
+    [Collection("engine")]
+    public class ScanTests
+    {
+        private const string Contract = "SystemManagement.HardwareScan.General";
+
+        public ScanTests()
+        {
+            LdeApiManager.ServerInitMode = ServerInitMode.None;
+        }
+
+        private static Response Send(string command, string payload = "") =>
+            RequestDispatcher.HandleRequest(new Request { Contract = Contract, Command = command, Payload = payload });
+
+        private static string ScanOf(string testId) =>
+            new JObject
+            {
+                ["requests"] = new JArray(new JObject
+                {
+                    ["lang"] = "en", ["loopCount"] = 1, ["testGroup"] = 0, ["ModuleId"] = "1",
+                    ["TestRequestList"] = new JArray(new JObject { ["groupId"] = "disk0", ["id"] = testId, ["moduleName"] = "STORAGE" }),
+                }),
+                ["categories"] = new JArray(new JObject { ["id"] = "1", ["name"] = "STORAGE" }),
+            }.ToString();
+
+        private static JToken Tests(Response scan) => JObject.Parse(scan.Payload)["responses"][0]["groupResults"][0]["testResultList"];
+
+        [Fact]
+        public void AFailingModuleIsLeftOutAndTheOthersAreScanned()
+        {
+            var items = JObject.Parse(Send("Get-ItemsToScan", "{\"lang\":\"en\",\"testGroup\":0,\"modules\":[\"storage\",\"wireless\"]}").Payload);
+            Assert.Equal(new[] { "STORAGE" }, items["categoryList"].Select(c => (string)c["name"]));
+
+            var scan = Send("Do-Scan", ScanOf("1"));
+
+            Assert.Equal("3", (string)JObject.Parse(scan.Payload)["finalResultCode"]);
+            Assert.Equal(NormeVik.Core.DataTypes.TestResultType.Fail, Tests(scan)[0]["result"].ToObject<NormeVik.Core.DataTypes.TestResultType>());
+        }
+
+        [Fact]
+        public void ACancelledScanReportsItsTestsCancelled()
+        {
+            Send("Get-ItemsToScan", "{\"lang\":\"en\",\"testGroup\":0,\"modules\":[\"storage\"]}");
+            var scan = Task.Run(() => Send("Do-Scan", ScanOf("2")));
+            Thread.Sleep(2500);
+
+            Assert.Contains("\"isScanInProgress\":true", Send("Get-Status").Payload);
+            Assert.Contains("\"cancelStatus\":\"OK\"", Send("Cancel-Scan").Payload);
+            Assert.Equal("5", (string)JObject.Parse(scan.Result.Payload)["finalResultCode"]);
+            Assert.Equal(NormeVik.Core.DataTypes.TestResultType.Cancelled, Tests(scan.Result)[0]["result"].ToObject<NormeVik.Core.DataTypes.TestResultType>());
+        }
+    }
+}
