@@ -221,7 +221,7 @@ namespace GenericMessagingAddin.Services.Repositories.Messages
         public static string GetPathToMessageFiles()
         {
             // Per-user folder under local application data; created on demand by the add methods.
-            return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), $@"Evritra\Vantage\AddinData\GenericMessagingAddin\Msgs");
+            return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Evritra", "Vantage", "AddinData", "GenericMessagingAddin", "Msgs");
         }
 
         private IEnumerable<Message> GetMessageCollection(List<string> digestNameList, AddinConfiguration config)
@@ -284,8 +284,8 @@ namespace GenericMessagingAddin.Services.Repositories.Messages
         }
         static string GetPathToTemp()
         {
-            // Expands the user's temp folder, giving a temp subfolder under MessagingAddin there.
-            return Path.Combine(Environment.ExpandEnvironmentVariables(@"%temp%\MessagingAddin\"), $@"temp");
+            // The user's temp folder, giving a temp subfolder under MessagingAddin there.
+            return Path.Combine(Path.GetTempPath(), "MessagingAddin", "temp");
         }
 
         public static string GetPathToTempDigestFiles()

@@ -250,7 +250,7 @@ namespace GenericMessagingAddin.Services.Repositories.SQLite
         {
             // This resolves to a per-user folder under the local application data directory,
             // ending in ...\GenericMessagingAddin\db.
-            return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), @"Evritra\Vantage\AddinData\", "GenericMessagingAddin", "db");
+            return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Evritra", "Vantage", "AddinData", "GenericMessagingAddin", "db");
         }
 
         /// <summary>
