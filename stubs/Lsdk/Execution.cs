@@ -159,10 +159,10 @@ namespace Lsdk
                 Wait(tool.DurationMs);
                 var result = _aborted ? 5 : tool.FixedSectors < tool.BadSectors ? 3 : tool.Result;
                 var sectors = new { sectors = tool.Sectors, bad_sectors = tool.BadSectors, fixed_sectors = _aborted ? 0 : tool.FixedSectors, elapsed_time = (DateTime.Now - toolStart).ToString(@"hh\:mm\:ss") };
-                Fire("ToolMessage", new { module = module.Json, tool_group_id = groupId, tool_execution_id = executionJson, tool_message = new Dictionary<string, object> { ["message_text"] = JsonConvert.SerializeObject(new { type = "OnSectorsUpdate", sectors.sectors, sectors.bad_sectors, sectors.fixed_sectors, sectors.elapsed_time }), ["msg_type "] = 0 } });
+                Fire("ToolMessage", new { module = module.Json, tool_group_id = groupId, tool_execution_id = executionJson, tool_message = new Dictionary<string, object> { ["message_text"] = JsonConvert.SerializeObject(new { type = "OnSectorsUpdate", sectors.sectors, sectors.bad_sectors, sectors.fixed_sectors, sectors.elapsed_time }), ["msg_type"] = 0 } });
                 Fire("ToolProgress", new { module = module.Json, tool_group_id = groupId, tool_execution_id = executionJson, tool_progress = 100 });
                 var outcome = _aborted ? "ABORTED" : tool.BadSectors == 0 ? "NO_ERRORS_FOUND" : tool.FixedSectors == tool.BadSectors ? "ERRORS_FOUND_AND_FIXED" : "SOME_ERRORS_COULD_NOT_BE_FIXED";
-                Fire("ToolMessage", new { module = module.Json, tool_group_id = groupId, tool_execution_id = executionJson, tool_message = new Dictionary<string, object> { ["message_text"] = JsonConvert.SerializeObject(new { type = "OnDeviceFinish", result = outcome }), ["msg_type "] = 0 } });
+                Fire("ToolMessage", new { module = module.Json, tool_group_id = groupId, tool_execution_id = executionJson, tool_message = new Dictionary<string, object> { ["message_text"] = JsonConvert.SerializeObject(new { type = "OnDeviceFinish", result = outcome }), ["msg_type"] = 0 } });
                 Fire("ToolFinish", new { module = module.Json, tool_group_id = groupId, tool_execution_id = executionJson, tool_result = new { tool_result_int = result, tool_result_str = _resultNames[result] }, timestamp = DateTime.Now.ToString("o") });
                 results.Add(result);
             }

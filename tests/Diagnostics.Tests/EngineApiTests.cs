@@ -75,6 +75,9 @@ namespace Diagnostics.Tests
                     Assert.Equal("SMART_STATUS_TEST", storage.Devices.Single().Tests.First().Name);
                     Assert.Equal(ModuleLoadingStatus.Failed, modules.Single(m => m.Name == "wireless").LoadingStatus);
 
+                    // With no module loaded there is no device to scan: the failed module is still reported.
+                    Assert.Equal(ModuleLoadingStatus.Failed, client.LoadModules(new[] { "lde_module_wireless" }).Result.Single().LoadingStatus);
+
                     // The server's handler fails on a missing criteria: the client gets the server's exception.
                     var error = Assert.Throws<Exception>(() => client.DeleteLogFilesOlderThanFinishTime(null));
                     Assert.Contains("Object reference", error.Message);

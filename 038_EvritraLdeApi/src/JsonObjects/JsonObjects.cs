@@ -355,11 +355,7 @@ namespace Evritra.LdeApi.JsonObjects {
 		[JsonProperty("message_text")]
 		public string Text { get; set; }
 
-		/// <summary>
-		/// The JSON name carries a trailing space, so only a key written exactly as "msg_type "
-		/// binds here; a plain "msg_type" key leaves Type at its default.
-		/// </summary>
-		[JsonProperty("msg_type ")]
+		[JsonProperty("msg_type")]
 		public TestMessageType Type { get; set; }
 	}
 
@@ -503,7 +499,7 @@ namespace Evritra.LdeApi.JsonObjects {
 		public ToolExecutionId ToolExecutionId { get; set; }
 
 		/// <summary>
-		/// Tool messages reuse the TestMessage shape, so they share its "msg_type " key.
+		/// Tool messages reuse the TestMessage shape, so they share its "msg_type" key.
 		/// </summary>
 		[JsonProperty("tool_message")]
 		public TestMessage Message { get; set; }

@@ -90,13 +90,12 @@ namespace Evritra.LdeApi.Services
 
             ProbeDevices(modulesId);
 
-            // When nothing is probed the method returns null, not an empty list, and no scan is
-            // started.
+            // When nothing is probed the method returns an empty list and no scan is started.
             if (!_devicesProbed.Any())
             {
                 _loggerService.Debug<DeviceService>("Empty _devicesProbed. Scan aborted", nameof(ScanDevices));
                 _loggerService.Info<DeviceService>("End", nameof(ScanDevices));
-                return null;
+                return new List<ScanDevice>();
             }
 
             _scanDevicesTaskFinished = new TaskCompletionSource<bool>();
