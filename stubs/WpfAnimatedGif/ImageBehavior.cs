@@ -19,7 +19,9 @@ namespace WpfAnimatedGif
                 return;
             }
 
-            var decoder = BitmapDecoder.Create(bitmap.UriSource, BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
+            // A component path ("/Assembly;component/...") is a pack URI of the application.
+            var uri = bitmap.UriSource.IsAbsoluteUri ? bitmap.UriSource : new Uri(new Uri("pack://application:,,,"), bitmap.UriSource);
+            var decoder = BitmapDecoder.Create(uri, BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
             if (decoder.Frames.Count < 2)
             {
                 return;

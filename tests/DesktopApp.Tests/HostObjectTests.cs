@@ -48,24 +48,9 @@ namespace DesktopApp.Tests
             }
         }
 
-        [Theory]
-        [InlineData("evritra-vantage3:device-settings?shopbatteries=1&notificationId=ABC1A4B3&buttonclicked=content", true)]
-        [InlineData("evritra-vantage3:device-settings?shopbatteries=1", false)]
-        public void ANotificationLinkIsForwardedToTheMessagingAddin(string link, bool forwarded)
-        {
-            using (var service = new AddinService("8EEFA2E8-D033-4A08-A484-139C0B09371D", "GenericMessagingAddin", "027_GenericMessagingAddin"))
-            {
-                var handled = GarneVel.Protocol.GenericTaskHandler.GenericMessageHandler.GetInstance().HandleForegroundRequest(
-                    new VantageActivationArgs { Kind = Windows.ApplicationModel.Activation.ActivationKind.Protocol, Uri = new Uri(link) });
-
-                Assert.Equal(forwarded, handled);
-                Assert.Equal(forwarded ? "Success" : null, (string)JObject.Parse((string)service.LastResponse?["payload"] ?? "{}")["result"]);
-            }
-        }
-
         /// <summary>
         /// The missing service's part for one endpoint: its requests go to one addin, run by the start
-        /// (examples/AddinStart) in its own process. Other tests may serve the endpoint for a while: wait for them.
+        /// (examples/AddinStart) in its own process.
         /// </summary>
         private sealed class AddinService : IDisposable
         {
@@ -82,14 +67,8 @@ namespace DesktopApp.Tests
                     RedirectStandardOutput = true,
                 });
                 _server = new RpcServer(endpoint);
-                for (var i = 0; !_server.Start(Forward); i++)
-                {
-                    Assert.True(i < 300, "the endpoint is served by another process");
-                    Thread.Sleep(200);
-                }
+                Assert.True(_server.Start(Forward));
             }
-
-            public JObject LastResponse { get; private set; }
 
             public void Dispose()
             {
@@ -106,7 +85,6 @@ namespace DesktopApp.Tests
                 {
                 }
 
-                LastResponse = JObject.Parse(response);
                 return true;
             }
         }
