@@ -25,9 +25,8 @@ namespace Multimedia.Tests
                 response = new Response { ErrorCode = 0 }.ToJson();
                 return true;
             };
-            // Other tests may serve the service endpoint for a moment; wait for it to be free.
-            for (int i = 0; i < 100 && !service.Start(handler); i++)
-                System.Threading.Thread.Sleep(200);
+            // Multimedia.runsettings gives these tests pipes of their own, so the endpoint is free here.
+            Assert.True(service.Start(handler));
             try
             {
                 const string scheduler = "{\"taskName\":\"EvritraBatteryPartSalesMonthlyToast\"}";
