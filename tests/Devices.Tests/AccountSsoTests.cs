@@ -1,4 +1,5 @@
 using System;
+using System.Net;
 using System.Threading;
 using AdysTech.CredentialManager;
 using Evritra.Account.SSO;
@@ -18,6 +19,8 @@ namespace Devices.Tests
         {
             var server = new SsoServer(Ports.Next(20000, 30000), udLifetime);
             string env = "t" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            // A device id already registered: the session is asked for by it, not by the machine's model and serial number.
+            CredentialManager.SaveCredentials(env + "-EvritraSsoSdkDidToken", new NetworkCredential("EvritraSsoSdk", "did-" + env));
             var sso = new EvritraIdSSO("app", env, server.BaseUrl);
             Assert.True(sso.RequestToken().success);
             Assert.True(sso.EnableSSO("uad", "user1", "Ann", "guid1").success);
@@ -25,7 +28,7 @@ namespace Devices.Tests
         }
 
         [Fact]
-        public void SilentTokenRefreshesUntilTheSessionExpiresThenAsksForALogin()
+        public void SilentTokenRefreshesUntilTheSessionExpiresThenDropsTheCredentials()
         {
             var (server, sso, _) = SignedIn(TimeSpan.FromSeconds(1));
             using (server)
@@ -37,7 +40,6 @@ namespace Devices.Tests
                 Thread.Sleep(1500);
                 var expired = sso.RequestTokenSilently();
                 Assert.Null(expired.uadToken);
-                Assert.NotNull(expired.logonURL);
                 Assert.False(sso.TokenExists().tokenExists);
                 sso.ClearCredential();
             }

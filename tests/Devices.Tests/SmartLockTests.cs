@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Threading;
 using AdysTech.CredentialManager;
 using DraveNix.Entry;
 using Evritra.VantageService.Utilities.Addin;
@@ -13,15 +15,19 @@ using Xunit;
 namespace Devices.Tests
 {
     // 019 against the smart-lock cloud stand-in; the service endpoint is served here to collect the
-    // status events DoInstall fires.
+    // status events DoInstall fires. The addin's
+    // data folder and credentials are the machine's, so test processes take turns (a lock on a shared file).
     public class SmartLockTests : IDisposable
     {
         private static readonly SmartLockCloud Cloud = new SmartLockCloud(new Random().Next(30000, 40000), false);
         private readonly List<string> events = new List<string>();
         private readonly RpcServer service = new RpcServer("8EEFA2E8-D033-4A08-A484-139C0B09371D");
+        private readonly FileStream turn = new FileStream(Path.Combine(Path.GetTempPath(), "DraveNix.tests.lock"), FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite);
 
         public SmartLockTests()
         {
+            while (!TryLock())
+                Thread.Sleep(200);
             AddinSetting.LocalMachine.Write("ProductionServerUrl", Cloud.BaseUrl);
             // Heartbeat.Tests serves the same endpoint for a few seconds at a time: wait for it.
             for (int i = 0; !service.Start(OnServiceRequest); i++)
@@ -36,6 +42,13 @@ namespace Devices.Tests
             service.Stop();
             CredentialManager.RemoveCredentials("SmartLockAddinEmail");
             CredentialManager.RemoveCredentials("SmartLockAddinToken");
+            turn.Dispose();
+        }
+
+        private bool TryLock()
+        {
+            try { turn.Lock(0, 1); return true; }
+            catch (IOException) { return false; }
         }
 
         private bool OnServiceRequest(string request, out string response, uint callerPid)
