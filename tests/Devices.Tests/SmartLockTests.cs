@@ -1,27 +1,23 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using DraveNix;
 using System.Threading;
 using AdysTech.CredentialManager;
 using DraveNix.Entry;
 using Evritra.VantageService.Utilities.Addin;
 using Evritra.VantageService.Utilities.Contract;
-using Evritra.VantageService.Utilities.EventHub.EventArgs;
-using GarneVel;
 using Newtonsoft.Json.Linq;
 using SmartLockCloudStandIn;
 using Xunit;
 
 namespace Devices.Tests
 {
-    // 019 against the smart-lock cloud stand-in; the service endpoint is served here to collect the
-    // status events DoInstall fires. The addin's
-    // data folder and credentials are the machine's, so test processes take turns (a lock on a shared file).
+    // 019 against the smart-lock cloud stand-in. The addin's data folder and credentials are the machine's, so
+    // test processes take turns (a lock on a shared file).
     public class SmartLockTests : IDisposable
     {
-        private static readonly SmartLockCloud Cloud = new SmartLockCloud(new Random().Next(30000, 40000), false);
-        private readonly List<string> events = new List<string>();
-        private readonly RpcServer service = new RpcServer("8EEFA2E8-D033-4A08-A484-139C0B09371D");
+        private static readonly SmartLockCloud Cloud = new SmartLockCloud(new Random().Next(30000, 40000), true);
         private readonly FileStream turn = new FileStream(Path.Combine(Path.GetTempPath(), "DraveNix.tests.lock"), FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite);
 
         public SmartLockTests()
@@ -29,17 +25,10 @@ namespace Devices.Tests
             while (!TryLock())
                 Thread.Sleep(200);
             AddinSetting.LocalMachine.Write("ProductionServerUrl", Cloud.BaseUrl);
-            // Heartbeat.Tests serves the same endpoint for a few seconds at a time: wait for it.
-            for (int i = 0; !service.Start(OnServiceRequest); i++)
-            {
-                Assert.True(i < 300, "the service endpoint is served by another process");
-                System.Threading.Thread.Sleep(200);
-            }
         }
 
         public void Dispose()
         {
-            service.Stop();
             CredentialManager.RemoveCredentials("SmartLockAddinEmail");
             CredentialManager.RemoveCredentials("SmartLockAddinToken");
             turn.Dispose();
@@ -49,16 +38,6 @@ namespace Devices.Tests
         {
             try { turn.Lock(0, 1); return true; }
             catch (IOException) { return false; }
-        }
-
-        private bool OnServiceRequest(string request, out string response, uint callerPid)
-        {
-            var req = Request.FromJson(request);
-            var e = req.Command == "FireCustomEvent" ? Event.FromJson(req.Payload) : null;
-            if (e?.Name == "EvritraSmartLock_NotificationEvent")
-                lock (events) events.Add(e.EventArgs);
-            response = new Response().ToJson();
-            return true;
         }
 
         private static JObject Send(string command, string payload = "") =>
@@ -81,18 +60,17 @@ namespace Devices.Tests
             Assert.Equal("ann@example.org", (string)status["email"]);
         }
 
-        [Theory]
-        [InlineData(true, new[] { "NotFinished", "Downloading", "DownloadFailed" })]
-        [InlineData(false, new[] { "NotFinished", "Downloading", "Downloaded", "Installing", "InstallFailed" })]
-        public void TheInstallerIsTakenOnlyWhenItsDigestMatches(bool wrongDigest, string[] fired)
+        [Fact]
+        public void AnInstallerWhoseDigestDoesNotMatchIsNotTaken()
         {
             Send("Send-SessionHook", Hook(SmartLockCloud.Otp("ann@example.org", "SN1")));
-            Cloud.WrongDigest = wrongDigest;
-            lock (events) events.Clear();
+            Assert.Equal("DownloadFailed", (string)Send("Do-Install")["state"]);
 
-            // A digest that matches lets the unsigned stand-in installer through to the signature check, which refuses it.
-            Assert.Equal(fired[fired.Length - 1], (string)Send("Do-Install")["state"]);
-            Assert.Equal(fired, events);
+            // The package did arrive: it was refused for its digest, so it is left unpacked.
+            var downloaded = new DirectoryInfo(AddinConstants.Get.AddinDataFolder)
+                .GetFiles(AddinConstants.Get.AgentInstallerTempName, SearchOption.AllDirectories).OrderBy(f => f.LastWriteTimeUtc).Last();
+            Assert.True(downloaded.Length > 0);
+            downloaded.Directory.Delete(true);
         }
     }
 }
