@@ -4,6 +4,9 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using System.Xml.Linq;
+using Evritra.VantageService.Utilities;
+using Evritra.VantageService.Utilities.Addin;
 using Evritra.VantageService.Utilities.Contract;
 using GenericMessagingAddin;
 using GenericMessagingAddin.Entry;
@@ -14,8 +17,10 @@ using GenericMessagingAddin.Services.Preferences;
 using GenericMessagingAddin.Services.Repositories.Config;
 using GenericMessagingAddin.Shared;
 using GenericMessagingAddin.Shared.Utilities.Patterns.Ioc;
+using GenericMessagingAddin.Utilities;
 using Microsoft.Win32;
 using Newtonsoft.Json.Linq;
+using SLRecs;
 
 namespace Messaging.Tests
 {
@@ -32,6 +37,12 @@ namespace Messaging.Tests
         internal static readonly string Services = "Services-" + Guid.NewGuid().ToString("N");
         internal const string App = "Messaging.Tests";
         internal static readonly Guid Revoked = Guid.NewGuid();
+        internal static readonly Message AiTrial = Toast(Services);
+        internal static readonly AddinEntry Entry;
+
+        /// <summary>When set, the daily run waits in the campaign download until it completes.</summary>
+        internal static TaskCompletionSource<bool> Gate;
+        internal static volatile bool AtGate;
 
         internal static readonly AddinConfiguration Config = new AddinConfiguration
         {
@@ -51,12 +62,72 @@ namespace Messaging.Tests
             // The addin's database and message folders go to this run's own folder.
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Path.GetTempPath(), "Messaging.Tests-" + Guid.NewGuid().ToString("N")));
             Registry.ClassesRoot.CreateSubKey(@"AppUserModelId\" + App + "!App").Dispose();
-            new AddinEntry();
+            Entry = new AddinEntry();
+            Campaigns.Remove(AiTrial);
+            LoadSettingsFiles();
             var container = InstanceContainer.GetInstance();
             container.RegisterInstance<IConfigAgent>(new ConfigStub());
             container.RegisterInstance<IPolicyAgent>(new PolicyAgent(container.Resolve<IConfigAgent>()));
             container.RegisterInstance<ICampaignDigestManager>(new CampaignStub());
             container.RegisterInstance<IMessageEvaluationAgent>(new MergedEvaluationAgent());
+        }
+
+        /// <summary>
+        /// The addin reads its cloud settings (one AI-trial message) and the SL-Recs switches of its manifest once:
+        /// laid out under /usr/share for that read, then removed (a file there before is put back).
+        /// </summary>
+        private static void LoadSettingsFiles()
+        {
+            var aiTrial = new JObject { ["Msgs"] = new JArray(new JObject { ["Name"] = "Copilot", ["Value"] = Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(AiTrial.ToJson())) }) };
+            var slRecs = new XElement("Addin", new XElement("Settings", new XElement("Setting", new XAttribute("Key", "GenericMessagingAddin.Notifications.SLRecs"), new XAttribute("Value", "true"))));
+            var files = new Dictionary<string, string>
+            {
+                [Path.Combine(VantageConfigUtil.ConfigurationRoot, "SystemData", "ConfigService", "ConfigCache.json")] =
+                    new JObject { ["Settings"] = new JObject { ["GenericMessagingAddin"] = new JObject { ["AITrialProgramMessages"] = aiTrial.ToString() } } }.ToString(),
+                [Path.Combine(VantageConfigUtil.AddinRootFolder, "GenericMessagingAddin", "AddinManifest.xml")] = new XElement("Addin", new XElement("Settings",
+                    new XElement("Setting", new XAttribute("Key", "GenericMessagingAddin.Notifications.SLRecs"), new XAttribute("Value", slRecs.ToString())),
+                    new XElement("Setting", new XAttribute("Key", "GenericMessagingAddin.SLRecsUITemplate"), new XAttribute("Value", Guid.NewGuid() + "|bsvar2|1")))).ToString(),
+            };
+            var before = files.Keys.ToDictionary(f => f, f => File.Exists(f) ? File.ReadAllText(f) : null);
+            try
+            {
+                foreach (var file in files)
+                {
+                    Directory.CreateDirectory(Path.GetDirectoryName(file.Key));
+                    File.WriteAllText(file.Key, file.Value);
+                }
+
+                AddinEnvironment.Setup(Entry.Name);
+                AiTrialProgramAgent.GetInstance();
+                SLRecsSettingsAgent.GetInstance().IsPromotionsEnabled();
+            }
+            finally
+            {
+                foreach (var file in before)
+                {
+                    if (file.Value == null) File.Delete(file.Key); else File.WriteAllText(file.Key, file.Value);
+                }
+            }
+        }
+
+        /// <summary>Delivers a host event to the addin (contract GarneVel.EventHub).</summary>
+        internal static Response Event(string name, string payload)
+        {
+            return Entry.HandleContract(null, new Request { Contract = AddinBase.EventContract, Command = name, Payload = payload });
+        }
+
+        /// <summary>Whether the condition holds within the given seconds.</summary>
+        internal static bool Eventually(Func<bool> condition, int seconds = 30)
+        {
+            for (var end = DateTime.Now.AddSeconds(seconds); DateTime.Now < end; System.Threading.Thread.Sleep(100))
+            {
+                if (condition())
+                {
+                    return true;
+                }
+            }
+
+            return condition();
         }
 
         /// <summary>A toast message of this app in a category, shown from yesterday to tomorrow, available from UPE.</summary>
@@ -93,7 +164,12 @@ namespace Messaging.Tests
 
         private class CampaignStub : ICampaignDigestManager
         {
-            public Task<IEnumerable<Message>> GetAllMessagesAsync() => Task.FromResult<IEnumerable<Message>>(Campaigns.ToList());
+            public async Task<IEnumerable<Message>> GetAllMessagesAsync()
+            {
+                AtGate = true;
+                await (Gate?.Task ?? Task.FromResult(true));
+                return Campaigns.ToList();
+            }
 
             public Task<Message> GetMessageAsync(Guid messageId) => Task.FromResult(Campaigns.FirstOrDefault(m => m.Id == messageId));
         }
