@@ -108,6 +108,8 @@ namespace GenericMessagingAddin.Utilities
         {
             try
             {
+                // Mono has no CNG: the same key blob is checked by the CNG stand-in.
+                if (Type.GetType("Mono.Runtime") != null) return new Cng.CngECDsa(Convert.FromBase64String(publicKey));
 
                 var cngKey = System.Security.Cryptography.CngKey.Import(Convert.FromBase64String(publicKey), CngKeyBlobFormat.EccPublicBlob);
 
