@@ -1,9 +1,8 @@
 using System;
-using System.Net;
 using System.Threading;
-using AdysTech.CredentialManager;
 using Evritra.Account.SSO;
 using Evritra.Account.SSO.Response;
+using Evritra.Account.SSO.Utilities;
 using SsoServerStandIn;
 using Xunit;
 
@@ -20,7 +19,7 @@ namespace Devices.Tests
             var server = new SsoServer(Ports.Next(20000, 30000), udLifetime);
             string env = "t" + Guid.NewGuid().ToString("N").Substring(0, 8);
             // A device id already registered: the session is asked for by it, not by the machine's model and serial number.
-            CredentialManager.SaveCredentials(env + "-EvritraSsoSdkDidToken", new NetworkCredential("EvritraSsoSdk", "did-" + env));
+            new CredWorker().PutCredential("EvritraSsoSdk", env + "-EvritraSsoSdkDidToken", "did-" + env);
             var sso = new EvritraIdSSO("app", env, server.BaseUrl);
             Assert.True(sso.RequestToken().success);
             Assert.True(sso.EnableSSO("uad", "user1", "Ann", "guid1").success);
@@ -60,7 +59,7 @@ namespace Devices.Tests
                 if (dropped == "both")
                     sso.ClearCredential();
                 else if (dropped != null)
-                    CredentialManager.RemoveCredentials(env + "-" + dropped);
+                    new CredWorker().DeleteCredential(env + "-" + dropped);
                 var result = sso.SetUserProfile(uad, info);
                 Assert.Equal((int)expected, result.status);
                 Assert.Equal(expected == ResponseStatus.Success, result.success);

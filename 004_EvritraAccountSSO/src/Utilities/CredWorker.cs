@@ -1,6 +1,4 @@
 using System;
-using System.Net;
-using AdysTech.CredentialManager;
 using System.Linq;
 using System.Management;
 using System.Runtime.InteropServices;
@@ -37,12 +35,20 @@ namespace Evritra.Account.SSO.Utilities
             try
             {
                 //Read from the Target Name
-                // Only generic-type credentials are read, matching the type PutCredential writes.
-                NetworkCredential userCredential = CredentialManager.GetCredentials(target);
-                if (userCredential != null)
+                IntPtr credentialPtr;
+                // Only generic-type credentials are read, matching the type PutCredential writes
+                // (type = 1).
+                if (NativeMethods.CredRead(target, CRED_TYPE.GENERIC, 0, out credentialPtr))
                 {
-                    username = userCredential.UserName;
-                    userPassword = userCredential.Password;
+                    //Marshal to a CREDENTIAL object.
+                    NativeMethods.CREDENTIAL userCredential = (NativeMethods.CREDENTIAL)Marshal.PtrToStructure(credentialPtr, typeof(NativeMethods.CREDENTIAL));
+
+                    username = userCredential.userName;
+                    //Marshal the credential blob back into a string.
+                    userPassword = Marshal.PtrToStringUni(userCredential.credentialBlob, userCredential.credentialBlobSize / 2);
+                    // Freed only after the blob has been copied into a managed string. Every
+                    // pointer CredRead returns needs this call.
+                    NativeMethods.CredFree(credentialPtr);
                 }
             }
             catch { }
@@ -63,7 +69,25 @@ namespace Evritra.Account.SSO.Utilities
             // left in place.
             if (value == null) return;
 
-            CredentialManager.SaveCredentials(target, new NetworkCredential(username, value));
+            // The blob size is in bytes. UTF-16 uses two bytes per char, so "abc" stores 6 bytes,
+            // and GetCredential divides by 2 to get back 3 chars.
+            NativeMethods.CREDENTIAL userCredential = new NativeMethods.CREDENTIAL
+            {
+                type = 1,  //generic
+                targetName = target, //use the target name to store the password
+                credentialBlob = Marshal.StringToCoTaskMemUni(value), //write the string into the vault
+                credentialBlobSize = System.Text.Encoding.Unicode.GetByteCount(value), //data size
+                persist = (int)CredentialPersistence.LocalMachine,
+                attributeCount = 0,
+                userName = username
+            };
+
+            NativeMethods.CredWrite(ref userCredential, 0);
+
+            // The buffer from StringToCoTaskMemUni belongs to this method and is released right
+            // after the write.
+            Marshal.FreeCoTaskMem(userCredential.credentialBlob);
+            userCredential.credentialBlob = IntPtr.Zero;
         }
 
         /// <summary>
@@ -73,7 +97,7 @@ namespace Evritra.Account.SSO.Utilities
         public void DeleteCredential(string target)
         {
             // Removes only the generic-type entry for the target.
-            CredentialManager.RemoveCredentials(target);
+            NativeMethods.CredDelete(target, CRED_TYPE.GENERIC, 0);
         }
         #endregion
     }
