@@ -1,6 +1,6 @@
 // Windows' credential store calls (advapi32 CredWriteW, CredReadW, CredDeleteW, CredFree) for 004's CredWorker
-// under Mono on Linux. Each credential (type, target, user name, blob) is kept for the user in one file under
-// "Credentials" in the user's Mono registry folder ($MONO_REGISTRY_PATH, else ~/.mono/registry), named
+// under Mono on Linux. Each credential (type, target, user name, blob) is kept for the user in one file in
+// ~/.config/Microsoft/Credentials (where Mono puts Windows' %APPDATA%\Microsoft\Credentials), named
 // "<type>-<target>" (target letters lower-cased, as Windows matches targets without case; other characters as
 // %xxxx). CredReadW hands out one block holding the CREDENTIALW (Windows' layout, UTF-16 strings) and its data;
 // CredFree frees it. An absent target fails with last error ERROR_NOT_FOUND (1168). Comment and attributes are
@@ -44,9 +44,7 @@ static uint32_t ByteLength(const uint16_t *text)
 // The credential's file; with create, its folders are made.
 static int CredentialPath(char *path, size_t size, const uint16_t *target, uint32_t type, int create)
 {
-    const char *registry = getenv("MONO_REGISTRY_PATH");
-    int length = registry ? snprintf(path, size, "%s/Credentials/", registry)
-                          : snprintf(path, size, "%s/.mono/registry/Credentials/", getenv("HOME"));
+    int length = snprintf(path, size, "%s/.config/Microsoft/Credentials/", getenv("HOME"));
     for (char *slash = strchr(path + 1, '/'); create && slash; slash = strchr(slash + 1, '/'))
     {
         *slash = 0;
