@@ -1,5 +1,6 @@
-// Stand-in for the service (not in the code) on its RPC endpoint 8EEFA2E8-D033-4A08-A484-139C0B09371D, for the
-// contracts the addins call on it and nothing in the tree answers:
+// Stand-in for the service (not in the code) on its RPC endpoint 8EEFA2E8-D033-4A08-A484-139C0B09371D and on the
+// endpoint 036 names "<caller-id>" (a placeholder name, kept), for the contracts the addins call on them and nothing
+// in the tree answers:
 //   Utilities.DeviceFilter/calc         the payload (a JsonLogic expression) evaluated over the data file's
 //                                       "HypothesisGroups" and "Device" objects: {"result": value}
 //   VantageService.OOBE/Calc-QuietPeriod {"isQuietPeriod": data "QuietPeriod"}
@@ -7,7 +8,10 @@
 //   SLSApi/Init, ValidateSystem, SetUIShown, SetUIResult, Close   the offer service: an offer is available when
 //                                       data "Offer" exists and its uiTemplate.name is among the templates the
 //                                       caller supports; it should be shown when "ShouldShowOffer" is true
-//   GarneVel.EventHub/*                 events are acknowledged
+//   GarneVel.EventHub/*, NotificationCenter/Add-Notification   events and notifications (which the service routes
+//                                       on to 027) are acknowledged
+//   any other contract/command          the other addins' answers: data "Contracts"[contract][command] as the
+//                                       payload (a JSON string as it is, other values as JSON); 404 when absent
 // Usage: mono VantageServiceStandIn.exe <data.json>. Each request and answer is printed on a line.
 using System;
 using System.IO;
@@ -29,7 +33,7 @@ namespace VantageServiceStandIn
         {
             _data = args.Length > 0 ? JObject.Parse(File.ReadAllText(args[0])) : new JObject();
             var server = new RpcServer(Endpoint);
-            if (!server.Start(Handle))
+            if (!server.Start(Handle) || !new RpcServer("<caller-id>").Start(Handle))
             {
                 Console.Error.WriteLine("The service endpoint is taken.");
                 return 1;
@@ -88,9 +92,15 @@ namespace VantageServiceStandIn
                 case "SLSApi/Close":
                     return new JObject { ["Result"] = true }.ToString();
                 default:
-                    if (contract == "GarneVel.EventHub")
+                    if (contract == "GarneVel.EventHub" || contract + "/" + command == "NotificationCenter/Add-Notification")
                     {
                         return null;
+                    }
+
+                    var answer = _data["Contracts"]?[contract]?[command];
+                    if (answer != null)
+                    {
+                        return answer.Type == JTokenType.String ? (string)answer : answer.ToString(Newtonsoft.Json.Formatting.None);
                     }
 
                     throw new InvalidOperationException($"{contract}-{command} is not supported");
