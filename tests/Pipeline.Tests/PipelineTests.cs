@@ -3,6 +3,8 @@ using System.Diagnostics;
 using System.IO;
 using System.Threading;
 using GarneVel;
+using Microsoft.Win32;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -36,16 +38,33 @@ namespace Pipeline.Tests
         [Fact]
         public void AnAddinCommandAnswersThroughTheStart()
         {
+            // The service stand-in answers the feature addin 036 asks, from its data; one companion app is installed.
+            const string package = @"Software\Evritra\StandIn\Packages\E046963F.EvritraSettingsforEnterprise_k1h2ywk1493x8";
+            var data = Path.GetTempFileName();
+            File.WriteAllText(data, "{\"Contracts\":{\"Vantage.SmartEngineColorManager\":{\"GetAbility\":{\"ability\":1},\"GetColorManagerState\":2}}}");
+            Registry.CurrentUser.CreateSubKey(package).Dispose();
+            var service = Process.Start(new ProcessStartInfo("mono", $"\"{Path.Combine(Dir, "VantageServiceStandIn.exe")}\" \"{data}\"") { UseShellExecute = false, RedirectStandardOutput = true });
             const string request = "{\"contract\":\"SystemManagement.SEMetrics\",\"command\":\"Get-SEHeartBeatMetrics\",\"payload\":\"\"}";
-            using (var start = Start("pipeline-test-" + Guid.NewGuid().ToString("N"), request))
+            try
             {
-                // The addin writes lines of its own; the start prints the response last.
-                var lines = start.StandardOutput.ReadToEnd().Trim().Split('\n');
-                var response = JObject.Parse(lines[lines.Length - 1]);
-                Assert.True(start.WaitForExit(60000));
-                Assert.Equal(0, (int)response["errorcode"]);
-                Assert.NotNull(JObject.Parse((string)response["payload"])["settingList"]);
-                Assert.Equal(0, start.ExitCode);
+                Assert.Equal("service stand-in ready", service.StandardOutput.ReadLine());
+                using (var start = Start("pipeline-test-" + Guid.NewGuid().ToString("N"), request))
+                {
+                    // The addin writes lines of its own; the start prints the response last.
+                    var lines = start.StandardOutput.ReadToEnd().Trim().Split('\n');
+                    var response = JObject.Parse(lines[lines.Length - 1]);
+                    Assert.True(start.WaitForExit(60000));
+                    Assert.Equal(0, (int)response["errorcode"]);
+                    Assert.Equal("[{\"Key\":\"Features.HardwareSettings.Display.Colormanagement.Xrite\",\"Value\":\"AdobeRGB\",\"Source\":\"SE\"}]",
+                        JObject.Parse((string)response["payload"])["settingList"].ToString(Formatting.None));
+                    Assert.Equal(0, start.ExitCode);
+                }
+            }
+            finally
+            {
+                service.Kill();
+                Registry.CurrentUser.DeleteSubKeyTree(package, false);
+                File.Delete(data);
             }
         }
 
