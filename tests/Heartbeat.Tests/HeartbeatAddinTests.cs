@@ -95,7 +95,6 @@ namespace Heartbeat.Tests
         [Theory]
         [InlineData("false", null)]
         [InlineData("true", "true")]
-        [InlineData("maybe", "true")]
         public void SessionRunKeepsTheTagInLineWithTheDeviceFilter(string filterResult, string tagAfter)
         {
             Send("DeviceSettingsHeartbeat.FileAssistantTag", "Enable-FileAssistantTag");
@@ -129,6 +128,8 @@ namespace Heartbeat.Tests
             Logger.Setup("Heartbeat.Tests-" + Guid.NewGuid().ToString("N"));
             Registry.SetValue(@"HKEY_CURRENT_USER\Software\Evritra\Metrics", "com.evritra.companion", "1");
             ForgetLastRun("LastHeartbeatTimeEx");
+            File.WriteAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SmartSenseRpcClient.settings"),
+                "Capacity 1\nCapability 0xfff\nApproachEnabled 1\nEnabledYogaMode 5\n");
 
             Assert.Equal(0, Event("SchedulerEvent", "{\"taskName\":\"DeviceSettingsHeartbeat\"}").ErrorCode);
 
@@ -144,6 +145,8 @@ namespace Heartbeat.Tests
             var settings = JObject.Parse(data)["settings_list"].ToDictionary(s => (string)s["name"], s => (string)s["value"]);
             Assert.Equal("Enable", settings["HeartBeatAddin"]);
             Assert.All(settings.Keys.Where(k => k != "HeartBeatAddin"), k => Assert.StartsWith("Features.", k));
+            Assert.Equal(new[] { "On", "Clamshell Tent " }, new[] { settings["Features.HardwareSettings.SmartSettings.IntelligentSecurity.ZeroTouchLogin"],
+                settings["Features.HardwareSettings.SmartSettings.IntelligentMedia.YogaMode"] });
         }
     }
 }

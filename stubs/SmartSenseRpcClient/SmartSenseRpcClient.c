@@ -1,0 +1,200 @@
+// Stand-in for the SmartSense HSA service's native human-presence client (SmartSenseRpcClient.dll, a device-side
+// component not in the code base) that 025 loads. It exports the HPD entry points 003 and 013 reach through 025 and
+// keeps the device's settings in one record, the file "SmartSenseRpcClient.settings" beside itself: one
+// "<Name> <number>" line per value (names below; a missing file or line is 0, so no sensor until Capacity is 1;
+// Capability holds 025's FeatureCapabilityType bits, e.g. 0xfff). A set or reset writes the record and wakes every
+// client waiting in HPDRpcClientStartCallback, which then calls its callback. A raw request gets no answer.
+#define _GNU_SOURCE
+#include <dlfcn.h>
+#include <pthread.h>
+#include <stdint.h>
+#include <stdio.h>
+#include <stdlib.h>
+#include <string.h>
+
+enum { Capacity, SensorType, ApproachEnabled, ApproachDistance, ApproachDistanceAutoAdjust, PresenceLeaveEnabled,
+       PresenceLeaveWaitTime, PresenceLeaveCameraAssist, PresenceLeaveDistance, PresenceLeaveDistanceAutoAdjust,
+       VideoAutoPauseResumeEnabled, FaceIdRegistered, EnabledYogaMode, Capability, Version, Count };
+static const char *const Names[Count] = { "Capacity", "SensorType", "ApproachEnabled", "ApproachDistance",
+    "ApproachDistanceAutoAdjust", "PresenceLeaveEnabled", "PresenceLeaveWaitTime", "PresenceLeaveCameraAssist",
+    "PresenceLeaveDistance", "PresenceLeaveDistanceAutoAdjust", "VideoAutoPauseResumeEnabled", "FaceIdRegistered",
+    "EnabledYogaMode", "Capability", "Version" };
+
+typedef void (*UpdateCallback)(void *setting);
+struct Client { int stopped; };
+
+static pthread_mutex_t Lock = PTHREAD_MUTEX_INITIALIZER;
+static pthread_cond_t Changed = PTHREAD_COND_INITIALIZER;
+static unsigned long Changes;
+
+static void RecordPath(char *path, size_t size)
+{
+    Dl_info info;
+    dladdr((void *)RecordPath, &info);
+    snprintf(path, size, "%s", info.dli_fname);
+    char *slash = strrchr(path, '/');
+    char *name = slash ? slash + 1 : path;
+    snprintf(name, size - (size_t)(name - path), "SmartSenseRpcClient.settings");
+}
+
+static void Load(unsigned long long *values)
+{
+    char path[4096], name[64];
+    unsigned long long value;
+    memset(values, 0, Count * sizeof *values);
+    RecordPath(path, sizeof path);
+    FILE *record = fopen(path, "r");
+    while (record && fscanf(record, "%63s %lli", name, (long long *)&value) == 2)
+    {
+        for (int i = 0; i < Count; i++)
+        {
+            if (strcmp(name, Names[i]) == 0)
+            {
+                values[i] = value;
+            }
+        }
+    }
+    if (record)
+    {
+        fclose(record);
+    }
+}
+
+// Writes the record with values first..last set to value and wakes the waiting clients.
+static int64_t Set(int first, int last, unsigned long long value)
+{
+    char path[4096];
+    unsigned long long values[Count];
+    pthread_mutex_lock(&Lock);
+    Load(values);
+    for (int i = first; i <= last; i++)
+    {
+        values[i] = value;
+    }
+    RecordPath(path, sizeof path);
+    FILE *record = fopen(path, "w");
+    for (int i = 0; record && i < Count; i++)
+    {
+        fprintf(record, "%s %llu\n", Names[i], values[i]);
+    }
+    if (record)
+    {
+        fclose(record);
+    }
+    Changes++;
+    pthread_cond_broadcast(&Changed);
+    pthread_mutex_unlock(&Lock);
+    return record ? 0 : 5;
+}
+
+int64_t HPDRpcClientInitialize(struct Client **client, void *callee)
+{
+    *client = calloc(1, sizeof **client);
+    return 0;
+}
+
+// Blocks until HPDRpcClientStopCallback, calling the callback after each set.
+int64_t HPDRpcClientStartCallback(struct Client *client, UpdateCallback callback)
+{
+    pthread_mutex_lock(&Lock);
+    for (unsigned long seen = Changes; !client->stopped; )
+    {
+        if (seen != Changes)
+        {
+            seen = Changes;
+            pthread_mutex_unlock(&Lock);
+            callback(NULL);
+            pthread_mutex_lock(&Lock);
+            continue;
+        }
+        pthread_cond_wait(&Changed, &Lock);
+    }
+    pthread_mutex_unlock(&Lock);
+    return 0;
+}
+
+int64_t HPDRpcClientStopCallback(struct Client *client)
+{
+    pthread_mutex_lock(&Lock);
+    client->stopped = 1;
+    pthread_cond_broadcast(&Changed);
+    pthread_mutex_unlock(&Lock);
+    return 0;
+}
+
+// The client's memory is kept: a callback thread may still be on its way into HPDRpcClientStartCallback.
+int64_t HPDRpcClientClose(struct Client *client)
+{
+    return HPDRpcClientStopCallback(client);
+}
+
+void HPDFree(void *ptr)
+{
+    free(ptr);
+}
+
+int64_t GetHPDVersion(struct Client *client, uint32_t *version)
+{
+    unsigned long long values[Count];
+    Load(values);
+    *version = (uint32_t)values[Version];
+    return 0;
+}
+
+int64_t GetHPDCapability(struct Client *client, uint64_t *capability)
+{
+    unsigned long long values[Count];
+    Load(values);
+    *capability = values[Capability];
+    return 0;
+}
+
+int64_t GetHPDAllSettingV2(struct Client *client, uint32_t *capacity, uint32_t *sensorType, uint32_t *approachEnabled,
+    uint32_t *approachDistance, uint32_t *approachAutoAdjust, uint32_t *leaveEnabled, uint32_t *leaveWaitTime,
+    uint32_t *cameraAssist, uint32_t *leaveDistance, uint32_t *leaveAutoAdjust, uint32_t *videoAutoPause,
+    uint32_t *faceIdRegistered, uint32_t *yogaMode)
+{
+    unsigned long long values[Count];
+    uint32_t *outs[] = { capacity, sensorType, approachEnabled, approachDistance, approachAutoAdjust, leaveEnabled,
+        leaveWaitTime, cameraAssist, leaveDistance, leaveAutoAdjust, videoAutoPause, faceIdRegistered, yogaMode };
+    Load(values);
+    for (int i = Capacity; i <= EnabledYogaMode; i++)
+    {
+        if (outs[i])
+        {
+            *outs[i] = (uint32_t)values[i];
+        }
+    }
+    return 0;
+}
+
+int64_t GetHPDAllSetting(struct Client *client, uint32_t *capacity, uint32_t *sensorType, uint32_t *approachEnabled,
+    uint32_t *approachDistance, uint32_t *approachAutoAdjust, uint32_t *leaveEnabled, uint32_t *leaveWaitTime,
+    uint32_t *cameraAssist, uint32_t *leaveDistance, uint32_t *leaveAutoAdjust, uint32_t *videoAutoPause,
+    uint32_t *faceIdRegistered)
+{
+    return GetHPDAllSettingV2(client, capacity, sensorType, approachEnabled, approachDistance, approachAutoAdjust,
+        leaveEnabled, leaveWaitTime, cameraAssist, leaveDistance, leaveAutoAdjust, videoAutoPause, faceIdRegistered, NULL);
+}
+
+// Reset: the approach, presence-leave and video-pause settings back to 0.
+int64_t ResetHPDAllSetting(struct Client *client)
+{
+    return Set(ApproachEnabled, VideoAutoPauseResumeEnabled, 0);
+}
+
+int64_t SetHPDApproachEnabled(struct Client *client, uint32_t value) { return Set(ApproachEnabled, ApproachEnabled, value); }
+int64_t SetHPDApproachDistance(struct Client *client, uint32_t value) { return Set(ApproachDistance, ApproachDistance, value); }
+int64_t SetHPDApproachDistanceAutoAdjust(struct Client *client, uint32_t value) { return Set(ApproachDistanceAutoAdjust, ApproachDistanceAutoAdjust, value); }
+int64_t SetHPDPresenceLeaveEnabled(struct Client *client, uint32_t value) { return Set(PresenceLeaveEnabled, PresenceLeaveEnabled, value); }
+int64_t SetHPDPresenceLeaveWaitTime(struct Client *client, uint32_t value) { return Set(PresenceLeaveWaitTime, PresenceLeaveWaitTime, value); }
+int64_t SetHPDPresenceLeaveCameraAssist(struct Client *client, uint32_t value) { return Set(PresenceLeaveCameraAssist, PresenceLeaveCameraAssist, value); }
+int64_t SetHPDPresenceLeaveDistance(struct Client *client, uint32_t value) { return Set(PresenceLeaveDistance, PresenceLeaveDistance, value); }
+int64_t SetHPDPresenceLeaveDistanceAutoAdjust(struct Client *client, uint32_t value) { return Set(PresenceLeaveDistanceAutoAdjust, PresenceLeaveDistanceAutoAdjust, value); }
+int64_t SetHPDVideoAutoPauseResume(struct Client *client, uint32_t value) { return Set(VideoAutoPauseResumeEnabled, VideoAutoPauseResumeEnabled, value); }
+int64_t SetHPDEnabledYogaModeV2(struct Client *client, uint32_t value) { return Set(EnabledYogaMode, EnabledYogaMode, value); }
+
+int HandleRpcRequest(struct Client *client, const unsigned char *request, int length, void (*result)(const unsigned char *, int))
+{
+    return 0;
+}
