@@ -1,9 +1,11 @@
-// Stand-in for the SmartSense HSA service's native human-presence client (SmartSenseRpcClient.dll, a device-side
-// component not in the code base) that 025 loads. It exports the HPD entry points 003 and 013 reach through 025 and
-// keeps the device's settings in one record, the file "SmartSenseRpcClient.settings" beside itself: one
-// "<Name> <number>" line per value (names below; a missing file or line is 0, so no sensor until Capacity is 1;
-// Capability holds 025's FeatureCapabilityType bits, e.g. 0xfff). A set or reset writes the record and wakes every
-// client waiting in HPDRpcClientStartCallback, which then calls its callback. A raw request gets no answer.
+// Stand-in for the SmartSense HSA service's native human-presence clients (SmartSenseRpcClient.dll for 025,
+// HumanPresenceDetectionRpcClient.dll for 042's AIO client; device-side components not in the code base). It exports
+// the HPD entry points 003 and 013 reach through 025 and 042 (042's differing Initialize/StartCallback as Aio*, which
+// 042's dll.config maps) and keeps the device's settings in one record, the file "SmartSenseRpcClient.settings"
+// beside itself: one "<Name> <number>" line per value (names below; a missing file or line is 0, so no sensor until
+// Capacity is 1; Capability holds 025's FeatureCapabilityType bits, e.g. 0xfff, and Wake/Leave/PrivacyGuard/
+// OthersCapability 042's capability flags). A set or reset writes the record and wakes every client waiting in its
+// start-callback call, which then calls its callback. A raw request gets no answer.
 #define _GNU_SOURCE
 #include <dlfcn.h>
 #include <pthread.h>
@@ -14,14 +16,17 @@
 
 enum { Capacity, SensorType, ApproachEnabled, ApproachDistance, ApproachDistanceAutoAdjust, PresenceLeaveEnabled,
        PresenceLeaveWaitTime, PresenceLeaveCameraAssist, PresenceLeaveDistance, PresenceLeaveDistanceAutoAdjust,
-       VideoAutoPauseResumeEnabled, FaceIdRegistered, EnabledYogaMode, Capability, Version, Count };
+       LeaveAction, VideoAutoPauseResumeEnabled, PrivacyGuardEnabled, PrivacyGuardDistance, PrivacyGuardAction,
+       FaceIdRegistered, EnabledYogaMode, Capability, WakeCapability, LeaveCapability, PrivacyGuardCapability,
+       OthersCapability, Version, Count };
 static const char *const Names[Count] = { "Capacity", "SensorType", "ApproachEnabled", "ApproachDistance",
     "ApproachDistanceAutoAdjust", "PresenceLeaveEnabled", "PresenceLeaveWaitTime", "PresenceLeaveCameraAssist",
-    "PresenceLeaveDistance", "PresenceLeaveDistanceAutoAdjust", "VideoAutoPauseResumeEnabled", "FaceIdRegistered",
-    "EnabledYogaMode", "Capability", "Version" };
+    "PresenceLeaveDistance", "PresenceLeaveDistanceAutoAdjust", "LeaveAction", "VideoAutoPauseResumeEnabled",
+    "PrivacyGuardEnabled", "PrivacyGuardDistance", "PrivacyGuardAction", "FaceIdRegistered", "EnabledYogaMode",
+    "Capability", "WakeCapability", "LeaveCapability", "PrivacyGuardCapability", "OthersCapability", "Version" };
 
 typedef void (*UpdateCallback)(void *setting);
-struct Client { int stopped; };
+struct Client { int stopped; UpdateCallback callback; };
 
 static pthread_mutex_t Lock = PTHREAD_MUTEX_INITIALIZER;
 static pthread_cond_t Changed = PTHREAD_COND_INITIALIZER;
@@ -122,7 +127,7 @@ int64_t HPDRpcClientStopCallback(struct Client *client)
     return 0;
 }
 
-// The client's memory is kept: a callback thread may still be on its way into HPDRpcClientStartCallback.
+// The client's memory is kept: a callback thread may still be on its way into its start-callback call.
 int64_t HPDRpcClientClose(struct Client *client)
 {
     return HPDRpcClientStopCallback(client);
@@ -157,12 +162,15 @@ int64_t GetHPDAllSettingV2(struct Client *client, uint32_t *capacity, uint32_t *
     unsigned long long values[Count];
     uint32_t *outs[] = { capacity, sensorType, approachEnabled, approachDistance, approachAutoAdjust, leaveEnabled,
         leaveWaitTime, cameraAssist, leaveDistance, leaveAutoAdjust, videoAutoPause, faceIdRegistered, yogaMode };
+    const int from[] = { Capacity, SensorType, ApproachEnabled, ApproachDistance, ApproachDistanceAutoAdjust,
+        PresenceLeaveEnabled, PresenceLeaveWaitTime, PresenceLeaveCameraAssist, PresenceLeaveDistance,
+        PresenceLeaveDistanceAutoAdjust, VideoAutoPauseResumeEnabled, FaceIdRegistered, EnabledYogaMode };
     Load(values);
-    for (int i = Capacity; i <= EnabledYogaMode; i++)
+    for (int i = 0; i < 13; i++)
     {
         if (outs[i])
         {
-            *outs[i] = (uint32_t)values[i];
+            *outs[i] = (uint32_t)values[from[i]];
         }
     }
     return 0;
@@ -197,4 +205,76 @@ int64_t SetHPDEnabledYogaModeV2(struct Client *client, uint32_t value) { return 
 int HandleRpcRequest(struct Client *client, const unsigned char *request, int length, void (*result)(const unsigned char *, int))
 {
     return 0;
+}
+
+// 042's AIO client: the callback comes with Initialize, and the settings travel in one structure each way.
+int64_t AioHPDRpcClientInitialize(struct Client **client, UpdateCallback callback, void *callee)
+{
+    HPDRpcClientInitialize(client, callee);
+    (*client)->callback = callback;
+    return 0;
+}
+
+int64_t AioHPDRpcClientStartCallback(struct Client *client)
+{
+    return HPDRpcClientStartCallback(client, client->callback);
+}
+
+// 042's _HPD_GET_SETTINGS (bools are one byte).
+struct AioSettings
+{
+    uint32_t Version, WakeCapability; uint8_t WakeCapable; uint32_t WakeApplicable; uint8_t WakeEnabled;
+    uint32_t WakeDistanceOptions[3], WakeDistance; uint8_t WakeDistanceAutoAdjust; uint32_t WakeReserved[3];
+    uint32_t LeaveCapability; uint8_t LeaveCapable; uint32_t LeaveApplicable; uint8_t LeaveEnabled;
+    uint32_t LeaveDistanceOptions[3], LeaveDistance, LeaveDistanceAutoAdjust, LeaveTimeoutOptions[3], LeaveTimeout,
+        LeaveAction, LeaveReserved[3];
+    uint32_t PrivacyGuardCapability; uint8_t PrivacyGuardCapable; uint32_t PrivacyGuardApplicable;
+    uint8_t PrivacyGuardEnabled; uint32_t PrivacyGuardDistanceOptions[3], PrivacyGuardDistance, PrivacyGuardAction,
+        PrivacyGuardReserved[3];
+    uint32_t OthersCapability; uint8_t OthersFaceIdRegistered; uint32_t OthersReserved[3];
+};
+
+int64_t GetHPDSettings(struct Client *client, struct AioSettings *settings)
+{
+    unsigned long long values[Count];
+    Load(values);
+    memset(settings, 0, sizeof *settings);
+    settings->Version = (uint32_t)values[Version];
+    settings->WakeCapability = (uint32_t)values[WakeCapability];
+    settings->WakeCapable = settings->LeaveCapable = settings->PrivacyGuardCapable = values[Capacity] != 0;
+    settings->WakeEnabled = values[ApproachEnabled] != 0;
+    settings->WakeDistance = (uint32_t)values[ApproachDistance];
+    settings->WakeDistanceAutoAdjust = values[ApproachDistanceAutoAdjust] != 0;
+    settings->LeaveCapability = (uint32_t)values[LeaveCapability];
+    settings->LeaveEnabled = values[PresenceLeaveEnabled] != 0;
+    settings->LeaveDistance = (uint32_t)values[PresenceLeaveDistance];
+    settings->LeaveDistanceAutoAdjust = (uint32_t)values[PresenceLeaveDistanceAutoAdjust];
+    settings->LeaveTimeout = (uint32_t)values[PresenceLeaveWaitTime];
+    settings->LeaveAction = (uint32_t)values[LeaveAction];
+    settings->PrivacyGuardCapability = (uint32_t)values[PrivacyGuardCapability];
+    settings->PrivacyGuardEnabled = values[PrivacyGuardEnabled] != 0;
+    settings->PrivacyGuardDistance = (uint32_t)values[PrivacyGuardDistance];
+    settings->PrivacyGuardAction = (uint32_t)values[PrivacyGuardAction];
+    settings->OthersCapability = (uint32_t)values[OthersCapability];
+    settings->OthersFaceIdRegistered = values[FaceIdRegistered] != 0;
+    return 0;
+}
+
+// 042's _HPD_SET_SETTING: the flag names the value (042's _HPD_SET_SETTING_FLAG order); reserved flags change nothing.
+struct AioSetting { uint32_t Version; int32_t Flag; uint32_t Value; };
+
+int64_t SetHPDSetting(struct Client *client, struct AioSetting setting)
+{
+    static const int Targets[] = { ApproachEnabled, ApproachDistance, ApproachDistanceAutoAdjust, -1, -1, -1, -1,
+        PresenceLeaveEnabled, PresenceLeaveDistance, PresenceLeaveDistanceAutoAdjust, PresenceLeaveWaitTime, LeaveAction,
+        -1, -1, -1, -1, PrivacyGuardEnabled, PrivacyGuardDistance, PrivacyGuardAction };
+    switch (setting.Flag)
+    {
+    case 3: return Set(ApproachEnabled, ApproachDistanceAutoAdjust, 0);
+    case 12: return Set(PresenceLeaveEnabled, LeaveAction, 0);
+    case 19: return Set(PrivacyGuardEnabled, PrivacyGuardAction, 0);
+    case 26: return Set(ApproachEnabled, PrivacyGuardAction, 0);
+    }
+    int target = setting.Flag >= 0 && setting.Flag < 19 ? Targets[setting.Flag] : -1;
+    return target < 0 ? 0 : Set(target, target, setting.Value);
 }
