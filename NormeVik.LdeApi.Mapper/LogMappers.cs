@@ -67,7 +67,8 @@ namespace NormeVik.LdeApi.Mapper.Mappers.GetPreviousResults
                     {
                         Id = device.Id,
                         ModuleName = category.Name,
-                        ResultCode = device.Tests.Any(test => CategoryMapper.ToTestResult(test.ResultCode.ToString()) == TestResultType.Fail) ? MapperConstants.TEST_GROUP_RESULT_FAIL : MapperConstants.TEST_GROUP_RESULT_SUCCESS,
+                        ResultCode = device.Tests.Any(test => CategoryMapper.ToTestResult(test.ResultCode.ToString()) == TestResultType.Fail) ? TestResultConstants.FAILED : TestResultConstants.PASSED,
+                        ResultDescription = device.Tests.Any(test => CategoryMapper.ToTestResult(test.ResultCode.ToString()) == TestResultType.Fail) ? MapperConstants.TEST_GROUP_RESULT_FAIL : MapperConstants.TEST_GROUP_RESULT_SUCCESS,
                         TestResults = device.Tests.Select(test => new TestResult
                         {
                             Id = test.Id,

@@ -25,6 +25,14 @@ namespace Diagnostics.Tests
             Assert.Contains("\"LegacyPlugin\":false", response.Payload);
         }
 
+        [Fact]
+        public void ARequestOfAConsumerClientIsAnswered()
+        {
+            var response = new AddinEntry().HandleRequest(new Request { Contract = Contract, Command = "GetContractVersion", ClientId = "Consumer", CallerPid = (uint)System.Diagnostics.Process.GetCurrentProcess().Id }, null);
+
+            Assert.Equal(0, response.ErrorCode);
+        }
+
         [Theory]
         [InlineData("Create-ScheduleScan", "{\"scheduleType\":0}")]
         [InlineData("Get-ScheduleScan", "{\"scheduleType\":0,\"extra\":1}")]

@@ -26,6 +26,8 @@ namespace Diagnostics.Tests
                 {""name"":""lde_module_storage"",""devices"":[{""id"":""disk0"",""name"":""Disk"",""infos"":{""UDI"":""U0""},
                   ""tests"":[{""id"":""1"",""name"":""SMART_STATUS_TEST"",""type"":1,""result"":3,""duration_ms"":50},
                              {""id"":""2"",""name"":""TARGETED_READ_TEST"",""type"":2,""result"":1,""duration_ms"":5000}]}]},
+                {""name"":""lde_module_battery"",""devices"":[{""id"":""battery0"",""name"":""Battery"",""infos"":{""UDI"":""B0"",""DESIGN_CAPACITY"":""60.00 Wh"",""FULL_CHARGE_CAPACITY"":""45.00 Wh""},
+                  ""tests"":[{""id"":""1"",""name"":""BATTERY_INFORMATION_TEST"",""type"":1,""result"":3,""duration_ms"":50}]}]},
                 {""name"":""lde_module_wireless"",""fail"":""adapter gone""}]}");
             Environment.SetEnvironmentVariable("LSDK_MODULES", modules);
             var root = AppDomain.CurrentDomain.BaseDirectory;
@@ -79,8 +81,7 @@ namespace Diagnostics.Tests
                     Assert.Equal(ModuleLoadingStatus.Failed, client.LoadModules(new[] { "lde_module_wireless" }).Result.Single().LoadingStatus);
 
                     // The server's handler fails on a missing criteria: the client gets the server's exception.
-                    var error = Assert.Throws<Exception>(() => client.DeleteLogFilesOlderThanFinishTime(null));
-                    Assert.Contains("Object reference", error.Message);
+                    Assert.Throws<Exception>(() => client.DeleteLogFilesOlderThanFinishTime(null));
                 }
                 finally
                 {

@@ -24,15 +24,15 @@ namespace Diagnostics.Tests
         private static Response Send(string command, string payload = "") =>
             RequestDispatcher.HandleRequest(new Request { Contract = Contract, Command = command, Payload = payload });
 
-        private static string ScanOf(string testId) =>
+        private static string ScanOf(string testId, string group = "disk0", string module = "STORAGE", string moduleId = "1") =>
             new JObject
             {
                 ["requests"] = new JArray(new JObject
                 {
-                    ["lang"] = "en", ["loopCount"] = 1, ["testGroup"] = 0, ["ModuleId"] = "1",
-                    ["TestRequestList"] = new JArray(new JObject { ["groupId"] = "disk0", ["id"] = testId, ["moduleName"] = "STORAGE" }),
+                    ["lang"] = "en", ["loopCount"] = 1, ["testGroup"] = 0, ["ModuleId"] = moduleId,
+                    ["TestRequestList"] = new JArray(new JObject { ["groupId"] = group, ["id"] = testId, ["moduleName"] = module }),
                 }),
-                ["categories"] = new JArray(new JObject { ["id"] = "1", ["name"] = "STORAGE" }),
+                ["categories"] = new JArray(new JObject { ["id"] = moduleId, ["name"] = module }),
             }.ToString();
 
         private static JToken Tests(Response scan) => JObject.Parse(scan.Payload)["responses"][0]["groupResults"][0]["testResultList"];
@@ -47,6 +47,19 @@ namespace Diagnostics.Tests
 
             Assert.Equal("3", (string)JObject.Parse(scan.Payload)["finalResultCode"]);
             Assert.Equal(NormeVik.Core.DataTypes.TestResultType.Fail, Tests(scan)[0]["result"].ToObject<NormeVik.Core.DataTypes.TestResultType>());
+        }
+
+        [Fact]
+        public void TheScanLogOfABatteryScanHoldsItsHealthAndTheLiveGroupResult()
+        {
+            var items = JObject.Parse(Send("Get-ItemsToScan", "{\"lang\":\"en\",\"testGroup\":0,\"modules\":[\"battery\"]}").Payload);
+            var live = JObject.Parse(Send("Do-Scan", ScanOf("1", "battery0", "BATTERY", (string)items["categoryList"][0]["id"])).Payload)["responses"][0]["groupResults"][0];
+
+            var log = JObject.Parse(Send("GetScanLog@3").Payload)["modulesResults"][0];
+
+            Assert.Equal("75.00", (string)log["categoryInformation"]["groupList"][0]["complementaryInformation"]["BATTERY_HEALTH"]["capacity"]);
+            var stored = log["response"]["groupResults"][0];
+            Assert.Equal(((string)live["resultCode"], (string)live["resultDescription"]), ((string)stored["resultCode"], (string)stored["resultDescription"]));
         }
 
         [Fact]

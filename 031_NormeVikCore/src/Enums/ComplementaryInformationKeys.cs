@@ -17,7 +17,7 @@ namespace NormeVik.Core.Enums
         [EnumMember(Value = "BATTERY_HEALTH")]
         BatteryHealth,
 
-        [EnumMember(Value = "BATTERY_HEALTH")]
+        // The second spellings carry no EnumMember: Json.NET refuses a repeated one.
         BatteryCapacity = BatteryHealth
     }
 
@@ -27,11 +27,15 @@ namespace NormeVik.Core.Enums
     [JsonConverter(typeof(StringEnumConverter))]
     public enum ComplementaryInformationEntryKeys
     {
+        // Json.NET writes a value two members share by the member its binary search over the
+        // value-sorted members lands on (the second here, the first of the next pair): this order.
+        BatteryHealth = BatteryCapacity,
+
         /// <summary>
         /// Serializable value for ComplementaryInformationEntryKeys.BatteryCapacity.
         /// </summary>
         [EnumMember(Value = "capacity")]
-        BatteryCapacity,
+        BatteryCapacity = 0,
 
         /// <summary>
         /// Serializable value for ComplementaryInformationEntryKeys.BatteryDegraded.
@@ -39,10 +43,6 @@ namespace NormeVik.Core.Enums
         [EnumMember(Value = "degraded")]
         BatteryDegraded,
 
-        [EnumMember(Value = "capacity")]
-        BatteryHealth = BatteryCapacity,
-
-        [EnumMember(Value = "degraded")]
         IsBatteryDegraded = BatteryDegraded
     }
 }

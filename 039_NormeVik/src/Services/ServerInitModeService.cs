@@ -59,14 +59,12 @@ namespace NormeVik.Services
                 return;
             }
 
-            // The default when the client id does not parse as a segment, for example when it is
-            // null or empty.
+            // The default when the client id does not parse as a segment of the mode tables, for
+            // example when it is null, empty or Consumer.
             var serverInitMode = ServerInitMode.HardwareScan;
 
-            // Parsing ignores case, so "modern" and "MODERN" both match. A numeric string also
-            // parses, and a number with no matching entry makes the indexer throw
-            // KeyNotFoundException.
-            if (Enum.TryParse<SegmentType>(clientId, true, out var segmentType))
+            // Parsing ignores case, so "modern" and "MODERN" both match.
+            if (Enum.TryParse<SegmentType>(clientId, true, out var segmentType) && _nextServerInitModeBySegment.ContainsKey(segmentType))
             {
                 LoggerFactory.Trace<ServerInitModeService>($"Segement found: {segmentType}",
                     nameof(InitServerMode));
@@ -148,9 +146,8 @@ namespace NormeVik.Services
                 return nextServerInitMode.Value.ToServerInitMode();
             }
 
-            // Parsing ignores case. A numeric string that parses but has no key makes the lookup
-            // throw.
-            if (Enum.TryParse(segmentString, true, out SegmentType segment))
+            // Parsing ignores case. A segment with no key takes the default below.
+            if (Enum.TryParse(segmentString, true, out SegmentType segment) && _nextServerInitModeBySegment.ContainsKey(segment))
             {
                 var nextServerInitModeBySegment = _nextServerInitModeBySegment[segment];
 
