@@ -67,8 +67,8 @@ namespace NormeVik.LdeApi.Mapper.Mappers.GetPreviousResults
                     {
                         Id = device.Id,
                         ModuleName = category.Name,
-                        ResultCode = device.Tests.Any(test => CategoryMapper.ToTestResult(test.ResultCode.ToString()) == TestResultType.Fail) ? TestResultConstants.FAILED : TestResultConstants.PASSED,
-                        ResultDescription = device.Tests.Any(test => CategoryMapper.ToTestResult(test.ResultCode.ToString()) == TestResultType.Fail) ? MapperConstants.TEST_GROUP_RESULT_FAIL : MapperConstants.TEST_GROUP_RESULT_SUCCESS,
+                        ResultCode = GroupResultCode(device),
+                        ResultDescription = GroupResultCode(device) == TestResultConstants.FAILED ? MapperConstants.TEST_GROUP_RESULT_FAIL : MapperConstants.TEST_GROUP_RESULT_SUCCESS,
                         TestResults = device.Tests.Select(test => new TestResult
                         {
                             Id = test.Id,
@@ -83,6 +83,11 @@ namespace NormeVik.LdeApi.Mapper.Mappers.GetPreviousResults
                 },
             };
         }
+
+        /// <summary>A device's group result code as a scan reports it: its worst test result (fail, then warning, else pass).</summary>
+        internal static string GroupResultCode(LogDevice device) =>
+            new[] { TestResultConstants.FAILED, TestResultConstants.WARNING }
+                .FirstOrDefault(code => device.Tests.Any(test => test.ResultCode.ToString(CultureInfo.InvariantCulture) == code)) ?? TestResultConstants.PASSED;
 
         internal static TimeSpan? Duration(LogTest test)
         {
