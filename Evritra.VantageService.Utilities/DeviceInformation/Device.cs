@@ -1,7 +1,8 @@
 // Device stand-in: the product reads SMBIOS through WMI and Windows facts from the OS, which
 // Mono does not offer. This reads the same facts where they can be had here: the registry keys
 // Windows keeps them in (HKLM\HARDWARE\DESCRIPTION\System\BIOS, ...\Windows NT\CurrentVersion),
-// then Linux's /sys/class/dmi/id, then the runtime's environment; what none gives is null.
+// then Linux's /sys/class/dmi/id, then the runtime's environment; what none gives is null. The vendor's own facts
+// (SubBrand, EvritraDeviceId, EvritraEnclosureType by EnclosureType's names) are values of the same BIOS key.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -52,7 +53,7 @@ namespace Evritra.VantageService.Utilities.DeviceInformation
             private const string BiosKey = @"HKEY_LOCAL_MACHINE\HARDWARE\DESCRIPTION\System\BIOS";
 
             public BrandType Brand => GetBrand(Family, Manufacturer);
-            public string SubBrand => null;
+            public string SubBrand { get; } = Read("SubBrand", null);
             public string Family { get; } = Read("SystemFamily", "product_family");
             public string Manufacturer { get; } = Read("SystemManufacturer", "sys_vendor");
             public string Mtm { get; } = Read("SystemProductName", "product_name");
@@ -62,13 +63,13 @@ namespace Evritra.VantageService.Utilities.DeviceInformation
             public string BiosDate { get; } = Read("BIOSReleaseDate", "bios_date");
             public string EcVersion { get; } = GetEcVersion();
             public string EvritraSerialNumber { get; } = Read("SystemSerialNumber", "product_serial");
-            public string EvritraDeviceId => null;
-            public EnclosureType EvritraEnclosureType { get; } = GetEnclosureType(Read("ChassisType", "chassis_type"));
+            public string EvritraDeviceId { get; } = Read("EvritraDeviceId", null);
+            public EnclosureType EvritraEnclosureType { get; } = GetEnclosureType(Read("EvritraEnclosureType", null), Read("ChassisType", "chassis_type"));
 
             private static string Read(string registryName, string dmiFile)
             {
                 var value = Registry.QueryValue(BiosKey, registryName);
-                if (value == null)
+                if (value == null && dmiFile != null)
                 {
                     try
                     {
@@ -102,10 +103,12 @@ namespace Evritra.VantageService.Utilities.DeviceInformation
             }
 
             /// <summary>
-            /// SMBIOS chassis types 9 (laptop), 10 (notebook) and 14 (sub notebook) are laptops.
+            /// The vendor's enclosure type where the BIOS names one; else SMBIOS chassis types 9 (laptop),
+            /// 10 (notebook) and 14 (sub notebook) are laptops.
             /// </summary>
-            private static EnclosureType GetEnclosureType(string chassisType)
+            private static EnclosureType GetEnclosureType(string vendorType, string chassisType)
             {
+                if (Enum.TryParse(vendorType, out EnclosureType type)) return type;
                 return chassisType == "9" || chassisType == "10" || chassisType == "14" ? EnclosureType.LAPTOP : EnclosureType.UNKNOWN;
             }
         }

@@ -1,9 +1,11 @@
 // Stand-in for the CoreAudioApi wrapper of the Windows MMDevice API (not on NuGet), with the members the
 // microphone code (044 AudioAccess, RegListener, ClientNotification) calls. Where Windows' audio endpoints can be
 // had it hands on to NAudio.Wasapi; elsewhere (no COM, e.g. under Mono) it is one stand-in capture endpoint whose
-// volume and mute are kept in HKCU\Software\Evritra\StandIn\CoreAudio, so a set is seen by the next get.
+// volume and mute are kept in HKCU\Software\Evritra\StandIn\CoreAudio, so a set is seen by the next get; a
+// change of those values by another program (as by the mixer) raises the volume notification within half a second.
 using System;
 using System.Collections.Generic;
+using System.Threading;
 using CoreAudioApi.Interfaces;
 using Microsoft.Win32;
 using NA = NAudio.CoreAudioApi;
@@ -154,6 +156,8 @@ namespace CoreAudioApi
         private const string KeyPath = @"Software\Evritra\StandIn\CoreAudio";
         public const string FriendlyName = "Microphone (Stand-in Audio)";
         public static event AudioEndpointVolumeNotificationDelegate Changed;
+        private static readonly Timer Poll = new Timer(_ => Notify(), null, 500, 500);
+        private static string _seen;
 
         public static bool Mute
         {
@@ -181,6 +185,15 @@ namespace CoreAudioApi
             {
                 key.SetValue(name, value);
             }
+            Notify();
+        }
+
+        private static void Notify()
+        {
+            var state = Mute + " " + Volume;
+            if (state == _seen)
+                return;
+            _seen = state;
             Changed?.Invoke(new AudioVolumeNotificationData(Mute, Volume));
         }
     }

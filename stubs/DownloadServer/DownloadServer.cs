@@ -2,6 +2,7 @@
 // packages): serves the files of one folder over http on 127.0.0.1, by path, with an ETag (the
 // file's SHA-256) and 304 for a matching If-None-Match. Start:
 //   mono DownloadServerStandIn.exe <port> <folder>
+// Other stand-ins over a folder of data (stubs/PartsSale) answer by their own Answer on its listener.
 using System;
 using System.IO;
 using System.Net;
@@ -10,7 +11,7 @@ using System.Threading;
 
 namespace DownloadServerStandIn
 {
-    public sealed class DownloadServer : IDisposable
+    public class DownloadServer : IDisposable
     {
         private readonly HttpListener _listener = new HttpListener();
         private readonly string _root;
@@ -23,14 +24,16 @@ namespace DownloadServerStandIn
             new Thread(Serve) { IsBackground = true, Name = "DownloadServer" }.Start();
         }
 
-        public static int Main(string[] args)
+        public static int Main(string[] args) => Run(args, (port, folder) => new DownloadServer(port, folder));
+
+        protected static int Run(string[] args, Func<int, string, DownloadServer> start)
         {
             if (args.Length < 2)
             {
-                Console.Error.WriteLine("usage: DownloadServerStandIn <port> <folder>");
+                Console.Error.WriteLine($"usage: {AppDomain.CurrentDomain.FriendlyName} <port> <folder>");
                 return 2;
             }
-            using (new DownloadServer(int.Parse(args[0]), args[1]))
+            using (start(int.Parse(args[0]), args[1]))
             {
                 Console.WriteLine($"serving {args[1]} on http://127.0.0.1:{args[0]}/ (Enter ends)");
                 Console.ReadLine();
@@ -53,26 +56,31 @@ namespace DownloadServerStandIn
                 }
                 using (var response = context.Response)
                 {
-                    var path = Path.GetFullPath(Path.Combine(_root, Uri.UnescapeDataString(context.Request.Url.AbsolutePath).TrimStart('/')));
-                    if (!path.StartsWith(_root) || !File.Exists(path))
-                    {
-                        response.StatusCode = 404;
-                        continue;
-                    }
-                    var content = File.ReadAllBytes(path);
-                    string etag;
-                    using (var sha = SHA256.Create())
-                        etag = "\"" + BitConverter.ToString(sha.ComputeHash(content)).Replace("-", "") + "\"";
-                    response.Headers["ETag"] = etag;
-                    if (context.Request.Headers["If-None-Match"] == etag)
-                    {
-                        response.StatusCode = 304;
-                        continue;
-                    }
-                    response.ContentLength64 = content.Length;
-                    response.OutputStream.Write(content, 0, content.Length);
+                    Answer(context.Request, response, _root);
                 }
             }
+        }
+
+        protected virtual void Answer(HttpListenerRequest request, HttpListenerResponse response, string root)
+        {
+            var path = Path.GetFullPath(Path.Combine(root, Uri.UnescapeDataString(request.Url.AbsolutePath).TrimStart('/')));
+            if (!path.StartsWith(root) || !File.Exists(path))
+            {
+                response.StatusCode = 404;
+                return;
+            }
+            var content = File.ReadAllBytes(path);
+            string etag;
+            using (var sha = SHA256.Create())
+                etag = "\"" + BitConverter.ToString(sha.ComputeHash(content)).Replace("-", "") + "\"";
+            response.Headers["ETag"] = etag;
+            if (request.Headers["If-None-Match"] == etag)
+            {
+                response.StatusCode = 304;
+                return;
+            }
+            response.ContentLength64 = content.Length;
+            response.OutputStream.Write(content, 0, content.Length);
         }
 
         public void Dispose()

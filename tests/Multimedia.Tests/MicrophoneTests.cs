@@ -65,11 +65,14 @@ namespace Multimedia.Tests
         }
 
         [Fact]
-        public void GetMicrophoneSettingsChangedIsDispatched()
+        public void GetMicrophoneSettingsChangedAnswersAVolumeChange()
         {
-            var response = Send(Audio, "Get-MicrophoneSettingsChanged");
+            Send(Audio, "Get-MicrophoneSettingsChanged");
+            // Another program (the mixer) changes the endpoint's volume.
+            Set(Registry.CurrentUser, @"Software\Evritra\StandIn\CoreAudio", "Volume", 42);
+            System.Threading.Thread.Sleep(3000);
 
-            Assert.Equal(0, response.ErrorCode);
+            Assert.Equal("42", Value(Send(Audio, "Get-MicrophoneSettingsChanged"), "Microphone-Volume"));
             Assert.Equal(404, Send(Audio, "Get-Nothing").ErrorCode);
         }
     }

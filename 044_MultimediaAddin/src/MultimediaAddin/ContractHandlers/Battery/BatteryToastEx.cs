@@ -396,7 +396,9 @@ namespace MultimediaAddin.ContractHandlers.Battery
             // The signature is the lowercase hex SHA-256 of the query string without the signature
             // parameter.
             string signature = SHA256(param);
-            string url = "https://pcsupport.example/api/v4/upsell/parts/availabilitycheck?" + param + "&signature=" + signature;
+            // The addin setting PartsSaleServer points the check at another server (e.g. one on this machine).
+            string server = AddinSetting.LocalMachine.Read("PartsSaleServer") ?? "https://pcsupport.example";
+            string url = server + "/api/v4/upsell/parts/availabilitycheck?" + param + "&signature=" + signature;
             LogUtil.Logger.Info("iFrame API request: " + url);
             string response = CallPartsSaleAPI(url);
             if (response == null || response.Length < 1)

@@ -447,7 +447,7 @@ namespace MultimediaAddin.ContractHandlers.Microphone
         /// Builds a partial response holding only the groups whose listener flags are set. Each
         /// flag is cleared as it is read, so a change is reported only once.
         /// </summary>
-        private MicrophoneSettingsResponse MicrophoneSettingsChanged()
+        public MicrophoneSettingsResponse MicrophoneSettingsChanged()
         {
             MicrophoneSettingsResponse response = new MicrophoneSettingsResponse();
             try

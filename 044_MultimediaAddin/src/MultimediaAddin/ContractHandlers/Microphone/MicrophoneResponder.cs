@@ -49,8 +49,8 @@ namespace MultimediaAddin.ContractHandlers.Microphone
                     response.Payload = LaunchSettingPanel().ToJson();
                     break;
                 case "Get-MicrophoneSettingsChanged":
-                    // This command is accepted but returns no data. It still reports success.
-                    response.Payload = string.Empty;
+                    // Only the settings the listener saw change since the last call.
+                    response.Payload = AudioAccess.Instannce.MicrophoneSettingsChanged().ToJson();
                     break;
                 default:
                     response.ErrorCode = 404;
