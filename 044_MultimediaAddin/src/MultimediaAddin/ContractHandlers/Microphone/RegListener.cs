@@ -59,7 +59,7 @@ namespace MultimediaAddin.ContractHandlers.Microphone
             }
             catch (Exception ex)
             {
-                // Without the Win32 event and registry-notify API (e.g. under Mono) only the
+                // Without the Win32 event and registry-notify API (Mono has stubs/RegNotify) only the
                 // endpoint part below runs.
                 LogUtil.Logger.Info("Exception in start registry listener:" + ex.Message);
             }
