@@ -188,7 +188,7 @@ namespace ConfigServiceAgent
 
         private static bool ExtractNameAndVersion(string addinPath, out string name, out Version version)
         {
-            var match = Regex.Match(SanitizePath(addinPath), @"(?<name>[^\\]+addin)\\(?<ver>(\d+\.){3}\d+)");
+            var match = Regex.Match(SanitizePath(addinPath), @"(?<name>[^\\/]+addin)[\\/](?<ver>(\d+\.){3}\d+)");
             if (!match.Success)
             {
                 name = null;

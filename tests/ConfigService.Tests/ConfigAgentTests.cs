@@ -10,6 +10,7 @@ using System.Security.Cryptography.X509Certificates;
 using System.Security.Cryptography.Xml;
 using System.Xml;
 using Evritra.VantageService.Utilities;
+using Microsoft.Win32;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -72,6 +73,37 @@ namespace ConfigService.Tests
         public void UpdateInstallsANewerAddinFromTheServer()
         {
             LayOutAddin("SEHeartBeatAddin", signManifest: true, "addin-signed.dll");
+
+            var messages = RunServed("/update");
+
+            Assert.StartsWith("SEHeartBeatAddin-", (string)messages.Single(m => m["addin"] != null)["addin"]);
+            Assert.Equal(new[] { "SEHeartBeatAddin" }, messages.Single(m => m["applicableAddins"] != null)["applicableAddins"].ToObject<string[]>());
+            Assert.True(File.Exists(Path.Combine(_addins, "SEHeartBeatAddin", "2.0.0.0", "SEHeartBeatAddin.dll")));
+            Assert.True(File.Exists(Path.Combine(_addins, "SEHeartBeatAddin", "AddinManifest_.xml")));
+        }
+
+        [Fact]
+        public void AVersionBlockedAtInitIsNotInstalledByUpdate()
+        {
+            const string remap = @",""addin-host-remap"":{""X86"":{""SEHeartBeatAddin"":{""minVer"":""2.0.0.0"",""maxVer"":""3.0.0.0""}}}";
+            LayOutAddin("SEHeartBeatAddin", signManifest: true, "addin-unsigned.dll", "2.0.0.0");
+            RunServed("/init", remap);
+            var blocked = JObject.Parse((string)Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Evritra\VantageService", "BlockedAddins", "{}"));
+            Directory.Delete(Path.Combine(_addins, "SEHeartBeatAddin"), true);
+            LayOutAddin("SEHeartBeatAddin", signManifest: true, "addin-signed.dll");
+
+            var messages = RunServed("/update", remap);
+
+            Assert.Equal(new[] { "2.0.0.0" }, blocked["seheartbeataddin"]?.ToObject<string[]>());
+            Assert.DoesNotContain(messages, m => m["addin"] != null);
+            Assert.False(Directory.Exists(Path.Combine(_addins, "SEHeartBeatAddin", "2.0.0.0")));
+        }
+
+        /// <summary>
+        /// Runs the agent with a signed config offering SEHeartBeatAddin 2.0.0.0 from the download server stand-in.
+        /// </summary>
+        private List<JObject> RunServed(string action, string settings = "")
+        {
             var served = Path.Combine(Path.GetTempPath(), "served-" + Guid.NewGuid().ToString("N"));
             var port = FreePort();
             var package = Path.Combine(served, "enm", "vantage30", "packages", "Addins", "SEHeartBeatAddin", "2.0.0.0");
@@ -84,20 +116,17 @@ namespace ConfigService.Tests
     <Addin name=""SEHeartBeatAddin"" version=""2.0.0.0"" file=""SEHeartBeatAddin.2.0.0.0.cab"" fromSecondaryServer=""true""
            hash=""{Hash(Path.Combine(package, "SEHeartBeatAddin.2.0.0.0.cab"))}"" manifestHash=""{Hash(Path.Combine(package, "AddinManifest.xml"))}"" />
   </Addins></Subscription></Subscriptions>
-  <Settings><Setting key=""VantageServiceSettings""><Value>{{""ota"":{{""secondary-server-url"":""http://127.0.0.1:{port}/""}}}}</Value></Setting></Settings>
+  <Settings><Setting key=""VantageServiceSettings""><Value>{{""ota"":{{""secondary-server-url"":""http://127.0.0.1:{port}/""}}{settings}}}</Value></Setting></Settings>
 </VantageConfig>";
             Directory.CreateDirectory(Path.GetDirectoryName(_cache));
             File.WriteAllText(_cache, new JObject { ["Cache"] = Sign(config) }.ToString());
 
-            List<JObject> messages;
             using (new DownloadServerStandIn.DownloadServer(port, served))
-                messages = RunAgent("/update");
-
-            Assert.StartsWith("SEHeartBeatAddin-", (string)messages.Single(m => m["addin"] != null)["addin"]);
-            Assert.Equal(new[] { "SEHeartBeatAddin" }, messages.Single(m => m["applicableAddins"] != null)["applicableAddins"].ToObject<string[]>());
-            Assert.True(File.Exists(Path.Combine(_addins, "SEHeartBeatAddin", "2.0.0.0", "SEHeartBeatAddin.dll")));
-            Assert.True(File.Exists(Path.Combine(_addins, "SEHeartBeatAddin", "AddinManifest_.xml")));
-            Directory.Delete(served, true);
+            {
+                var messages = RunAgent(action);
+                Directory.Delete(served, true);
+                return messages;
+            }
         }
 
         private List<JObject> RunAgent(string action)
@@ -118,12 +147,12 @@ namespace ConfigService.Tests
             }
         }
 
-        private void LayOutAddin(string name, bool signManifest, string dll)
+        private void LayOutAddin(string name, bool signManifest, string dll, string version = "1.0.0.0")
         {
-            var folder = Path.Combine(_addins, name, "1.0.0.0");
+            var folder = Path.Combine(_addins, name, version);
             Directory.CreateDirectory(folder);
             File.Copy(Path.Combine(Data, dll), Path.Combine(folder, name + ".dll"), true);
-            var manifest = Manifest(name, "1.0.0.0");
+            var manifest = Manifest(name, version);
             File.WriteAllText(Path.Combine(_addins, name, "AddinManifest.xml"), signManifest ? Sign(manifest) : manifest);
         }
 
@@ -172,6 +201,8 @@ namespace ConfigService.Tests
                 if (Directory.Exists(path))
                     Directory.Delete(path, true);
             }
+            using (var key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Evritra\VantageService", true))
+                key?.DeleteValue("BlockedAddins", false);
         }
     }
 }
