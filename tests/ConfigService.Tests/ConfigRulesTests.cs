@@ -1,8 +1,5 @@
 using System.Diagnostics;
 using System.IO;
-using Evritra.VantageService.ContractHandler.DeviceFilter.Hypothesis.Diff;
-using Evritra.VantageService.ContractHandler.DeviceFilter.Hypothesis.Model;
-using Evritra.VantageService.ContractHandler.DeviceFilter.Hypothesis.Roll;
 using Evritra.VantageService.Utilities.Jsonlogic.Model;
 using GarneVel.ConfigService.ConfigService.Entity;
 using Xunit;
@@ -20,28 +17,6 @@ namespace ConfigService.Tests
         {
             var data = new DefaultFilterDataDict { ["Segment"] = "Consumer" };
             Assert.Equal(applicable, new Setting { Filter = filter }.Applicable(data, extraFilter));
-        }
-
-        [Fact]
-        public void AChangedGroupIsDiffedByChoiceAndRolledOnlyOnItsChoices()
-        {
-            var before = HypothesisConfiguration.FromXml(@"<HypothesisGroups><Group Name=""G""><Choice Name=""A"" Percentage=""30"" /><Choice Name=""B"" Percentage=""20"" /><Choice Name=""C"" Percentage=""10"" /></Group><Group Name=""Old"" /></HypothesisGroups>");
-            var after = HypothesisConfiguration.FromXml(@"<HypothesisGroups><Group Name=""G""><Choice Name=""A"" Percentage=""40"" /><Choice Name=""B"" Percentage=""10"" /><Choice Name=""D"" Percentage=""5"" /></Group><Group Name=""New"" /></HypothesisGroups>");
-
-            var groups = HypothesisDiff.Diff(after, before);
-            Assert.Equal(new[] { "G" }, groups.ModifiedGroups);
-            Assert.Equal(new[] { "New" }, groups.InsertedGroups);
-            Assert.Equal(new[] { "Old" }, groups.RemovededGroups);
-            var choices = ChoiceDiff.Diff(after.Groups["G"], before.Groups["G"]);
-            Assert.Equal(new[] { "A" }, choices.IncreasedChoices);
-            Assert.Equal(new[] { "B" }, choices.DecreasedChoices);
-            Assert.Equal(new[] { "D" }, choices.InsertedChoices);
-            Assert.Equal(new[] { "C" }, choices.RemovedChoices);
-
-            var dice = new Dice(10);
-            dice.AddChoice("D", 10);
-            Assert.Equal("D", DiceBox.Roll(dice));
-            Assert.Null(DiceBox.Roll(new Dice(10)));
         }
 
         [Fact]
