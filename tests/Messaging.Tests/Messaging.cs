@@ -52,6 +52,9 @@ namespace Messaging.Tests
             {
                 new Category { CategoryId = Marketing, SessionDuration = "1:0:00:00", SessionSpacing = "0:0:00:00", PerSession = "1" },
                 new Category { CategoryId = Services, SessionDuration = "1:0:00:00", SessionSpacing = "0:0:00:00", PerSession = "50" },
+                // The policy rule names these two categories.
+                new Category { CategoryId = "Marketing", SessionDuration = "1:0:00:00", SessionSpacing = "0:0:00:00", PerSession = "50" },
+                new Category { CategoryId = "Services", SessionDuration = "1:0:00:00", SessionSpacing = "0:0:00:00", PerSession = "50" },
             },
             RevokedItemList = new[] { new Item { ItemId = Revoked.ToString() } },
             LocalizationList = new[] { new Text { Id = "Category.Name." + Marketing, AppId = App, Lang = "en", Data = "Offers" } },

@@ -1,6 +1,7 @@
 using System;
 using GenericMessagingAddin.Services.Repositories.Transaction;
 using GenericMessagingAddin.Shared.Utilities.Patterns.Ioc;
+using Microsoft.Win32;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -58,9 +59,25 @@ namespace Messaging.Tests
             Assert.Equal("Success", (string)JObject.Parse(set.Payload)["result"]);
             Assert.Equal(2, (int)get.SelectToken($"appPreference.categoryList[?(@.id=='{Addin.Services}')].settingValue"));
             Assert.Equal("Offers", (string)get.SelectToken($"appPreference.categoryList[?(@.id=='{Addin.Marketing}')].displayName"));
-            Assert.StartsWith("Category-CategoryDisableBySettings", (string)Addin.Queue(Addin.Toast(Addin.Services).Id)["description"]);
+            Assert.Equal("Category-CategoryDisableBySettings-category settings: " + Addin.Services, (string)Addin.Queue(Addin.Toast(Addin.Services).Id)["description"]);
             Addin.Send("SystemManagement.Messaging", "Set-MessagingPreference",
                 new JObject { ["appId"] = Addin.App, ["categoryList"] = new JArray(new JObject { ["id"] = Addin.Services, ["settingValue"] = 1 }) }.ToString());
+        }
+
+        [Fact]
+        public void AServicesMessageIsStoppedByItsOwnPolicyThoughAnUnsetMarketingOneComesFirst()
+        {
+            var key = $@"Software\Policies\Evritra\{Addin.App}";
+            using (var policy = Registry.LocalMachine.CreateSubKey(key + @"\Messaging"))
+                policy.SetValue("Services", 0);
+            try
+            {
+                Assert.StartsWith("Category-CategoryDisabledByAd", (string)Addin.Queue(Addin.Toast("Services").Id)["description"]);
+            }
+            finally
+            {
+                Registry.LocalMachine.DeleteSubKeyTree(key);
+            }
         }
 
         [Fact]

@@ -89,13 +89,11 @@ namespace GenericMessagingAddin.Services.Evaluation
 
 				//Checking Policy
 				var policies = await policyAgent.GetAppCategoryPoliciesAsync(message.Association);
-				// A policy applies when its CategoryId matches the category ignoring case. A
-				// "Marketing" policy also governs "Services" messages. Only the first matching
-				// policy is used.
-				var policy = policies.FirstOrDefault(x =>
-					string.IsNullOrWhiteSpace(x.CategoryId) || !x.CategoryId.Equals(categoryName, StringComparison.OrdinalIgnoreCase)
-					? "Marketing".Equals(x.CategoryId,StringComparison.OrdinalIgnoreCase) && "Services".Equals(categoryName, StringComparison.OrdinalIgnoreCase)
-					: true);
+				// A policy applies when its CategoryId matches the category ignoring case and it is
+				// set. A "Marketing" policy governs "Services" messages only where no Services
+				// policy is set.
+				var policy = policies.FirstOrDefault(x => categoryName.Equals(x.CategoryId, StringComparison.OrdinalIgnoreCase) && x.Value != Preference.NotSet)
+					?? policies.FirstOrDefault(x => "Marketing".Equals(x.CategoryId,StringComparison.OrdinalIgnoreCase) && "Services".Equals(categoryName, StringComparison.OrdinalIgnoreCase));
 				// A missing policy, or any value other than Disabled, lets evaluation continue.
 				if (policy != null && policy.Value == Preference.Disabled)
 				{
@@ -117,7 +115,7 @@ namespace GenericMessagingAddin.Services.Evaluation
 					if (isEnabled == 0)
 					{
 						LogUtil.Logger.Info($"CategoryEvaluationAgent: Message: {message.Title}-{message.Id} not allowed because category: {categoryName} is disabled from settings");
-						return new CategoryResult(EvaluationResult.Fail, ReasonType.CategoryDisableBySettings, $"category settings: {selectedCategory.ToString()}");
+						return new CategoryResult(EvaluationResult.Fail, ReasonType.CategoryDisableBySettings, $"category settings: {selectedCategory.CategoryId}");
 					}
 				}
 
