@@ -1,4 +1,5 @@
 using System.Threading.Tasks;
+using GarneVel.Config;
 using GarneVel.Dependency;
 
 namespace GarneVel.Protocol.Launch
@@ -12,7 +13,7 @@ namespace GarneVel.Protocol.Launch
         public static Task<bool> HandleLaunchAsync(VantageActivationArgs args)
         {
             LogUtil.Logger.Info($"HandleLaunchAsync: {args?.Arguments}");
-            return DependencyAgent.HandleLaunchAsync(null);
+            return DependencyAgent.HandleLaunchAsync(ConfigAgent.RouteRoot);
         }
     }
 }

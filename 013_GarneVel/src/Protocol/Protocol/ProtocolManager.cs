@@ -31,14 +31,14 @@ namespace GarneVel.Protocol.Protocol
 
         /// <summary>
         /// The web app URL a deep link opens: its path and query under the route root. A link with
-        /// no path gives null, the root itself.
+        /// no path gives the route root itself.
         /// </summary>
         public static string GetNavigationUrl(Uri uri, string routeRoot)
         {
             var page = uri?.AbsolutePath.Trim('/');
             if (string.IsNullOrEmpty(page) || string.IsNullOrEmpty(routeRoot))
             {
-                return null;
+                return routeRoot;
             }
 
             return new Uri(new Uri(routeRoot), page + uri.Query).ToString();
