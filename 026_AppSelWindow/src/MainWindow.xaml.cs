@@ -44,5 +44,13 @@ namespace AppSelWindow
             }
             Close();
         }
+
+        /// <summary>
+        /// Cancel, or Esc through IsCancel: the window closes with the cancel result set at start.
+        /// </summary>
+        private void OnCancel(object sender, RoutedEventArgs e)
+        {
+            Close();
+        }
     }
 }
