@@ -28,8 +28,15 @@ namespace Evritra.VantageService.Utilities.Addin
                 AddinEnvironment.Setup(Name);
             }
 
-            IdleTimer.Touch();
-            return req.Contract == EventContract ? HandleEvent(req) : HandleRequest(req, progressCallback);
+            IdleTimer.Begin();
+            try
+            {
+                return req.Contract == EventContract ? HandleEvent(req) : HandleRequest(req, progressCallback);
+            }
+            finally
+            {
+                IdleTimer.End();
+            }
         }
 
         private Response HandleEvent(Request req)

@@ -68,10 +68,18 @@ namespace AddinStart
                         if (request.StartsWith("&"))
                         {
                             // Sent without waiting for its answer, so the next lines run alongside it
-                            // (a status or a cancel during a scan).
+                            // (a status or a cancel during a scan). The next line waits until the host
+                            // serves this one (its first progress, heartbeat or answer), so it cannot
+                            // overtake it.
                             var concurrent = request.Substring(1);
-                            alongside.Add(new Thread(() => Console.WriteLine(client.MakeRequest(concurrent, PrintProgress, KeepWaiting))));
+                            var served = new ManualResetEventSlim();
+                            alongside.Add(new Thread(() =>
+                            {
+                                Console.WriteLine(client.MakeRequest(concurrent, p => { served.Set(); return PrintProgress(p); }, () => { served.Set(); return KeepWaiting(); }));
+                                served.Set();
+                            }));
                             alongside[alongside.Count - 1].Start();
+                            served.Wait();
                             continue;
                         }
 
