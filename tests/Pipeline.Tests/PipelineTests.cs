@@ -15,9 +15,9 @@ namespace Pipeline.Tests
     {
         private static readonly string Dir = AppDomain.CurrentDomain.BaseDirectory;
 
-        private static Process Start(string eventName, string request)
+        private static Process Start(string eventName, string request, int idleTimeout = 60)
         {
-            var args = $"\"{Path.Combine(Dir, "AddinStart.exe")}\" SEHeartBeatAddin \"{Path.Combine(Dir, "SEHeartBeatAddin.dll")}\" {eventName} {eventName}.mutex 60";
+            var args = $"\"{Path.Combine(Dir, "AddinStart.exe")}\" SEHeartBeatAddin \"{Path.Combine(Dir, "SEHeartBeatAddin.dll")}\" {eventName} {eventName}.mutex {idleTimeout}";
             var info = new ProcessStartInfo("mono", request == null ? args : $"{args} \"{request.Replace("\"", "\\\"")}\"")
             {
                 UseShellExecute = false,
@@ -73,6 +73,20 @@ namespace Pipeline.Tests
                     start.StandardInput.Close();
                     start.WaitForExit(60000);
                 }
+            }
+        }
+
+        [Fact]
+        public void ARequestLongerThanTheIdleTimeoutIsAnsweredAndTheHostThenEnds()
+        {
+            // Get-SEHeartBeatMetrics takes about 12 s, the idle timeout is 3 s; standard input stays open,
+            // so only the idle timeout can end the start.
+            using (var start = Start("pipeline-test-" + Guid.NewGuid().ToString("N"), null, 3))
+            {
+                start.StandardInput.WriteLine("{\"contract\":\"SystemManagement.SEMetrics\",\"command\":\"Get-SEHeartBeatMetrics\",\"payload\":\"\"}");
+                Assert.True(start.WaitForExit(60000));
+                var lines = start.StandardOutput.ReadToEnd().Trim().Split('\n');
+                Assert.Equal(0, (int)JObject.Parse(lines[lines.Length - 1])["errorcode"]);
             }
         }
 
