@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Runtime.InteropServices;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 
@@ -15,7 +16,7 @@ namespace Evritra.CertificateValidation
             X509Certificate signer;
             try
             {
-                signer = MonoAuthenticode.Available ? MonoAuthenticode.IntactSigner(filePath) : X509Certificate.CreateFromSignedFile(filePath);
+                signer = MonoAuthenticode.Available ? MonoAuthenticode.IntactSigner(filePath) : WinTrust.VerifiedSigner(filePath);
             }
             catch (CryptographicException)
             {
@@ -32,15 +33,17 @@ namespace Evritra.CertificateValidation
 
         /// <summary>
         /// Under Mono, its Authenticode reader also checks that the signed hash still matches the
-        /// file (X509Certificate.CreateFromSignedFile only reads the signer).
+        /// file and that the signature over it verifies with the signer's key (X509Certificate.CreateFromSignedFile
+        /// only reads the signer).
         /// </summary>
         private static class MonoAuthenticode
         {
             private static readonly Type Deformatter = Type.GetType(
                 "Mono.Security.Authenticode.AuthenticodeDeformatter, Mono.Security, Version=4.0.0.0, Culture=neutral, PublicKeyToken=0738eb9f132ed756");
 
-            // Reasons it gives: 0 and 6 (signature intact, trust left to the caller), 1 not signed, 2 hash mismatch.
-            private static readonly int[] Intact = { 0, 6 };
+            // Reasons it gives: 0 intact (hash matches, signature verifies, chain built), 1 not signed, 2 hash mismatch,
+            // 6 signature or chain failed (the signer is read before its signature is checked).
+            private static readonly int[] Intact = { 0 };
 
             internal static bool Available => Deformatter != null;
 
@@ -51,8 +54,44 @@ namespace Evritra.CertificateValidation
                 if (certificate == null)
                     return null;
                 if (Array.IndexOf(Intact, (int)Deformatter.GetProperty("Reason").GetValue(reader)) < 0)
-                    throw new CryptographicException("The file changed after it was signed.");
+                    throw new CryptographicException("The signature does not verify against the file.");
                 return new X509Certificate((byte[])certificate.GetType().GetProperty("RawData").GetValue(certificate));
+            }
+        }
+
+        /// <summary>On Windows, WinVerifyTrust checks the signature against the file's contents and the signer's chain.</summary>
+        private static class WinTrust
+        {
+            private static Guid _genericVerifyV2 = new Guid("00AAC56B-CD44-11d0-8CC2-00C04FC295EE");
+
+            [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
+            private struct FileInfo { public int cbStruct; public string pcwszFilePath; public IntPtr hFile, pgKnownSubject; }
+
+            [StructLayout(LayoutKind.Sequential)]
+            private struct TrustData { public int cbStruct; public IntPtr pPolicyCallbackData, pSIPClientData; public int dwUIChoice, fdwRevocationChecks, dwUnionChoice; public IntPtr pFile; public int dwStateAction; public IntPtr hWVTStateData, pwszURLReference; public int dwProvFlags, dwUIContext; }
+
+            [DllImport("wintrust.dll", CharSet = CharSet.Unicode)]
+            private static extern int WinVerifyTrust(IntPtr hwnd, ref Guid action, ref TrustData data);
+
+            internal static X509Certificate VerifiedSigner(string filePath)
+            {
+                var signer = X509Certificate.CreateFromSignedFile(filePath);
+                var file = new FileInfo { cbStruct = Marshal.SizeOf(typeof(FileInfo)), pcwszFilePath = filePath };
+                var pFile = Marshal.AllocHGlobal(file.cbStruct);
+                try
+                {
+                    Marshal.StructureToPtr(file, pFile, false);
+                    // No UI (2), a file (1).
+                    var data = new TrustData { cbStruct = Marshal.SizeOf(typeof(TrustData)), dwUIChoice = 2, dwUnionChoice = 1, pFile = pFile };
+                    if (WinVerifyTrust(IntPtr.Zero, ref _genericVerifyV2, ref data) != 0)
+                        throw new CryptographicException("The signature does not verify against the file.");
+                    return signer;
+                }
+                finally
+                {
+                    Marshal.DestroyStructure(pFile, typeof(FileInfo));
+                    Marshal.FreeHGlobal(pFile);
+                }
             }
         }
 

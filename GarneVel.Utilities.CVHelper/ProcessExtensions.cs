@@ -30,8 +30,8 @@ namespace GarneVel.Utilities.CVHelper
         }
 
         /// <summary>
-        /// A starter that is this process itself is as trusted as the code already running in it; any
-        /// other starter must run a trusted program file.
+        /// The starter must run a trusted program file; a starter that is this process itself runs the
+        /// program its default domain was started with.
         /// </summary>
         public static bool IsParentProcessTrusted(this Process process)
         {
@@ -40,7 +40,7 @@ namespace GarneVel.Utilities.CVHelper
                 var parentId = process.ParentProcessId();
                 if (parentId == process.Id)
                 {
-                    return true;
+                    return CvHelper.IsAssemblyTrusted(Environment.GetCommandLineArgs()[0], out _);
                 }
 
                 using (var parent = Process.GetProcessById(parentId))

@@ -1,6 +1,6 @@
 #!/bin/sh
 # Signs the built diagnostics engine programs in a folder (LdeApi.Server.exe, LdeApi.Launcher.exe and the
-# lsdk.dll stand-in, the NotifySystemInUseLegacy.exe stand-in) with a local test signer issued to "Evritra", whose test root this script adds to the
+# lsdk.dll stand-in, the NotifySystemInUseLegacy.exe stand-in) and the addin start (AddinStart.exe) with a local test signer issued to "Evritra", whose test root this script adds to the
 # user's Mono trust store. The product's signature checks stay in force: unsigned builds are refused, as
 # the code wants; this only gives the local build a signature this machine trusts.
 # Usage: sh stubs/Lsdk/sign-test-build.sh <folder> [<key folder, default ~/.lsdk-test-signer>]
@@ -14,7 +14,7 @@ if [ ! -f "$keys/leaf.spc" ]; then
   cert2spc "$keys/leaf.cer" "$keys/leaf.spc" >/dev/null
   certmgr -add -c Trust "$keys/root.cer" >/dev/null
 fi
-for f in LdeApi.Server.exe LdeApi.Launcher.exe lsdk.dll NotifySystemInUseLegacy.exe; do
+for f in LdeApi.Server.exe LdeApi.Launcher.exe lsdk.dll NotifySystemInUseLegacy.exe AddinStart.exe; do
   if [ -f "$dir/$f" ]; then
     signcode -spc "$keys/leaf.spc" -v "$keys/leaf.pvk" "$dir/$f" >/dev/null
     rm -f "$dir/$f.bak"

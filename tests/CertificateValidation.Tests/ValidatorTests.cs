@@ -1,3 +1,5 @@
+using System;
+using System.Diagnostics;
 using System.IO;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
@@ -19,6 +21,41 @@ namespace CertificateValidation.Tests
             Assert.Equal(TrustStatus.NotSigned, FileValidator.GetTrustStatus(path));
             Assert.Equal(TrustStatus.NotSigned, new XMLFileValidator().GetTrustStatus(path));
             Assert.Equal(TrustStatus.FileNotFound, FileValidator.GetTrustStatus(path + ".missing"));
+        }
+
+        [Fact]
+        public void AFileIsTrustedOnlyWhileThePublishersSignatureVerifiesAgainstIt()
+        {
+            var dir = Path.Combine(Path.GetTempPath(), "cv-tests-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            // The local test signer signs a file of this name.
+            var signed = Path.Combine(dir, "lsdk.dll");
+            File.Copy(typeof(FileValidator).Assembly.Location, signed);
+            TestSigner.Sign(dir);
+            Assert.Equal(TrustStatus.Trusted, FileValidator.GetTrustStatus(signed));
+
+            // A byte of the signature changed.
+            var bytes = File.ReadAllBytes(signed);
+            bytes[bytes.Length - 20] ^= 0xff;
+            File.WriteAllBytes(signed, bytes);
+            Assert.Equal(TrustStatus.NotTrusted, FileValidator.GetTrustStatus(signed));
+
+            // Signed with a new key under the publisher's certificate.
+            var otherKey = Path.Combine(dir, "other.dll");
+            File.Copy(typeof(FileValidator).Assembly.Location, otherKey);
+            Run("makecert", $"-n CN=Other -sv \"{dir}/other.pvk\" \"{dir}/other.cer\"");
+            Run("signcode", $"-spc \"{Environment.GetEnvironmentVariable("HOME")}/.lsdk-test-signer/leaf.spc\" -v \"{dir}/other.pvk\" \"{otherKey}\"");
+            Assert.Equal(TrustStatus.NotTrusted, FileValidator.GetTrustStatus(otherKey));
+            Directory.Delete(dir, true);
+        }
+
+        private static void Run(string program, string args)
+        {
+            using (var run = Process.Start(new ProcessStartInfo(program, args) { UseShellExecute = false, RedirectStandardOutput = true }))
+            {
+                run.StandardOutput.ReadToEnd();
+                run.WaitForExit();
+            }
         }
 
         [Fact]

@@ -54,13 +54,14 @@ namespace DesktopApp.Tests
         /// </summary>
         private sealed class AddinService : IDisposable
         {
+            private static readonly string Start = TestSigner.Sign(Path.Combine(Root, "examples/AddinStart", Build));
             private readonly Process _start;
             private readonly RpcServer _server;
 
             public AddinService(string endpoint, string addin, string folder)
             {
                 var name = "desktop-test-" + Guid.NewGuid().ToString("N");
-                _start = Process.Start(new ProcessStartInfo("mono", $"\"{Path.Combine(Root, "examples/AddinStart", Build, "AddinStart.exe")}\" {addin} \"{Path.Combine(Root, folder, Build, addin + ".dll")}\" {name} {name}.mutex 60")
+                _start = Process.Start(new ProcessStartInfo("mono", $"\"{Path.Combine(Start, "AddinStart.exe")}\" {addin} \"{Path.Combine(Root, folder, Build, addin + ".dll")}\" {name} {name}.mutex 60")
                 {
                     UseShellExecute = false,
                     RedirectStandardInput = true,

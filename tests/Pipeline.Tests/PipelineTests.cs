@@ -13,11 +13,11 @@ namespace Pipeline.Tests
     /// </summary>
     public class PipelineTests
     {
-        private static readonly string Dir = AppDomain.CurrentDomain.BaseDirectory;
+        private static readonly string Dir = TestSigner.Sign(AppDomain.CurrentDomain.BaseDirectory);
 
-        private static Process Start(string eventName, string request)
+        private static Process Start(string eventName, string request, string start = "AddinStart.exe")
         {
-            var args = $"\"{Path.Combine(Dir, "AddinStart.exe")}\" SEHeartBeatAddin \"{Path.Combine(Dir, "SEHeartBeatAddin.dll")}\" {eventName} {eventName}.mutex 60";
+            var args = $"\"{Path.Combine(Dir, start)}\" SEHeartBeatAddin \"{Path.Combine(Dir, "SEHeartBeatAddin.dll")}\" {eventName} {eventName}.mutex 60";
             var info = new ProcessStartInfo("mono", request == null ? args : $"{args} \"{request.Replace("\"", "\\\"")}\"")
             {
                 UseShellExecute = false,
@@ -46,6 +46,23 @@ namespace Pipeline.Tests
                 Assert.Equal(0, (int)response["errorcode"]);
                 Assert.NotNull(JObject.Parse((string)response["payload"])["settingList"]);
                 Assert.Equal(0, start.ExitCode);
+            }
+        }
+
+        [Fact]
+        public void TheHostRefusesAnUnsignedStart()
+        {
+            // The signed start without its signature: the optional header's security directory cleared.
+            var bytes = File.ReadAllBytes(Path.Combine(Dir, "AddinStart.exe"));
+            Array.Clear(bytes, BitConverter.ToInt32(bytes, 0x3c) + 152, 8);
+            File.WriteAllBytes(Path.Combine(Dir, "UnsignedStart.exe"), bytes);
+            const string request = "{\"contract\":\"SystemManagement.SEMetrics\",\"command\":\"Get-SEHeartBeatMetrics\",\"payload\":\"\"}";
+            using (var start = Start("pipeline-test-" + Guid.NewGuid().ToString("N"), request, "UnsignedStart.exe"))
+            {
+                var response = Answer(start);
+                Assert.True(start.WaitForExit(60000));
+                // The host did not open its endpoint.
+                Assert.Equal(1722, (int)response["errorcode"]);
             }
         }
 

@@ -11,7 +11,7 @@ namespace SmallParts.Tests
         [Fact]
         public void EveryRequestIsAnswered404ThroughTheStart()
         {
-            var dir = AppDomain.CurrentDomain.BaseDirectory;
+            var dir = TestSigner.Sign(AppDomain.CurrentDomain.BaseDirectory);
             var eventName = "tis-test-" + Guid.NewGuid().ToString("N");
             var request = "{\\\"contract\\\":\\\"SystemManagement.IntelligentSensing\\\",\\\"command\\\":\\\"Get-Settings\\\",\\\"payload\\\":\\\"\\\"}";
             var info = new ProcessStartInfo("mono", $"\"{Path.Combine(dir, "AddinStart.exe")}\" ThinkIntelligentSensingPackageAddin "
