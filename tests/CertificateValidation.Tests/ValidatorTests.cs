@@ -44,7 +44,7 @@ namespace CertificateValidation.Tests
             var otherKey = Path.Combine(dir, "other.dll");
             File.Copy(typeof(FileValidator).Assembly.Location, otherKey);
             Run("makecert", $"-n CN=Other -sv \"{dir}/other.pvk\" \"{dir}/other.cer\"");
-            Run("signcode", $"-spc \"{Environment.GetEnvironmentVariable("HOME")}/.lsdk-test-signer/leaf.spc\" -v \"{dir}/other.pvk\" \"{otherKey}\"");
+            Run("signcode", $"-spc \"{Environment.GetEnvironmentVariable("HOME")}/.evritra-test-signer/leaf.spc\" -v \"{dir}/other.pvk\" \"{otherKey}\"");
             Assert.Equal(TrustStatus.NotTrusted, FileValidator.GetTrustStatus(otherKey));
             Directory.Delete(dir, true);
         }
