@@ -2,10 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 
-/// <summary>
-/// Signs the programs of a build folder (the start examples/AddinStart, the engine programs) with the local test signer,
-/// stubs/Lsdk/sign-test-build.sh: 008 serves only a start whose program file is signed. In every test project.
-/// </summary>
+// Signs a build folder's programs with stubs/Lsdk/sign-test-build.sh: 008 serves only a signed start. In every test project.
 internal static class TestSigner
 {
     internal static string Sign(string folder)

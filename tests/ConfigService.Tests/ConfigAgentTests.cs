@@ -16,11 +16,7 @@ using Xunit;
 
 namespace ConfigService.Tests
 {
-    /// <summary>
-    /// The config agent (023) run as the service runs it, through examples/ConfigServiceStart. Its
-    /// checks trust what the publisher signed: the tests sign with a test publisher certificate
-    /// whose root they trust for their own run only.
-    /// </summary>
+    // The tests sign with a test publisher certificate whose root they trust for their own run only.
     [Collection("config agent")]
     public class ConfigAgentTests : IDisposable
     {
@@ -99,9 +95,7 @@ namespace ConfigService.Tests
             Assert.False(Directory.Exists(Path.Combine(_addins, "SEHeartBeatAddin", "2.0.0.0")));
         }
 
-        /// <summary>
-        /// Runs the agent with a signed config offering SEHeartBeatAddin 2.0.0.0 from the download server stand-in.
-        /// </summary>
+        // A signed config offering SEHeartBeatAddin 2.0.0.0 from the download server stand-in.
         private List<JObject> RunServed(string action, string settings = "")
         {
             var served = Path.Combine(Path.GetTempPath(), "served-" + Guid.NewGuid().ToString("N"));

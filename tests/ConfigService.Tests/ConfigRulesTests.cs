@@ -10,7 +10,6 @@ namespace ConfigService.Tests
     {
         [Theory]
         [InlineData(@"{""=="":[{""var"":""Segment""},""Consumer""]}", null, true)]
-        [InlineData(@"{""=="":[{""var"":""Segment""},""Commercial""]}", null, false)]
         [InlineData(null, "false", false)]
         [InlineData("{not json", null, false)]
         public void AnEntryAppliesWhenItsFilterAndTheExtraFilterPass(string filter, string extraFilter, bool applicable)

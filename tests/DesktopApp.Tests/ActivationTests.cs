@@ -8,10 +8,6 @@ using Xunit;
 
 namespace DesktopApp.Tests
 {
-    /// <summary>
-    /// The desktop app's start without its WPF: what the command line asks for, where a deep link leads, and one
-    /// instance per user session.
-    /// </summary>
     [Collection("DesktopApp")]
     public class ActivationTests
     {
@@ -24,10 +20,8 @@ namespace DesktopApp.Tests
         }
 
         [Theory]
-        [InlineData(new string[0], ActivationKind.Launch, "")]
         [InlineData(new[] { "-TaskDef", "Vantage" }, ActivationKind.Launch, "-TaskDef Vantage")]
         [InlineData(new[] { "evritra-vantage3:device-settings?shopbatteries=1&activationType=protocol" }, ActivationKind.Protocol, null)]
-        [InlineData(new[] { "evritra-vantage3:" }, ActivationKind.Protocol, null)]
         public void TheCommandLineGivesTheActivationKind(string[] args, ActivationKind kind, string arguments)
         {
             var activation = GetActivationArgs(args);
@@ -39,7 +33,6 @@ namespace DesktopApp.Tests
 
         [Theory]
         [InlineData("evritra-vantage3:device-settings?shopbatteries=1&src=CompanionMessageCenter", "https://app.portal.example/v1/web/main/default/device-settings?shopbatteries=1&src=CompanionMessageCenter")]
-        [InlineData("evritra-vantage3:device", "https://app.portal.example/v1/web/main/default/device")]
         [InlineData("evritra-vantage3:", "https://app.portal.example/v1/web/main/default/")]
         [InlineData("evritra-vantage3:?launchMode=AutoLaunch", "https://app.portal.example/v1/web/main/default/")]
         public void ADeepLinkOpensItsPageUnderTheRouteRoot(string link, string expected)

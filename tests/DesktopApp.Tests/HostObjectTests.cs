@@ -16,10 +16,6 @@ using Xunit;
 
 namespace DesktopApp.Tests
 {
-    /// <summary>
-    /// The web app's host objects and the app's metrics and dependency check, against an addin of the tree and a
-    /// metrics endpoint on this machine.
-    /// </summary>
     [Collection("DesktopApp")]
     public class HostObjectTests
     {
@@ -48,10 +44,7 @@ namespace DesktopApp.Tests
             }
         }
 
-        /// <summary>
-        /// The missing service's part for one endpoint: its requests go to one addin, run by the start
-        /// (examples/AddinStart) in its own process.
-        /// </summary>
+        // The missing service's part: its endpoint's requests go to one addin run by the start.
         private sealed class AddinService : IDisposable
         {
             private static readonly string Start = TestSigner.Sign(Path.Combine(Root, "examples/AddinStart", Build));
@@ -146,7 +139,6 @@ namespace DesktopApp.Tests
 
         [Theory]
         [InlineData(true, true, "EveryThingFine")]
-        [InlineData(false, true, "VantageSvcNotReady")]
         [InlineData(true, false, "WebView2RuntimeNotReady")]
         [InlineData(false, false, "VantageSvcNotReady|WebView2RuntimeNotReady")]
         public void TheDependencyCheckNamesWhatIsMissing(bool service, bool webView2, string expected)

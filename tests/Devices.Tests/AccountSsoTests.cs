@@ -8,8 +8,7 @@ using Xunit;
 
 namespace Devices.Tests
 {
-    // 004 against the sign-in stand-in, through the internal constructor that takes the environment and URL,
-    // so each test keeps its own credential names (the environment prefixes them).
+    // Each test's own environment prefixes its credential names.
     public class AccountSsoTests
     {
         private static readonly Random Ports = new Random();

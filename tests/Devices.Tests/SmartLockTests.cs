@@ -13,8 +13,7 @@ using Xunit;
 
 namespace Devices.Tests
 {
-    // 019 against the smart-lock cloud stand-in. The addin's data folder and credentials are the machine's, so
-    // test processes take turns (a lock on a shared file).
+    // The addin's data folder and credentials are the machine's: test processes take turns.
     public class SmartLockTests : IDisposable
     {
         private static readonly SmartLockCloud Cloud = new SmartLockCloud(new Random().Next(30000, 40000), true);

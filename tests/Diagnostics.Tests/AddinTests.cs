@@ -17,20 +17,12 @@ namespace Diagnostics.Tests
         private const string Contract = "SystemManagement.HardwareScan.General";
 
         [Fact]
-        public void GetContractVersionAnswersThroughTheDispatcher()
-        {
-            var response = RequestDispatcher.HandleRequest(new Request { Contract = Contract, Command = "GetContractVersion" });
-
-            Assert.Equal(0, response.ErrorCode);
-            Assert.Contains("\"LegacyPlugin\":false", response.Payload);
-        }
-
-        [Fact]
         public void ARequestOfAConsumerClientIsAnswered()
         {
             var response = new AddinEntry().HandleRequest(new Request { Contract = Contract, Command = "GetContractVersion", ClientId = "Consumer", CallerPid = (uint)System.Diagnostics.Process.GetCurrentProcess().Id }, null);
 
             Assert.Equal(0, response.ErrorCode);
+            Assert.Contains("\"LegacyPlugin\":false", response.Payload);
         }
 
         [Theory]

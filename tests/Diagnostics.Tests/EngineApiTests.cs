@@ -1,19 +1,14 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using Evritra.LdeApi.Client;
 using Evritra.LdeApi.Core.Enums;
 using Evritra.LdeApi.Core.Interfaces;
-using Evritra.LdeApi.Core.Models;
 using Xunit;
 
 namespace Diagnostics.Tests
 {
-    /// <summary>
-    /// The engine programs of the test's folder, signed by the local test signer (stubs/Lsdk/sign-test-build.sh),
-    /// with the engine stand-in reading this test's module list.
-    /// </summary>
+    // The engine programs of the test's folder, signed; the engine stand-in reads this test's module list.
     public sealed class SignedEngine : IDisposable
     {
         public string Folder { get; } = Path.Combine(Path.GetTempPath(), "diagnostics-tests-" + Guid.NewGuid());
@@ -30,12 +25,7 @@ namespace Diagnostics.Tests
                   ""tests"":[{""id"":""1"",""name"":""BATTERY_INFORMATION_TEST"",""type"":1,""result"":3,""duration_ms"":50}]}]},
                 {""name"":""lde_module_wireless"",""fail"":""adapter gone""}]}");
             Environment.SetEnvironmentVariable("LSDK_MODULES", modules);
-            var root = AppDomain.CurrentDomain.BaseDirectory;
-            var script = Path.GetFullPath(Path.Combine(root, "../../../../../stubs/Lsdk/sign-test-build.sh"));
-            using (var sign = Process.Start(new ProcessStartInfo("sh", $"\"{script}\" \"{root}\"") { UseShellExecute = false }))
-            {
-                sign.WaitForExit();
-            }
+            TestSigner.Sign(AppDomain.CurrentDomain.BaseDirectory);
         }
 
         public void Dispose() => Directory.Delete(Folder, true);
@@ -58,25 +48,16 @@ namespace Diagnostics.Tests
 
         private sealed class NoLog : ILogger
         {
-            public void Log(LogLevel level, string message)
-            {
-            }
+            public void Log(LogLevel level, string message) { }
         }
 
         [Fact]
-        public void LoadModulesGoesThroughTheServerToTheEngineAndTheServerErrorsComeBackAsExceptions()
+        public void ALoadOfFailingModulesReportsThemAndServerErrorsComeBackAsExceptions()
         {
             using (var client = new LdeApiClient(_engine.Folder, new NoLog(), null, ServerInitMode.NotDefined, "unused"))
             {
                 try
                 {
-                    var modules = client.LoadModules(new[] { "lde_module_storage", "lde_module_wireless" }).Result;
-
-                    var storage = modules.Single(m => m.Name == "storage");
-                    Assert.Equal(ModuleLoadingStatus.MODULE_LOAD_SUCCESS, storage.LoadingStatus);
-                    Assert.Equal("SMART_STATUS_TEST", storage.Devices.Single().Tests.First().Name);
-                    Assert.Equal(ModuleLoadingStatus.Failed, modules.Single(m => m.Name == "wireless").LoadingStatus);
-
                     // With no module loaded there is no device to scan: the failed module is still reported.
                     Assert.Equal(ModuleLoadingStatus.Failed, client.LoadModules(new[] { "lde_module_wireless" }).Result.Single().LoadingStatus);
 

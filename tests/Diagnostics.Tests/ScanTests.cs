@@ -4,13 +4,13 @@ using System.Threading.Tasks;
 using Evritra.LdeApi.Core.Enums;
 using Evritra.VantageService.Utilities.Contract;
 using Newtonsoft.Json.Linq;
+using NormeVik.Core.DataTypes;
 using NormeVik.Entry;
 using NormeVik.LdeApi.LdeApiManager;
 using Xunit;
 
 namespace Diagnostics.Tests
 {
-    /// <summary>Scans through the addin's dispatcher, the engine server and the engine stand-in of SignedEngine.</summary>
     [Collection("engine")]
     public class ScanTests
     {
@@ -46,7 +46,7 @@ namespace Diagnostics.Tests
             var scan = Send("Do-Scan", ScanOf("1"));
 
             Assert.Equal("3", (string)JObject.Parse(scan.Payload)["finalResultCode"]);
-            Assert.Equal(NormeVik.Core.DataTypes.TestResultType.Fail, Tests(scan)[0]["result"].ToObject<NormeVik.Core.DataTypes.TestResultType>());
+            Assert.Equal(TestResultType.Fail, Tests(scan)[0]["result"].ToObject<TestResultType>());
         }
 
         [Fact]
@@ -72,7 +72,7 @@ namespace Diagnostics.Tests
             Assert.Contains("\"isScanInProgress\":true", Send("Get-Status").Payload);
             Assert.Contains("\"cancelStatus\":\"OK\"", Send("Cancel-Scan").Payload);
             Assert.Equal("5", (string)JObject.Parse(scan.Result.Payload)["finalResultCode"]);
-            Assert.Equal(NormeVik.Core.DataTypes.TestResultType.Cancelled, Tests(scan.Result)[0]["result"].ToObject<NormeVik.Core.DataTypes.TestResultType>());
+            Assert.Equal(TestResultType.Cancelled, Tests(scan.Result)[0]["result"].ToObject<TestResultType>());
         }
     }
 }

@@ -12,16 +12,13 @@ using Xunit;
 
 namespace Heartbeat.Tests
 {
-    /// <summary>
-    /// 003's addin through its entry: the FileAssistantTag commands, the session run (device-filter check of the
-    /// tag, the settings-menu tags) and the scheduler run's settings telemetry. One class: the runs share the
-    /// addin's registry keys and statics.
-    /// </summary>
+    // One class: the runs share the addin's registry keys and statics.
     public class HeartbeatAddinTests
     {
         private const string ServiceEndpoint = "8EEFA2E8-D033-4A08-A484-139C0B09371D";
         private const string UserTags = @"SOFTWARE\Evritra\VantageService\UserTags";
         private const string Tag = "System.Profile.FileAssistant";
+        private const string TagContract = "DeviceSettingsHeartbeat.FileAssistantTag";
         private const string AddinData = @"SOFTWARE\Evritra\VantageService\AddinData\DeviceSettingsHeartbeatAddin";
         private readonly AddinEntry _addin = new AddinEntry();
 
@@ -57,10 +54,7 @@ namespace Heartbeat.Tests
             }
         }
 
-        /// <summary>
-        /// Serves the service endpoint the addin calls, as the service would where no addin answers: the device
-        /// filter answers the given result, any other contract 404. Devices.Tests serves it too: wait for it.
-        /// </summary>
+        // The service endpoint: the device filter answers filterResult, any other contract 404. Others serve it too: wait.
         private static RpcServer ServeService(string filterResult = "true")
         {
             var server = new RpcServer(ServiceEndpoint);
@@ -84,12 +78,12 @@ namespace Heartbeat.Tests
         [Fact]
         public void EnableSetsTheTagAndDeleteRemovesIt()
         {
-            Assert.Equal(0, Send("DeviceSettingsHeartbeat.FileAssistantTag", "Enable-FileAssistantTag").ErrorCode);
+            Assert.Equal(0, Send(TagContract, "Enable-FileAssistantTag").ErrorCode);
             Assert.Equal("true", TagValue());
 
-            Assert.Equal(0, Send("DeviceSettingsHeartbeat.FileAssistantTag", "Delete-FileAssistantTag").ErrorCode);
+            Assert.Equal(0, Send(TagContract, "Delete-FileAssistantTag").ErrorCode);
             Assert.Null(TagValue());
-            Assert.NotEqual(0, Send("DeviceSettingsHeartbeat.FileAssistantTag", "Delete-FileAssistantTag").ErrorCode);
+            Assert.NotEqual(0, Send(TagContract, "Delete-FileAssistantTag").ErrorCode);
         }
 
         [Theory]
@@ -97,7 +91,7 @@ namespace Heartbeat.Tests
         [InlineData("true", "true")]
         public void SessionRunKeepsTheTagInLineWithTheDeviceFilter(string filterResult, string tagAfter)
         {
-            Send("DeviceSettingsHeartbeat.FileAssistantTag", "Enable-FileAssistantTag");
+            Send(TagContract, "Enable-FileAssistantTag");
             Assert.Equal(0, Event("SessionChange", "{\"trigger\":0}", filterResult).ErrorCode);
             Assert.Equal(tagAfter, TagValue());
         }

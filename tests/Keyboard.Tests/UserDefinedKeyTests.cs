@@ -8,10 +8,6 @@ using Xunit;
 
 namespace Keyboard.Tests
 {
-    /// <summary>
-    /// The user-defined-key contract and the uninstall event through the addin's entry, on the HKCU tree the agent
-    /// keeps (each test uses its own key types).
-    /// </summary>
     public class UserDefinedKeyTests
     {
         private const string Contract = "SystemUtilities.IdeaKBDManager.UserDefinedKey";

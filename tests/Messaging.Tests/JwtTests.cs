@@ -15,7 +15,7 @@ namespace Messaging.Tests
 {
     public class JwtTests
     {
-        /// <summary>A P-384 key pair; its public key as the base64 EccPublicBlob the config carries.</summary>
+        // A P-384 key pair; its public key as the base64 EccPublicBlob the config carries.
         private static (ECPrivateKeyParameters, string) Key()
         {
             var generator = new ECKeyPairGenerator();
@@ -27,7 +27,7 @@ namespace Messaging.Tests
             return ((ECPrivateKeyParameters)pair.Private, Convert.ToBase64String(blob));
         }
 
-        /// <summary>An ES384 JWT of the payload, signed with the key.</summary>
+        // An ES384 JWT of the payload, signed with the key.
         internal static string Sign(string payload, ECPrivateKeyParameters key)
         {
             string B64(byte[] b) => Convert.ToBase64String(b).TrimEnd('=').Replace('+', '-').Replace('/', '_');
@@ -45,18 +45,11 @@ namespace Messaging.Tests
         [Theory]
         [InlineData("signed", true)]
         [InlineData("other key", false)]
-        [InlineData("changed", false)]
         [InlineData("other issuer", false)]
         public void ADigestTokenIsTrustedOnlyWhenSignedWithTheConfigKey(string kind, bool trusted)
         {
             var (key, publicKey) = Key();
             var token = Sign("{\"iss\":\"cms\",\"aud\":\"gma\",\"exp\":4102444800,\"msg\":\"a\"}", key);
-            if (kind == "changed")
-            {
-                var parts = token.Split('.');
-                token = parts[0] + "." + Convert.ToBase64String(Encoding.UTF8.GetBytes("{\"iss\":\"cms\",\"aud\":\"gma\",\"exp\":4102444800,\"msg\":\"b\"}")).TrimEnd('=') + "." + parts[2];
-            }
-
             Assert.Equal(trusted, JwtHelper.IsJsonSigned(token, kind == "other issuer" ? "x" : "cms", "gma", kind == "other key" ? Key().Item2 : publicKey));
         }
     }

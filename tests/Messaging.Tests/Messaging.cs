@@ -8,7 +8,6 @@ using System.Xml.Linq;
 using Evritra.VantageService.Utilities;
 using Evritra.VantageService.Utilities.Addin;
 using Evritra.VantageService.Utilities.Contract;
-using GenericMessagingAddin;
 using GenericMessagingAddin.Entry;
 using GenericMessagingAddin.Model;
 using GenericMessagingAddin.Services.Cloud;
@@ -24,15 +23,12 @@ using SLRecs;
 
 namespace Messaging.Tests
 {
-    /// <summary>
-    /// The addin as the host loads it, with the config.xml and the UPE campaigns handed in through the addin's
-    /// own seams (IConfigAgent, ICampaignDigestManager) instead of the cloud.
-    /// </summary>
+    // The addin as the host loads it; config and campaigns come through its seams, not the cloud.
     internal static class Addin
     {
         internal static readonly List<Message> Campaigns = new List<Message>();
 
-        /// <summary>Categories of this test run, so limits and preferences never meet earlier runs' data.</summary>
+        // This run's own categories.
         internal static readonly string Marketing = "Marketing-" + Guid.NewGuid().ToString("N");
         internal static readonly string Services = "Services-" + Guid.NewGuid().ToString("N");
         internal const string App = "Messaging.Tests";
@@ -40,7 +36,6 @@ namespace Messaging.Tests
         internal static readonly Message AiTrial = Toast(Services);
         internal static readonly AddinEntry Entry;
 
-        /// <summary>When set, the daily run waits in the campaign download until it completes.</summary>
         internal static TaskCompletionSource<bool> Gate;
         internal static volatile bool AtGate;
 
@@ -62,7 +57,6 @@ namespace Messaging.Tests
 
         static Addin()
         {
-            // The addin's database and message folders go to this run's own folder.
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Path.GetTempPath(), "Messaging.Tests-" + Guid.NewGuid().ToString("N")));
             Registry.ClassesRoot.CreateSubKey(@"AppUserModelId\" + App + "!App").Dispose();
             Entry = new AddinEntry();
@@ -75,10 +69,7 @@ namespace Messaging.Tests
             container.RegisterInstance<IMessageEvaluationAgent>(new MergedEvaluationAgent());
         }
 
-        /// <summary>
-        /// The addin reads its cloud settings (one AI-trial message) and the SL-Recs switches of its manifest once:
-        /// laid out under /usr/share for that read, then removed (a file there before is put back).
-        /// </summary>
+        // The cloud settings (one AI-trial message) and SL-Recs switches, read once: laid out for that read, then restored.
         private static void LoadSettingsFiles()
         {
             var aiTrial = new JObject { ["Msgs"] = new JArray(new JObject { ["Name"] = "Copilot", ["Value"] = Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(AiTrial.ToJson())) }) };
@@ -113,13 +104,11 @@ namespace Messaging.Tests
             }
         }
 
-        /// <summary>Delivers a host event to the addin (contract GarneVel.EventHub).</summary>
         internal static Response Event(string name, string payload)
         {
             return Entry.HandleContract(null, new Request { Contract = AddinBase.EventContract, Command = name, Payload = payload });
         }
 
-        /// <summary>Whether the condition holds within the given seconds.</summary>
         internal static bool Eventually(Func<bool> condition, int seconds = 30)
         {
             for (var end = DateTime.Now.AddSeconds(seconds); DateTime.Now < end; System.Threading.Thread.Sleep(100))
@@ -133,7 +122,6 @@ namespace Messaging.Tests
             return condition();
         }
 
-        /// <summary>A toast message of this app in a category, shown from yesterday to tomorrow, available from UPE.</summary>
         internal static Message Toast(string category, Guid? id = null, string formatVersion = "1.2.0", int startInDays = -1)
         {
             var message = new Message
@@ -147,9 +135,9 @@ namespace Messaging.Tests
             return message;
         }
 
-        internal static JObject Queue(Guid id, string command = "Queue-Message")
+        internal static JObject Queue(Guid id)
         {
-            var response = Send("SystemManagement.Messaging", command, new JObject { ["id"] = id.ToString(), ["associatedApp"] = App, ["requestingComponent"] = "test" }.ToString());
+            var response = Send("SystemManagement.Messaging", "Queue-Message", new JObject { ["id"] = id.ToString(), ["associatedApp"] = App, ["requestingComponent"] = "test" }.ToString());
             return JObject.Parse(response.Payload);
         }
 

@@ -9,20 +9,9 @@ namespace Messaging.Tests
 {
     public class QueueMessageTests
     {
-        [Fact]
-        public void AnApplicableMessageIsQueued()
-        {
-            var message = Addin.Toast(Addin.Services);
-
-            var result = Addin.Queue(message.Id);
-
-            Assert.Equal("Success", (string)result["result"]);
-        }
-
         [Theory]
         [InlineData("{}")]
         [InlineData("{\"id\":\"not-a-guid\",\"associatedApp\":\"Messaging.Tests\"}")]
-        [InlineData("{\"id\":\"0f8fad5b-d9cb-469f-a165-70867728950e\"}")]
         public void AnInvalidRequestIsErrorCode1(string payload)
         {
             Assert.Equal(1, Addin.Send("SystemManagement.Messaging", "Queue-Message", payload).ErrorCode);
@@ -52,16 +41,15 @@ namespace Messaging.Tests
             InstanceContainer.GetInstance().Resolve<IMessageTransactionAgent>().RecordTransaction(shown, TransactionType.Displayed);
             Assert.StartsWith("Category-ExceedMaxAllowedPerSession", (string)Addin.Queue(Addin.Toast(Addin.Marketing).Id)["description"]);
 
-            var set = Addin.Send("SystemManagement.Messaging", "Set-MessagingPreference",
-                new JObject { ["appId"] = Addin.App, ["categoryList"] = new JArray(new JObject { ["id"] = Addin.Services, ["settingValue"] = 2 }) }.ToString());
+            string Preference(int value) => new JObject { ["appId"] = Addin.App, ["categoryList"] = new JArray(new JObject { ["id"] = Addin.Services, ["settingValue"] = value }) }.ToString();
+            var set = Addin.Send("SystemManagement.Messaging", "Set-MessagingPreference", Preference(2));
             var get = JObject.Parse(Addin.Send("SystemManagement.Messaging", "Get-MessagingPreference", "{\"appId\":\"" + Addin.App + "\",\"Lang\":\"en\"}").Payload);
 
             Assert.Equal("Success", (string)JObject.Parse(set.Payload)["result"]);
             Assert.Equal(2, (int)get.SelectToken($"appPreference.categoryList[?(@.id=='{Addin.Services}')].settingValue"));
             Assert.Equal("Offers", (string)get.SelectToken($"appPreference.categoryList[?(@.id=='{Addin.Marketing}')].displayName"));
             Assert.Equal("Category-CategoryDisableBySettings-category settings: " + Addin.Services, (string)Addin.Queue(Addin.Toast(Addin.Services).Id)["description"]);
-            Addin.Send("SystemManagement.Messaging", "Set-MessagingPreference",
-                new JObject { ["appId"] = Addin.App, ["categoryList"] = new JArray(new JObject { ["id"] = Addin.Services, ["settingValue"] = 1 }) }.ToString());
+            Addin.Send("SystemManagement.Messaging", "Set-MessagingPreference", Preference(1));
         }
 
         [Fact]

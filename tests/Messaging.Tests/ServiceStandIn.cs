@@ -8,10 +8,7 @@ using Newtonsoft.Json.Linq;
 
 namespace Messaging.Tests
 {
-    /// <summary>
-    /// The service stand-in (stubs/VantageService) run on the service endpoint with the given data; its request lines
-    /// are kept. Other test projects serve the endpoint too: wait for it.
-    /// </summary>
+    // stubs/VantageService on the service endpoint, its request lines kept. Others serve the endpoint too: wait.
     internal sealed class ServiceStandIn : IDisposable
     {
         private readonly string _data = Path.GetTempFileName();

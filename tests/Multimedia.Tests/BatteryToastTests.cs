@@ -51,10 +51,7 @@ namespace Multimedia.Tests
             Assert.Equal("ABC1A4B3-C2E9-4531-BDA2-A65A7682DC2A", (string)JObject.Parse((string)JObject.Parse(add)["payload"])["id"]);
         }
 
-        /// <summary>
-        /// The requests the addin sends to the service while run runs: the server plays the service that routes
-        /// NotificationCenter requests to the messaging addin.
-        /// </summary>
+        // The requests the addin sends to the service while run runs.
         private static List<string> ServiceRequestsDuring(Action run)
         {
             var requests = new List<string>();
@@ -65,7 +62,6 @@ namespace Multimedia.Tests
                 response = new Response { ErrorCode = 0 }.ToJson();
                 return true;
             };
-            // Multimedia.runsettings gives these tests pipes of their own, so the endpoint is free here.
             Assert.True(service.Start(handler));
             try
             {

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Reflection;
 using Evritra.VantageService.Utilities.Contract;
 using Microsoft.Win32;
 using MultimediaAddin.ContractHandlers.Dolby.CoreDolby;
@@ -10,11 +9,7 @@ using Xunit;
 
 namespace Multimedia.Tests
 {
-    /// <summary>
-    /// The addin keeps its device state in process-wide singletons, so its tests share one collection and this
-    /// fixture lays out the stand-in devices before any of them is built: the codec tool and its feature states,
-    /// the consent store, one front camera, the Dolby driver generations (each built while installed, HSA last).
-    /// </summary>
+    // The addin's devices are process-wide singletons: one collection, stand-in devices laid out before they are built.
     public sealed class MultimediaFixture
     {
         public const string Integrated = @"SOFTWARE\Evritra\Audio\Integrated";
@@ -67,7 +62,6 @@ namespace Multimedia.Tests
             return new AddinEntry().HandleContract(progress, new Request { Contract = contract, Command = command, Payload = payload });
         }
 
-        /// <summary>The value of key in the first list of a settings or capability payload.</summary>
         public static string Value(Response response, string key)
         {
             foreach (JToken item in JObject.Parse(response.Payload).SelectTokens("$..[?(@.key)]"))
@@ -76,28 +70,21 @@ namespace Multimedia.Tests
             return null;
         }
 
-        /// <summary>A settings payload {"settingList":[{"setting":[{key,value}..]}]}.</summary>
-        public static string Settings(params string[] keyValues)
+        public static string Settings(params string[] keyValues) =>
+            new JObject { ["settingList"] = new JArray { new JObject { ["setting"] = Pairs(keyValues) } } }.ToString();
+
+        public static string Items(params string[] keyValues) =>
+            new JObject { ["keyValueList"] = new JArray { new JObject { ["name"] = "", ["item"] = Pairs(keyValues) } } }.ToString();
+
+        private static JArray Pairs(string[] keyValues)
         {
-            var settings = new JArray();
+            var pairs = new JArray();
             for (int i = 0; i < keyValues.Length; i += 2)
-                settings.Add(new JObject { ["key"] = keyValues[i], ["value"] = keyValues[i + 1] });
-            return new JObject { ["settingList"] = new JArray { new JObject { ["setting"] = settings } } }.ToString();
+                pairs.Add(new JObject { ["key"] = keyValues[i], ["value"] = keyValues[i + 1] });
+            return pairs;
         }
 
-        /// <summary>A camera payload {"keyValueList":[{"item":[{key,value}..]}]}.</summary>
-        public static string Items(params string[] keyValues)
-        {
-            var items = new JArray();
-            for (int i = 0; i < keyValues.Length; i += 2)
-                items.Add(new JObject { ["key"] = keyValues[i], ["value"] = keyValues[i + 1] });
-            return new JObject { ["keyValueList"] = new JArray { new JObject { ["name"] = "", ["item"] = items } } }.ToString();
-        }
-
-        /// <summary>
-        /// The Dolby part takes the driver as present only from WMI (Win32_SoundDevice), which Mono lacks; a test
-        /// sets the flag WMI would have set.
-        /// </summary>
+        // The flag WMI (not in Mono) would have set.
         public static void DriverPresentPerWmi()
         {
             Type control = typeof(DolbyEntry).Assembly.GetType("MultimediaAddin.ContractHandlers.Dolby.DolbyAudio.DolbyAPIControl");

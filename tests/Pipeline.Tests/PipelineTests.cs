@@ -10,12 +10,10 @@ using Xunit;
 
 namespace Pipeline.Tests
 {
-    /// <summary>
-    /// Requests through the start (examples/AddinStart): the addin host 008 in the start's process, 036 loaded in it.
-    /// </summary>
     public class PipelineTests
     {
         private static readonly string Dir = TestSigner.Sign(AppDomain.CurrentDomain.BaseDirectory);
+        private const string Metrics = "{\"contract\":\"SystemManagement.SEMetrics\",\"command\":\"Get-SEHeartBeatMetrics\",\"payload\":\"\"}";
 
         private static Process Start(string eventName, string request, int idleTimeout = 60, string start = "AddinStart.exe")
         {
@@ -29,11 +27,7 @@ namespace Pipeline.Tests
             return Process.Start(info);
         }
 
-        private static JObject Answer(Process start)
-        {
-            var line = start.StandardOutput.ReadLine();
-            return JObject.Parse(line);
-        }
+        private static JObject Answer(Process start) => JObject.Parse(start.StandardOutput.ReadLine());
 
         [Fact]
         public void AnAddinCommandAnswersThroughTheStart()
@@ -44,11 +38,10 @@ namespace Pipeline.Tests
             File.WriteAllText(data, "{\"Contracts\":{\"Vantage.SmartEngineColorManager\":{\"GetAbility\":{\"ability\":1},\"GetColorManagerState\":2}}}");
             Registry.CurrentUser.CreateSubKey(package).Dispose();
             var service = Process.Start(new ProcessStartInfo("mono", $"\"{Path.Combine(Dir, "VantageServiceStandIn.exe")}\" \"{data}\"") { UseShellExecute = false, RedirectStandardOutput = true });
-            const string request = "{\"contract\":\"SystemManagement.SEMetrics\",\"command\":\"Get-SEHeartBeatMetrics\",\"payload\":\"\"}";
             try
             {
                 Assert.Equal("service stand-in ready", service.StandardOutput.ReadLine());
-                using (var start = Start("pipeline-test-" + Guid.NewGuid().ToString("N"), request))
+                using (var start = Start("pipeline-test-" + Guid.NewGuid().ToString("N"), Metrics))
                 {
                     // The addin writes lines of its own; the start prints the response last.
                     var lines = start.StandardOutput.ReadToEnd().Trim().Split('\n');
@@ -75,12 +68,10 @@ namespace Pipeline.Tests
             var bytes = File.ReadAllBytes(Path.Combine(Dir, "AddinStart.exe"));
             Array.Clear(bytes, BitConverter.ToInt32(bytes, 0x3c) + 152, 8);
             File.WriteAllBytes(Path.Combine(Dir, "UnsignedStart.exe"), bytes);
-            const string request = "{\"contract\":\"SystemManagement.SEMetrics\",\"command\":\"Get-SEHeartBeatMetrics\",\"payload\":\"\"}";
-            using (var start = Start("pipeline-test-" + Guid.NewGuid().ToString("N"), request, start: "UnsignedStart.exe"))
+            using (var start = Start("pipeline-test-" + Guid.NewGuid().ToString("N"), Metrics, start: "UnsignedStart.exe"))
             {
                 var response = Answer(start);
                 Assert.True(start.WaitForExit(60000));
-                // The host did not open its endpoint.
                 Assert.Equal(1722, (int)response["errorcode"]);
             }
         }
@@ -94,7 +85,7 @@ namespace Pipeline.Tests
                 try
                 {
                     // This test's process did not start the host: 403, as 008's dispatcher says.
-                    var refused = JObject.Parse(SendFromHere(eventName, "{\"contract\":\"SystemManagement.SEMetrics\",\"command\":\"Get-SEHeartBeatMetrics\",\"payload\":\"\"}"));
+                    var refused = JObject.Parse(SendFromHere(eventName, Metrics));
                     Assert.Equal(403, (int)refused["errorcode"]);
 
                     start.StandardInput.WriteLine("{\"contract\":\"No.Such\",\"command\":\"Get-Nothing\",\"payload\":\"\"}");
@@ -119,7 +110,7 @@ namespace Pipeline.Tests
             // so only the idle timeout can end the start.
             using (var start = Start("pipeline-test-" + Guid.NewGuid().ToString("N"), null, 3))
             {
-                start.StandardInput.WriteLine("{\"contract\":\"SystemManagement.SEMetrics\",\"command\":\"Get-SEHeartBeatMetrics\",\"payload\":\"\"}");
+                start.StandardInput.WriteLine(Metrics);
                 Assert.True(start.WaitForExit(60000));
                 var lines = start.StandardOutput.ReadToEnd().Trim().Split('\n');
                 Assert.Equal(0, (int)JObject.Parse(lines[lines.Length - 1])["errorcode"]);

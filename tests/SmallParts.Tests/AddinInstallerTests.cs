@@ -5,7 +5,6 @@ using Xunit;
 
 namespace SmallParts.Tests
 {
-    /// <summary>033's installer hooks through the service's install step (examples/AddinInstall).</summary>
     public class AddinInstallerTests
     {
         private static readonly string Dir = AppDomain.CurrentDomain.BaseDirectory;

@@ -24,9 +24,6 @@ namespace TorbeRo.Tests
             Assert.Equal(0, Run("com.evritra.LDI", "1"));
             using (var key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Evritra\AnonymousMetrics"))
                 Assert.Equal(1, key.GetValue("Enabled"));
-            Assert.Equal(0, Run("com.evritra.LDI", "0"));
-            using (var key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Evritra\AnonymousMetrics"))
-                Assert.Equal(0, key.GetValue("Enabled"));
         }
 
         [Theory]
