@@ -29,21 +29,22 @@ namespace ConfigService.Tests
 
         public ConfigAgentTests()
         {
-            using (var store = new X509Store(StoreName.Root, StoreLocation.CurrentUser))
-            {
-                store.Open(OpenFlags.ReadWrite);
-                store.Add(_root);
-            }
+            Trust(true);
             Clean();
         }
 
         public void Dispose()
         {
             Clean();
+            Trust(false);
+        }
+
+        private void Trust(bool add)
+        {
             using (var store = new X509Store(StoreName.Root, StoreLocation.CurrentUser))
             {
                 store.Open(OpenFlags.ReadWrite);
-                store.Remove(_root);
+                if (add) store.Add(_root); else store.Remove(_root);
             }
         }
 

@@ -43,17 +43,14 @@ namespace Messaging.Tests
         {
             CloudConfiguration = new CloudConfiguration(),
             Configuration = new Configuration { QueuePaddingTimespan = "0:0:00:00", ScheduleMessagePaddingTimeSpan = "0:0:00:00" },
-            CategoryList = new[]
-            {
-                new Category { CategoryId = Marketing, SessionDuration = "1:0:00:00", SessionSpacing = "0:0:00:00", PerSession = "1" },
-                new Category { CategoryId = Services, SessionDuration = "1:0:00:00", SessionSpacing = "0:0:00:00", PerSession = "50" },
-                // The policy rule names these two categories.
-                new Category { CategoryId = "Marketing", SessionDuration = "1:0:00:00", SessionSpacing = "0:0:00:00", PerSession = "50" },
-                new Category { CategoryId = "Services", SessionDuration = "1:0:00:00", SessionSpacing = "0:0:00:00", PerSession = "50" },
-            },
+            // The policy rule names the last two categories.
+            CategoryList = new[] { CategoryOf(Marketing, "1"), CategoryOf(Services), CategoryOf("Marketing"), CategoryOf("Services") },
             RevokedItemList = new[] { new Item { ItemId = Revoked.ToString() } },
             LocalizationList = new[] { new Text { Id = "Category.Name." + Marketing, AppId = App, Lang = "en", Data = "Offers" } },
         };
+
+        private static Category CategoryOf(string id, string perSession = "50") =>
+            new Category { CategoryId = id, SessionDuration = "1:0:00:00", SessionSpacing = "0:0:00:00", PerSession = perSession };
 
         static Addin()
         {

@@ -13,6 +13,7 @@ namespace Pipeline.Tests
     public class PipelineTests
     {
         private static readonly string Dir = TestSigner.Sign(AppDomain.CurrentDomain.BaseDirectory);
+        private static string Name() => "pipeline-test-" + Guid.NewGuid().ToString("N");
         private const string Metrics = "{\"contract\":\"SystemManagement.SEMetrics\",\"command\":\"Get-SEHeartBeatMetrics\",\"payload\":\"\"}";
 
         private static Process Start(string eventName, string request, int idleTimeout = 60, string start = "AddinStart.exe")
@@ -41,7 +42,7 @@ namespace Pipeline.Tests
             try
             {
                 Assert.Equal("service stand-in ready", service.StandardOutput.ReadLine());
-                using (var start = Start("pipeline-test-" + Guid.NewGuid().ToString("N"), Metrics))
+                using (var start = Start(Name(), Metrics))
                 {
                     // The addin writes lines of its own; the start prints the response last.
                     var lines = start.StandardOutput.ReadToEnd().Trim().Split('\n');
@@ -68,7 +69,7 @@ namespace Pipeline.Tests
             var bytes = File.ReadAllBytes(Path.Combine(Dir, "AddinStart.exe"));
             Array.Clear(bytes, BitConverter.ToInt32(bytes, 0x3c) + 152, 8);
             File.WriteAllBytes(Path.Combine(Dir, "UnsignedStart.exe"), bytes);
-            using (var start = Start("pipeline-test-" + Guid.NewGuid().ToString("N"), Metrics, start: "UnsignedStart.exe"))
+            using (var start = Start(Name(), Metrics, start: "UnsignedStart.exe"))
             {
                 var response = Answer(start);
                 Assert.True(start.WaitForExit(60000));
@@ -79,7 +80,7 @@ namespace Pipeline.Tests
         [Fact]
         public void RefusesAnotherCallerAndAnswersAnUnknownOrMalformedRequestWithAnError()
         {
-            var eventName = "pipeline-test-" + Guid.NewGuid().ToString("N");
+            var eventName = Name();
             using (var start = Start(eventName, null))
             {
                 try
@@ -108,7 +109,7 @@ namespace Pipeline.Tests
         {
             // Get-SEHeartBeatMetrics takes about 12 s, the idle timeout is 3 s; standard input stays open,
             // so only the idle timeout can end the start.
-            using (var start = Start("pipeline-test-" + Guid.NewGuid().ToString("N"), null, 3))
+            using (var start = Start(Name(), null, 3))
             {
                 start.StandardInput.WriteLine(Metrics);
                 Assert.True(start.WaitForExit(60000));
