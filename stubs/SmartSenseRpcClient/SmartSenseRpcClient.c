@@ -13,6 +13,7 @@
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
+#include "../PathBeside.h"
 
 enum { Capacity, SensorType, ApproachEnabled, ApproachDistance, ApproachDistanceAutoAdjust, PresenceLeaveEnabled,
        PresenceLeaveWaitTime, PresenceLeaveCameraAssist, PresenceLeaveDistance, PresenceLeaveDistanceAutoAdjust,
@@ -32,22 +33,12 @@ static pthread_mutex_t Lock = PTHREAD_MUTEX_INITIALIZER;
 static pthread_cond_t Changed = PTHREAD_COND_INITIALIZER;
 static unsigned long Changes;
 
-static void RecordPath(char *path, size_t size)
-{
-    Dl_info info;
-    dladdr((void *)RecordPath, &info);
-    snprintf(path, size, "%s", info.dli_fname);
-    char *slash = strrchr(path, '/');
-    char *name = slash ? slash + 1 : path;
-    snprintf(name, size - (size_t)(name - path), "SmartSenseRpcClient.settings");
-}
-
 static void Load(unsigned long long *values)
 {
     char path[4096], name[64];
     unsigned long long value;
     memset(values, 0, Count * sizeof *values);
-    RecordPath(path, sizeof path);
+    PathBeside(path, sizeof path, "SmartSenseRpcClient.settings");
     FILE *record = fopen(path, "r");
     while (record && fscanf(record, "%63s %lli", name, (long long *)&value) == 2)
     {
@@ -76,7 +67,7 @@ static int64_t Set(int first, int last, unsigned long long value)
     {
         values[i] = value;
     }
-    RecordPath(path, sizeof path);
+    PathBeside(path, sizeof path, "SmartSenseRpcClient.settings");
     FILE *record = fopen(path, "w");
     for (int i = 0; record && i < Count; i++)
     {

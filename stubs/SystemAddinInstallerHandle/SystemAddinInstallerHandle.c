@@ -6,21 +6,12 @@
 #include <dlfcn.h>
 #include <stdio.h>
 #include <string.h>
-
-static void StatePath(char *path, size_t size)
-{
-    Dl_info info;
-    dladdr((void *)StatePath, &info);
-    snprintf(path, size, "%s", info.dli_fname);
-    char *slash = strrchr(path, '/');
-    char *name = slash ? slash + 1 : path;
-    snprintf(name, size - (size_t)(name - path), "AddinInstallerHandle.state");
-}
+#include "../PathBeside.h"
 
 static void Record(const char *step, const char *previousVersion)
 {
     char path[4096];
-    StatePath(path, sizeof path);
+    PathBeside(path, sizeof path, "AddinInstallerHandle.state");
     FILE *state = fopen(path, "w");
     if (state)
     {
@@ -42,6 +33,6 @@ void Update(const char *previousVersion)
 void Uninstall(void)
 {
     char path[4096];
-    StatePath(path, sizeof path);
+    PathBeside(path, sizeof path, "AddinInstallerHandle.state");
     remove(path);
 }

@@ -3,7 +3,6 @@
 // HKCU\Software\Evritra\StandIn\ThinkPowerClient as "<feature>[.<slot>].<value>" strings: a set is seen by the next
 // get, a value never set keeps the caller's default. "Installed" = 0 makes every call fail with 1 (no service).
 using System;
-using Microsoft.Win32;
 
 namespace ThinkPowerClient
 {
@@ -574,23 +573,10 @@ namespace ThinkPowerClient
         private const int NotInstalled = 1;
 
         /// <summary>The device (its service) is there unless "Installed" is 0.</summary>
-        private static bool Installed() => Read("Installed", 1) != 0;
+        private static bool Installed() => StandInRecord.Installed(KeyPath);
 
-        private static T Read<T>(string name, T defaultValue)
-        {
-            using (var key = Registry.CurrentUser.OpenSubKey(KeyPath))
-            {
-                var value = key?.GetValue(name) as string;
-                return value == null ? defaultValue : (T)Convert.ChangeType(value, typeof(T), System.Globalization.CultureInfo.InvariantCulture);
-            }
-        }
+        private static T Read<T>(string name, T defaultValue) => StandInRecord.Read(KeyPath, name, defaultValue);
 
-        private static void Write(string name, object value)
-        {
-            using (var key = Registry.CurrentUser.CreateSubKey(KeyPath))
-            {
-                key.SetValue(name, Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture));
-            }
-        }
+        private static void Write(string name, object value) => StandInRecord.Write(KeyPath, name, value);
     }
 }
