@@ -10,6 +10,7 @@
 #include <stdlib.h>
 #include <string.h>
 #include <sys/inotify.h>
+#include <time.h>
 #include <unistd.h>
 
 typedef struct { int manual, signaled; } Event;
@@ -34,9 +35,16 @@ int SetEvent(Event *event)
     return 1;
 }
 
-// Waits for any one of the events (bWaitAll is not supported) without a time limit; answers its index.
+// Waits for any one of the events (bWaitAll is not supported); answers its index. The wait lasts at most one short
+// slice, even for INFINITE, and then answers WAIT_TIMEOUT (258), so the caller's loop goes round again: back in
+// managed code between slices, its thread lets Mono end the process.
 uint32_t WaitForMultipleObjects(uint32_t count, Event **events, int waitAll, uint32_t milliseconds)
 {
+    struct timespec until;
+    clock_gettime(CLOCK_REALTIME, &until);
+    until.tv_nsec += 200 * 1000000L;
+    until.tv_sec += until.tv_nsec / 1000000000L;
+    until.tv_nsec %= 1000000000L;
     pthread_mutex_lock(&lock);
     for (;;)
     {
@@ -49,7 +57,11 @@ uint32_t WaitForMultipleObjects(uint32_t count, Event **events, int waitAll, uin
                 return i;
             }
         }
-        pthread_cond_wait(&changed, &lock);
+        if (pthread_cond_timedwait(&changed, &lock, &until) != 0)
+        {
+            pthread_mutex_unlock(&lock);
+            return 258;
+        }
     }
 }
 

@@ -68,8 +68,12 @@ namespace DesktopApp.Tests
             {
                 _server.Stop();
                 _start.StandardInput.Close();
-                _start.WaitForExit(60000);
+                // The start ends shortly after its input ends; one that does not is ended here, and fails the test.
+                var ended = _start.WaitForExit(10000);
+                if (!ended)
+                    _start.Kill();
                 _start.Dispose();
+                Assert.True(ended, "The start did not end after its input ended.");
             }
 
             private bool Forward(string request, out string response, uint caller)

@@ -39,8 +39,6 @@ namespace MultimediaAddin.ContractHandlers.Microphone
         {
             _signal = true;
             locker = new object();
-            try
-            {
             // Both events auto-reset, so each signal wakes the wait loop once. Their order in
             // EventHandles decides the wait result: 0 for a registry change, 1 for terminate.
             ForteEvent = NativeMethods.CreateEvent(IntPtr.Zero, false, false, null);
@@ -48,6 +46,8 @@ namespace MultimediaAddin.ContractHandlers.Microphone
             EventHandles = new IntPtr[2] { ForteEvent, TerminateEvent };
 
             _regFilter = REG_NOTIFY_CHANGE_NAME | REG_NOTIFY_CHANGE_ATTRIBUTES | REG_NOTIFY_CHANGE_LAST_SET | REG_NOTIFY_CHANGE_SECURITY;
+            try
+            {
                 // The raw handle is needed because RegNotifyChangeKeyValue takes an HKEY. If the
                 // key is missing, the handle stays zero and the listener thread's notify call
                 // fails. The return code is not checked.
@@ -56,15 +56,7 @@ namespace MultimediaAddin.ContractHandlers.Microphone
                 _thread = new Thread(new ThreadStart(StartListener));
                 _thread.IsBackground = true;
                 _thread.Start();
-            }
-            catch (Exception ex)
-            {
-                // Without the Win32 event and registry-notify API (Mono has stubs/RegNotify) only the
-                // endpoint part below runs.
-                LogUtil.Logger.Info("Exception in start registry listener:" + ex.Message);
-            }
-            try
-            {
+
                 devEnum = new MMDeviceEnumerator();
 
                 notify = new ClientNotification();
