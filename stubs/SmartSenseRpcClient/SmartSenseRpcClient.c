@@ -5,7 +5,11 @@
 // beside itself: one "<Name> <number>" line per value (names below; a missing file or line is 0, so no sensor until
 // Capacity is 1; Capability holds 025's FeatureCapabilityType bits, e.g. 0xfff, and Wake/Leave/PrivacyGuard/
 // OthersCapability 042's capability flags). A set or reset writes the record and wakes every client waiting in its
-// start-callback call, which then calls its callback. A raw request gets no answer.
+// start-callback call, which then calls its callback. A raw request (JSON {"Command":..,"Payload":..}) is answered
+// through its result callback with {"ErrorCode":..,"ErrorDesc":..,"Payload":..}, the payload a JSON object of string
+// values: Get-HPDStatus from the record's Leave_TurnOffDisplay_ExternalMonitor, Approach_WeakDevice_ExternalMonitor
+// and Approach_WeakDevice_BatterySaver, Get-ExtendCapabilities from the same names with "_Supported" (answered under
+// the plain names); another command answers ErrorCode 404 and an empty payload.
 #define _GNU_SOURCE
 #include <dlfcn.h>
 #include <pthread.h>
@@ -19,12 +23,17 @@ enum { Capacity, SensorType, ApproachEnabled, ApproachDistance, ApproachDistance
        PresenceLeaveWaitTime, PresenceLeaveCameraAssist, PresenceLeaveDistance, PresenceLeaveDistanceAutoAdjust,
        LeaveAction, VideoAutoPauseResumeEnabled, PrivacyGuardEnabled, PrivacyGuardDistance, PrivacyGuardAction,
        FaceIdRegistered, EnabledYogaMode, Capability, WakeCapability, LeaveCapability, PrivacyGuardCapability,
-       OthersCapability, Version, Count };
+       OthersCapability, Version, Leave_TurnOffDisplay_ExternalMonitor, Approach_WeakDevice_ExternalMonitor,
+       Approach_WeakDevice_BatterySaver, Leave_TurnOffDisplay_ExternalMonitor_Supported,
+       Approach_WeakDevice_ExternalMonitor_Supported, Approach_WeakDevice_BatterySaver_Supported, Count };
 static const char *const Names[Count] = { "Capacity", "SensorType", "ApproachEnabled", "ApproachDistance",
     "ApproachDistanceAutoAdjust", "PresenceLeaveEnabled", "PresenceLeaveWaitTime", "PresenceLeaveCameraAssist",
     "PresenceLeaveDistance", "PresenceLeaveDistanceAutoAdjust", "LeaveAction", "VideoAutoPauseResumeEnabled",
     "PrivacyGuardEnabled", "PrivacyGuardDistance", "PrivacyGuardAction", "FaceIdRegistered", "EnabledYogaMode",
-    "Capability", "WakeCapability", "LeaveCapability", "PrivacyGuardCapability", "OthersCapability", "Version" };
+    "Capability", "WakeCapability", "LeaveCapability", "PrivacyGuardCapability", "OthersCapability", "Version",
+    "Leave_TurnOffDisplay_ExternalMonitor", "Approach_WeakDevice_ExternalMonitor", "Approach_WeakDevice_BatterySaver",
+    "Leave_TurnOffDisplay_ExternalMonitor_Supported", "Approach_WeakDevice_ExternalMonitor_Supported",
+    "Approach_WeakDevice_BatterySaver_Supported" };
 
 typedef void (*UpdateCallback)(void *setting);
 struct Client { int stopped; UpdateCallback callback; };
@@ -124,11 +133,6 @@ int64_t HPDRpcClientClose(struct Client *client)
     return HPDRpcClientStopCallback(client);
 }
 
-void HPDFree(void *ptr)
-{
-    free(ptr);
-}
-
 int64_t GetHPDVersion(struct Client *client, uint32_t *version)
 {
     unsigned long long values[Count];
@@ -195,6 +199,32 @@ int64_t SetHPDEnabledYogaModeV2(struct Client *client, uint32_t value) { return 
 
 int HandleRpcRequest(struct Client *client, const unsigned char *request, int length, void (*result)(const unsigned char *, int))
 {
+    char text[4096], command[64] = "", payload[1024] = "", response[2048];
+    unsigned long long values[Count];
+    snprintf(text, sizeof text, "%.*s", length, (const char *)request);
+    const char *name = strstr(text, "\"Command\"");
+    if (name)
+    {
+        sscanf(name + strlen("\"Command\""), " : \"%63[^\"]", command);
+    }
+    // The three statuses, or (Get-ExtendCapabilities) their "_Supported" capabilities, which follow them in Names.
+    int first = strcmp(command, "Get-HPDStatus") == 0 ? Leave_TurnOffDisplay_ExternalMonitor
+        : strcmp(command, "Get-ExtendCapabilities") == 0 ? Leave_TurnOffDisplay_ExternalMonitor_Supported : -1;
+    if (first < 0)
+    {
+        int written = snprintf(response, sizeof response, "{\"ErrorCode\":404,\"ErrorDesc\":\"%s is not supported\",\"Payload\":\"\"}", command);
+        result((const unsigned char *)response, written);
+        return 0;
+    }
+    Load(values);
+    for (int i = 0; i < 3; i++)
+    {
+        size_t used = strlen(payload);
+        snprintf(payload + used, sizeof payload - used, "%s\\\"%s\\\":\\\"%llu\\\"", i ? "," : "",
+            Names[Leave_TurnOffDisplay_ExternalMonitor + i], values[first + i]);
+    }
+    int written = snprintf(response, sizeof response, "{\"ErrorCode\":0,\"ErrorDesc\":\"\",\"Payload\":\"{%s}\"}", payload);
+    result((const unsigned char *)response, written);
     return 0;
 }
 

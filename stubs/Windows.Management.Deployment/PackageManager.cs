@@ -1,7 +1,8 @@
 // Stand-in for the Windows app-package deployment service (WinRT Windows.Management.Deployment.PackageManager,
 // Windows.ApplicationModel), which only Windows runs. Only the members the code calls. The Store packages installed
 // for the user are the subkeys of HKCU\Software\Evritra\StandIn\Packages, named by package family name, each with
-// its "Version" (a.b.c.d); none when the key is absent. The same file is compiled into the plain assembly the parts
+// its "Version" (a.b.c.d), and where given its "InstallState" (a PackageInstallState name, e.g. Staged; else Installed)
+// and "Status" (OK, else e.g. Tampered: VerifyIsOK is false); none when the key is absent. The same file is compiled into the plain assembly the parts
 // without the contract winmd files reference, and into the run-time stand-in stubs/WinRT/UniversalApiContract.
 using System;
 using System.Collections.Generic;
@@ -35,15 +36,25 @@ namespace Windows.ApplicationModel
 
     public sealed class PackageStatus
     {
-        public bool VerifyIsOK() => true;
+        private readonly bool _ok;
+
+        internal PackageStatus(bool ok) { _ok = ok; }
+
+        public bool VerifyIsOK() => _ok;
     }
 
     public sealed class Package
     {
-        internal Package(PackageId id) { Id = id; }
+        internal Package(PackageId id, PackageStatus status, Windows.Management.Deployment.PackageInstallState installState)
+        {
+            Id = id;
+            Status = status;
+            InstallState = installState;
+        }
 
         public PackageId Id { get; }
-        public PackageStatus Status { get; } = new PackageStatus();
+        public PackageStatus Status { get; }
+        internal Windows.Management.Deployment.PackageInstallState InstallState { get; }
     }
 }
 
@@ -55,8 +66,9 @@ namespace Windows.Management.Deployment
 
     public sealed class PackageUserInformation
     {
-        public string UserSecurityId => string.Empty;
-        public PackageInstallState InstallState => PackageInstallState.Installed;
+        internal PackageUserInformation(PackageInstallState installState) { InstallState = installState; }
+
+        public PackageInstallState InstallState { get; }
     }
 
     public sealed class PackageManager
@@ -77,7 +89,10 @@ namespace Windows.Management.Deployment
                     if (parts.Length > 1) ushort.TryParse(parts[1], out version.Minor);
                     if (parts.Length > 2) ushort.TryParse(parts[2], out version.Build);
                     if (parts.Length > 3) ushort.TryParse(parts[3], out version.Revision);
-                    found.Add(new Package(new PackageId(packageFamilyName, version)));
+                    if (!Enum.TryParse(key.GetValue("InstallState") as string, out PackageInstallState installState))
+                        installState = PackageInstallState.Installed;
+                    var status = new PackageStatus(((key.GetValue("Status") as string) ?? "OK") == "OK");
+                    found.Add(new Package(new PackageId(packageFamilyName, version), status, installState));
                 }
             }
             return found;
@@ -86,11 +101,11 @@ namespace Windows.Management.Deployment
         /// <summary>The packages of that family on the machine: here the user's.</summary>
         public IEnumerable<Package> FindPackages(string packageFamilyName) => FindPackagesForUser(string.Empty, packageFamilyName);
 
-        /// <summary>The users who have the package installed: the current user, when its family is installed.</summary>
+        /// <summary>The users who have the package: the current user, with the package's install state, when its family is recorded.</summary>
         public IEnumerable<PackageUserInformation> FindUsers(string packageFullName)
         {
             var parts = packageFullName.Split('_');
-            return FindPackages(parts[0] + "_" + parts[parts.Length - 1]).Select(p => new PackageUserInformation());
+            return FindPackages(parts[0] + "_" + parts[parts.Length - 1]).Select(p => new PackageUserInformation(p.InstallState));
         }
     }
 }

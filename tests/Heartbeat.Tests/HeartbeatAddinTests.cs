@@ -123,7 +123,7 @@ namespace Heartbeat.Tests
             Registry.SetValue(@"HKEY_CURRENT_USER\Software\Evritra\Metrics", "com.evritra.companion", "1");
             ForgetLastRun("LastHeartbeatTimeEx");
             File.WriteAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SmartSenseRpcClient.settings"),
-                "Capacity 1\nCapability 0xfff\nApproachEnabled 1\nEnabledYogaMode 5\n");
+                "Capacity 1\nCapability 0xfff\nApproachEnabled 1\nEnabledYogaMode 5\nApproach_WeakDevice_BatterySaver_Supported 1\nApproach_WeakDevice_BatterySaver 1\n");
 
             Assert.Equal(0, Event("SchedulerEvent", "{\"taskName\":\"DeviceSettingsHeartbeat\"}").ErrorCode);
 
@@ -139,8 +139,9 @@ namespace Heartbeat.Tests
             var settings = JObject.Parse(data)["settings_list"].ToDictionary(s => (string)s["name"], s => (string)s["value"]);
             Assert.Equal("Enable", settings["HeartBeatAddin"]);
             Assert.All(settings.Keys.Where(k => k != "HeartBeatAddin"), k => Assert.StartsWith("Features.", k));
-            Assert.Equal(new[] { "On", "Clamshell Tent " }, new[] { settings["Features.HardwareSettings.SmartSettings.IntelligentSecurity.ZeroTouchLogin"],
-                settings["Features.HardwareSettings.SmartSettings.IntelligentMedia.YogaMode"] });
+            Assert.Equal(new[] { "On", "Clamshell Tent ", "On" }, new[] { settings["Features.HardwareSettings.SmartSettings.IntelligentSecurity.ZeroTouchLogin"],
+                settings["Features.HardwareSettings.SmartSettings.IntelligentMedia.YogaMode"],
+                settings["Features.HardwareSettings.SmartSettings.IntelligentMedia.LoginWithBatterySaver"] });
         }
     }
 }
