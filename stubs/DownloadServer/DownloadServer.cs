@@ -1,7 +1,7 @@
 // Stand-in for the product's download servers (cloud config, hypothesis groups, addin and service
 // packages): serves the files of one folder over http on 127.0.0.1, by path, with an ETag (the
 // file's SHA-256) and 304 for a matching If-None-Match. Start:
-//   mono DownloadServerStandIn.exe <port> <folder>
+//   mono DownloadServerStandIn.exe <port> <folder>      (Enter ends it; started with & it runs until killed)
 // Other stand-ins over a folder of data (stubs/PartsSale) answer by their own Answer on its listener.
 using System;
 using System.IO;
@@ -36,7 +36,9 @@ namespace DownloadServerStandIn
             using (start(int.Parse(args[0]), args[1]))
             {
                 Console.WriteLine($"serving {args[1]} on http://127.0.0.1:{args[0]}/ (Enter ends)");
-                Console.ReadLine();
+                // Started without an input (in the background, `... &`), it serves until it is killed.
+                if (Console.ReadLine() == null)
+                    Thread.Sleep(Timeout.Infinite);
             }
             return 0;
         }

@@ -27,25 +27,31 @@ namespace CertificateValidation.Tests
         {
             var dir = Path.Combine(Path.GetTempPath(), "cv-tests-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
-            // The local test signer signs a file of this name.
-            var signed = Path.Combine(dir, "lsdk.dll");
-            File.Copy(typeof(FileValidator).Assembly.Location, signed);
-            TestSigner.Sign(dir);
-            Assert.Equal(TrustStatus.Trusted, FileValidator.GetTrustStatus(signed));
+            try
+            {
+                // The local test signer signs a file of this name.
+                var signed = Path.Combine(dir, "lsdk.dll");
+                File.Copy(typeof(FileValidator).Assembly.Location, signed);
+                TestSigner.Sign(dir);
+                Assert.Equal(TrustStatus.Trusted, FileValidator.GetTrustStatus(signed));
 
-            // A byte of the signature changed.
-            var bytes = File.ReadAllBytes(signed);
-            bytes[bytes.Length - 20] ^= 0xff;
-            File.WriteAllBytes(signed, bytes);
-            Assert.Equal(TrustStatus.NotTrusted, FileValidator.GetTrustStatus(signed));
+                // A byte of the code changed after signing: halfway to the signature, which the security directory locates.
+                var bytes = File.ReadAllBytes(signed);
+                bytes[BitConverter.ToInt32(bytes, BitConverter.ToInt32(bytes, 0x3c) + 152) / 2] ^= 0xff;
+                File.WriteAllBytes(signed, bytes);
+                Assert.Equal(TrustStatus.NotTrusted, FileValidator.GetTrustStatus(signed));
 
-            // Signed with a new key under the publisher's certificate.
-            var otherKey = Path.Combine(dir, "other.dll");
-            File.Copy(typeof(FileValidator).Assembly.Location, otherKey);
-            Run("makecert", $"-n CN=Other -sv \"{dir}/other.pvk\" \"{dir}/other.cer\"");
-            Run("signcode", $"-spc \"{Environment.GetEnvironmentVariable("HOME")}/.evritra-test-signer/leaf.spc\" -v \"{dir}/other.pvk\" \"{otherKey}\"");
-            Assert.Equal(TrustStatus.NotTrusted, FileValidator.GetTrustStatus(otherKey));
-            Directory.Delete(dir, true);
+                // Signed with a new key under the publisher's certificate.
+                var otherKey = Path.Combine(dir, "other.dll");
+                File.Copy(typeof(FileValidator).Assembly.Location, otherKey);
+                Run("makecert", $"-n CN=Other -sv \"{dir}/other.pvk\" \"{dir}/other.cer\"");
+                Run("signcode", $"-spc \"{Environment.GetEnvironmentVariable("HOME")}/.evritra-test-signer/leaf.spc\" -v \"{dir}/other.pvk\" \"{otherKey}\"");
+                Assert.Equal(TrustStatus.NotTrusted, FileValidator.GetTrustStatus(otherKey));
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
         }
 
         private static void Run(string program, string args)

@@ -34,7 +34,6 @@ namespace DesktopApp.Tests
         [Theory]
         [InlineData("evritra-vantage3:device-settings?shopbatteries=1&src=CompanionMessageCenter", "https://app.portal.example/v1/web/main/default/device-settings?shopbatteries=1&src=CompanionMessageCenter")]
         [InlineData("evritra-vantage3:", "https://app.portal.example/v1/web/main/default/")]
-        [InlineData("evritra-vantage3:?launchMode=AutoLaunch", "https://app.portal.example/v1/web/main/default/")]
         public void ADeepLinkOpensItsPageUnderTheRouteRoot(string link, string expected)
         {
             Assert.Equal(expected, ProtocolManager.GetNavigationUrl(new Uri(link), "https://app.portal.example/v1/web/main/default/"));

@@ -44,8 +44,16 @@ namespace Multimedia.Tests
             var folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "parts-sale")).FullName;
             File.WriteAllText(Path.Combine(folder, "parts.json"), new JArray { part }.ToString());
             List<string> requests;
-            using (new PartsSaleServer(18793, folder))
-                requests = ServiceRequestsDuring(() => Send("GarneVel.EventHub", "SchedulerEvent", "{\"taskName\":\"EvritraBatteryPartSalesMonthlyToastEx\"}"));
+            try
+            {
+                using (new PartsSaleServer(18793, folder))
+                    requests = ServiceRequestsDuring(() => Send("GarneVel.EventHub", "SchedulerEvent", "{\"taskName\":\"EvritraBatteryPartSalesMonthlyToastEx\"}"));
+            }
+            finally
+            {
+                using (var settings = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Evritra\VantageService\AddinSettings\MultimediaAddin", true))
+                    settings.DeleteValue("PartsSaleServer", false);
+            }
 
             var add = requests.Find(r => r.Contains("Add-Notification"));
             Assert.Equal("ABC1A4B3-C2E9-4531-BDA2-A65A7682DC2A", (string)JObject.Parse((string)JObject.Parse(add)["payload"])["id"]);

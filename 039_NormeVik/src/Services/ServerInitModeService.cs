@@ -164,7 +164,7 @@ namespace NormeVik.Services
                 nameof(NextServerInitMode));
             LoggerFactory.Info<ServerInitModeService>("End", nameof(NextServerInitMode));
 
-            // Used when the segment cannot be parsed.
+            // Used when the segment cannot be parsed or has no entry in the mode table.
             return ServerInitMode.HardwareScan;
         }
     }
