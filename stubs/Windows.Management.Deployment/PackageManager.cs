@@ -2,8 +2,9 @@
 // Windows.ApplicationModel), which only Windows runs. Only the members the code calls. The Store packages installed
 // for the user are the subkeys of HKCU\Software\Evritra\StandIn\Packages, named by package family name, each with
 // its "Version" (a.b.c.d), and where given its "InstallState" (a PackageInstallState name, e.g. Staged; else Installed)
-// and "Status" (OK, else e.g. Tampered: VerifyIsOK is false); none when the key is absent. The same file is compiled into the plain assembly the parts
-// without the contract winmd files reference, and into the run-time stand-in stubs/WinRT/UniversalApiContract.
+// and "Status" (OK, else e.g. Tampered: VerifyIsOK is false); none when the key is absent. The same file is compiled
+// into the plain assembly the parts without the contract winmd files reference, and into the run-time stand-in
+// stubs/WinRT/UniversalApiContract.
 using System;
 using System.Collections.Generic;
 using System.Linq;
