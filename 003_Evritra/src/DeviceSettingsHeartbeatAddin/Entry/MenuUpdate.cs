@@ -58,6 +58,7 @@ namespace DeviceSettingsHeartbeatAddin.Entry
         internal static void CheckMenuStatus()
         {
             InitMenuList();
+            Interlocked.Exchange(ref _cancelMenuUpdateTaskLabel, 0);
 
             // The source is disposed when the using block ends, before the tag and time are
             // written.
@@ -790,11 +791,10 @@ namespace DeviceSettingsHeartbeatAddin.Entry
         }
 
         /// <summary>
-        /// This method is async void. The task running MenuUpdateNotAddinTask gets control back at
-        /// the first await, so Task.WaitAll does not wait for the battery enumeration. Its
-        /// additions and its finally block can therefore land after the later batches have started.
+        /// This method blocks until the battery enumeration completes, so its additions and its
+        /// finally block finish within the first batch, before the later batches start.
         /// </summary>
-        private static async void PowerMenuUpdateThinkBatteryInformation()
+        private static void PowerMenuUpdateThinkBatteryInformation()
         {
             if (IsPowerMenuHasValue())
             {
@@ -804,8 +804,8 @@ namespace DeviceSettingsHeartbeatAddin.Entry
             try
             {
 
-                DeviceInformationCollection picBatteryCollection = await Windows.Devices.Enumeration.DeviceInformation.FindAllAsync(
-                Battery.GetDeviceSelector(), null);
+                DeviceInformationCollection picBatteryCollection = Windows.Devices.Enumeration.DeviceInformation.FindAllAsync(
+                Battery.GetDeviceSelector(), null).GetAwaiter().GetResult();
                 if (picBatteryCollection != null)
                 {
                     int batteryCount = 0;
