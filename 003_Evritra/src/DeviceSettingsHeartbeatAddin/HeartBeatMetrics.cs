@@ -77,6 +77,7 @@ namespace DeviceSettingsHeartbeatAddin
                 _settingsDictionary.Clear();
                 _baiyingSettingsDic.Clear();
                 _settingsDictionary.Add("HeartBeatAddin", "Enable");
+                Interlocked.Exchange(ref _cancelCollectionTaskLabel, 0);
 
                 // The token source cancels itself after 300 seconds; the using block disposes it
                 // once the collection steps return.
@@ -128,7 +129,7 @@ namespace DeviceSettingsHeartbeatAddin
                         // The hypothesis lookup decides whether the advanced device settings batch
                         // runs at all; it returns false on any exception, so a failed lookup skips
                         // those features.
-                        var isProductivityGetSettingsHYP = await Task<bool>.Run(() => Productivity_GetAdvancesettingsHYP());
+                        var isProductivityGetSettingsHYP = Task<bool>.Run(() => Productivity_GetAdvancesettingsHYP()).GetAwaiter().GetResult();
                         if (isProductivityGetSettingsHYP)
                         {
                             LogUtil.Logger.Info("Support Productivity features.");
@@ -389,7 +390,7 @@ namespace DeviceSettingsHeartbeatAddin
         /// leaves, and wraps the result in the outer states format before logging it to the chosen
         /// channel. With no entries the outer format receives an empty string.
         /// </summary>
-        private static void SendSettingsMetrics(ref Dictionary<string, string> settingsStatusDictionary, MetricsApp metricsApp)
+        private static void SendSettingsMetrics(ref LockedDictionary settingsStatusDictionary, MetricsApp metricsApp)
         {
             StringBuilder settingsStatesStringBuilder = new StringBuilder();
             StringBuilder SettingSb = new StringBuilder();

@@ -584,9 +584,14 @@ namespace DeviceSettingsHeartbeatAddin
         /// </summary>
         private static string _SettingsStatesFormat = "{{\"settings_list\": [{0}]}}";
         private static string _SettingsFormat = "{{\"name\":\"{0}\",\"value\":\"{1}\"}},";
-        private static Dictionary<string, string> _settingsDictionary = new Dictionary<string, string>();
-        private static Dictionary<string, string> _baiyingSettingsDic = new Dictionary<string, string>();
-        private static Dictionary<string, string> _seSettingsDictionary = new Dictionary<string, string>();
+        /// <summary>The readers of one batch run in parallel tasks and all add here, so Add takes a lock.</summary>
+        private sealed class LockedDictionary : Dictionary<string, string>
+        {
+            public new void Add(string key, string value) { lock (this) { base.Add(key, value); } }
+        }
+        private static LockedDictionary _settingsDictionary = new LockedDictionary();
+        private static LockedDictionary _baiyingSettingsDic = new LockedDictionary();
+        private static LockedDictionary _seSettingsDictionary = new LockedDictionary();
 
         public HeartBeatMetrics()
         {
