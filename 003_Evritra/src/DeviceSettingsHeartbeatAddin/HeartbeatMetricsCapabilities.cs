@@ -212,8 +212,8 @@ namespace DeviceSettingsHeartbeatAddin
 
         private static string GetRegionCodeOfHomeGeographic()
         {
-            // Cultures are enumerated lazily, and each one builds a RegionInfo from its LCID.
-            var allRegions = CultureInfo.GetCultures(CultureTypes.SpecificCultures).Select(x => new RegionInfo(x.LCID));
+            // Cultures are enumerated lazily, and each one builds a RegionInfo from its name.
+            var allRegions = CultureInfo.GetCultures(CultureTypes.SpecificCultures).Select(x => new RegionInfo(x.Name));
             var currentRegion = RegionInfo.CurrentRegion.EnglishName;
             // This is a substring match on English names, so the first region whose name contains
             // the current one wins. If none matches, FirstOrDefault gives null and the property
