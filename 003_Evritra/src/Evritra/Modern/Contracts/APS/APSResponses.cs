@@ -56,7 +56,6 @@ namespace Evritra.Modern.Contracts.APS
         /// JSON.
         /// </summary>
         [XmlAttribute("ErrorCode")]
-        [XmlText]
         [JsonProperty("ErrorCode")]
         public string Value { get; set; }
     }

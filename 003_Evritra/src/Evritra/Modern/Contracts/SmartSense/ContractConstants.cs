@@ -50,12 +50,10 @@ namespace Evritra.Modern.Contracts.SmartSense
     {
         #region XML
         /// <summary>
-        /// The same property is marked as both the ErrorCode attribute and the element text for
-        /// XML; JSON reads it from "ErrorCode".
+        /// The same string maps to the ErrorCode attribute in XML and the ErrorCode property in JSON.
         /// </summary>
         [Newtonsoft.Json.JsonProperty("ErrorCode")]
         [System.Xml.Serialization.XmlAttribute("ErrorCode")]
-        [System.Xml.Serialization.XmlText]
         public string Value { get; set; }
         #endregion XML
 
