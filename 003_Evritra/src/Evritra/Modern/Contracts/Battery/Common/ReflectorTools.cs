@@ -33,7 +33,7 @@ namespace Evritra.Modern.Contracts.Battery.Common
         /// <param name="obj"></param>
         public static void IntializeObjectProperties(object obj)
         {
-            // Every settable property gets a fresh instance; a string property or a type without a
+            // Every settable property gets a fresh instance (an empty string for strings); a type without a
             // public parameterless constructor makes Activator throw and stops the loop part way.
             var t = obj.GetType();
             var props = t.GetRuntimeProperties();
@@ -42,7 +42,7 @@ namespace Evritra.Modern.Contracts.Battery.Common
                 if (prop.SetMethod != null)
                 {
                     // Value types come back as their default, such as 0 or false.
-                    object value = Activator.CreateInstance(prop.PropertyType);
+                    object value = prop.PropertyType == typeof(string) ? string.Empty : Activator.CreateInstance(prop.PropertyType);
                     prop.SetValue(obj, value, null);
                 }
             }
@@ -56,7 +56,7 @@ namespace Evritra.Modern.Contracts.Battery.Common
         public static void IntializeObjectFields(object obj)
         {
             // Only fields declared on the runtime type and its bases are walked; the same
-            // constructor rule applies, so a string field throws here.
+            // constructor rule applies, and string fields are set to an empty string.
             var t = obj.GetType();
             var fields = t.GetRuntimeFields();
 
@@ -64,7 +64,7 @@ namespace Evritra.Modern.Contracts.Battery.Common
             {
                 if (!field.IsLiteral && !field.IsStatic)
                 {
-                    object value = Activator.CreateInstance(field.FieldType);
+                    object value = field.FieldType == typeof(string) ? string.Empty : Activator.CreateInstance(field.FieldType);
                     field.SetValue(obj, value);
                 }
             }
