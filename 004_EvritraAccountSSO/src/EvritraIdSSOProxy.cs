@@ -378,7 +378,7 @@ namespace Evritra.Account.SSO
 
                     string signature = HashingUtils.GetSaltedHashOfString($"{applicationId}{dId}{userId}{UAD}");
 
-                    var queryString = $"aid={applicationId}&did={dId}&userid={userId}&name={key}&ttl={ttl}&source={this.ukiSource}&sign={signature}";
+                    var queryString = $"aid={applicationId}&did={dId}&userid={userId}&name={Uri.EscapeDataString(key)}&ttl={ttl}&source={this.ukiSource}&sign={signature}";
                     string client = httpWorker.Request(pUrl, "POST", ContentTypeFormUrlEncoded, queryString);
 
                     // Every reply is first read as an error shape. A non-empty Error.Code means
@@ -448,7 +448,7 @@ namespace Evritra.Account.SSO
 
                     string signature = HashingUtils.GetSaltedHashOfString($"{applicationId}{dId}{userId}{UAD}");
 
-                    var queryString = $"aid={applicationId}&did={dId}&userid={userId}&name={key}&source={this.ukiSource}&sign={signature}";
+                    var queryString = $"aid={applicationId}&did={dId}&userid={userId}&name={Uri.EscapeDataString(key)}&source={this.ukiSource}&sign={signature}";
 
                     string client = httpWorker.Request(pUrl, "POST", ContentTypeFormUrlEncoded, queryString);
 
@@ -512,7 +512,7 @@ namespace Evritra.Account.SSO
                     var pUrl = $"{baseUrl}{setUserSecret}";
 
                     string signature = HashingUtils.GetSaltedHashOfString($"{applicationId}{dId}{userId}{UAD}");
-                    var queryString = $"aid={applicationId}&did={dId}&userid={userId}&name={key}&ttl={ttl}&value={value}&source={this.ukiSource}&sign={signature}";
+                    var queryString = $"aid={applicationId}&did={dId}&userid={userId}&name={Uri.EscapeDataString(key)}&ttl={ttl}&value={Uri.EscapeDataString(value)}&source={this.ukiSource}&sign={signature}";
 
                     string client = httpWorker.Request(pUrl, "POST", ContentTypeFormUrlEncoded, queryString);
 
@@ -609,7 +609,7 @@ namespace Evritra.Account.SSO
 
                     string signature = HashingUtils.GetSaltedHashOfString(applicationId + dId + userId + UAD);
 
-                    var queryString = $"aid={applicationId}&did={dId}&userid={userId}&info={info}&source={this.ukiSource}&sign={signature}";
+                    var queryString = $"aid={applicationId}&did={dId}&userid={userId}&info={Uri.EscapeDataString(info)}&source={this.ukiSource}&sign={signature}";
 
                     string client = httpWorker.Request(pUrl, "POST", ContentTypeFormUrlEncoded, queryString);
 
