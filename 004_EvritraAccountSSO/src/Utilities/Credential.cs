@@ -54,7 +54,7 @@ namespace Evritra.Account.SSO.Utilities
 
         public override string ToString()
         {
-            return string.Format("CRED_TYPE: {0}, ApplicationName: {1}, UserName: {2}, Password: {3}", CredentialType, ApplicationName, UserName, Password);
+            return string.Format("CRED_TYPE: {0}, ApplicationName: {1}, UserName: {2}", CredentialType, ApplicationName, UserName);
         }
 
     }
