@@ -463,7 +463,6 @@ namespace Spectrum.Contract
     /// <summary>
     /// Sample implementation of ErrorCode.
     /// </summary>
-    [Flags]
     public enum XMLErrorCodeType
     {
         /// <summary>

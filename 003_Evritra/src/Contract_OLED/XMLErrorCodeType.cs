@@ -4,10 +4,8 @@ using System.Xml.Serialization;
 namespace Contract_OLED
 {
     /// <summary>
-    /// Because the type carries Flags, UnKnown (3) has the same bits as InvalidOption |
-    /// NoCapability (1 | 2), so a bit test for either flag also matches UnKnown.
+    /// Sequential error codes, one name per value; not bit flags.
     /// </summary>
-    [Flags]
     public enum XMLErrorCodeType
     {
         [XmlEnum(Name = "Success")]
