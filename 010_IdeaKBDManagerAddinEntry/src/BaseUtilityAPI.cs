@@ -411,10 +411,14 @@ namespace IdeaKBDManagerAddin.Entry
             {
                 LogUtil.Logger.Info("=================================== BaseUtillityInterface --" + funName + " Enter ===================================");
 
+                // Unload any library left loaded by an earlier call, so CallHelper.dll is checked and loaded.
+                FreeHandle(true, funName);
                 LFPISEXECUTABLE pGetFnState = (LFPISEXECUTABLE)GetBaseUtilityAPIAddress(strPath, BASEUTILAPI_ISEXECUTABLE, typeof(LFPISEXECUTABLE));
                 iErrorCode = BaseAPIIsNull(pGetFnState);
                 if (iErrorCode != BaseUtilErrorCode.SUCCESS)
                 {
+                    // CallHelper.dll may be loaded without the export: unload it so later calls load and check their own library.
+                    FreeHandle(false, funName);
                     return ReturnAndAddLog(iErrorCode, funName);
                 }
 
