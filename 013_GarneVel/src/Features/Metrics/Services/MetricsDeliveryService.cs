@@ -153,9 +153,10 @@ namespace GarneVel.Features.Metrics.Services
             // Fire and forget: the caller never observes the send result or any exception.
             Task.Run(async () =>
             {
-                // A direct send is tried only once the user has made a privacy choice and the
-                // network was last seen up; otherwise the event goes straight to the cache.
-                if(IsPrivacyOptSet && _networkMonitorService.LastNetworkAvailable)
+                // A direct send is tried only once the user has made a privacy choice, metrics are
+                // enabled or the event is forced, and the network was last seen up; otherwise the
+                // event goes straight to the cache.
+                if(IsPrivacyOptSet && (MetricsEnabled || options == "forcedly") && _networkMonitorService.LastNetworkAvailable)
                 {
                     MetricsPostResult result = await SendEventAsync(metricData, _cancellationTokenSource.Token);
                     if (result.Success || result.IgnoreEvent)
@@ -289,10 +290,9 @@ namespace GarneVel.Features.Metrics.Services
                     continue;
                 }
 
-                // These calls are not awaited, so each returns at its first await and the two
-                // drains can overlap with the next loop pass.
-                SendMetricByRepository(_forcedMetricRepository, _loopWorker, sendForcedly:true);
-                SendMetricByRepository(_metricRepository, _loopWorker, sendForcedly: false);
+                // Each drain is waited for, so drains never overlap each other or the next loop pass.
+                SendMetricByRepository(_forcedMetricRepository, _loopWorker, sendForcedly:true).Wait();
+                SendMetricByRepository(_metricRepository, _loopWorker, sendForcedly: false).Wait();
             }
         }
 
@@ -355,7 +355,7 @@ namespace GarneVel.Features.Metrics.Services
         /// </summary>
         private string RefactorMetricData(StoredEvent storedEvent)
         {
-            if (string.IsNullOrEmpty(storedEvent.Data))
+            if (string.IsNullOrEmpty(storedEvent.Data) || storedEvent.Data.Length < 5)
             {
                 return storedEvent.Data;
             }
@@ -367,7 +367,8 @@ namespace GarneVel.Features.Metrics.Services
                 return storedEvent.Data;
             }
 
-            var deviceJsonNode = rootJsonNode["device_info"].GetObject();
+            var deviceNode = rootJsonNode.ContainsKey("device_info") ? rootJsonNode["device_info"] : null;
+            var deviceJsonNode = deviceNode != null && deviceNode.ValueType == JsonValueType.Object ? deviceNode.GetObject() : null;
             if (deviceJsonNode != null)
             {
                 //update _userTime field
@@ -389,6 +390,12 @@ namespace GarneVel.Features.Metrics.Services
         {
             if(storedEvent.Data == null)
             {
+                return;
+            }
+            if (storedEvent.Data.Length < 5)
+            {
+                // Too short to hold a retry count, so it cannot be retried.
+                repository.RemoveItem(storedEvent.Id);
                 return;
             }
             var prefixText = storedEvent.Data.Substring(0, 5);
