@@ -39,8 +39,8 @@ namespace GarneVel.Features.Metrics.Utilities
                         statusCode = (int)response.StatusCode;
                         if(response.IsSuccessStatusCode)
                         {
-                            // We transform to string somewhere else
-                            responseText = response.ReasonPhrase;
+                            // We parse the body somewhere else
+                            responseText = await response.Content.ReadAsStringAsync();
                         }
                     }
                 }
