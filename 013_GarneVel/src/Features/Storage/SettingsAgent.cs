@@ -150,8 +150,8 @@ namespace GarneVel.Features.Storage
                 File.Create(_dataFilePath).Close();
             }
 
-           // Loaded once here; later writes by other instances are not seen until a new container
-           // is made.
+           // Loaded here; AddData, UpdateData and RemoveData reload before writing, but reads do not see later writes by
+           // other instances until a new container is made.
            _defaultDictionary = LoadAllData();
         }
 
@@ -170,6 +170,7 @@ namespace GarneVel.Features.Storage
         {
             lock (lockObj)
             {
+                _defaultDictionary = LoadAllData();
                 if (_defaultDictionary == null)
                 {
                     // A new or empty file leaves the dictionary null, so the first write creates
@@ -199,6 +200,7 @@ namespace GarneVel.Features.Storage
         {
             lock (lockObj)
             {
+                _defaultDictionary = LoadAllData();
                 if (_defaultDictionary != null && _defaultDictionary.ContainsKey(key))
                 {
                     _defaultDictionary[key] = value;
@@ -213,6 +215,7 @@ namespace GarneVel.Features.Storage
         {
             lock(lockObj) 
             {
+                _defaultDictionary = LoadAllData();
                 if (_defaultDictionary != null && _defaultDictionary.ContainsKey(key))
                 {
                     _defaultDictionary.Remove(key);
