@@ -117,7 +117,7 @@ namespace GarneVel.InjectionObject.Components
                 IEnumerable<CoreWebView2Cookie> all = await coreWebView2.CookieManager.GetCookiesAsync(url);
                 if (strict)
                 {
-                    var host = url.Substring(url.IndexOf("//", StringComparison.Ordinal) + 2);
+                    var host = new Uri(url).Host;
                     // Exact equality, so cookies for parent domains or with a leading dot are
                     // kept.
                     all = all.Where(cookie => host.Equals(cookie.Domain, StringComparison.CurrentCultureIgnoreCase));
