@@ -88,21 +88,26 @@ public sealed class MediaCaptureWrapper : EventListener
         {
             try
             {
-                // The mediaEncodingProperties argument is ignored; the first available properties
-                // for the stream type are applied. An empty list makes First throw.
-                var encodingProperties = VideoDeviceController?
+                // The mediaEncodingProperties JSON is applied; when it is empty the first available
+                // properties for the stream type are used. An empty list makes First throw.
+                var requestedProperties = string.IsNullOrEmpty(mediaEncodingProperties)
+                    ? null
+                    : JsonConvert.DeserializeObject<VideoEncodingProperties>(mediaEncodingProperties);
+                var encodingProperties = (IMediaEncodingProperties)requestedProperties ?? VideoDeviceController?
                     .GetAvailableMediaStreamProperties((MediaStreamType)mediaStreamType).First();
                 // Before initialization the controller is null and the awaited expression is null,
-                // which throws; that failure is only logged.
+                // which throws; that failure is reported through callback.
                 await VideoDeviceController?.SetMediaStreamPropertiesAsync((MediaStreamType)mediaStreamType,
                     encodingProperties);
                 COMHelper.InvokeJsCallBack(callback, null);
             }
             catch (Exception ex)
             {
-                // Failures are logged only; callback is never invoked, so the page gets no reply
-                // on error.
+                // Failures are logged and passed to callback as a JSON string with Message and
+                // HResult.
                 LogUtil.Logger.Error(ex.Message);
+                COMHelper.InvokeJsCallBack(callback,
+                    new object[] { new { Message = ex.Message, HResult = ex.HResult }.ToJson() });
             }
         });
     }
@@ -133,8 +138,10 @@ public sealed class MediaCaptureWrapper : EventListener
             }
             catch (Exception ex)
             {
-                // As with video, an error is only logged and the page receives no callback.
+                // As with video, an error is logged and passed to callback as a JSON string.
                 LogUtil.Logger.Error(ex.Message);
+                COMHelper.InvokeJsCallBack(callback,
+                    new object[] { new { Message = ex.Message, HResult = ex.HResult }.ToJson() });
             }
         });
     }
