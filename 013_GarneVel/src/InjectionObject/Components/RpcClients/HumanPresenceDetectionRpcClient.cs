@@ -452,7 +452,9 @@ namespace GarneVel.InjectionObject.Components.RpcClients
             {
                 UnRegisterCallback();
             }
-            // The old client is replaced without Dispose.
+            // The old client is disposed before it is replaced.
+            _rpcClient?.Dispose();
+            _rpcClient = null;
             Init();
         }
 
