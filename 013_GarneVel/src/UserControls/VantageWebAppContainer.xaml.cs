@@ -641,7 +641,7 @@ namespace GarneVel.UserControls
                 // The filtered items are read lazily, so this query must be enumerated before
                 // Clear runs. Otherwise the loop below would see an empty list.
                 IEnumerable<CoreWebView2ContextMenuItem> renderProcessMenuItems =
-                args.MenuItems.Where(x => _allowedWv2ContextMenuItems.Any(k => k.Equals(x.Name, StringComparison.InvariantCultureIgnoreCase)));
+                args.MenuItems.Where(x => _allowedWv2ContextMenuItems.Any(k => k.Equals(x.Name, StringComparison.InvariantCultureIgnoreCase))).ToList();
                 args.MenuItems.Clear();
                 foreach (CoreWebView2ContextMenuItem cmi in renderProcessMenuItems)
                 {
