@@ -211,7 +211,7 @@ namespace GarneVel.Utilities
                 {
                     // The service value is split on bracketed segments, and each remaining
                     // non-blank piece is trimmed and added as a hash.
-                    resultList.AddRange(Regex.Split(resultFromService, @"\[.*\]").Where(s => !string.IsNullOrWhiteSpace(s)).Select(s => s.Trim()).ToArray());
+                    resultList.AddRange(Regex.Split(resultFromService, @"\[.*?\]").Where(s => !string.IsNullOrWhiteSpace(s)).Select(s => s.Trim()).ToArray());
                 }
             }
             catch (Exception ex)
