@@ -84,13 +84,24 @@ namespace GarneVel.Utilities
             DeleteProcThreadAttributeList(si.lpAttributeList);
             Marshal.FreeHGlobal(si.lpAttributeList);
             Marshal.FreeHGlobal(lpValue);
+
+            // Looked up while the native handle is still open, so the id cannot be reused by another
+            // process. A child that has already ended is no longer listed: the launch still
+            // succeeded and null is returned.
+            Process process = null;
+            try
+            {
+                process = Process.GetProcessById((int)pi.dwProcessId);
+            }
+            catch (ArgumentException)
+            {
+                LogUtil.Logger.Info($"CreateDeElevateProcess: {app} already ended.");
+            }
             pi.hThread.Close();
             pi.hProcess.Close();
             parentHandle.Close();
 
-            // The native handles are closed first; the Process object is looked up again by id, so
-            // this throws if the child has already exited.
-            return Process.GetProcessById((int)pi.dwProcessId);
+            return process;
         }
 
         /// <summary>
