@@ -202,7 +202,8 @@ namespace GarneVel
             {
                 try
                 {
-                    _app?.Shutdown();
+                    var app = _app;
+                    app?.Dispatcher.Invoke(() => app.Shutdown());
                 }
                 catch (Exception e)
                 {
