@@ -145,6 +145,10 @@ namespace GarneVel.ConfigService.ConfigService.Algorithm
             if (evaluatedCandidate != null)
             {
                 evaluatedCandidate.Percent = candidate.Percent;
+                if (evaluatedCandidate.Picked)
+                {
+                    return true;
+                }
             }
 
             // Conditional roll, so the overall share matches the new percent. For example, going
