@@ -29,9 +29,9 @@ namespace GarneVel.ConfigService.ConfigService.Entity
                 if (File.Exists(_cachePath))
                 {
                     _currentContent = File.ReadAllText(_cachePath);
-                    // A file that deserializes to null leaves Candidates null, and GetCandidates
-                    // would then throw.
-                    Candidates = Serialization<Dictionary<string, Dictionary<string, UpdateCandidate>>>.FromJson(_currentContent);
+                    // A file that deserializes to null leaves Candidates as an empty dictionary.
+                    Candidates = Serialization<Dictionary<string, Dictionary<string, UpdateCandidate>>>.FromJson(_currentContent)
+                        ?? new Dictionary<string, Dictionary<string, UpdateCandidate>>();
                 }
             }
             catch (Exception ex)
