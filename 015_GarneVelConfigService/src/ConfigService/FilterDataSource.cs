@@ -78,6 +78,9 @@ namespace GarneVel.ConfigService.ConfigService
         {
             LogUtil.Logger.Debug()?.Invoke("ConfigChanged: previousConfig " + _selfSelectConfig?.ToIntentedJson()  + "\n newConfig " +config?.ToIntentedJson());
             _selfSelectConfig = config;
+            this["SmbRole"] = _selfSelectConfig?.SmbRole;
+            this["Segment"] = _selfSelectConfig?.Segment;
+            this["CustomTags"] = _selfSelectConfig?.CustomTags?.Split(',');
             CacheConfig();
             // Raising the event signals HypothesisManager to run an update.
             OnDataSourceChanged?.Invoke();
