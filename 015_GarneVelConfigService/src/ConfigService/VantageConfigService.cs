@@ -73,9 +73,15 @@ namespace GarneVel.ConfigService.ConfigService
             }
 
             latestContent = latestContent ?? _cache.Cache;
+            var latestConfig = Serialization<VantageConfig>.FromXml(latestContent);
+            if (latestConfig?.SupportedApps?.Any() != true)
+            {
+                LogUtil.Logger.Warn("Online config lists no supported apps, keeping cached config.");
+                return true;
+            }
             _cache.ETag = etag;
             _cache.Cache = latestContent;
-            _config = Serialization<VantageConfig>.FromXml(latestContent);
+            _config = latestConfig;
             // This always returns true. A failed download or rejected content leaves the cached
             // XML in use.
             return true;
