@@ -212,6 +212,13 @@ namespace GarneVel.ConfigService.Hypothesis
                     var choices = newConfig.Groups[groupname].ChoicesMap.Values.ToArray();
                     FreshRoll(groupname, choices);
                 }
+                // Content that did not pass the trust check was replaced by the embedded
+                // definitions; save those and keep the previous etag.
+                if (currentConfigContent == null || !CvHelper.IsXmlStringTrusted(currentConfigContent, out _))
+                {
+                    currentConfigContent = Resource.HypothesisGroups;
+                    etag = _lastEtag;
+                }
                 // Etag and update time are committed only after the whole pass succeeded, so a
                 // failed pass retries the same download.
                 _lastEtag = etag;
