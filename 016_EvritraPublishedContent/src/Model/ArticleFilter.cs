@@ -26,6 +26,11 @@ namespace Evritra.PublishedContent.Model
             {
                 return this.BrandCollection.ToArray();
             }
+
+            set
+            {
+                this.BrandCollection = value == null ? null : new List<ArticleNegatableBrand>(value);
+            }
         }
 
         public List<ArticleNegatableBrand> BrandCollection
@@ -45,6 +50,11 @@ namespace Evritra.PublishedContent.Model
             {
                 return this.CountryCollection.ToArray();
             }
+
+            set
+            {
+                this.CountryCollection = value == null ? null : new List<ArticleNegatableString>(value);
+            }
         }
 
         public List<ArticleNegatableString> CountryCollection
@@ -59,6 +69,11 @@ namespace Evritra.PublishedContent.Model
             get
             {
                 return this.FamilyCollection.ToArray();
+            }
+
+            set
+            {
+                this.FamilyCollection = value == null ? null : new List<ArticleNegatableString>(value);
             }
         }
 
@@ -75,6 +90,11 @@ namespace Evritra.PublishedContent.Model
             {
                 return this.LangCollection.ToArray();
             }
+
+            set
+            {
+                this.LangCollection = value == null ? null : new List<ArticleNegatableString>(value);
+            }
         }
 
         public List<ArticleNegatableString> LangCollection
@@ -89,6 +109,11 @@ namespace Evritra.PublishedContent.Model
             get
             {
                 return this.MtmCollection.ToArray();
+            }
+
+            set
+            {
+                this.MtmCollection = value == null ? null : new List<ArticleNegatableString>(value);
             }
         }
 
@@ -105,6 +130,11 @@ namespace Evritra.PublishedContent.Model
             {
                 return this.SubBrandCollection.ToArray();
             }
+
+            set
+            {
+                this.SubBrandCollection = value == null ? null : new List<ArticleNegatableString>(value);
+            }
         }
 
         public List<ArticleNegatableString> SubBrandCollection
@@ -119,6 +149,11 @@ namespace Evritra.PublishedContent.Model
             get
             {
                 return this.TagCollection.ToArray();
+            }
+
+            set
+            {
+                this.TagCollection = value == null ? null : new List<ArticleNegatableKeyValuePair>(value);
             }
         }
 
