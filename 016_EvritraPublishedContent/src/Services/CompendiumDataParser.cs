@@ -310,10 +310,10 @@ namespace Evritra.PublishedContent.Services
                 //Country - Show Only List
                 if (!string.IsNullOrWhiteSpace(inputProperties.RestrictToTheseCountries))
                 {
-                    // Tests CountryList but assigns CountryCollection; when both the show-only and
-                    // hide lists are set, the second block may replace the list built by the
+                    // Both country blocks share CountryCollection; when both the show-only and
+                    // hide lists are set, the second block appends to the list built by the
                     // first.
-                    if (customProperties.Filter.CountryList == null)
+                    if (customProperties.Filter.CountryCollection == null)
                         customProperties.Filter.CountryCollection = new List<ArticleFilter.ArticleNegatableString>();
 
                     foreach (var country in this.RemoveExtraCharacters(inputProperties.RestrictToTheseCountries).Split(','))
@@ -327,7 +327,7 @@ namespace Evritra.PublishedContent.Services
                 if (!string.IsNullOrWhiteSpace(inputProperties.ShowEverywhereButTheseCountries))
                 {
                     //Adding a hide list to the same filter, since we are utilizing the capability of negation of filtering
-                    if (customProperties.Filter.CountryList == null)
+                    if (customProperties.Filter.CountryCollection == null)
                         customProperties.Filter.CountryCollection = new List<ArticleFilter.ArticleNegatableString>();
 
                     foreach (var country in this.RemoveExtraCharacters(inputProperties.ShowEverywhereButTheseCountries).Split(','))
