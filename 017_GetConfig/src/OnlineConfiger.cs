@@ -16,11 +16,6 @@ namespace GetConfig
         ///     Some config options what will be used to fetch config.
         /// </summary>
         ConfigOptions _configOption { get; set; }
-        /// <summary>
-        /// This single static client is shared by every instance. Its headers and completion
-        /// handlers persist between async calls.
-        /// </summary>
-        static WebClient _webClient = new WebClient();
         string _requestUrl = string.Empty;
 
         /// <summary>
@@ -168,18 +163,20 @@ namespace GetConfig
                 Category = _configOption.Category
             };
             Logger.Info("Send request with param:\n" + key.ToJson());
-            // Headers are cleared first because the static client is reused, and without this the
-            // X-Ab-Params header would be added again on each call.
-            _webClient.Headers.Clear();
-            _webClient.Headers.Add("X-Ab-Params", key.ToJson());
+            // Each call uses its own client, so headers and handlers do not carry over between
+            // requests.
+            WebClient wc = new WebClient();
+            wc.Headers.Clear();
+            wc.Headers.Add("X-Ab-Params", key.ToJson());
 
             if (handler != null)
             {
-                // The handler is added each time and never removed, so repeated calls invoke
-                // earlier handlers as well. If handler is null, no request is sent.
-                _webClient.DownloadStringCompleted += handler;
+                // The handler is attached only to this call's client, which is disposed after
+                // completion. If handler is null, no request is sent.
+                wc.DownloadStringCompleted += handler;
+                wc.DownloadStringCompleted += (sender, e) => wc.Dispose();
                 Uri configUri = new Uri(serverUrl);
-                _webClient.DownloadStringAsync(configUri);
+                wc.DownloadStringAsync(configUri);
             }
         }
 
