@@ -42,8 +42,8 @@ namespace DraveNix
         }
 
         /// <summary>
-        /// Tries the device-info contract first and queries WMI Win32_Bios only if either value
-        /// comes back empty.
+        /// Tries the device-info contract first and falls back to WMI (Win32_Bios for the serial
+        /// number, Win32_ComputerSystemProduct.Name for the MTM) only if either value comes back empty.
         /// </summary>
         public static void GetServiceTag(out string serialnumber,out string mtm)
         {
@@ -63,7 +63,15 @@ namespace DraveNix
                         foreach(ManagementObject mo in instances)
                         {
                             serialnumber = mo.Properties["Serialnumber"].Value.ToString();
-                            mtm = mo.Properties["mtm"].Value.ToString();
+                            using (ManagementClass win32Product = new ManagementClass("Win32_ComputerSystemProduct"))
+                            using (ManagementObjectCollection products = win32Product.GetInstances())
+                            {
+                                foreach (ManagementObject product in products)
+                                {
+                                    mtm = product.Properties["Name"].Value.ToString();
+                                    break;
+                                }
+                            }
                             break;
                         }
                     }
