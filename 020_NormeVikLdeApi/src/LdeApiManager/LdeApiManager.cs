@@ -121,15 +121,15 @@ namespace NormeVik.LdeApi.LdeApiManager
             LoggerFactory.Trace<LdeApiManager>($"ModulesRequestedFromVantage: {modulesRequestedFromVantage}");
             ItemsToScanResponse itemsToScanResponse = new ItemsToScanResponse();
 
+            // Mapped outside the try. An exception here propagates before the semaphore is
+            // taken.
+            var modulesToBeLoaded = itemsToScanResponseMapper.ItemsToScanRequestToStringArray(modulesRequestedFromVantage);
+            LoggerFactory.Trace<LdeApiManager>($"modulesToBeLoaded:{JsonConvert.SerializeObject(modulesToBeLoaded)}");
+
             // The semaphore is taken before the try, so a failure while waiting never reaches the
             // finally that releases it. Any exception after this line must reach the finally or
             // every later call blocks.
             await _semaphoreToControlEndPointsAccess.WaitAsync();
-
-            // Mapped outside the try. An exception here propagates while the semaphore is still
-            // held.
-            var modulesToBeLoaded = itemsToScanResponseMapper.ItemsToScanRequestToStringArray(modulesRequestedFromVantage);
-            LoggerFactory.Trace<LdeApiManager>($"modulesToBeLoaded:{JsonConvert.SerializeObject(modulesToBeLoaded)}");
 
             try
             {
@@ -161,22 +161,27 @@ namespace NormeVik.LdeApi.LdeApiManager
             }
             finally
             {
-                LoggerFactory.Trace<LdeApiManager>($"_modules:{JsonConvert.SerializeObject(_modules)}");
+                try
+                {
+                    LoggerFactory.Trace<LdeApiManager>($"_modules:{JsonConvert.SerializeObject(_modules)}");
 
-                // This logic & method only changes the order in which the modules were returned from LdeApi, not the actual content itself.
-                _modules.Sort((m1, m2) => modulesRequestedFromVantage.IndexOf(m1.Name.ToLowerInvariant()) - modulesRequestedFromVantage.IndexOf(m2.Name.ToLowerInvariant()));
+                    // This logic & method only changes the order in which the modules were returned from LdeApi, not the actual content itself.
+                    _modules.Sort((m1, m2) => modulesRequestedFromVantage.IndexOf(m1.Name.ToLowerInvariant()) - modulesRequestedFromVantage.IndexOf(m2.Name.ToLowerInvariant()));
 
-                itemsToScanResponse = itemsToScanResponseMapper.ModuleToItemsToScanResponse(_modules);
+                    itemsToScanResponse = itemsToScanResponseMapper.ModuleToItemsToScanResponse(_modules);
 
-                // Set after mapping so the mapper cannot override it.
-                itemsToScanResponse.IsUacDenied = _isUacDeniedByUser;
+                    // Set after mapping so the mapper cannot override it.
+                    itemsToScanResponse.IsUacDenied = _isUacDeniedByUser;
+                }
+                finally
+                {
+                    Directory.SetCurrentDirectory(_currentDir);
 
-                Directory.SetCurrentDirectory(_currentDir);
+                    _semaphoreToControlEndPointsAccess.Release();
 
-                _semaphoreToControlEndPointsAccess.Release();
-
-                LoggerFactory.Trace<LdeApiManager>($"response:{JsonConvert.SerializeObject(itemsToScanResponse)}");
-                LoggerFactory.Info<LdeApiManager>("End");
+                    LoggerFactory.Trace<LdeApiManager>($"response:{JsonConvert.SerializeObject(itemsToScanResponse)}");
+                    LoggerFactory.Info<LdeApiManager>("End");
+                }
             }
 
             return itemsToScanResponse;
