@@ -98,7 +98,7 @@ namespace NormeVik.LdeApi.Manager.Services
             LoggerFactory.Info<LogHistoryService>("Start", nameof(GetDateTimeFromFileName));
             LoggerFactory.Info<LogHistoryService>("fileName: [" + Path.GetFileName(fileName) + "]", nameof(GetDateTimeFromFileName));
 
-            Match filenameRegexMatch = _fileNameRegex.Match(fileName);
+            Match filenameRegexMatch = _fileNameRegex.Match(_fileSystem.Path.GetFileName(fileName));
             if (!filenameRegexMatch.Success)
             {
                 LoggerFactory.Info<LogHistoryService>("The log file name does not follow the expected format!", nameof(GetDateTimeFromFileName));
@@ -170,7 +170,16 @@ namespace NormeVik.LdeApi.Manager.Services
                 Parallel.ForEach(logsToRead, (logFileName) =>
                 {
                     LoggerFactory.Debug<LogHistoryService>("Reading [" + Path.GetFileName(logFileName) + "]...", nameof(ParseLogsFromDir));
-                    string fileContents = ReadLogFileContentsIfSafe(logFileName);
+                    string fileContents;
+                    try
+                    {
+                        fileContents = ReadLogFileContentsIfSafe(logFileName);
+                    }
+                    catch (IOException ex)
+                    {
+                        LoggerFactory.Error<LogHistoryService>("Exception while reading [" + Path.GetFileName(logFileName) + "]. Skipping!", ex, nameof(ParseLogsFromDir));
+                        return;
+                    }
 
                     // An empty string means the file was rejected or is empty; both cases are
                     // skipped alike.
