@@ -32,7 +32,7 @@ namespace Evritra.CompendiumApi.V1.Services
 
             var credentials = new NetworkCredential( username, password );
 
-            // The query string is appended directly to the path, and values are not escaped.
+            // The query string is appended directly to the path; values other than search terms are not escaped.
             var rawPostQuery = ( await HttpRequestAgent.MakeAuthenticatedGetRequestAsync( new Uri( "https://api.compendiumblog.com/app/posts" + queryString ), credentials ) );
 
             return Serializer.Deserialize<PostQuery>( rawPostQuery );
@@ -93,7 +93,7 @@ namespace Evritra.CompendiumApi.V1.Services
 
             //search terms
             if( !string.IsNullOrWhiteSpace( parameters.SearchTerms ) )
-                searchParameterUrl += "&SearchTerms=" + parameters.SearchTerms;
+                searchParameterUrl += "&SearchTerms=" + Uri.EscapeDataString( parameters.SearchTerms );
 
             //status
             if( !string.IsNullOrWhiteSpace( parameters.Status ) )

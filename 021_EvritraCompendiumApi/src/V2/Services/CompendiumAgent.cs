@@ -44,7 +44,7 @@ namespace Evritra.CompendiumApi.V2.Services
             if( parameters != null )
                 queryString = GetSearchParameterString( parameters );
 
-            // Parameter values are inserted into the URL as given, without escaping.
+            // Parameter values other than search terms are inserted into the URL as given, without escaping.
             return await HttpRequestAgent.MakeGetRequestAsync( new Uri( string.Format( "https://app.compendium.com/api/publishers/{0}/feed/{1}", publisherId, queryString ) ) );
         }
 
@@ -126,7 +126,7 @@ namespace Evritra.CompendiumApi.V2.Services
 
             //search terms
             if( !string.IsNullOrWhiteSpace( parameters.SearchTerms ) )
-                searchParameterUrl += "&search_terms=" + parameters.SearchTerms;
+                searchParameterUrl += "&search_terms=" + Uri.EscapeDataString( parameters.SearchTerms );
 
             //persona
             if( !string.IsNullOrWhiteSpace( parameters.Persona ) )
