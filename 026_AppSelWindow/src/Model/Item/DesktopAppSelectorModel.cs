@@ -131,6 +131,10 @@ namespace AppSelWindow.Model.Item
                 {
                    
                 }
+                finally
+                {
+                    DeleteObject(ip);
+                }
 
                 return bitmapSource;
             }
@@ -906,6 +910,9 @@ namespace AppSelWindow.Model.Item
             return null;
         }
 
+        [DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr hObject);
+
         private static ImageSource GetImageSourceFromBitmap(Bitmap img)
         {
             try
@@ -913,11 +920,19 @@ namespace AppSelWindow.Model.Item
                 if (img != null)
                 {
                     // GetHbitmap makes a new GDI handle on each call.
-                    var ico = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(img.GetHbitmap(), IntPtr.Zero,
-                        Int32Rect.Empty,
-                        BitmapSizeOptions.FromEmptyOptions());
-                    ico.Freeze();
-                    return ico;
+                    IntPtr hBitmap = img.GetHbitmap();
+                    try
+                    {
+                        var ico = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero,
+                            Int32Rect.Empty,
+                            BitmapSizeOptions.FromEmptyOptions());
+                        ico.Freeze();
+                        return ico;
+                    }
+                    finally
+                    {
+                        DeleteObject(hBitmap);
+                    }
                 }
             }
             catch (ArgumentException)
