@@ -68,8 +68,14 @@ namespace GenericMessagingAddin.Entry
             AiTrialProgramAgent.GetInstance().HandleAiTrailMessages();
 
             // daily event and luv 1.8 not support,will be handled by MessagingPlugin
-            if ("GenericMessagingAddin_Pulsation".Equals(eventArgs.TaskName) && !MessagingPluginDetector.NeedGMPHandleScheduleTask())
+            if ("GenericMessagingAddin_Pulsation".Equals(eventArgs.TaskName))
             {
+                if (MessagingPluginDetector.NeedGMPHandleScheduleTask())
+                {
+                    Logger.Info("Skip Pulsation schedule event since MessagingPlugin will handle schedule task.");
+                    return;
+                }
+
                 //Promotion Message
                 _ = Task.Factory.StartNew(async () =>
                 {
