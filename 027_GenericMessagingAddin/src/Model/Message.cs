@@ -78,9 +78,15 @@ namespace GenericMessagingAddin.Model
         [JsonProperty("Revision")]
         public string Revision { get; set; }
 
+        public Message()
+        {
+            // A message without a priority ranks below every parsed one.
+            PriorityNumber = Int32.MaxValue;
+        }
+
         /// <summary>
-        /// Starts null, so PriorityNumber stays 0 until Priority is set. Setting it to null again
-        /// skips parsing.
+        /// Starts null, so PriorityNumber stays Int32.MaxValue until Priority is set. Setting it
+        /// to null again skips parsing.
         /// </summary>
         private String _priority = null;
 
@@ -94,8 +100,8 @@ namespace GenericMessagingAddin.Model
 
             set
             {
-                // Parses only on a change. A new Message given null keeps PriorityNumber at 0
-                // rather than Int32.MaxValue.
+                // Parses only on a change. A new Message given null keeps PriorityNumber at
+                // Int32.MaxValue.
                 if (_priority != value)
                 {
                     // Must be stored before ParsePriority runs, because the parser reads the
