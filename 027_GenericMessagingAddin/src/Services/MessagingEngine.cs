@@ -724,7 +724,7 @@ namespace GenericMessagingAddin.Services
                     DateTime displayEndDateTime;
                     if (!string.IsNullOrEmpty(msg.DisplayEndDate) && DateTime.TryParse(msg.DisplayEndDate, out displayEndDateTime))
                     {
-                        if (DateTime.Now.Subtract(displayEndDateTime) > TimeSpan.Zero)
+                        if (DateTime.Now.Date.Subtract(displayEndDateTime) > TimeSpan.Zero)
                         {
                             _noRequestedMessageScheduleAgent.RemoveFromSchedule(scheduledMessage.MessageId);
                             LogUtil.Logger.Info($"MessagingEngine: Queued messge {scheduledMessage.MessageId} is expired, DisplayEndDate: {msg.DisplayEndDate}");

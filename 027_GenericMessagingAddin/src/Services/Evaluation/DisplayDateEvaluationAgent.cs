@@ -66,7 +66,7 @@ namespace GenericMessagingAddin.Services.Evaluation
                 //Set the end date for the "Show until" date.
                 DateTime end = DateTime.ParseExact(displayEndDate, "MM/dd/yyyy", CultureInfo.InvariantCulture);
                 //Return true if the current date falls within the range
-                if (time >= start && time <= end)
+                if (time >= start && time.Date <= end)
                 {
                     return new DisplayDateResult(EvaluationResult.Pass, ReasonType.TimeInDisplayRange);
                 }
