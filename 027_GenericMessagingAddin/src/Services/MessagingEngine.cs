@@ -211,26 +211,31 @@ namespace GenericMessagingAddin.Services
                 return;
             }
 
-            // The flag is cleared only at the end, with no finally block. An exception between
-            // here and the reset leaves later event-triggered calls returning early.
+            // The flag is cleared in finally, so a failed run does not block later
+            // event-triggered calls.
             _isHandlingNonRequestedMessagesTriggerByEvent = true;
-            await InitializeAsync();
-            var localMessages = await _messageRepository.GetAllMessagesAsync();
-            localMessages.ForEach(msg => msg.SourceType = MessageSourceType.CMS);
-            var cmsMessages = await _campaignDigestManager.GetAllMessagesAsync();
-            cmsMessages.ForEach(msg => msg.SourceType = MessageSourceType.UPE);
-            this.CmsMessagesList = cmsMessages.ToList();
-            var allMessages = new List<Message>();
-            allMessages.AddRange(localMessages);
-            allMessages.AddRange(cmsMessages);
+            try
+            {
+                await InitializeAsync();
+                var localMessages = await _messageRepository.GetAllMessagesAsync();
+                localMessages.ForEach(msg => msg.SourceType = MessageSourceType.CMS);
+                var cmsMessages = await _campaignDigestManager.GetAllMessagesAsync();
+                cmsMessages.ForEach(msg => msg.SourceType = MessageSourceType.UPE);
+                this.CmsMessagesList = cmsMessages.ToList();
+                var allMessages = new List<Message>();
+                allMessages.AddRange(localMessages);
+                allMessages.AddRange(cmsMessages);
 
-            LogUtil.Logger.Info($"Pull Cms and Upe message count: {allMessages.Count}");
-            // Only Installed transactions are recorded here, because the result list is null.
-            RecordMessageInstallHistory(allMessages, null);
-            var messagesList = GetNoRequestedScheduledMessages(allMessages);
-            await ShowNoRequestedScheduleMessageWithEvaluate(messagesList);
-
-            _isHandlingNonRequestedMessagesTriggerByEvent = false;
+                LogUtil.Logger.Info($"Pull Cms and Upe message count: {allMessages.Count}");
+                // Only Installed transactions are recorded here, because the result list is null.
+                RecordMessageInstallHistory(allMessages, null);
+                var messagesList = GetNoRequestedScheduledMessages(allMessages);
+                await ShowNoRequestedScheduleMessageWithEvaluate(messagesList);
+            }
+            finally
+            {
+                _isHandlingNonRequestedMessagesTriggerByEvent = false;
+            }
             LogUtil.Logger.Info("HandleMessageInPromotionalScheduleTable finished");
         }
 
@@ -262,24 +267,29 @@ namespace GenericMessagingAddin.Services
                 return;
             }
 
-            // As in the non-Ex version, the flag reset is not in a finally block.
+            // The flag is cleared in finally, as in the non-Ex version.
             _isHandlingNonRequestedMessagesTriggerByEvent = true;
-            await InitializeAsync();
-            var localMessages = await _messageRepository.GetAllMessagesAsync();
-            localMessages.ForEach(msg => msg.SourceType = MessageSourceType.CMS);
-            var cmsMessages = await _campaignDigestManager.GetAllMessagesAsync();
-            cmsMessages.ForEach(msg => msg.SourceType = MessageSourceType.UPE);
-            this.CmsMessagesList = cmsMessages.ToList();
-            var allMessages = new List<Message>();
-            allMessages.AddRange(localMessages);
-            allMessages.AddRange(cmsMessages);
+            try
+            {
+                await InitializeAsync();
+                var localMessages = await _messageRepository.GetAllMessagesAsync();
+                localMessages.ForEach(msg => msg.SourceType = MessageSourceType.CMS);
+                var cmsMessages = await _campaignDigestManager.GetAllMessagesAsync();
+                cmsMessages.ForEach(msg => msg.SourceType = MessageSourceType.UPE);
+                this.CmsMessagesList = cmsMessages.ToList();
+                var allMessages = new List<Message>();
+                allMessages.AddRange(localMessages);
+                allMessages.AddRange(cmsMessages);
 
-            LogUtil.Logger.Info($"Pull Cms and Upe message count: {allMessages.Count}");
-            RecordMessageInstallHistory(allMessages, null);
-            var messagesList = GetNoRequestedScheduledMessagesEx(allMessages);
-            await ShowNoRequestedScheduleMessageWithEvaluateEx(messagesList);
-
-            _isHandlingNonRequestedMessagesTriggerByEvent = false;
+                LogUtil.Logger.Info($"Pull Cms and Upe message count: {allMessages.Count}");
+                RecordMessageInstallHistory(allMessages, null);
+                var messagesList = GetNoRequestedScheduledMessagesEx(allMessages);
+                await ShowNoRequestedScheduleMessageWithEvaluateEx(messagesList);
+            }
+            finally
+            {
+                _isHandlingNonRequestedMessagesTriggerByEvent = false;
+            }
             LogUtil.Logger.Info("HandleMessageInPromotionalScheduleTableEx finished");
         }
 
