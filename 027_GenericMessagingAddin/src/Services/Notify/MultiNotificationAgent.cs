@@ -371,7 +371,7 @@ namespace GenericMessagingAddin.Services.Notify
         {
             // The default is 1 minute. If the config is null, the default stands silently. A
             // failed parse makes TryParseExact write TimeSpan.Zero to the out variable, so the
-            // value returned is zero, not one minute.
+            // default is restored after it.
             TimeSpan toastTimespan = new TimeSpan(0, 0, 1, 0);
             try
             {
@@ -381,6 +381,7 @@ namespace GenericMessagingAddin.Services.Notify
                 if (_config != null && !TimeSpan.TryParseExact(_config.Configuration.QueuePaddingTimespan, "d\\:h\\:mm\\:ss", System.Globalization.CultureInfo.InvariantCulture, out toastTimespan))
                 {
                     LogUtil.Logger.Info("QueueAgent: QueuePaddingTimespan failed. Will use default padding time -- 1 minute!");
+                    toastTimespan = new TimeSpan(0, 0, 1, 0);
                 }
             }
             catch (Exception ex)
@@ -394,8 +395,8 @@ namespace GenericMessagingAddin.Services.Notify
 
         public async Task<TimeSpan> GetScheduleMessagePaddingTimeSpanAsync()
         {
-            // The default here is 1 hour (days, hours, minutes, seconds). As above, a failed parse
-            // returns TimeSpan.Zero through the out variable.
+            // The default here is 1 hour (days, hours, minutes, seconds). As above, the default is
+            // restored after a failed parse.
             TimeSpan toastTimespan = new TimeSpan(0, 1, 0, 0);
             try
             {
@@ -403,6 +404,7 @@ namespace GenericMessagingAddin.Services.Notify
                 if (_config != null && !TimeSpan.TryParseExact(_config.Configuration.ScheduleMessagePaddingTimeSpan, "d\\:h\\:mm\\:ss", System.Globalization.CultureInfo.InvariantCulture, out toastTimespan))
                 {
                     LogUtil.Logger.Info("QueueAgent: GetScheduleMessagePaddingTimeSpanAsync failed. Will use default padding time -- 1 minute!");
+                    toastTimespan = new TimeSpan(0, 1, 0, 0);
                 }
             }
             catch (Exception ex)
@@ -532,10 +534,12 @@ namespace GenericMessagingAddin.Services.Notify
                             await Task.Delay(queueTimespan);
                         }
 
+                        try
+                        {
                         LogUtil.Logger.Info($"Get Message {_displayingMsg.Id}, prepare to display, first Evaluate Message");
 
                         // bool.Parse throws on a null or non-boolean RequestRequired. That
-                        // exception is not caught in this loop.
+                        // exception is caught and logged below, and the message is skipped.
                         var evaluationResult = await _evaluationAgent.EvaluateMessageAsync(_displayingMsg, bool.Parse(_displayingMsg.RequestRequired), EvaluteActionType.All);
                         if (evaluationResult.OverallResult == EvaluationResult.Pass)
                         {
@@ -561,6 +565,11 @@ namespace GenericMessagingAddin.Services.Notify
                             }
                             SendEvaluateResultMetrics(_displayingMsg, evaluationResult);
                             LogUtil.Logger.Info($"Message {_displayingMsg.Id} has failed message evaluation, will not display it.");
+                        }
+                        }
+                        catch (Exception ex)
+                        {
+                            LogUtil.Logger.Error($"QueueAgent: Exception while processing message {_displayingMsg.Id}. ErrMsg: {ex.Message}");
                         }
 
                         // Clearing the message before the delay means CanDisplay returns true
