@@ -176,8 +176,8 @@ namespace GenericMessagingAddin.Services.Preferences
         {
             var response = new MessageRequestResult();
 
-            // A null CategoryList makes Any() throw here, outside the try block.
-            if (request == null || string.IsNullOrEmpty(request.AppId) || !request.CategoryList.Any())
+            // A null or empty CategoryList fails here, before the try block.
+            if (request == null || string.IsNullOrEmpty(request.AppId) || request.CategoryList == null || !request.CategoryList.Any())
             {
                 LogUtil.Logger.Warn("Skip SetPreferenceAsync since request is null or appId is empty or there is no category to set.");
                 response.Result = Result.Fail;
