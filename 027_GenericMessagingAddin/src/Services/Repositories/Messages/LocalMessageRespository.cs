@@ -151,12 +151,12 @@ namespace GenericMessagingAddin.Services.Repositories.Messages
         }
 
         /// <summary>
-        /// Deletes from the message folder, not the Digest subfolder, using the id plus .xml as the
+        /// Deletes from the Digest subfolder, using the id plus .json as the
         /// file name.
         /// </summary>
         public bool RemoveDigestAsync(Guid digestId)
         {
-            var file = new FileInfo(Path.Combine(GetPathToMessageFiles(), $"{digestId}.xml"));
+            var file = new FileInfo(Path.Combine(GetPathToDigestFiles(), $"{digestId}.json"));
 
             try
             {
