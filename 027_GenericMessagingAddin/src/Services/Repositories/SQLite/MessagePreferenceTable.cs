@@ -61,8 +61,7 @@ namespace GenericMessagingAddin.Services.Repositories.SQLite
             {
                 if (!string.IsNullOrEmpty(item.AppID))
                 {
-                    // The lookup ignores case, but the update it triggers matches exactly, so a
-                    // pair that differs only in case counts as existing yet no row gets updated.
+                    // The lookup and the update it triggers both ignore case.
                     if (IsPreferenceExists(item.AppID,item.Type))
                     {
                         // The update result is ignored, so this method returns true even if the
@@ -259,8 +258,8 @@ namespace GenericMessagingAddin.Services.Repositories.SQLite
                 {
                     
 
-                    // Matches exactly, without nocase, unlike IsPreferenceExists.
-                    using (SQLiteCommand cmd = new SQLiteCommand("UPDATE MessagePreference SET IsEnabled= @isEnabled WHERE AppID= @appId AND PreferenceType = @prefType"))
+                    // Ignores case, like IsPreferenceExists.
+                    using (SQLiteCommand cmd = new SQLiteCommand("UPDATE MessagePreference SET IsEnabled= @isEnabled WHERE AppID COLLATE nocase = @appId AND PreferenceType COLLATE nocase = @prefType"))
                     {
                         cmd.Parameters.Add(new SQLiteParameter("@isEnabled", item.IsEnabled));                        
                         cmd.Parameters.Add(new SQLiteParameter("@appId", item.AppID));
@@ -290,9 +289,8 @@ namespace GenericMessagingAddin.Services.Repositories.SQLite
             {
                 foreach (DataRow dRow in messagePreferences.Rows)
                 {
-                    // Convert.ToInt16 throws OverflowException once an ID passes 32767. The value
-                    // is also never passed to PreferenceItem.
-                    int key = Convert.ToInt16(dRow["ID"]);
+                    // The value is never passed to PreferenceItem.
+                    int key = Convert.ToInt32(dRow["ID"]);
                     string type = Convert.ToString(dRow["PreferenceType"]);
                     string appId = Convert.ToString(dRow["AppID"]);
                     // IsEnabled is stored as INT. With bool true it is read back as 1.
