@@ -60,9 +60,8 @@ namespace GenericMessagingAddin.Services.Repositories.SQLite
                 {
                     if (IsScheduleExists(messageId))
                     {
-                        // Its result is ignored, and execution then falls through to return false
-                        // even when the update succeeded.
-                        this.UpdateSchedule(messageId, scheduledDateTime);
+                        // Its result is returned as the result of this call.
+                        return this.UpdateSchedule(messageId, scheduledDateTime);
                     }
                     else
                     {
@@ -238,9 +237,8 @@ namespace GenericMessagingAddin.Services.Repositories.SQLite
             {
                 foreach (DataRow dRow in messageSchedule.Rows)
                 {
-                    // Convert.ToInt16 overflows once an ID passes 32767, so later rows make the
-                    // whole read throw.
-                    int key = Convert.ToInt16(dRow["ID"]);
+                    // The ID is read as a 32-bit integer to match the key type.
+                    int key = Convert.ToInt32(dRow["ID"]);
                     Guid messageGuid = new Guid((Convert.ToString(dRow["MessageID"])));
                     // Parsed with the current culture. The stored ISO text parses in any culture,
                     // giving an unspecified-kind local time.

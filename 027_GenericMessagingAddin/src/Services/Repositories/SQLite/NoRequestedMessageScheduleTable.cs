@@ -75,9 +75,8 @@ namespace GenericMessagingAddin.Services.Repositories.SQLite
                 {
                     if (this.IsScheduleExists(messageId))
                     {
-                        // The update path's result is ignored, and the method ends up returning
-                        // false even when the update succeeds.
-                        this.UpdateSchedule(messageId, scheduledDateTime);
+                        // Its result is returned as the result of this call.
+                        return this.UpdateSchedule(messageId, scheduledDateTime);
                     }
                     else
                     {
@@ -285,9 +284,8 @@ namespace GenericMessagingAddin.Services.Repositories.SQLite
             {
                 foreach (DataRow dr in messageSchedule.Rows)
                 {
-                    // Convert.ToInt16 throws once an autoincrement ID goes past 32767, and that
-                    // makes every read of the schedule fail.
-                    Int16 scheduleId = Convert.ToInt16(dr["ID"]);
+                    // The ID is read as a 32-bit integer to match the key type.
+                    int scheduleId = Convert.ToInt32(dr["ID"]);
                     Guid messageId = new Guid(Convert.ToString(dr["MessageID"]));
                     DateTime requestedTime = Convert.ToDateTime(dr["Requested"]);
                     DateTime scheduledTime = Convert.ToDateTime(dr["Scheduled"]);
