@@ -30,9 +30,9 @@ namespace GenericMessagingAddin.Utilities
 
                     foreach (var kv in workingDirFiles)
                     {
-                        // Prefix match: the first file whose name starts with the requested simple
-                        // name wins, whatever its version.
-                        if (kv.Key.StartsWith(asmName.Name))
+                        // Exact match: the file named after the requested simple name wins,
+                        // whatever its version.
+                        if (string.Equals(kv.Key, asmName.Name + ".dll", StringComparison.OrdinalIgnoreCase))
                         {
                             return Assembly.Load(AssemblyName.GetAssemblyName(kv.Value));
                         }
