@@ -72,11 +72,16 @@ namespace GenericMessagingAddin.Utilities
                 {
                     var pair = pairs[i];
                     var value = pair.Value;
-                    // Only string values are quoted; other values are written with their ToString
-                    // form, so nested objects or arrays may not produce valid JSON.
+                    // String values are quoted and escaped and booleans are written in lower case;
+                    // other values are written with their ToString form, so nested objects or
+                    // arrays may not produce valid JSON.
                     if (pair.Value is string)
                     {
-                        value = string.Format("\"{0}\"", pair.Value);
+                        value = string.Format("\"{0}\"", EscapeJson((string)pair.Value));
+                    }
+                    else if (pair.Value is bool)
+                    {
+                        value = (bool)pair.Value ? "true" : "false";
                     }
 
                     sb.AppendFormat("\"{0}\":{1}", pair.Key, value);
@@ -99,6 +104,33 @@ namespace GenericMessagingAddin.Utilities
             }
 
             return string.Empty;
+        }
+
+        private static string EscapeJson(string s)
+        {
+            var sb = new StringBuilder();
+            foreach (var c in s)
+            {
+                switch (c)
+                {
+                    case '\\': sb.Append("\\\\"); break;
+                    case '"': sb.Append("\\\""); break;
+                    case '\n': sb.Append("\\n"); break;
+                    case '\r': sb.Append("\\r"); break;
+                    case '\t': sb.Append("\\t"); break;
+                    default:
+                        if (c < ' ')
+                        {
+                            sb.AppendFormat("\\u{0:x4}", (int)c);
+                        }
+                        else
+                        {
+                            sb.Append(c);
+                        }
+                        break;
+                }
+            }
+            return sb.ToString();
         }
 
         /// <summary>
