@@ -125,7 +125,7 @@ namespace GenericMessagingAddin.Visualization.Popup
             {
                 foreach (var key in nvp) 
                 {
-                    if ((key as string).ToLowerInvariant() == "uiresult")
+                    if ((key as string)?.ToLowerInvariant() == "uiresult")
                     {
                         return nvp[key as string];
                     }
@@ -203,6 +203,9 @@ namespace GenericMessagingAddin.Visualization.Popup
 
                 _semaphoreSlimSlRecs.Wait();
 
+                try
+                {
+
                 Task<DesktopResult> resultTask = null;
                 // The display task is started before the window is shown, so the manager is ready
                 // for the window's result.
@@ -225,12 +228,14 @@ namespace GenericMessagingAddin.Visualization.Popup
 
                 resultTask.Wait();
                 var result = resultTask.Result;
-                
-                // Skipped if Wait throws, and the semaphore then stays taken, so later SLRecs
-                // requests are refused.
-                _semaphoreSlimSlRecs.Release();
 
                 return result;
+                }
+                finally
+                {
+                    // Released even if Wait throws, so later SLRecs requests are not refused.
+                    _semaphoreSlimSlRecs.Release();
+                }
 
             });
         }
