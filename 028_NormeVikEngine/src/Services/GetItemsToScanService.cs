@@ -28,8 +28,8 @@ namespace NormeVik.Engine.Services
 
         /// <summary>
         /// Errors are logged and rethrown. The finally block still runs the remote hiding on
-        /// whatever response exists and logs it, and an exception thrown there would replace the
-        /// original one.
+        /// whatever response exists and logs it; an exception thrown by the hiding is logged and
+        /// does not replace the original one.
         /// </summary>
         public ItemsToScanResponse GetItemsToScan(IItemsToScanRequest itemsToScanRequest, bool hideUntestableModules = true)
         {
@@ -55,10 +55,17 @@ namespace NormeVik.Engine.Services
             {
                 // Tests named by the remote settings are hidden on every call, after the criteria
                 // filtering, and also when an earlier step failed.
-                HypothesisService hypothesisService = new HypothesisService();
-                hypothesisService.LoadTestsToHideFromHypothesis();
+                try
+                {
+                    HypothesisService hypothesisService = new HypothesisService();
+                    hypothesisService.LoadTestsToHideFromHypothesis();
 
-                itemsToScanResponse.CategoryInformation?.ForEach(category => hypothesisService.HideTestBasedOnHypothesis(category));
+                    itemsToScanResponse.CategoryInformation?.ForEach(category => hypothesisService.HideTestBasedOnHypothesis(category));
+                }
+                catch (Exception hypothesisEx)
+                {
+                    LoggerFactory.Error<BaseContract>("Exception", hypothesisEx, nameof(GetItemsToScan));
+                }
 
                 LoggerFactory.Trace<BaseContract>("response: " + JsonConvert.SerializeObject(itemsToScanResponse), nameof(GetItemsToScan));
                 LoggerFactory.Info<BaseContract>("End", nameof(GetItemsToScan));
