@@ -265,10 +265,9 @@ namespace Evritra.LdeApi.Server
                                 Logger.Error($"Unexpected error while monitoring [${processName}] Process (PID: {processId}). {ex.Message}");
                             }
 
-                            // SetResult throws if the holding task was already completed by a
-                            // ChangeServerMode request. That exception escapes this unguarded
-                            // background thread.
-                            holdingTask.SetResult(true);
+                            // TrySetResult tolerates the holding task having already been
+                            // completed by a ChangeServerMode request.
+                            holdingTask.TrySetResult(true);
                             break;
                         }
                     }
