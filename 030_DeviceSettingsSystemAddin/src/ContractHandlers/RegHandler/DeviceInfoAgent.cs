@@ -50,9 +50,16 @@ namespace DeviceSettingsSystemAddin.ContractHandlers.RegHandler
             string partFilePath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) +
                                   @"\Evritra\Vantage\Addins\IdeaKBDManagerAddin" ;
 
-            if (!Directory.Exists(keyValue) || !keyValue.Contains (partFilePath) ) //Make sure the value from HKCU is our addin path, discard it otherwise!
+            string fullPath = keyValue == null ? null : Path.GetFullPath(keyValue);
+            if (fullPath == null || !Directory.Exists(fullPath) ||
+                !(fullPath.Equals(partFilePath, StringComparison.OrdinalIgnoreCase) ||
+                  fullPath.StartsWith(partFilePath + @"\", StringComparison.OrdinalIgnoreCase))) //Make sure the value from HKCU is our addin path, discard it otherwise!
             {
                 keyValue = null;
+            }
+            else
+            {
+                keyValue = fullPath;
             }
             
             //3. log
