@@ -21,6 +21,10 @@ namespace DeviceSettingsSystemAddin.ContractHandlers.WMIHandler.SuperResolution.
         private const int ErrorInsufficientBuffer = 122;
         private const int AppmodelErrorNoApplication = 15703;
 
+        [DllImport("kernel32.dll", SetLastError = true)]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        private static extern bool CloseHandle(IntPtr hObject);
+
         /// <summary>
         /// True when any package matching the family name has at least one user with state
         /// Installed; errors and no matches give false.
@@ -74,6 +78,7 @@ namespace DeviceSettingsSystemAddin.ContractHandlers.WMIHandler.SuperResolution.
                 {
                     LogUtil.Logger.Error($"SR: Error in GetApplicationUserModelId {rc}");
                 }
+                CloseHandle(processHandle);
                 return false;
             }
 
@@ -85,6 +90,7 @@ namespace DeviceSettingsSystemAddin.ContractHandlers.WMIHandler.SuperResolution.
             if (rc == 0)
             {
                 string foregroundPlayUserModelId = sb.ToString();
+                CloseHandle(processHandle);
 
                 // The comparison ignores case, so IDs differing only in letter case match.
                 if (string.Compare(playerUserModelId, foregroundPlayUserModelId, true) == 0)
@@ -97,6 +103,7 @@ namespace DeviceSettingsSystemAddin.ContractHandlers.WMIHandler.SuperResolution.
                 }
             }
             LogUtil.Logger.Error($"SR: Error in GetApplicationUserModelId {rc}");
+            CloseHandle(processHandle);
             return false;
         }
 
