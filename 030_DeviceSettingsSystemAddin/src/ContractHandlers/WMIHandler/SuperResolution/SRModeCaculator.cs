@@ -151,8 +151,13 @@ namespace DeviceSettingsSystemAddin.ContractHandlers.WMIHandler.SuperResolution
                     int idx = 0;
                     foreach (ManagementObject vidmemory in vidmemorysearcher.Get())
                     {
-                        // Throws if any of these properties is null; the catch below handles only
-                        // ManagementException.
+                        // Modules missing any of these properties are skipped; the catch below
+                        // handles only ManagementException.
+                        if (vidmemory["SMBIOSMemoryType"] == null || vidmemory["Speed"] == null || vidmemory["Capacity"] == null)
+                        {
+                            continue;
+                        }
+
                         var item = new BasicMemory(vidmemory["SMBIOSMemoryType"].ToString(), vidmemory["Speed"].ToString(), vidmemory["Capacity"].ToString());
                         memoryInfo.Add(item);
 
@@ -174,7 +179,7 @@ namespace DeviceSettingsSystemAddin.ContractHandlers.WMIHandler.SuperResolution
                     {
                         // Takes the PNP ID segment holding VEN_, e.g. "PCI\VEN_8086&DEV_9A49&..."
                         // gives "VEN_8086&DEV_9A49&...".
-                        var vidPnp = mo["PNPDeviceID"].ToString().ToUpper().Split('\\').ToList().FirstOrDefault(o => (o.IndexOf("VEN_") >= 0));
+                        var vidPnp = mo["PNPDeviceID"]?.ToString().ToUpper().Split('\\').ToList().FirstOrDefault(o => (o.IndexOf("VEN_") >= 0));
 
                         if (vidPnp != null)
                         {
