@@ -134,19 +134,37 @@ namespace NormeVik.Core.LSCWrapper
             return other != null && OriginalValue == other.OriginalValue;
         }
 
+        public override bool Equals(object obj)
+        {
+            return ((IEquatable<TestInformation>)this).Equals(obj as TestInformation);
+        }
+
+        public override int GetHashCode()
+        {
+            return OriginalValue == null ? 0 : OriginalValue.GetHashCode();
+        }
+
         XmlSchema IXmlSerializable.GetSchema()
         {
             return null;
         }
 
         /// <summary>
-        /// Reads every TestInformation element under the current node. When there are several, the
-        /// last one wins.
+        /// Reads the current element's attributes, then every TestInformation element under it.
+        /// When there are several, the last one wins.
         /// </summary>
         void IXmlSerializable.ReadXml(XmlReader reader)
         {
             reader.MoveToContent();
-            while (reader.Read())
+            var isEmpty = reader.IsEmptyElement;
+            var depth = reader.Depth;
+            if (reader.GetAttribute("id") != null)
+            {
+                OriginalValue = reader.GetAttribute("id");
+                Description = reader.GetAttribute("description");
+                ParseOriginalValue(OriginalValue);
+            }
+            while (!isEmpty && reader.Read() && reader.Depth > depth)
             {
                 if ((reader.NodeType == XmlNodeType.Element) && (reader.Name == "TestInformation"))
                 {
@@ -156,6 +174,7 @@ namespace NormeVik.Core.LSCWrapper
                     ParseOriginalValue(OriginalValue);
                 }
             }
+            reader.Read();
         }
 
         /// <summary>
