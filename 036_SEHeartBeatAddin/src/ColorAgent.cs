@@ -71,8 +71,7 @@ namespace SEHeartBeatAddin
                 Logger.Info("Xrite: Response: " + response);
                 JObject val = JObject.Parse(response);
                 // A missing errorcode field makes the indexer return null, and calling ToObject on
-                // it throws a NullReferenceException, which the FormatException handler does not
-                // catch.
+                // it throws a NullReferenceException, which the handler below catches.
                 int errorCode = val["errorcode"].ToObject<int>();
                 if (errorCode != 0)
                 {
@@ -149,7 +148,7 @@ namespace SEHeartBeatAddin
                     Logger.Info("Xrite state Error! Not in range");
                 }
             }
-            catch (FormatException formatException)
+            catch (Exception formatException)
             {
                 Logger.Info("Warning!!! Message: " + formatException.Message);
                 return;

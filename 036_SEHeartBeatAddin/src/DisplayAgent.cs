@@ -208,6 +208,11 @@ namespace SEHeartBeatAddin
                 Logger.Info("Warning!!!, Message: " + formatException.Message);
                 return;
             }
+            catch
+            {
+                Logger.Info("Warning!!!");
+                return;
+            }
         }
 
 
@@ -276,6 +281,11 @@ namespace SEHeartBeatAddin
                 Logger.Info("Warning!!! Message: " + formatException.Message);
                 return;
             }
+            catch
+            {
+                Logger.Info("Warning!!!");
+                return;
+            }
         }
 
         /// <summary>
@@ -325,7 +335,7 @@ namespace SEHeartBeatAddin
                 }
 
                 // When "items" is missing, the indexer returns null and the ToString call throws,
-                // and FormatException does not catch that.
+                // and the general handler below catches that.
                 string payload_item = payload_json?["items"].ToString();
                 JObject item_json = JObject.Parse(payload_item);
                 int _state_AdaptiveRefreshRate = item_json["F2004"].ToObject<Int32>();
@@ -359,6 +369,11 @@ namespace SEHeartBeatAddin
             catch (FormatException formatException)
             {
                 Logger.Info("Warning!!!, Message: " + formatException.Message);
+                return;
+            }
+            catch
+            {
+                Logger.Info("Warning!!!");
                 return;
             }
 

@@ -75,8 +75,8 @@ namespace SEHeartBeatAddin
                 Command = "GetAbility",
             };
 
-            // Only FormatException is caught here. A missing "errorcode" or "payload" field, or
-            // malformed JSON, surfaces as a different exception and fails the whole task.
+            // Any exception is caught here, so a missing "errorcode" or "payload" field, or
+            // malformed JSON, only ends this step.
             try
             {
                 string response = rpcClient.MakeRequest(req.ToJson());
@@ -166,7 +166,7 @@ namespace SEHeartBeatAddin
                     LogUtil.Logger.Info("Tcon state Error! Not in Range");
                 }
             }
-            catch (FormatException e)
+            catch (Exception e)
             {
                 LogUtil.Logger.Info("Warning !!! Message: " + e.Message);
             }
@@ -190,8 +190,8 @@ namespace SEHeartBeatAddin
                 Contract = "Vantage.SmartAttention",
                 Command = "Get-Attention",
             };
-            // Only FormatException is caught, so a JSON parse error or a missing field propagates
-            // to the caller.
+            // Any exception is caught, so a JSON parse error or a missing field ends only this
+            // step.
             try
             {
                 string response = rpcClient.MakeRequest(req.ToJson());
@@ -236,7 +236,7 @@ namespace SEHeartBeatAddin
                     LogUtil.Logger.Info("Attention Error! Not in range");
                 }
             }
-            catch (FormatException e)
+            catch (Exception e)
             {
                 LogUtil.Logger.Info("Warning!!! Message: " + e.Message);
             }

@@ -107,7 +107,7 @@ namespace SEHeartBeatAddin
                     return;
                 }
             }
-            catch (FormatException e)
+            catch (Exception e)
             {
                 LogUtil.Logger.Info("Warning!!! Message: " + e.Message);
                 return;
