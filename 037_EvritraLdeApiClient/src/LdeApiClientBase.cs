@@ -229,7 +229,7 @@ namespace Evritra.LdeApi.Client
                     // kept, and any exception, not just "not found", is taken as not ready.
                     if (!_namedMutexesAreLocal)
                     {
-                        Mutex.OpenExisting(_ldeApiServerReadyMutex);
+                        Mutex.OpenExisting(_ldeApiServerReadyMutex).Dispose();
                     }
                     else if (!EndpointIsServed())
                     {
@@ -293,7 +293,7 @@ namespace Evritra.LdeApi.Client
             var encodedArguments = serverArguments.ToBase64String();
 
             var modeFlag = elevated ? "-a" : "-u";
-            var launcherArguments = modeFlag + " " + serverPath + " " + encodedArguments;
+            var launcherArguments = modeFlag + " \"" + serverPath + "\" " + encodedArguments;
 
             _logger?.Log(LogLevel.Debug, "Starting [" + launcherPath + "] using arguments [" + launcherArguments + "].");
 
@@ -509,7 +509,11 @@ namespace Evritra.LdeApi.Client
                 // After the mutex opens, this blocks until it can be acquired, so the wait has no
                 // timeout of its own. Any failure here, including the timeout above, is rethrown
                 // as a generic start failure.
-                mutex?.WaitOne();
+                using (mutex)
+                {
+                    mutex?.WaitOne();
+                    mutex?.ReleaseMutex();
+                }
             }
             catch (Exception e)
             {
