@@ -158,7 +158,7 @@ namespace Evritra.LdeApi
 				// to PrepareExecution.
 				var preparePayLoad = ExecutionMapper.ModuleToPrepareExecutionSet(modulesForExecution, isToolExecution, isParallelMode);
 
-				_loggerService.Debug<LdeApi>($"PrepareExecution with {JsonConvert.SerializeObject(callback)}, {JsonConvert.SerializeObject(preparePayLoad)}, {isToolExecution}");
+				_loggerService.Debug<LdeApi>($"PrepareExecution with {callback}, {JsonConvert.SerializeObject(preparePayLoad)}, {isToolExecution}");
 				// Completion of this await is the point where execution counts as finished for the
 				// return value. Result events reach the caller only through the callback.
 				await _executionService.PrepareExecution(callback, preparePayLoad, isToolExecution);
