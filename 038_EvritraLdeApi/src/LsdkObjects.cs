@@ -77,16 +77,16 @@ namespace Evritra.LdeApi
                 // Uninitialize runs before any component is disposed, while the components linked
                 // to Lsdk are still alive. Lsdk itself is disposed last because the others were
                 // registered on it.
-                Lsdk.Uninitialize();
+                Lsdk?.Uninitialize();
 
-                LsdkConfigIni.Dispose();
-                LsdkExecution.Dispose();
-                LsdkTool.Dispose();
-                LsdkTest.Dispose();
-                LsdkLogHistory.Dispose();
-                LsdkDevice.Dispose();
-                LsdkModule.Dispose();
-                Lsdk.Dispose();
+                LsdkConfigIni?.Dispose();
+                LsdkExecution?.Dispose();
+                LsdkTool?.Dispose();
+                LsdkTest?.Dispose();
+                LsdkLogHistory?.Dispose();
+                LsdkDevice?.Dispose();
+                LsdkModule?.Dispose();
+                Lsdk?.Dispose();
 
                 _isDisposed = true;
             }
