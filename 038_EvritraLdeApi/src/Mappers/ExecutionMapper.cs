@@ -28,7 +28,7 @@ namespace Evritra.LdeApi.Mappers
             testExecution.AddRange(device.Tests.Select(test => new TestExecution
             {
                 Id = test.Id,
-                Parameters = test.Parameters.Select(parameter => new ExecutionParameter { Id = parameter.Id, Value = parameter.Value })
+                Parameters = test.Parameters?.Select(parameter => new ExecutionParameter { Id = parameter.Id, Value = parameter.Value }) ?? new List<ExecutionParameter>()
             }));
 
             // A device with no tests is left out rather than sent with an empty test list.
