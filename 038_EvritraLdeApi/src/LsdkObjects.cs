@@ -159,9 +159,8 @@ namespace Evritra.LdeApi
 
         private void OnInitialize(IntPtr context)
         {
-            // SetResult throws if the task is already completed, for example after an error
-            // callback has faulted it.
-            _initializeTaskFinished.SetResult(true);
+            // TrySetResult ignores the call if an error callback already faulted the task.
+            _initializeTaskFinished.TrySetResult(true);
         }
 
         private void OnLdeObjectsError(string ffiPayload, IntPtr ffiContext)

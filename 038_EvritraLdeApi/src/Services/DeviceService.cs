@@ -143,9 +143,8 @@ namespace Evritra.LdeApi.Services
         {
             _loggerService.Info<DeviceService>("Start", nameof(OnProbeDevicesFinished));
             _loggerService.Trace<DeviceService>($"context: {context}", nameof(OnProbeDevicesFinished));
-            // SetResult throws if a parse error already faulted the task. The scan path uses
-            // TrySetResult instead.
-            _probeDevicesTaskFinished.SetResult(true);
+            // TrySetResult ignores the call if a parse error already faulted the task.
+            _probeDevicesTaskFinished.TrySetResult(true);
             _loggerService.Info<DeviceService>("End", nameof(OnProbeDevicesFinished));
         }
 

@@ -130,9 +130,8 @@ namespace Evritra.LdeApi.Services
             {
                 AvailableModules availableModules = JsonConvert.DeserializeObject<AvailableModules>(availableModulesJson);
 
-                // SetResult throws if the source was already completed, for example by the error
-                // callback. Unlike the failure path, it does not use TrySetResult.
-                _gettingAvailableModulesFinished.SetResult(availableModules);
+                // TrySetResult ignores the call if the error callback already faulted the task.
+                _gettingAvailableModulesFinished.TrySetResult(availableModules);
             }
             catch (JsonException e)
             {
