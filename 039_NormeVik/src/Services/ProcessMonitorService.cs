@@ -116,10 +116,17 @@ namespace NormeVik.Services
                 targetProcess.EnableRaisingEvents = true;
 
                 // The handler is async void, so an exception rethrown by the workflow is not
-                // observed by any awaiting code.
+                // observed by any awaiting code and is caught here.
                 targetProcess.Exited += async (sender, args) =>
                 {
-                    await TerminateApplicationWorkflowAsync(targetProcess.Id);
+                    try
+                    {
+                        await TerminateApplicationWorkflowAsync(targetProcess.Id);
+                    }
+                    catch (Exception)
+                    {
+                        // Already logged by the termination workflow.
+                    }
                 };
             }
             catch (Exception exception)
