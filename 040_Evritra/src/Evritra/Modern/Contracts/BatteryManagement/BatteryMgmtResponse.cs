@@ -197,7 +197,7 @@ namespace Evritra.Modern.Contracts.BatteryManagement
                             {
                                 var attribute = typeof(SupportedBatteryHealthStatusType).GetMember(supportedBatteryHealthStatus.ToString()).FirstOrDefault().GetCustomAttribute<XmlEnumAttribute>();
                                 var value = attribute == null ? supportedBatteryHealthStatus.ToString() : attribute.Name;
-                                item.Value += $"{supportedBatteryHealthStatus},";
+                                item.Value += $"{value},";
                             }
                         }
                         item.Value = item.Value.TrimEnd(',');
