@@ -507,11 +507,11 @@ namespace OblaVan.Shared.Registry
                 {
                     if (null != values[i])
                     {
-                        regKey.SetValue(names[i], values[i]);
+                        regKey.SetValue(names[i], values[i], bType);
                     }
                     else
                     {
-                        regKey.SetValue(names[i], string.Empty);
+                        regKey.SetValue(names[i], string.Empty, bType);
                     }
                 }
 
