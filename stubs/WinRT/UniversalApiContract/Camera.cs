@@ -92,9 +92,12 @@ namespace Windows.Media.Capture
         public void put_PhotoCaptureSource(PhotoCaptureSource value) => PhotoCaptureSource = value;
     }
 
-    public sealed class MediaCapture
+    public sealed class MediaCapture : IDisposable
     {
         public VideoDeviceController VideoDeviceController { get; private set; }
+
+        // WinRT's IClosable, seen by .NET as IDisposable: the capture lets its camera go.
+        public void Dispose() => VideoDeviceController = null;
 
         public IAsyncAction InitializeAsync(MediaCaptureInitializationSettings mediaCaptureInitializationSettings)
         {

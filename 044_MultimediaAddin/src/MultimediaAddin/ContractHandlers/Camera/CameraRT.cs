@@ -58,6 +58,8 @@ namespace MultimediaAddin.ContractHandlers.Camera
                         if (panel == Windows.Devices.Enumeration.Panel.Front)
                         {
                             MediaCapture mediaCaptureMgrFront = new MediaCapture();
+                            try
+                            {
                             var settingsF = new MediaCaptureInitializationSettings();
                             settingsF.AudioDeviceId = "";
                             settingsF.VideoDeviceId = device.Id;
@@ -102,12 +104,19 @@ namespace MultimediaAddin.ContractHandlers.Camera
                                     AutoModeSupported = controllerF.Exposure.Capabilities.AutoModeSupported
                                 }
                             });
+                            }
+                            finally
+                            {
+                                mediaCaptureMgrFront.Dispose();
+                            }
                             mediaCaptureMgrFront = null;
                         }
 
                         if (panel == Windows.Devices.Enumeration.Panel.Back)
                         {
                             MediaCapture mediaCaptureMgrRear = new MediaCapture();
+                            try
+                            {
                             var settingsR = new MediaCaptureInitializationSettings();
                             settingsR.AudioDeviceId = "";
                             settingsR.VideoDeviceId = device.Id;
@@ -151,6 +160,11 @@ namespace MultimediaAddin.ContractHandlers.Camera
                                     AutoModeSupported = controllerR.Exposure.Capabilities.AutoModeSupported
                                 }
                             });
+                            }
+                            finally
+                            {
+                                mediaCaptureMgrRear.Dispose();
+                            }
 
                             mediaCaptureMgrRear = null;
                         }
