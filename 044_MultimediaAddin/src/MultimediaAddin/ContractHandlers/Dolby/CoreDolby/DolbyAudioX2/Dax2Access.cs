@@ -17,8 +17,8 @@ namespace MultimediaAddin.ContractHandlers.Dolby.CoreDolby.DolbyAudioX2
     {
         #region Self Define
         /// <summary>
-        /// -1 means unavailable, 0 means ready. RestructObj below never sets it back to 0, so after
-        /// one failed rebuild the wrapper stays unavailable.
+        /// -1 means unavailable, 0 means ready. RestructObj below sets it back to 0 when a rebuild
+        /// succeeds.
         /// </summary>
         private int IsAvailable = -1;
         /// <summary>
@@ -85,6 +85,7 @@ namespace MultimediaAddin.ContractHandlers.Dolby.CoreDolby.DolbyAudioX2
             catch
             {
                 IsAvailable = -1;
+                Dolby_API = null;
                 return;
             }
 
@@ -92,8 +93,7 @@ namespace MultimediaAddin.ContractHandlers.Dolby.CoreDolby.DolbyAudioX2
         }
         
         /// <summary>
-        /// Reconnects after a failure. Unlike the constructor, success does not reset IsAvailable
-        /// to 0.
+        /// Reconnects after a failure. Like the constructor, success resets IsAvailable to 0.
         /// </summary>
         private void RestructObj()
         {
@@ -106,11 +106,12 @@ namespace MultimediaAddin.ContractHandlers.Dolby.CoreDolby.DolbyAudioX2
                 Dolby_Event = new CallBackEvent();
                 Dolby_EventContainer.RegisterCallback(Dolby_Event);
                 Dolby_API.Initialize("{3E9E420C-B11C-4092-9BE2-CAF6BAD7DBD5}");
-
+                IsAvailable = 0;
             }
             catch
             {
                 IsAvailable = -1;
+                Dolby_API = null;
             }
         }
         public int IsIntelligenceSupport()
@@ -155,8 +156,10 @@ namespace MultimediaAddin.ContractHandlers.Dolby.CoreDolby.DolbyAudioX2
                 
                 
                 // If the capability query fails, the DAP version string decides: "2.0.1" gives 0
-                // and "2.1.1" gives 1. Anything else keeps the previous value, and this call
-                // itself throws if Dolby_API is null.
+                // and "2.1.1" gives 1. Anything else keeps the previous value, and a failure
+                // reading the version returns -1.
+                try
+                {
                 if (Dolby_API.DAPVersion == "2.0.1")
                 {
                     MediaIntelligenceEnabled = 0;
@@ -164,6 +167,11 @@ namespace MultimediaAddin.ContractHandlers.Dolby.CoreDolby.DolbyAudioX2
                 else if( Dolby_API.DAPVersion == "2.1.1")
                 {
                     MediaIntelligenceEnabled = 1;
+                }
+                }
+                catch
+                {
+                    return -1;
                 }
             }
             return MediaIntelligenceEnabled;
