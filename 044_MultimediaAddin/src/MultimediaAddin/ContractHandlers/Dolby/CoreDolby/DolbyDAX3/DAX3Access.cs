@@ -84,6 +84,7 @@ namespace MultimediaAddin.ContractHandlers.Dolby.CoreDolby.DolbyDAX3
             }
             catch
             {
+                Dolby_API = null;
                 IsAvailable = -1;
                 return;
             }
@@ -106,6 +107,7 @@ namespace MultimediaAddin.ContractHandlers.Dolby.CoreDolby.DolbyDAX3
             }
             catch
             {
+                Dolby_API = null;
                 IsAvailable = -1;
                 return;
             }
