@@ -70,14 +70,15 @@ namespace MultimediaAddin.ContractHandlers.Dolby.CoreDolby.DolbyS1
                 Dolby_API = (IDolbyDS1PCAPI)dS1;
 
                 // Initialize runs before callback registration. If either step throws, the
-                // instance stays marked unavailable and Dolby_API may hold a half-initialised
-                // object.
+                // instance stays marked unavailable and Dolby_API is cleared so a later call
+                // retries.
                 Dolby_API.Initialize();
                 _callback = new CallBackEventDS1();
                 Dolby_API.RegisterChangeNotifications(_callback);
             }
             catch
             {
+                Dolby_API = null;
                 IsAvailable = -1;
                 return;
             }
@@ -101,6 +102,7 @@ namespace MultimediaAddin.ContractHandlers.Dolby.CoreDolby.DolbyS1
             }
             catch
             {
+                Dolby_API = null;
                 IsAvailable = -1;
                 return;
             }
