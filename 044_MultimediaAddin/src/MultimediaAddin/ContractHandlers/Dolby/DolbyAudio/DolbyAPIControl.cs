@@ -411,12 +411,12 @@ namespace MultimediaAddin.ContractHandlers.Dolby.DolbyAudio
                     m_nCallbackMode = value;
                     if (value == 3)
                     {
-                        m_tVoipSet = DateTime.Now;
                         // The 500 ms sleep is taken while holding m_lockTime, so
                         // CallbackOptimization waits at its lock until it ends. By then
                         // isOptimizationWorking reflects whether the optimization itself asked for
                         // Voip, and the user mode is updated only if it did not.
                         Thread.Sleep(500);
+                        m_tVoipSet = DateTime.Now;
                         if (!isOptimizationWorking)
                             AppScenarioAgent.UpdateUserMode(value);
                     }
@@ -1115,6 +1115,7 @@ namespace MultimediaAddin.ContractHandlers.Dolby.DolbyAudio
                     // The profile name must be a key of NameToNumber. An unknown name throws and
                     // is only logged, and the method then returns -1.
                     DolbyHSAControl.Instance.SetActiveProfile(int.Parse(DolbyRuntimeDefs.NameToNumber[value]));
+                    result = 0;
                 }
                 else
                 {
@@ -1128,9 +1129,9 @@ namespace MultimediaAddin.ContractHandlers.Dolby.DolbyAudio
                     }
                 }
 
-                // The chosen profile number is mirrored to the registry for other readers. On the
-                // HSA and success paths the method still returns -1, because result is only set on
-                // the dispatch path.
+                // The chosen profile number is mirrored to the registry for other readers. The HSA
+                // path reports 0 without a result from the driver, and the dispatch path returns
+                // the driver result.
                 RegistryKey key = Registry.CurrentUser.OpenSubKey(ADDIN_REGPATH, true);
                 if (null != key)
                 {
@@ -1459,8 +1460,8 @@ namespace MultimediaAddin.ContractHandlers.Dolby.DolbyAudio
                     response = DolbyHelper.GenerateResponse("", ResponseType.setting);
                     return response;
                 }
-                // The handle is disposed when the watch ends while a driver object still
-                // references it. A later Set on it can throw, and the callers catch that.
+                // The handle is disposed when the watch ends. Driver references to it are cleared
+                // just before that, so a later Set does not reach a disposed handle.
                 using (eventHandle)
                 using (CancellationTokenSource cts = new CancellationTokenSource(timeout))
                 {
@@ -1498,6 +1499,10 @@ namespace MultimediaAddin.ContractHandlers.Dolby.DolbyAudio
                         LogUtil.Logger.Error("WaitHandle idx error");
                         response = DolbyHelper.GenerateResponse("", ResponseType.setting);
                     }
+                    if (DAX3Access.Instance.m_hNotify == eventHandle) DAX3Access.Instance.m_hNotify = null;
+                    if (Dax2Access.Instance.m_hNotify == eventHandle) Dax2Access.Instance.m_hNotify = null;
+                    if (DS1Access.Instance.m_hNotify == eventHandle) DS1Access.Instance.m_hNotify = null;
+                    if (DolbyHSAControl.Instance.m_hNotify == eventHandle) DolbyHSAControl.Instance.m_hNotify = null;
                 }
             }
             catch (Exception e)
