@@ -42,6 +42,7 @@ namespace MultimediaAddin.ContractHandlers.Dolby.DolbyAudio
                 // crash signal from WaitForCallback always has a listener.
                 m_hCrash = new EventWaitHandle(false, EventResetMode.AutoReset);
                 Thread th_CrashNotify = new Thread(WaitToReset);
+                th_CrashNotify.IsBackground = true;
                 th_CrashNotify.Start();
                 _client = new DolbyHSASupport.DolbyHSAClient();
                 // 0 from Initialize means success. Any other result leaves bHSASupported false, so
@@ -165,8 +166,15 @@ namespace MultimediaAddin.ContractHandlers.Dolby.DolbyAudio
             int maintenance = 0;
             int developer = 0;
             // This calls _client directly without checking bHSASupported. After a crash, _client
-            // is null and this throws.
-            _client.GetVersionNumber(ref major, ref minor, ref maintenance, ref developer);
+            // is null; the error is caught and the default version is returned.
+            try
+            {
+                _client.GetVersionNumber(ref major, ref minor, ref maintenance, ref developer);
+            }
+            catch (Exception e)
+            {
+                LogUtil.Logger.Error("GetVersionNumber: " + e.Message);
+            }
             return String.Format(string.Format("{0}.{1}.{2}.{3}", major, minor, maintenance, developer));
         }
 
