@@ -940,6 +940,7 @@ namespace MultimediaAddin.ContractHandlers.Microphone
                 updateData = MicrophoneSettings()
             };
             customEvent.EventArgs = micUpdateEventArgs.ToJson();
+            Evritra.VantageService.Utilities.EventHub.EventHelper.FireCustomEvent(customEvent);
         }
     }
 }
