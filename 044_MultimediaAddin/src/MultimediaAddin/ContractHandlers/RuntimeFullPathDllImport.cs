@@ -61,8 +61,14 @@ namespace MultimediaAddin.ContractHandlers
             CallingConvention conv = CallingConvention.Winapi;
             CharSet charSet = CharSet.Ansi;
             string entryPoint = m.Name;
+            bool setLastError = false;
             if (dllImportCustomAttribute.NamedArguments != null)
             {
+                var namedSetLastError = dllImportCustomAttribute.NamedArguments.FirstOrDefault(x => string.Equals(x.MemberName, "SetLastError"));
+                if (namedSetLastError != default(CustomAttributeNamedArgument))
+                {
+                    setLastError = (bool)namedSetLastError.TypedValue.Value;
+                }
                 var namedCallingConvention = dllImportCustomAttribute.NamedArguments.FirstOrDefault(x => string.Equals(x.MemberName, "CallingConvention"));
                 if (namedCallingConvention != default(CustomAttributeNamedArgument))
                 {
@@ -82,7 +88,8 @@ namespace MultimediaAddin.ContractHandlers
 
             // Access bits are replaced with Public so the method can be found by
             // GetMethod(m.Name), which only searches public members.
-            MethodBuilder mbDLLImport = tb.DefinePInvokeMethod(m.Name, fullPath, entryPoint, m.Attributes & ~MethodAttributes.MemberAccessMask | MethodAttributes.Public, m.CallingConvention, m.ReturnType, arrParTypes, conv, charSet);
+            MethodBuilder mbDLLImport = tb.DefineMethod(m.Name, m.Attributes & ~MethodAttributes.MemberAccessMask | MethodAttributes.Public | MethodAttributes.PinvokeImpl, m.CallingConvention, m.ReturnType, arrParTypes);
+            mbDLLImport.SetCustomAttribute(BuildDllImportAttribute(fullPath, entryPoint, conv, charSet, setLastError));
 
             for (int i = 0; i < methodParametersLength; i++)
             {
@@ -137,7 +144,8 @@ namespace MultimediaAddin.ContractHandlers
 
             // The HasThis flags are stripped because Invoke is an instance method while the stub
             // is static.
-            MethodBuilder mbDLLImport = tb.DefinePInvokeMethod(dllImport.EntryPoint, dllImport.Value, dllImport.EntryPoint, MethodAttributes.Static | MethodAttributes.Public | MethodAttributes.HideBySig | MethodAttributes.PinvokeImpl, methodInfo.CallingConvention & ~(CallingConventions.HasThis | CallingConventions.ExplicitThis), typeof(T).GetMethod("Invoke").ReturnType, arrParTypes, dllImport.CallingConvention, dllImport.CharSet);
+            MethodBuilder mbDLLImport = tb.DefineMethod(dllImport.EntryPoint, MethodAttributes.Static | MethodAttributes.Public | MethodAttributes.HideBySig | MethodAttributes.PinvokeImpl, methodInfo.CallingConvention & ~(CallingConventions.HasThis | CallingConventions.ExplicitThis), typeof(T).GetMethod("Invoke").ReturnType, arrParTypes);
+            mbDLLImport.SetCustomAttribute(BuildDllImportAttribute(dllImport.Value, dllImport.EntryPoint, dllImport.CallingConvention, dllImport.CharSet, dllImport.SetLastError));
 
             for (int i = 0; i < methodParametersLength; i++)
             {
@@ -157,6 +165,14 @@ namespace MultimediaAddin.ContractHandlers
 
         private T NativeMethod { get; set; }
         private Type _dynamicType;
+
+        private static CustomAttributeBuilder BuildDllImportAttribute(string dllName, string entryPoint, CallingConvention conv, CharSet charSet, bool setLastError)
+        {
+            var t = typeof(DllImportAttribute);
+            return new CustomAttributeBuilder(t.GetConstructor(new[] { typeof(string) }), new object[] { dllName },
+                new[] { t.GetField("EntryPoint"), t.GetField("CallingConvention"), t.GetField("CharSet"), t.GetField("SetLastError") },
+                new object[] { entryPoint, conv, charSet, setLastError });
+        }
 
         public static T CreatePInvokeMethod(string fullPath, T method)
         {
