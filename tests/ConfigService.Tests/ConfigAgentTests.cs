@@ -80,6 +80,19 @@ namespace ConfigService.Tests
         }
 
         [Fact]
+        public void UpdateStillInstallsWhenTheChoiceCacheHoldsNull()
+        {
+            LayOutAddin("SEHeartBeatAddin", signManifest: true, "addin-signed.dll");
+            var folder = Path.Combine(VantageConfigUtil.ConfigurationRoot, "SystemData", "ConfigService");
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "GarneVel.ChoiceCache.json"), "null");
+
+            RunServed("/update");
+
+            Assert.True(File.Exists(Path.Combine(_addins, "SEHeartBeatAddin", "2.0.0.0", "SEHeartBeatAddin.dll")));
+        }
+
+        [Fact]
         public void AVersionBlockedAtInitIsNotInstalledByUpdate()
         {
             const string remap = @",""addin-host-remap"":{""X86"":{""SEHeartBeatAddin"":{""minVer"":""2.0.0.0"",""maxVer"":""3.0.0.0""}}}";

@@ -43,6 +43,18 @@ namespace Devices.Tests
             }
         }
 
+        [Fact]
+        public void ASecretHoldingAnAmpersandIsStoredWhole()
+        {
+            var (server, sso, _) = SignedIn(TimeSpan.FromMinutes(1));
+            using (server)
+            {
+                Assert.Equal("a&b", sso.SetUserSecret("uad", "k", 60, "a&b").secretValue);
+                Assert.Equal("a&b", sso.GetUserSecret("uad", "k").secretValue);
+                sso.ClearCredential();
+            }
+        }
+
         [Theory]
         [InlineData("", "{}", null, ResponseStatus.InvalidDId)]
         [InlineData("uad", "{bad", null, ResponseStatus.InvalidUserInfo)]

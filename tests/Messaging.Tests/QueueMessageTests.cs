@@ -34,6 +34,12 @@ namespace Messaging.Tests
         }
 
         [Fact]
+        public void AMessageIsQueuedOnTheLastDayOfItsDisplayRange()
+        {
+            Assert.Equal("Success", (string)Addin.Queue(Addin.Toast(Addin.Services, startInDays: -2).Id)["result"]);
+        }
+
+        [Fact]
         public void TheCategorySessionLimitAndTheUserPreferenceStopMessages()
         {
             var shown = Addin.Toast(Addin.Marketing).Id;
