@@ -1,223 +1,357 @@
-using Evritra.VantageService.Utilities.SerializeUtil;
-using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Xml.Serialization;
-using Log = Evritra.VantageService.Utilities.LogUtil.Log;
+using Evritra.VantageService.Utilities;
+using Newtonsoft.Json;
 
 namespace Evritra.Modern.Contracts.Power
 {
     /// <summary>
-    /// Response bag; ItsMode and ACAdapterMode are always sent, while the custom settings are sent
-    /// only when set.
+    /// Response contract whose typed properties never serialize directly; they travel only as the
+    /// key/value list built by XmlSettingListDoNotUse.
     /// </summary>
-    [XmlRoot("PowerSettingsResponse", Namespace="")]
-    public sealed class PowerSettingsResponse : Serialization<PowerSettingsResponse>
+    [XmlRoot("PowerSettingsResponse")]
+    public sealed class PowerSettingsResponse : VantageService.Utilities.SerializeUtil.Serialization<PowerSettingsResponse>
     {
         /// <summary>
-        /// Current ITS mode. 
-        /// This property  will be ignored during serialization. Use XmlSettingListDoNotUse to get Setting in the form of Setting[]
+        /// Every typed property is excluded from JSON and XML; a null value means the setting is
+        /// absent from the list, not that it is false or zero.
         /// </summary>
         [JsonIgnore]
         [XmlIgnore]
-        public ItsModeType ItsMode { get; set; }
+        public AcAdapterTypeType? AcAdapterType { get; set; }
 
-        /// <summary>
-        /// Current ACAdapterMode property.
-        /// This property will be ignored during serialization. Use XmlSettingListDoNotUse to get Setting in the form of Setting[]
-        /// </summary>
         [JsonIgnore]
         [XmlIgnore]
-        public AcAdapterMode ACAdapterMode { get; set; }
+        public AcAdapterModeType? AcAdapterMode { get; set; }
 
-        /// <summary>
-        /// Supported ITS modes.
-        /// This property will be ignored during serialization. Use XmlSettingListDoNotUse to get Setting in the form of Setting[]
-        /// </summary>
         [JsonIgnore]
         [XmlIgnore]
-        public ItsModeType SupportedITSMode { get; set; } //Supported ITS modes. Represents CapabilityType pair as settings
+        public int? AcAdapterWattageInWatts { get; set; }
 
-        /// <summary>
-        /// Current UISupportGeekMode value.
-        /// This property will be ignored during serialization. Use XmlSettingListDoNotUse to get Setting in the form of Setting[]
-        /// </summary>
         [JsonIgnore]
         [XmlIgnore]
-        public bool? UISupportGeekMode { get; set; } //custom value
+        public bool? IsDispatcher { get; set; }
 
-        /// <summary>
-        /// Current IsAutoTransitionEnabled value.
-        /// This property will be ignored during serialization. Use XmlSettingListDoNotUse to get Setting in the form of Setting[]
-        /// </summary>
         [JsonIgnore]
         [XmlIgnore]
-        public bool? IsAutoTransitionEnabled { get; set; } //custom value
+        public SupportedMmcModeType? SupportedMmcMode { get; set; }
 
-        /// <summary>
-        /// Used by Get-ITSModeOnSystemChange command. This property specifies the response time interval.
-        /// This property will be ignored during serialization. Use XmlSettingListDoNotUse to get Settings in the form of Setting[].
-        /// </summary>
         [JsonIgnore]
         [XmlIgnore]
-        public TimeSpan? ResponseDuration { get; set; }
+        public ItsModeType? ItsMode { get; set; }
+
+        [JsonIgnore]
+        [XmlIgnore]
+        public bool? IsGeekOptionGrey { get; set; }
+
+        [JsonIgnore]
+        [XmlIgnore]
+        public int? ItsVersion { get; set; }
+
+        [JsonIgnore]
+        [XmlIgnore]
+        public string DispatcherVersion { get; set; }
+
+        [JsonIgnore]
+        [XmlIgnore]
+        public bool? IsAutoTransitionEnabled { get; set; }
+
+        [JsonIgnore]
+        [XmlIgnore]
+        public int? ErrorCode { get; set; }
 
         /// <summary>
-        /// Settings List supported by Power.
-        /// This property is public to be used by the Serializer and is not to be used by Consumer modules.
+        /// Wire form of all the typed properties; both serializers read and write through this one
+        /// member, so keep the getter and setter in step when adding a setting.
         /// </summary>
         [JsonProperty("settingList")]
-        [XmlArray("SettingList")]
-        [XmlArrayItem("Setting", typeof(Setting))]
+        [XmlArray("SettingList"),
+         XmlArrayItem("Setting", typeof(Setting))]
         public Setting[] XmlSettingListDoNotUse
         {
-            // Order is ITS mode, AC adapter mode, one supported-mode pair per ItsModeType member,
-            // then the optional settings.
             get
             {
-                List<Setting> settingElements = new List<Setting>();
+                // Settings are emitted in a fixed order, and a null property produces no entry at
+                // all.
+                var settings = new List<Setting>();
+                // Any exception leaves the list holding only the settings added before it, and the
+                // partial array is still returned.
                 try
                 {
-                    // ITS Mode
-                    Setting setting1 = new Setting();
-                    setting1.Key = ContractConstants.Get.KeyItsMode;
-                    // ItsMode is not nullable, so this pair is always emitted, even for the enum's
-                    // default value.
-                    var xmlNameAttribute = typeof(ItsModeType).GetMember(ItsMode.ToString()).FirstOrDefault()?.GetCustomAttribute<XmlEnumAttribute>();
-                    var name = xmlNameAttribute == null ? ItsMode.ToString() : xmlNameAttribute.Name;
-                    setting1.Value = name;
-                    settingElements.Add(setting1);
-
-                    // AC Adapter Mode
-                    Setting setting2 = new Setting();
-                    setting2.Key = ContractConstants.Get.KeyAcAdapterMode;
-                    // AC adapter mode is sent as its integer value, not its name; the setter
-                    // matches on the same integer text.
-                    setting2.Value = ((int)ACAdapterMode).ToString();
-                    settingElements.Add(setting2);
-
-                    // Supported ITS modes, one setting per mode
-                    foreach (var item in Enum.GetValues(typeof(ItsModeType)))
+                    if (AcAdapterType != null)
                     {
-                        // Get xml enum pair from ItsModeType enum entry
-                        var xmlNameAttribute1 = typeof(ItsModeType).GetMember(item.ToString()).FirstOrDefault()?.GetCustomAttribute<XmlEnumAttribute>();
-                        // Key is the supported-mode prefix, a hyphen and the mode's XML name,
-                        // giving names like "Supported-ITSMode-" followed by that name.
-                        var name1 = xmlNameAttribute1 == null ? item.ToString() : xmlNameAttribute1.Name;
-                        //Each flag has to be checked
-                        settingElements.Add(new Setting() { Key = $"{ContractConstants.Get.KeySupportedItsMode}-{name1}", Value = ((SupportedITSMode & (ItsModeType)item) != default(ItsModeType)) ? bool.TrueString : bool.FalseString });
+                        var setting = new Setting { Key = ContractConstants.Get.KeyAcAdapterType };
+                        // Writes the XmlEnum name when present, else the member name, so the wire
+                        // text matches what the setter compares against.
+                        var enumMemberInfo = typeof(AcAdapterTypeType).GetMember(AcAdapterType.ToString()).FirstOrDefault();
+                        var customAttribute = enumMemberInfo?.GetCustomAttribute<XmlEnumAttribute>();
+                        setting.Value = customAttribute != null ? customAttribute.Name : AcAdapterType.ToString();
+                        settings.Add(setting);
                     }
 
-                    // Optional custom settings
-                    if (UISupportGeekMode != null)
+                    if (AcAdapterMode != null)
                     {
-                        settingElements.Add(new Setting() { Key = ContractConstants.Get.KeyUISupportGeekMode, Value = UISupportGeekMode.ToString() });
+                        var setting = new Setting { Key = ContractConstants.Get.KeyAcAdapterMode };
+                        var enumMemberInfo = typeof(AcAdapterModeType).GetMember(AcAdapterMode.ToString()).FirstOrDefault();
+                        var customAttribute = enumMemberInfo?.GetCustomAttribute<XmlEnumAttribute>();
+                        setting.Value = customAttribute != null ? customAttribute.Name : AcAdapterMode.ToString();
+                        settings.Add(setting);
                     }
+
+                    if (AcAdapterWattageInWatts != null)
+                    {
+                        // Uses invariant-free int.ToString, so the reader's int.TryParse must run
+                        // under a compatible culture.
+                        settings.Add(new Setting
+                        { Key = ContractConstants.Get.KeyAcAdapterWattageInWatts, Value = AcAdapterWattageInWatts.ToString()});
+                    }
+
+                    if (IsDispatcher != null)
+                    {
+                        // bool.ToString yields "True" or "False", which bool.TryParse accepts back
+                        // case-insensitively.
+                        settings.Add(new Setting
+                        { Key = ContractConstants.Get.KeyIsDispatcher, Value = IsDispatcher.ToString()});
+                    }
+
+                    if (SupportedMmcMode != null)
+                    {
+                        // The supported-mode flags are written under the ITS key name, and the
+                        // setter reads the same key.
+                        var setting = new Setting { Key = ContractConstants.Get.KeySupportedItsMode };
+                        // Walks every defined member; None is skipped because ANDing with 0 always
+                        // gives None, so an all-clear value produces an empty string.
+                        foreach (var item in Enum.GetValues(typeof(SupportedMmcModeType)))
+                        {
+                            // Example: MmcCool|MmcGeek (0x12) matches 0x02 and 0x10, giving
+                            // "MMC_Cool,MMC_Geek".
+                            var flag = (SupportedMmcMode & (SupportedMmcModeType)item);
+                            if (flag != SupportedMmcModeType.None)
+                            {
+                                var enumMemberInfo = typeof(SupportedMmcModeType).GetMember(item.ToString()).FirstOrDefault();
+                                var customAttribute = enumMemberInfo?.GetCustomAttribute<XmlEnumAttribute>();
+                                var value = customAttribute != null ? customAttribute.Name : item.ToString();
+                                setting.Value = setting.Value + value + ",";
+                            }
+                        }
+
+                        // Drops the trailing separator; TrimEnd on an empty value leaves it empty.
+                        setting.Value = setting.Value.TrimEnd(',');
+                        settings.Add(setting);
+                    }
+
+                    if (ItsMode != null)
+                    {
+                        var setting = new Setting { Key = ContractConstants.Get.KeyItsMode };
+                        var enumMemberInfo = typeof(ItsModeType).GetMember(ItsMode.ToString()).FirstOrDefault();
+                        var customAttribute = enumMemberInfo?.GetCustomAttribute<XmlEnumAttribute>();
+                        setting.Value = customAttribute != null ? customAttribute.Name : ItsMode.ToString();
+                        settings.Add(setting);
+                    }
+
+                    if (IsGeekOptionGrey != null)
+                    {
+                        settings.Add(new Setting
+                        { Key = ContractConstants.Get.KeyIsGeekOptionGrey, Value = IsGeekOptionGrey.ToString()});
+                    }
+
+                    if (ItsVersion != null)
+                    {
+                        settings.Add(new Setting
+                        { Key = ContractConstants.Get.KeyItsVersion, Value = ItsVersion.ToString()});
+                    }
+
+                    // Empty and null versions are both omitted, so an empty string does not
+                    // round-trip.
+                    if (!string.IsNullOrEmpty(DispatcherVersion))
+                    {
+                        settings.Add(new Setting
+                        { Key = ContractConstants.Get.KeyDispatcherVersion, Value = DispatcherVersion});
+                    }
+
                     if (IsAutoTransitionEnabled != null)
                     {
-                        settingElements.Add(new Setting() { Key = ContractConstants.Get.KeyIsAutoTransitionEnabled, Value = IsAutoTransitionEnabled.ToString() });
+                        settings.Add(new Setting
+                        { Key = ContractConstants.Get.KeyIsAutoTransitionEnabled, Value = IsAutoTransitionEnabled.ToString()});
                     }
-                    if (ResponseDuration != null)
+
+                    if (ErrorCode != null)
                     {
-                        settingElements.Add(new Setting() { Key = ContractConstants.Get.KeyResponseDuration, Value = ResponseDuration.ToString() });
+                        settings.Add(new Setting
+                        { Key = ContractConstants.Get.KeyErrorCode, Value = ErrorCode.ToString()});
                     }
                 }
-                catch (Exception exception)
+                catch (Exception)
                 {
-                    // Failures are reported through Log.Assert and whatever was built before the
-                    // error is still returned.
-                    Log.Assert(false, exception.ToString());
                 }
-                return settingElements.ToArray();
+
+                return settings.ToArray();
             }
-            //If the serializer gets an invalid value , we set it to default. Contract Provider must validate settings bag and throw appropriate errors.
+            // Rebuilds every typed property from the list; each one is first reset to null so a
+            // key missing from the list clears any earlier value.
             set
             {
-                // Unlike the request, ItsMode and ACAdapterMode are not reset first; a missing or
-                // unknown value keeps the current value.
+                // A failure, such as a null list, stops processing and leaves later properties at
+                // their previous values.
                 try
                 {
-                    // Get ITS Mode
-                    Setting setting1 = value.FirstOrDefault(setting => setting.Key == ContractConstants.Get.KeyItsMode);
-                    // The supported-mode pairs are not read back here, so SupportedITSMode does
-                    // not survive a round trip.
-                    if (setting1 != null)
+                    AcAdapterType = null;
+                    // Only the first setting with a given key is used; duplicates are ignored.
+                    var xmlSettingAcAdapterType = value.FirstOrDefault(setting => setting.Key == ContractConstants.Get.KeyAcAdapterType);
+                    if (xmlSettingAcAdapterType != null)
                     {
-                        // Find matching ItsModeType for xml setting value
-                        foreach (var Item in Enum.GetValues(typeof(ItsModeType)))
+                        foreach (var item in Enum.GetValues(typeof(AcAdapterTypeType)))
                         {
-                            var xmlNameAttribute = typeof(ItsModeType).GetMember(Item.ToString()).FirstOrDefault()?.GetCustomAttribute<XmlEnumAttribute>();
-                            var name = xmlNameAttribute == null ? Item.ToString() : xmlNameAttribute.Name;
-                            // Trimmed, case-sensitive match against XML names; an unmatched value
-                            // is ignored.
-                            if (setting1.Value.Trim().Equals(name))
+                            var enumMemberInfo = typeof(AcAdapterTypeType).GetMember(item.ToString()).FirstOrDefault();
+                            var customAttribute = enumMemberInfo?.GetCustomAttribute<XmlEnumAttribute>();
+                            var name = customAttribute != null ? customAttribute.Name : item.ToString();
+                            // Whitespace around the value is trimmed, but the match is
+                            // case-sensitive; an unknown name leaves the property null.
+                            if (xmlSettingAcAdapterType.Value.Trim().Equals(name))
                             {
-                                ItsMode = (ItsModeType)Item;
+                                AcAdapterType = (AcAdapterTypeType)item;
                                 break;
                             }
                         }
                     }
 
-                    // Get AC Adapter Mode
-                    Setting setting2 = value.FirstOrDefault(setting => setting.Key == ContractConstants.Get.KeyAcAdapterMode);
-                    if (setting2 != null)
+                    AcAdapterMode = null;
+                    var xmlSettingAcAdapterMode = value.FirstOrDefault(setting => setting.Key == ContractConstants.Get.KeyAcAdapterMode);
+                    if (xmlSettingAcAdapterMode != null)
                     {
-                        // Find matching AcAdapterMode for xml setting value
-                        foreach (var Item in Enum.GetValues(typeof(AcAdapterMode)))
+                        foreach (var item in Enum.GetValues(typeof(AcAdapterModeType)))
                         {
-                            // Only exact integer text of a defined member is accepted; for example
-                            // " 2 " matches after trimming, but "02" does not.
-                            if (setting2.Value.Trim().Equals(((int)Item).ToString()))
+                            var enumMemberInfo = typeof(AcAdapterModeType).GetMember(item.ToString()).FirstOrDefault();
+                            var customAttribute = enumMemberInfo?.GetCustomAttribute<XmlEnumAttribute>();
+                            var name = customAttribute != null ? customAttribute.Name : item.ToString();
+                            if (xmlSettingAcAdapterMode.Value.Trim().Equals(name))
                             {
-                                ACAdapterMode = (AcAdapterMode)Item;
+                                AcAdapterMode = (AcAdapterModeType)item;
                                 break;
                             }
                         }
                     }
 
-                    // Optional custom settings
-
-                    UISupportGeekMode = null;
-                    Setting setting3 = value.FirstOrDefault(setting => setting.Key == ContractConstants.Get.KeyUISupportGeekMode);
-                    if (setting3 != null)
+                    AcAdapterWattageInWatts = null;
+                    var xmlSettingWattageInWatts = value.FirstOrDefault(setting => setting.Key == ContractConstants.Get.KeyAcAdapterWattageInWatts);
+                    if (xmlSettingWattageInWatts != null)
                     {
-                        bool temp_UISupportGeekMode;
-                        if (bool.TryParse(setting3.Value, out temp_UISupportGeekMode))
+                        // Unparsable text leaves the property null rather than failing the whole
+                        // list.
+                        if (int.TryParse(xmlSettingWattageInWatts.Value, out var result))
                         {
-                            UISupportGeekMode = temp_UISupportGeekMode;
+                            AcAdapterWattageInWatts = result;
                         }
+                    }
+
+                    IsDispatcher = null;
+                    var xmlSettingIsDisPatcher = value.FirstOrDefault(setting => setting.Key == ContractConstants.Get.KeyIsDispatcher);
+                    if (xmlSettingIsDisPatcher != null)
+                    {
+                        if (bool.TryParse(xmlSettingIsDisPatcher.Value, out var result))
+                        {
+                            IsDispatcher = result;
+                        }
+                    }
+
+                    SupportedMmcMode = null;
+                    var xmlSettingSupportedItsMode = value.FirstOrDefault(setting => setting.Key == ContractConstants.Get.KeySupportedItsMode);
+                    if (xmlSettingSupportedItsMode != null)
+                    {
+                        foreach (var item in Enum.GetValues(typeof(SupportedMmcModeType)))
+                        {
+                            var enumMemberInfo = typeof(SupportedMmcModeType).GetMember(item.ToString()).FirstOrDefault();
+                            var customAttribute = enumMemberInfo?.GetCustomAttribute<XmlEnumAttribute>();
+                            var supportedItsModeString = customAttribute != null ? customAttribute.Name : item.ToString();
+                            // Items are not trimmed here, so "MMC_Cool, MMC_Geek" misses the
+                            // second flag; None can also match, adding 0.
+                            if (xmlSettingSupportedItsMode.Value.Split(',').FirstOrDefault((item2) => item2.Equals(supportedItsModeString)) != null)
+                            {
+                                // Starts from the first match so a value naming no known mode
+                                // stays null rather than None.
+                                if (SupportedMmcMode == null)
+                                {
+                                    SupportedMmcMode = (SupportedMmcModeType)item;
+                                }
+                                else
+                                {
+                                    SupportedMmcMode = SupportedMmcMode | (SupportedMmcModeType)item;
+                                }
+                            }
+                        }
+                    }
+
+                    ItsMode = null;
+                    var xmlSettingItsMode = value.FirstOrDefault(setting => setting.Key == ContractConstants.Get.KeyItsMode);
+                    if (xmlSettingItsMode != null)
+                    {
+                        foreach (var item in Enum.GetValues(typeof(ItsModeType)))
+                        {
+                            var enumMemberInfo = typeof(ItsModeType).GetMember(item.ToString()).FirstOrDefault();
+                            var customAttribute = enumMemberInfo?.GetCustomAttribute<XmlEnumAttribute>();
+                            var name = customAttribute != null ? customAttribute.Name : item.ToString();
+                            if (xmlSettingItsMode.Value.Trim().Equals(name))
+                            {
+                                ItsMode = (ItsModeType)item;
+                                break;
+                            }
+                        }
+                    }
+
+                    IsGeekOptionGrey = null;
+                    var xmlSettingIsGeekOptionGrey = value.FirstOrDefault(setting => setting.Key == ContractConstants.Get.KeyIsGeekOptionGrey);
+                    if (xmlSettingIsGeekOptionGrey != null)
+                    {
+                        if (bool.TryParse(xmlSettingIsGeekOptionGrey.Value, out var result))
+                        {
+                            IsGeekOptionGrey = result;
+                        }
+                    }
+
+                    ItsVersion = null;
+                    var xmlSettingItsVersion = value.FirstOrDefault(setting => setting.Key == ContractConstants.Get.KeyItsVersion);
+                    if (xmlSettingItsVersion != null)
+                    {
+                        if (int.TryParse(xmlSettingItsVersion.Value, out var result))
+                        {
+                            ItsVersion = result;
+                        }
+                    }
+
+                    DispatcherVersion = null;
+                    var xmlSettingDispatcherVersion = value.FirstOrDefault(setting => setting.Key == ContractConstants.Get.KeyDispatcherVersion);
+                    // An empty value is treated the same as a missing key and leaves
+                    // DispatcherVersion null.
+                    if (!string.IsNullOrEmpty(xmlSettingDispatcherVersion?.Value))
+                    {
+                        DispatcherVersion = xmlSettingDispatcherVersion.Value;
                     }
 
                     IsAutoTransitionEnabled = null;
-                    Setting setting4 = value.FirstOrDefault(setting => setting.Key == ContractConstants.Get.KeyIsAutoTransitionEnabled);
-                    if (setting4 != null)
+                    var xmlSettingIsAutoTransitionEnabled = value.FirstOrDefault(setting => setting.Key == ContractConstants.Get.KeyIsAutoTransitionEnabled);
+                    if (xmlSettingIsAutoTransitionEnabled != null)
                     {
-                        bool temp_IsAutoTransitionEnabled;
-                        if (bool.TryParse(setting4.Value, out temp_IsAutoTransitionEnabled))
+                        if (bool.TryParse(xmlSettingIsAutoTransitionEnabled.Value, out var result))
                         {
-                            IsAutoTransitionEnabled = temp_IsAutoTransitionEnabled;
+                            IsAutoTransitionEnabled = result;
                         }
                     }
 
-                    //Check for ResponseDuration
-                    ResponseDuration = null;
-                    Setting setting5 = value.FirstOrDefault(setting => setting.Key == ContractConstants.Get.KeyResponseDuration);
-                    if (setting5 != null)
+                    ErrorCode = null;
+                    var xmlSettingErrorCode = value.FirstOrDefault(setting => setting.Key == ContractConstants.Get.KeyErrorCode);
+                    if (xmlSettingErrorCode != null)
                     {
-                        TimeSpan temp_ResponseDuration;
-                        if (TimeSpan.TryParse(setting5.Value, out temp_ResponseDuration))
+                        if (int.TryParse(xmlSettingErrorCode.Value, out var result))
                         {
-                            ResponseDuration = temp_ResponseDuration;
+                            ErrorCode = result;
                         }
                     }
                 }
-                catch (Exception exception)
+                catch (Exception)
                 {
-                    // A null list or reflection error lands here; properties already assigned keep
-                    // their new values.
-                    Log.Assert(false, exception.ToString());
                 }
             }
         }
