@@ -60,10 +60,10 @@ namespace DeviceSettingsHeartbeatAddin
                         // GetNamedNumber throws if the key is missing or not a number. The catch
                         // then drops every earphone entry, because the reads all happen before the
                         // first Add.
-                        int isMicrosoftTeams = (int)powerStatus.GetNamedNumber("show_tws");
+                        int showTws = (int)powerStatus.GetNamedNumber("show_tws");
                         // Earphone entries are recorded only when show_tws equals ShowExCept.
                         // Every other value adds nothing.
-                        if (isMicrosoftTeams == (int)TWSShowType.ShowExCept)
+                        if (showTws == (int)TWSShowType.ShowExCept)
                         {
                             int BatteryLeft = (int)powerStatus.GetNamedNumber("battery_left");
                             int BatteryRight = (int)powerStatus.GetNamedNumber("battery_right");
@@ -120,7 +120,7 @@ namespace DeviceSettingsHeartbeatAddin
                 SmartStandbyClient.RpcClient smartStandbyClient = new SmartStandbyClient.RpcClient();
                 // Zero from the initializer means success. On any other result the Smart Standby
                 // entries are skipped, but the power client below is still queried.
-                if ((int)smartStandbyClient.SmartStandbyClientInitialize() == 0)
+                if (smartStandbyClient.SmartStandbyClientInitialize() == 0)
                 {
                     bool isEnabled;
                     smartStandbyClient.ClientGetSmartStandbyEnabled(out isEnabled);
@@ -170,7 +170,7 @@ namespace DeviceSettingsHeartbeatAddin
                 }
 
                 ThinkPowerClient.RpcClient thinkPowerClient = new ThinkPowerClient.RpcClient();
-                if ((int)thinkPowerClient.ClientInitialize() == 0)
+                if (thinkPowerClient.ClientInitialize() == 0)
                 {
                     bool IsCapable;
                     thinkPowerClient.ClientIsEasyResumeCapable(out IsCapable);

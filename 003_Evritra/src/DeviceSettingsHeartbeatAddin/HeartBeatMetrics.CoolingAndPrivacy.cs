@@ -460,8 +460,8 @@ namespace DeviceSettingsHeartbeatAddin
                             }
                             if (res[i].Key == "CurrentMode" && FTB_supported == true)
                             {
-                                var _iFTBValue = GetIntValueState(res[i].Value, "On", "Off");
-                                AddItemForVanNBaiying("Features.HardwareSettings.Power.PowerSettings.FlipToBoot", _iFTBValue);
+                                var flipToBootState = GetIntValueState(res[i].Value, "On", "Off");
+                                AddItemForVanNBaiying("Features.HardwareSettings.Power.PowerSettings.FlipToBoot", flipToBootState);
                             }
                         }
                         LogUtil.Logger.Info("flip to boot: metrics collect success");

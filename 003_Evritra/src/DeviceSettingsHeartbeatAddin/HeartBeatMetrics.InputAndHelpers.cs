@@ -521,77 +521,77 @@ namespace DeviceSettingsHeartbeatAddin
         {
             // Any value other than 0 or 1 falls back to the literal "Off", not to falseVal, so a
             // caller passing its own labels can still get "Off" back for out-of-range input.
-            var bState = "Off";
+            var state = "Off";
             if (intval == 0)
             {
-                bState = falseVal;
+                state = falseVal;
             }
 
             if (intval == 1)
             {
-                bState = trueVal;
+                state = trueVal;
             }
 
-            return bState;
+            return state;
         }
 
         private static string GetBoolValueState(bool? boolvalue, string trueVal, string falseVal)
         {
             // Null gives an empty string, not falseVal. This lets a caller tell an unknown value
             // apart from an explicit false.
-            var bState = "";
+            var state = "";
             if (boolvalue.GetValueOrDefault())
             {
-                bState = trueVal;
+                state = trueVal;
             }
             else if (boolvalue == false)
             {
-                bState = falseVal;
+                state = falseVal;
             }
 
-            return bState;
+            return state;
         }
 
         private static string GetApproachDistanceTypeValueState(ApproachDistanceType? value, string nearVal, string middleVal, string farVal)
         {
             // A null or unlisted distance returns an empty string rather than one of the three
             // labels.
-            var bState = "";
+            var state = "";
             if (value == ApproachDistanceType.Near)
             {
-                bState = nearVal;
+                state = nearVal;
             }
             else if (value == ApproachDistanceType.Middle)
             {
-                bState = middleVal;
+                state = middleVal;
             }
             else if (value == ApproachDistanceType.Far)
             {
-                bState = farVal;
+                state = farVal;
             }
 
-            return bState;
+            return state;
         }
 
         private static string GetPresenceLeaveDistanceTypeValueState(PresenceLeaveDistanceType? value, string nearVal, string middleVal, string farVal)
         {
             // Same mapping as the approach-distance helper: null or an unlisted value gives an
             // empty string.
-            var bState = "";
+            var state = "";
             if (value == PresenceLeaveDistanceType.Near)
             {
-                bState = nearVal;
+                state = nearVal;
             }
             else if (value == PresenceLeaveDistanceType.Middle)
             {
-                bState = middleVal;
+                state = middleVal;
             }
             else if (value == PresenceLeaveDistanceType.Far)
             {
-                bState = farVal;
+                state = farVal;
             }
 
-            return bState;
+            return state;
         }
 
         private static string GetPresenceLeaveWaitTimeTypeValueState(uint value, string fastVal, string mediumVal, string slowVal,
@@ -601,16 +601,16 @@ namespace DeviceSettingsHeartbeatAddin
             // it is a fixed duration label and the passed-in labels are ignored; otherwise it
             // selects fastVal, mediumVal or slowVal. A value outside the listed cases gives an
             // empty string, and a null sensor type takes the non-camera branch.
-            var bState = "";
+            var state = "";
             if (sensorType == SensorType.Camera)
             {
                 // Duration:  0 – immediately, 1 – 10 seconds, 2 – 30 seconds 3 – 120 seconds
                 switch (value)
                 {
-                    case 0: bState = "Immediately"; break;
-                    case 1: bState = "10 seconds"; break;
-                    case 2: bState = "30 seconds"; break;
-                    case 3: bState = "2 minutes"; break;
+                    case 0: state = "Immediately"; break;
+                    case 1: state = "10 seconds"; break;
+                    case 2: state = "30 seconds"; break;
+                    case 3: state = "2 minutes"; break;
                 }
             }
             else
@@ -619,18 +619,18 @@ namespace DeviceSettingsHeartbeatAddin
                 switch (value)
                 {
                     case 0:
-                        bState = fastVal;
+                        state = fastVal;
                         break;
                     case 1:
-                        bState = mediumVal;
+                        state = mediumVal;
                         break;
                     case 2:
-                        bState = slowVal;
+                        state = slowVal;
                         break;
                 }
             }
 
-            return bState;
+            return state;
         }
 
         private static string GetDYTCVersionString(ulong nSupportDYTCVersion)

@@ -47,8 +47,8 @@ namespace DeviceSettingsHeartbeatAddin
                         UpdateCancelLabel(errorCode, "AlwaysOnUSB");
                         return;
                     }
-                    var responsePayLoad = Response.FromJson(responseStr);
-                    var payload = responsePayLoad.Payload;
+                    var responseModel = Response.FromJson(responseStr);
+                    var payload = responseModel.Payload;
                     if (payload != null)
                     {
                         var response = JsonConvert.DeserializeObject<PowerProfileResponse>(payload);
@@ -140,8 +140,8 @@ namespace DeviceSettingsHeartbeatAddin
                         UpdateCancelLabel(errorCode, "PowerUse");
                         return;
                     }
-                    var responsePayLoad = Response.FromJson(responseStr);
-                    var payload = responsePayLoad.Payload;
+                    var responseModel = Response.FromJson(responseStr);
+                    var payload = responseModel.Payload;
                     if (payload != null)
                     {
                         var allPowerAgendaResponse = JsonConvert.DeserializeObject<AllPowerAgendaResponse>(payload);
@@ -197,8 +197,8 @@ namespace DeviceSettingsHeartbeatAddin
                         UpdateCancelLabel(errorCode, "GlobalPowerSettings");
                         return;
                     }
-                    var responsePayLoad = Response.FromJson(responseStr);
-                    var payload = responsePayLoad.Payload;
+                    var responseModel = Response.FromJson(responseStr);
+                    var payload = responseModel.Payload;
                     if (payload != null)
                     {
                         var response = JsonConvert.DeserializeObject<PowerProfileResponse>(payload);
@@ -255,8 +255,8 @@ namespace DeviceSettingsHeartbeatAddin
                         UpdateCancelLabel(errorCode, "DisplayCameraAudio");
                         return;
                     }
-                    var responsePayLoad = Response.FromJson(responseStr);
-                    var payload = responsePayLoad.Payload;
+                    var responseModel = Response.FromJson(responseStr);
+                    var payload = responseModel.Payload;
                     if (payload != null)
                     {
                         var capabilityesResponse = JsonConvert.DeserializeObject<Evritra.Modern.Contracts.Display.CapabilityResponse>(payload);
@@ -338,8 +338,8 @@ namespace DeviceSettingsHeartbeatAddin
                         UpdateCancelLabel(errorCode, "DisplayCameraAudio");
                         return;
                     }
-                    var responsePayLoad = Response.FromJson(responseStr);
-                    var payload = responsePayLoad.Payload;
+                    var responseModel = Response.FromJson(responseStr);
+                    var payload = responseModel.Payload;
                     if (payload != null)
                     {
                         var settingResponse = JsonConvert.DeserializeObject<Evritra.Modern.Contracts.Display.DisplaySettingsResponse>(payload);
@@ -414,7 +414,7 @@ namespace DeviceSettingsHeartbeatAddin
                 // The request carries a fixed OS version string and "ApiCapability" set to
                 // "False". The response is read for its own "APICapability" entry, which gates the
                 // metrics below.
-                var heartbeadPayload = new VisionProtectionContract.CTempSettingsRequest
+                var settingsRequest = new VisionProtectionContract.CTempSettingsRequest
                 {
                     List = new VisionProtectionContract.SettingList()
                     {
@@ -433,7 +433,7 @@ namespace DeviceSettingsHeartbeatAddin
                 {
                     Contract = VisionProtectionContract.CTempContractConstants.Get.ContractName,
                     Command = VisionProtectionContract.CTempContractConstants.Get.CommandNameGetSettings,
-                    Payload = JsonConvert.SerializeObject(heartbeadPayload)
+                    Payload = JsonConvert.SerializeObject(settingsRequest)
                 };
                 var responseStr = _rpcClient.MakeRequest(reqInfo.ToJson(), null, null);
                 LogUtil.Logger.Info($"Response for [{reqInfo.Contract}]: " +
@@ -450,8 +450,8 @@ namespace DeviceSettingsHeartbeatAddin
                         UpdateCancelLabel(errorCode, "EyeCareMode");
                         return;
                     }
-                    var responsePayLoad = Response.FromJson(responseStr);
-                    var payload = responsePayLoad.Payload;
+                    var responseModel = Response.FromJson(responseStr);
+                    var payload = responseModel.Payload;
                     if (payload != null)
                     {
                         var settingResponse = JsonConvert.DeserializeObject<VisionProtectionContract.CTempSettingsResponse>(payload);
@@ -529,8 +529,8 @@ namespace DeviceSettingsHeartbeatAddin
                         UpdateCancelLabel(errorCode, "ColorSettings");
                         return;
                     }
-                    var responsePayLoad = Response.FromJson(responseStr);
-                    var payload = responsePayLoad.Payload;
+                    var responseModel = Response.FromJson(responseStr);
+                    var payload = responseModel.Payload;
                     if (payload != null)
                     {
                         var settingResponse = JsonConvert.DeserializeObject<Evritra.Modern.Contracts.OLED.DisplaySettingsResponse>(payload);
@@ -634,8 +634,8 @@ namespace DeviceSettingsHeartbeatAddin
                         UpdateCancelLabel(errorCode, "X1PresenterModule");
                         return;
                     }
-                    var responsePayLoad = Response.FromJson(responseStr);
-                    var payload = responsePayLoad.Payload;
+                    var responseModel = Response.FromJson(responseStr);
+                    var payload = responseModel.Payload;
                     if (payload != null)
                     {
                         var statusDictionary = JsonConvert.DeserializeObject<PicoPJStatusDictionary>(payload);

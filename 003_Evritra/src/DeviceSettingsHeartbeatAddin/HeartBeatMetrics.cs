@@ -274,13 +274,13 @@ namespace DeviceSettingsHeartbeatAddin
             {
                 DeviceSettingsHeartbeatAddin.Model.DevFilterResponse devFilterResponse = new DeviceSettingsHeartbeatAddin.Model.DevFilterResponse();
                 RpcClient client = new RpcClient("YOUR-DEVFILTER-CALLER-TOKEN");
-                var FilterRequestJson = new Request
+                var filterRequest = new Request
                 {
                     Contract = "Utilities.DeviceFilter",
                     Command = "calc",
                     Payload = "{\"var\": \"HypothesisGroups.SEMetrics\"}"
                 };
-                var FilterResponseJson = client.MakeRequest(FilterRequestJson.ToJson());
+                var FilterResponseJson = client.MakeRequest(filterRequest.ToJson());
                 var payload = Serialization<Response>.FromJson(FilterResponseJson).Payload;
                 devFilterResponse = SerializeUtil.Serialization<DeviceSettingsHeartbeatAddin.Model.DevFilterResponse>.FromJson(payload);
                 bool isGetSEHeartBeatEnabled;
@@ -328,10 +328,10 @@ namespace DeviceSettingsHeartbeatAddin
                     LogUtil.Logger.Info("Response for [" + requestString.Contract + "]: [" + requestString.Command + "]" + Environment.NewLine + "request:" + Environment.NewLine + requestString.Payload + "response:" + Environment.NewLine + responseString + Environment.NewLine);
                     if (responseString != null)
                     {
-                        int temp = Serialization<Response>.FromJson(responseString).ErrorCode;
-                        if (IsServiceRPCNotAavailable(temp))
+                        int errorCode = Serialization<Response>.FromJson(responseString).ErrorCode;
+                        if (IsServiceRPCNotAavailable(errorCode))
                         {
-                            UpdateCancelLabel(temp);
+                            UpdateCancelLabel(errorCode);
                             return;
                         }
 
@@ -427,13 +427,13 @@ namespace DeviceSettingsHeartbeatAddin
             try
             {
                 DeviceSettingsHeartbeatAddin.Model.DevFilterResponse devFilterResponse = new DeviceSettingsHeartbeatAddin.Model.DevFilterResponse();
-                var FilterRequestJson = new Request
+                var filterRequest = new Request
                 {
                     Contract = "Utilities.DeviceFilter",
                     Command = "calc",
                     Payload = "{\"var\": \"HypothesisGroups.AdvancedToolkit\"}"
                 };
-                var FilterResponseJson = _rpcClient.MakeRequest(FilterRequestJson.ToJson());
+                var FilterResponseJson = _rpcClient.MakeRequest(filterRequest.ToJson());
                 var payload = Serialization<Response>.FromJson(FilterResponseJson).Payload;
                 devFilterResponse = SerializeUtil.Serialization<DeviceSettingsHeartbeatAddin.Model.DevFilterResponse>.FromJson(payload);
                 if (devFilterResponse.Result != null)
@@ -482,10 +482,10 @@ namespace DeviceSettingsHeartbeatAddin
 
                 if (responseString != null)
                 {
-                    int temp = Serialization<Response>.FromJson(responseString).ErrorCode;
-                    if (IsServiceRPCNotAavailable(temp))
+                    int errorCode = Serialization<Response>.FromJson(responseString).ErrorCode;
+                    if (IsServiceRPCNotAavailable(errorCode))
                     {
-                        UpdateCancelLabel(temp);
+                        UpdateCancelLabel(errorCode);
                         return;
                     }
 
@@ -531,10 +531,10 @@ namespace DeviceSettingsHeartbeatAddin
 
                 if (responseString != null)
                 {
-                    int temp = Serialization<Response>.FromJson(responseString).ErrorCode;
-                    if (IsServiceRPCNotAavailable(temp))
+                    int errorCode = Serialization<Response>.FromJson(responseString).ErrorCode;
+                    if (IsServiceRPCNotAavailable(errorCode))
                     {
-                        UpdateCancelLabel(temp);
+                        UpdateCancelLabel(errorCode);
                         return false;
                     }
 
@@ -583,10 +583,10 @@ namespace DeviceSettingsHeartbeatAddin
 
                     if (responseString != null)
                     {
-                        int temp = Serialization<Response>.FromJson(responseString).ErrorCode;
-                        if (IsServiceRPCNotAavailable(temp))
+                        int errorCode = Serialization<Response>.FromJson(responseString).ErrorCode;
+                        if (IsServiceRPCNotAavailable(errorCode))
                         {
-                            UpdateCancelLabel(temp);
+                            UpdateCancelLabel(errorCode);
                             return;
                         }
 
@@ -628,10 +628,10 @@ namespace DeviceSettingsHeartbeatAddin
 
                 if (responseString != null)
                 {
-                    int temp = Serialization<Response>.FromJson(responseString).ErrorCode;
-                    if (IsServiceRPCNotAavailable(temp))
+                    int errorCode = Serialization<Response>.FromJson(responseString).ErrorCode;
+                    if (IsServiceRPCNotAavailable(errorCode))
                     {
-                        UpdateCancelLabel(temp);
+                        UpdateCancelLabel(errorCode);
                         return;
                     }
 
@@ -688,10 +688,10 @@ namespace DeviceSettingsHeartbeatAddin
 
             if (responseString != null)
             {
-                int temp = Serialization<Response>.FromJson(responseString).ErrorCode;
-                if (IsServiceRPCNotAavailable(temp))
+                int errorCode = Serialization<Response>.FromJson(responseString).ErrorCode;
+                if (IsServiceRPCNotAavailable(errorCode))
                 {
-                    UpdateCancelLabel(temp);
+                    UpdateCancelLabel(errorCode);
                     return;
                 }
 
@@ -736,10 +736,10 @@ namespace DeviceSettingsHeartbeatAddin
 
                 if (responseString != null)
                 {
-                    int temp = Serialization<Response>.FromJson(responseString).ErrorCode;
-                    if (IsServiceRPCNotAavailable(temp))
+                    int errorCode = Serialization<Response>.FromJson(responseString).ErrorCode;
+                    if (IsServiceRPCNotAavailable(errorCode))
                     {
-                        UpdateCancelLabel(temp);
+                        UpdateCancelLabel(errorCode);
                         return;
                     }
 
@@ -779,10 +779,10 @@ namespace DeviceSettingsHeartbeatAddin
 
                 if (responseString != null)
                 {
-                    int temp = Serialization<Response>.FromJson(responseString).ErrorCode;
-                    if (IsServiceRPCNotAavailable(temp))
+                    int errorCode = Serialization<Response>.FromJson(responseString).ErrorCode;
+                    if (IsServiceRPCNotAavailable(errorCode))
                     {
-                        UpdateCancelLabel(temp);
+                        UpdateCancelLabel(errorCode);
                         return;
                     }
 
@@ -793,19 +793,19 @@ namespace DeviceSettingsHeartbeatAddin
                         // throws and is logged by the catch.
                         if (bool.Parse(responsePayload))
                         {
-                            var subRequestString = new Request
+                            var subRequest = new Request
                             {
                                 Contract = "Vantage.SmartNoiseCancelledAddin",
                                 Command = "GetNoiseCancelledStatus",
                                 Payload = ""
                             };
-                            var subResponseString = _rpcClient.MakeRequest(subRequestString.ToJson());
+                            var subResponseString = _rpcClient.MakeRequest(subRequest.ToJson());
                             if (subResponseString != null)
                             {
-                                temp = Serialization<Response>.FromJson(subResponseString).ErrorCode;
-                                if (IsServiceRPCNotAavailable(temp))
+                                errorCode = Serialization<Response>.FromJson(subResponseString).ErrorCode;
+                                if (IsServiceRPCNotAavailable(errorCode))
                                 {
-                                    UpdateCancelLabel(temp);
+                                    UpdateCancelLabel(errorCode);
                                     return;
                                 }
 

@@ -274,7 +274,7 @@ namespace DeviceSettingsHeartbeatAddin.Entry
                         // This counts seconds since 1970 from local time, not UTC. There are
                         // 10,000,000 ticks per second, so a time one day after 1970-01-01 gives
                         // 864,000,000,000 ticks / 10,000,000 = 86,400.
-                        long secondsfrom1970 = (DateTime.Now - new DateTime(1970, 1, 1)).Ticks / 10000000;                
+                        long secondsfrom1970 = (DateTime.Now - new DateTime(1970, 1, 1)).Ticks / TimeSpan.TicksPerSecond;                
                         // Stored as a QWord because the value is a long.
                         rk.SetValue(Helper.REGVAL_LAST_MENU_UPDATE_TIME, secondsfrom1970, RegistryValueKind.QWord);
                         rk.Close();

@@ -389,8 +389,8 @@ namespace Evritra.Modern.Contracts.PowerProfile
                 // Each property is reset to null before its lookup, so setting the list replaces
                 // the earlier state instead of merging into it.
                 PowerPlanAction = null;
-                Setting setting1 = value.FirstOrDefault(s => s.Key == ContractConstants.Get.KeyAction);
-                if (setting1 != null)
+                Setting actionSetting = value.FirstOrDefault(s => s.Key == ContractConstants.Get.KeyAction);
+                if (actionSetting != null)
                 {
                     // Every member of the enum is tried in declaration order, and the first one
                     // whose name matches wins. If nothing matches, the property stays null rather
@@ -410,7 +410,7 @@ namespace Evritra.Modern.Contracts.PowerProfile
                         // The incoming value is trimmed, so " Yes " matches "Yes". Equals is
                         // ordinal and case-sensitive, so "yes" does not match "Yes". Trim is
                         // called on Value, so the matched Setting must carry a non-null Value.
-                        if (setting1.Value.Trim().Equals(name))
+                        if (actionSetting.Value.Trim().Equals(name))
                         {
                             PowerPlanAction = (PowerPlanActionType)obj;
                             break;
@@ -419,8 +419,8 @@ namespace Evritra.Modern.Contracts.PowerProfile
                 }
 
                 USBChargingModeStatus = null;
-                Setting setting2 = value.FirstOrDefault(s => s.Key == ContractConstants.Get.KeyUSBChargingModeStatus);
-                if (setting2 != null)
+                Setting usbChargingModeStatusSetting = value.FirstOrDefault(s => s.Key == ContractConstants.Get.KeyUSBChargingModeStatus);
+                if (usbChargingModeStatusSetting != null)
                 {
                     // USBChargingModeStatus and USBRapidChargingModeStatus are both parsed against
                     // USBChargingModeStatusType. The same text gives the same member for either
@@ -431,7 +431,7 @@ namespace Evritra.Modern.Contracts.PowerProfile
                         XmlEnumAttribute att = @field?.GetCustomAttribute<XmlEnumAttribute>();
                         string name = att == null ? obj.ToString() : att.Name;
 
-                        if (setting2.Value.Trim().Equals(name))
+                        if (usbChargingModeStatusSetting.Value.Trim().Equals(name))
                         {
                             USBChargingModeStatus = (USBChargingModeStatusType)obj;
                             break;
@@ -440,8 +440,8 @@ namespace Evritra.Modern.Contracts.PowerProfile
                 }
 
                 USBRapidChargingModeStatus = null;
-                Setting setting20 = value.FirstOrDefault(s => s.Key == ContractConstants.Get.KeyUSBRapidChargingModeStatus);
-                if (setting20 != null)
+                Setting usbRapidChargingModeStatusSetting = value.FirstOrDefault(s => s.Key == ContractConstants.Get.KeyUSBRapidChargingModeStatus);
+                if (usbRapidChargingModeStatusSetting != null)
                 {
                     foreach (object obj in Enum.GetValues(typeof(USBChargingModeStatusType)))
                     {
@@ -449,7 +449,7 @@ namespace Evritra.Modern.Contracts.PowerProfile
                         XmlEnumAttribute att = @field?.GetCustomAttribute<XmlEnumAttribute>();
                         string name = att == null ? obj.ToString() : att.Name;
 
-                        if (setting20.Value.Trim().Equals(name))
+                        if (usbRapidChargingModeStatusSetting.Value.Trim().Equals(name))
                         {
                             USBRapidChargingModeStatus = (USBChargingModeStatusType)obj;
                             break;
@@ -458,8 +458,8 @@ namespace Evritra.Modern.Contracts.PowerProfile
                 }
 
                 USBChargingInBatteryModeStatus = null;
-                Setting setting3 = value.FirstOrDefault(s => s.Key == ContractConstants.Get.KeyUSBChargingInBatteryModeStatus);
-                if (setting3 != null)
+                Setting usbChargingInBatteryModeStatusSetting = value.FirstOrDefault(s => s.Key == ContractConstants.Get.KeyUSBChargingInBatteryModeStatus);
+                if (usbChargingInBatteryModeStatusSetting != null)
                 {
                     foreach (object obj in Enum.GetValues(typeof(USBChargingInBatteryModeStatusType)))
                     {
@@ -467,7 +467,7 @@ namespace Evritra.Modern.Contracts.PowerProfile
                         XmlEnumAttribute att = @field?.GetCustomAttribute<XmlEnumAttribute>();
                         string name = att == null ? obj.ToString() : att.Name;
 
-                        if (setting3.Value.Trim().Equals(name))
+                        if (usbChargingInBatteryModeStatusSetting.Value.Trim().Equals(name))
                         {
                             USBChargingInBatteryModeStatus = (USBChargingInBatteryModeStatusType)obj;
                             break;
@@ -478,52 +478,52 @@ namespace Evritra.Modern.Contracts.PowerProfile
                 // Timeout, name, brightness, offset and path keys are taken as raw strings,
                 // without trimming or parsing. Whitespace and empty values pass straight through.
                 HDDTimeoutMinutesAC = null;
-                Setting setting4 = value.FirstOrDefault(s => s.Key == ContractConstants.Get.KeyHDDTimeoutAC);
-                if (setting4 != null)
+                Setting hddTimeoutSetting = value.FirstOrDefault(s => s.Key == ContractConstants.Get.KeyHDDTimeoutAC);
+                if (hddTimeoutSetting != null)
                 {
-                    HDDTimeoutMinutesAC = setting4.Value;
+                    HDDTimeoutMinutesAC = hddTimeoutSetting.Value;
                 }
 
                 HiberTimeoutMinutesAC = null;
-                Setting setting40 = value.FirstOrDefault(s => s.Key == ContractConstants.Get.KeyHiberTimeoutAC);
-                if (setting40 != null)
+                Setting hiberTimeoutSetting = value.FirstOrDefault(s => s.Key == ContractConstants.Get.KeyHiberTimeoutAC);
+                if (hiberTimeoutSetting != null)
                 {
-                    HiberTimeoutMinutesAC = setting40.Value;
+                    HiberTimeoutMinutesAC = hiberTimeoutSetting.Value;
                 }
 
                 SuspendTimeoutMinutesAC = null;
-                Setting setting5 = value.FirstOrDefault(s => s.Key == ContractConstants.Get.KeySuspendTimeoutAC);
-                if (setting5 != null)
+                Setting suspendTimeoutSetting = value.FirstOrDefault(s => s.Key == ContractConstants.Get.KeySuspendTimeoutAC);
+                if (suspendTimeoutSetting != null)
                 {
-                    SuspendTimeoutMinutesAC = setting5.Value;
+                    SuspendTimeoutMinutesAC = suspendTimeoutSetting.Value;
                 }
 
                 VideoTimeoutMinutesAC = null;
-                Setting setting6 = value.FirstOrDefault(s => s.Key == ContractConstants.Get.KeyVideoTimeoutAC);
-                if (setting6 != null)
+                Setting videoTimeoutSetting = value.FirstOrDefault(s => s.Key == ContractConstants.Get.KeyVideoTimeoutAC);
+                if (videoTimeoutSetting != null)
                 {
-                    VideoTimeoutMinutesAC = setting6.Value;
+                    VideoTimeoutMinutesAC = videoTimeoutSetting.Value;
                 }
 
                 PowerPlanName = null;
-                Setting setting7 = value.FirstOrDefault(s => s.Key == ContractConstants.Get.KeyPowerPlanName);
-                if (setting7 != null)
+                Setting powerPlanNameSetting = value.FirstOrDefault(s => s.Key == ContractConstants.Get.KeyPowerPlanName);
+                if (powerPlanNameSetting != null)
                 {
-                    PowerPlanName = setting7.Value;
+                    PowerPlanName = powerPlanNameSetting.Value;
                 }
 
                 NewPowerPlanName = null;
-                Setting setting8 = value.FirstOrDefault(s => s.Key == ContractConstants.Get.KeyNewPowerPlanName);
-                if (setting8 != null)
+                Setting newPowerPlanNameSetting = value.FirstOrDefault(s => s.Key == ContractConstants.Get.KeyNewPowerPlanName);
+                if (newPowerPlanNameSetting != null)
                 {
-                    NewPowerPlanName = setting8.Value;
+                    NewPowerPlanName = newPowerPlanNameSetting.Value;
                 }
 
                 // CpuSpeed uses the same name matching as the other enums. Text that is not a
                 // CpuSpeedType name leaves CpuSpeed null.
                 CpuSpeed = null;
-                Setting setting9 = value.FirstOrDefault(s => s.Key == ContractConstants.Get.keyCPUSpeed);
-                if (setting9 != null)
+                Setting cpuSpeedSetting = value.FirstOrDefault(s => s.Key == ContractConstants.Get.keyCPUSpeed);
+                if (cpuSpeedSetting != null)
                 {
                     foreach (object obj in Enum.GetValues(typeof(CpuSpeedType)))
                     {
@@ -531,7 +531,7 @@ namespace Evritra.Modern.Contracts.PowerProfile
                         XmlEnumAttribute att = @field?.GetCustomAttribute<XmlEnumAttribute>();
                         string name = att == null ? obj.ToString() : att.Name;
 
-                        if (setting9.Value.Trim().Equals(name))
+                        if (cpuSpeedSetting.Value.Trim().Equals(name))
                         {
                             CpuSpeed = (CpuSpeedType)obj;
                             break;
@@ -540,15 +540,15 @@ namespace Evritra.Modern.Contracts.PowerProfile
                 }
 
                 BrightNess = null;
-                Setting setting10 = value.FirstOrDefault(s => s.Key == ContractConstants.Get.KeyBrightness);
-                if (setting10 != null)
+                Setting brightnessSetting = value.FirstOrDefault(s => s.Key == ContractConstants.Get.KeyBrightness);
+                if (brightnessSetting != null)
                 {
-                    BrightNess = setting10.Value;
+                    BrightNess = brightnessSetting.Value;
                 }
 
                 PowerButtonAction = null;
-                Setting setting11 = value.FirstOrDefault(s => s.Key == ContractConstants.Get.KeyPowerButtonAction);
-                if (setting11 != null)
+                Setting powerButtonActionSetting = value.FirstOrDefault(s => s.Key == ContractConstants.Get.KeyPowerButtonAction);
+                if (powerButtonActionSetting != null)
                 {
                     foreach (object obj in Enum.GetValues(typeof(PowerButtonActionType)))
                     {
@@ -556,7 +556,7 @@ namespace Evritra.Modern.Contracts.PowerProfile
                         XmlEnumAttribute att = @field?.GetCustomAttribute<XmlEnumAttribute>();
                         string name = att == null ? obj.ToString() : att.Name;
 
-                        if (setting11.Value.Trim().Equals(name))
+                        if (powerButtonActionSetting.Value.Trim().Equals(name))
                         {
                             PowerButtonAction = (PowerButtonActionType)obj;
                             break;
@@ -565,8 +565,8 @@ namespace Evritra.Modern.Contracts.PowerProfile
                 }
 
                 PasswordOnStandby = null;
-                Setting setting12 = value.FirstOrDefault(s => s.Key == ContractConstants.Get.KeyPwdOnStandbyResume);
-                if (setting12 != null)
+                Setting passwordOnStandbySetting = value.FirstOrDefault(s => s.Key == ContractConstants.Get.KeyPwdOnStandbyResume);
+                if (passwordOnStandbySetting != null)
                 {
                     // YesNoType is matched by name like the other enums, so the text has to equal
                     // a member name or its [XmlEnum] name exactly after trimming.
@@ -576,7 +576,7 @@ namespace Evritra.Modern.Contracts.PowerProfile
                         XmlEnumAttribute att = @field?.GetCustomAttribute<XmlEnumAttribute>();
                         string name = att == null ? obj.ToString() : att.Name;
 
-                        if (setting12.Value.Trim().Equals(name))
+                        if (passwordOnStandbySetting.Value.Trim().Equals(name))
                         {
                             PasswordOnStandby = (YesNoType)obj;
                             break;
@@ -584,8 +584,8 @@ namespace Evritra.Modern.Contracts.PowerProfile
                     }
                 }
 
-                Setting setting120 = value.FirstOrDefault(s => s.Key == ContractConstants.Get.KeyDbcOnLockEvent);
-                if (setting120 != null)
+                Setting dbcOnLockEventSetting = value.FirstOrDefault(s => s.Key == ContractConstants.Get.KeyDbcOnLockEvent);
+                if (dbcOnLockEventSetting != null)
                 {
                     foreach (object obj in Enum.GetValues(typeof(YesNoType)))
                     {
@@ -593,7 +593,7 @@ namespace Evritra.Modern.Contracts.PowerProfile
                         XmlEnumAttribute att = @field?.GetCustomAttribute<XmlEnumAttribute>();
                         string name = att == null ? obj.ToString() : att.Name;
 
-                        if (setting120.Value.Trim().Equals(name))
+                        if (dbcOnLockEventSetting.Value.Trim().Equals(name))
                         {
                             DbcOnLockEvent = (YesNoType)obj;
                             break;
@@ -601,8 +601,8 @@ namespace Evritra.Modern.Contracts.PowerProfile
                     }
                 }
 
-                Setting setting121 = value.FirstOrDefault(s => s.Key == ContractConstants.Get.KeyALSAdaptiveBrightness);
-                if (setting121 != null)
+                Setting alsAdaptiveBrightnessSetting = value.FirstOrDefault(s => s.Key == ContractConstants.Get.KeyALSAdaptiveBrightness);
+                if (alsAdaptiveBrightnessSetting != null)
                 {
                     foreach (object obj in Enum.GetValues(typeof(YesNoType)))
                     {
@@ -610,7 +610,7 @@ namespace Evritra.Modern.Contracts.PowerProfile
                         XmlEnumAttribute att = @field?.GetCustomAttribute<XmlEnumAttribute>();
                         string name = att == null ? obj.ToString() : att.Name;
 
-                        if (setting121.Value.Trim().Equals(name))
+                        if (alsAdaptiveBrightnessSetting.Value.Trim().Equals(name))
                         {
                             ALSAdaptiveBrightness = (YesNoType)obj;
                             break;
@@ -619,32 +619,32 @@ namespace Evritra.Modern.Contracts.PowerProfile
                 }
 
                 AdjustOffset = null;
-                Setting setting13 = value.FirstOrDefault(s => s.Key == ContractConstants.Get.KeyAdjustOffset);
-                if (setting13 != null)
+                Setting adjustOffsetSetting = value.FirstOrDefault(s => s.Key == ContractConstants.Get.KeyAdjustOffset);
+                if (adjustOffsetSetting != null)
                 {
-                    AdjustOffset = setting13.Value;
+                    AdjustOffset = adjustOffsetSetting.Value;
                 }
 
                 FilePath = null;
-                Setting setting14 = value.FirstOrDefault(s => s.Key == ContractConstants.Get.KeyFilePath);
-                if (setting14 != null)
+                Setting filePathSetting = value.FirstOrDefault(s => s.Key == ContractConstants.Get.KeyFilePath);
+                if (filePathSetting != null)
                 {
-                    FilePath = setting14.Value;
+                    FilePath = filePathSetting.Value;
                 }
 
                 // ResponseDuration is the only value that gets parsed instead of name-matched. It
                 // is reset to null first, so a missing key or text that cannot be parsed both
                 // leave it null.
                 ResponseDuration = null;
-                Setting setting15 = value.FirstOrDefault(s => s.Key == ContractConstants.Get.KeyResponseDuration);
-                if (setting15 != null)
+                Setting responseDurationSetting = value.FirstOrDefault(s => s.Key == ContractConstants.Get.KeyResponseDuration);
+                if (responseDurationSetting != null)
                 {
                     TimeSpan responseDuration;
 
                     // TryParse uses the current culture and accepts forms such as "00:00:30" for
                     // 30 seconds or "1.02:00:00" for one day and two hours. Unparsable text is
                     // dropped without raising an error.
-                    if (TimeSpan.TryParse(setting15.Value, out responseDuration))
+                    if (TimeSpan.TryParse(responseDurationSetting.Value, out responseDuration))
                     {
                         ResponseDuration = responseDuration;
                     }

@@ -426,7 +426,7 @@ namespace Evritra.Modern.Contracts.PowerProfile
                         string supportedUSBChargingModeStatusString = xmlEnum == null ? type.ToString() : xmlEnum.Name;
                         // Any unknown parts are ignored; if none match, the property stays null
                         // rather than None.
-                        if (((IEnumerable<string>)supportStatusElem.Value.Split(',')).FirstOrDefault((item) => item.Equals(supportedUSBChargingModeStatusString)) != null)
+                        if (supportStatusElem.Value.Split(',').FirstOrDefault((item) => item.Equals(supportedUSBChargingModeStatusString)) != null)
                         {
                             // The first match is assigned directly, because OR with a null
                             // nullable would give null.

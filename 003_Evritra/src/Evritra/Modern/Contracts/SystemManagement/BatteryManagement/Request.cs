@@ -112,27 +112,27 @@ namespace Evritra.Modern.Contracts.SystemManagement.BatteryManagement
                     return null;
                 }
 
-                string[] input2 = input.Split(',');
+                string[] fields = input.Split(',');
 
-                if (input2.Count() != 3)
+                if (fields.Count() != 3)
                 {
-                    if (input2.Count() > 1)
+                    if (fields.Count() > 1)
                     {
                         return null;
                     }
 
                     // A single field means slot only, and the result stays disabled with zero
                     // thresholds; for example, "2" gives slot 2, disabled.
-                    threshold.Slot = int.Parse(input2[0]);
+                    threshold.Slot = int.Parse(fields[0]);
                     threshold.StartValue = 0;
                     threshold.StopValue = 0;
 
                     return threshold;
                 }
                 
-                int slotValue = int.Parse(input2[0].Trim());
-                int startValue = int.Parse(input2[1].Trim());
-                int stopValue = int.Parse(input2[2].Trim());
+                int slotValue = int.Parse(fields[0].Trim());
+                int startValue = int.Parse(fields[1].Trim());
+                int stopValue = int.Parse(fields[2].Trim());
 
                 // Threshold value has to be between 0 and 100 anyway
                 if (startValue <= 0)
