@@ -379,11 +379,11 @@ namespace Evritra.Account.SSO
                     string signature = HashingUtils.GetSaltedHashOfString($"{applicationId}{dId}{userId}{UAD}");
 
                     var queryString = $"aid={applicationId}&did={dId}&userid={userId}&name={Uri.EscapeDataString(key)}&ttl={ttl}&source={this.ukiSource}&sign={signature}";
-                    string client = httpWorker.Request(pUrl, "POST", ContentTypeFormUrlEncoded, queryString);
+                    string responseJson = httpWorker.Request(pUrl, "POST", ContentTypeFormUrlEncoded, queryString);
 
                     // Every reply is first read as an error shape. A non-empty Error.Code means
                     // failure. Only when it is absent is the same text read as a secret.
-                    ResponseErrorJson errorResponse = JsonConvert.DeserializeObject<ResponseErrorJson>(client);
+                    ResponseErrorJson errorResponse = JsonConvert.DeserializeObject<ResponseErrorJson>(responseJson);
 
                     if (errorResponse != null && (errorResponse.Error != null) && !string.IsNullOrEmpty(errorResponse.Error.Code))
                     {
@@ -396,7 +396,7 @@ namespace Evritra.Account.SSO
                     }
                     else
                     {
-                        SSOSecretResponse responseObj = JsonConvert.DeserializeObject<SSOSecretResponse>(client);
+                        SSOSecretResponse responseObj = JsonConvert.DeserializeObject<SSOSecretResponse>(responseJson);
                         // Generation returns only the value. The second field is always empty
                         // here, unlike in GetUserSecret and SetUserSecret.
                         return new SecretResponse(responseObj.value, string.Empty, true, 0);
@@ -450,9 +450,9 @@ namespace Evritra.Account.SSO
 
                     var queryString = $"aid={applicationId}&did={dId}&userid={userId}&name={Uri.EscapeDataString(key)}&source={this.ukiSource}&sign={signature}";
 
-                    string client = httpWorker.Request(pUrl, "POST", ContentTypeFormUrlEncoded, queryString);
+                    string responseJson = httpWorker.Request(pUrl, "POST", ContentTypeFormUrlEncoded, queryString);
 
-                    ResponseErrorJson errorResponse = JsonConvert.DeserializeObject<ResponseErrorJson>(client);
+                    ResponseErrorJson errorResponse = JsonConvert.DeserializeObject<ResponseErrorJson>(responseJson);
 
                     if (errorResponse != null && (errorResponse.Error != null) && !string.IsNullOrEmpty(errorResponse.Error.Code))
                     {
@@ -463,7 +463,7 @@ namespace Evritra.Account.SSO
                     }
                     else
                     {
-                        SSOSecretResponse responseObj = JsonConvert.DeserializeObject<SSOSecretResponse>(client);
+                        SSOSecretResponse responseObj = JsonConvert.DeserializeObject<SSOSecretResponse>(responseJson);
                         return new SecretResponse(responseObj.value, responseObj.randomnumber, true, 0);
                     }
                 }
@@ -514,9 +514,9 @@ namespace Evritra.Account.SSO
                     string signature = HashingUtils.GetSaltedHashOfString($"{applicationId}{dId}{userId}{UAD}");
                     var queryString = $"aid={applicationId}&did={dId}&userid={userId}&name={Uri.EscapeDataString(key)}&ttl={ttl}&value={Uri.EscapeDataString(value)}&source={this.ukiSource}&sign={signature}";
 
-                    string client = httpWorker.Request(pUrl, "POST", ContentTypeFormUrlEncoded, queryString);
+                    string responseJson = httpWorker.Request(pUrl, "POST", ContentTypeFormUrlEncoded, queryString);
 
-                    ResponseErrorJson errorResponse = JsonConvert.DeserializeObject<ResponseErrorJson>(client);
+                    ResponseErrorJson errorResponse = JsonConvert.DeserializeObject<ResponseErrorJson>(responseJson);
 
                     if (errorResponse != null && (errorResponse.Error != null) && !string.IsNullOrEmpty(errorResponse.Error.Code))
                     {
@@ -527,7 +527,7 @@ namespace Evritra.Account.SSO
                     }
                     else
                     {
-                        SSOSecretResponse responseObj = JsonConvert.DeserializeObject<SSOSecretResponse>(client);
+                        SSOSecretResponse responseObj = JsonConvert.DeserializeObject<SSOSecretResponse>(responseJson);
                         return new SecretResponse(responseObj.value, responseObj.randomnumber, true, 0);
                     }
                 }
@@ -611,9 +611,9 @@ namespace Evritra.Account.SSO
 
                     var queryString = $"aid={applicationId}&did={dId}&userid={userId}&info={Uri.EscapeDataString(info)}&source={this.ukiSource}&sign={signature}";
 
-                    string client = httpWorker.Request(pUrl, "POST", ContentTypeFormUrlEncoded, queryString);
+                    string responseJson = httpWorker.Request(pUrl, "POST", ContentTypeFormUrlEncoded, queryString);
 
-                    ResponseErrorJson errorResponse = JsonConvert.DeserializeObject<ResponseErrorJson>(client);
+                    ResponseErrorJson errorResponse = JsonConvert.DeserializeObject<ResponseErrorJson>(responseJson);
 
                     if (errorResponse != null && (errorResponse.Error != null) && !string.IsNullOrEmpty(errorResponse.Error.Code))
                     {

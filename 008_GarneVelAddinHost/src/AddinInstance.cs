@@ -127,11 +127,11 @@ namespace GarneVel.AddinHost
             }
         }
 
-        private static void SendProgressResponse(Response responseStr, EventWaitHandle cancelEvent)
+        private static void SendProgressResponse(Response progress, EventWaitHandle cancelEvent)
         {
             try
             {
-                int retCode = RpcServer.ReportProgress(responseStr.ToJson());
+                int retCode = RpcServer.ReportProgress(progress.ToJson());
                 // A 499 from the parent means it no longer wants this request, so the running
                 // add-in is told to cancel.
                 if (retCode == ClientClosedRequest)

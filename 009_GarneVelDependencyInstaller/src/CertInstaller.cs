@@ -76,12 +76,12 @@ namespace GarneVel.DependencyInstaller
                 }
 
                 Logger.Info("InstallRootCert: Execute certUtil");
-                    var certUtilFolder = Environment.ExpandEnvironmentVariables(@"%SystemRoot%\system32\certutil.exe");
+                    var certUtilPath = Environment.ExpandEnvironmentVariables(@"%SystemRoot%\system32\certutil.exe");
                     var certUtilProcess = new Process()
                     {
                         StartInfo = new ProcessStartInfo()
                         {
-                            FileName = certUtilFolder,
+                            FileName = certUtilPath,
                             Arguments = "-syncWithWU -f \"" + certPath + "\"",
                             UseShellExecute = false,
                             CreateNoWindow = true

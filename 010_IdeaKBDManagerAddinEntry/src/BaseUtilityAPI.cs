@@ -50,7 +50,7 @@ namespace IdeaKBDManagerAddin.Entry
                 }
                 else
                 {
-                    if (NativeMethods.GetLongPathName(strIni, strbldPath, (int)strbldPath.Capacity) == 0)
+                    if (NativeMethods.GetLongPathName(strIni, strbldPath, strbldPath.Capacity) == 0)
                     {
                         strbldPath.Insert(0, strIni);
                     }
@@ -93,7 +93,7 @@ namespace IdeaKBDManagerAddin.Entry
                 }
                 else
                 {
-                    if (NativeMethods.GetLongPathName(strIni, strbldPath, (int)strbldPath.Capacity) == 0)
+                    if (NativeMethods.GetLongPathName(strIni, strbldPath, strbldPath.Capacity) == 0)
                     {
                         strbldPath.Insert(0, strIni);
                     }
@@ -141,7 +141,7 @@ namespace IdeaKBDManagerAddin.Entry
 
                 // GetLongPathName returns 0 on failure, for example when the file is missing. The
                 // raw registry string is then copied into the empty builder and used unchanged.
-                if (NativeMethods.GetLongPathName(strIni, strbldPath, (int)strbldPath.Capacity) == 0)
+                if (NativeMethods.GetLongPathName(strIni, strbldPath, strbldPath.Capacity) == 0)
                 {
                     strbldPath.Insert(0, strIni);
                 }

@@ -21,18 +21,18 @@ namespace GaldeRia.Services
                 // Forces the 32-bit view so 32-bit and 64-bit processes read and write the same
                 // key.
                 Win.RegistryKey rootKey = Win.RegistryKey.OpenBaseKey(Win.RegistryHive.CurrentUser, Win.RegistryView.Registry32);
-                Win.RegistryKey hclKey = rootKey.OpenSubKey(keyPath, true);
+                Win.RegistryKey feedbackKey = rootKey.OpenSubKey(keyPath, true);
                 // Read before a missing key is created, so a new key always gets an ID.
-                object regValue = hclKey?.GetValue(USERID);
-                if (hclKey == null)
+                object regValue = feedbackKey?.GetValue(USERID);
+                if (feedbackKey == null)
                 {
-                    hclKey = rootKey.CreateSubKey(keyPath, Win.RegistryKeyPermissionCheck.ReadWriteSubTree);
+                    feedbackKey = rootKey.CreateSubKey(keyPath, Win.RegistryKeyPermissionCheck.ReadWriteSubTree);
                 }
                 // An existing ID is kept; a new GUID is written only when the value is absent.
                 if (regValue == null)
                 {
                     // The GUID is stored as a string value.
-                    hclKey?.SetValue(USERID, Guid.NewGuid());
+                    feedbackKey?.SetValue(USERID, Guid.NewGuid());
                 }
             }
             catch (Exception ex)

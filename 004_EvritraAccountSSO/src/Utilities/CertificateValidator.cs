@@ -39,7 +39,7 @@ namespace Evritra.Account.SSO.Utilities
         /// </summary>
         public void AddEvritraHost(string host)
         {
-            validationMap[host] = (RemoteCertificateValidationCallback) SSOCertificateValidator.ValidateEvritraCertificate;
+            validationMap[host] = SSOCertificateValidator.ValidateEvritraCertificate;
         }
 
 

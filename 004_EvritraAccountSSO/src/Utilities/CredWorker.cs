@@ -73,7 +73,7 @@ namespace Evritra.Account.SSO.Utilities
             // and GetCredential divides by 2 to get back 3 chars.
             NativeMethods.CREDENTIAL userCredential = new NativeMethods.CREDENTIAL
             {
-                type = 1,  //generic
+                type = (int)CRED_TYPE.GENERIC,
                 targetName = target, //use the target name to store the password
                 credentialBlob = Marshal.StringToCoTaskMemUni(value), //write the string into the vault
                 credentialBlobSize = System.Text.Encoding.Unicode.GetByteCount(value), //data size

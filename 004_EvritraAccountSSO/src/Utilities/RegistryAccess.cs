@@ -22,15 +22,15 @@ namespace Evritra.Account.SSO.Utilities
             // as null.
             string result = null; ;
 
-            RegistryKey rk32 = null;
+            RegistryKey hklmKey = null;
             try
             {
                 if (HKLM)
                 {
-                    rk32 = Registry.LocalMachine.OpenSubKey(keyname);
-                    if (rk32 != null)
+                    hklmKey = Registry.LocalMachine.OpenSubKey(keyname);
+                    if (hklmKey != null)
                     {
-                        result = rk32.GetValue(name) as string;
+                        result = hklmKey.GetValue(name) as string;
                     }
 
                     // Returning inside try still runs the finally block, so the key is always
@@ -45,9 +45,9 @@ namespace Evritra.Account.SSO.Utilities
             }
             finally
             {
-                if (rk32 != null)
+                if (hklmKey != null)
                 {
-                    rk32.Close();
+                    hklmKey.Close();
                 }
             }
 

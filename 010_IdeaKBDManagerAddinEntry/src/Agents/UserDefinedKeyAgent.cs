@@ -386,8 +386,8 @@ namespace IdeaKBDManagerAddin.Entry.Agents
                     int iActionType = int.MaxValue;
                     string strOpenWeb = string.Empty;
                     string strSequence = string.Empty;
-                    string strInputType = string.Empty;
-                    if (GeUserDefinedKeySettings(nodeUdkType, ref iActionType, ref strOpenWeb, ref strSequence, ref strInputType))
+                    string strInputText = string.Empty;
+                    if (GeUserDefinedKeySettings(nodeUdkType, ref iActionType, ref strOpenWeb, ref strSequence, ref strInputText))
                     {
                         var settingItemAction = new PayloadTypes.UserDefinedKey.SettingPair();
                         settingItemAction.Key = "UserDefinedKeyActionType";
@@ -417,7 +417,7 @@ namespace IdeaKBDManagerAddin.Entry.Agents
 
                         var settingItemInputText = new PayloadTypes.UserDefinedKey.SettingPair();
                         settingItemInputText.Key = UserDefinedKeyActionEnum.INPUT_TEXT.ToString();
-                        settingItemInputText.Value = strInputType;
+                        settingItemInputText.Value = strInputText;
                         setting.Settings.Add(settingItemInputText);
 
                         // The item is added before its files are attached. Because it is a
@@ -948,7 +948,7 @@ namespace IdeaKBDManagerAddin.Entry.Agents
                     // "41-1B" becomes "65 27". An empty parameter splits to one empty token,
                     // int.Parse throws, and the result stays "".
                     int iVirtualKeyCode = int.Parse(vsk, System.Globalization.NumberStyles.HexNumber);
-                    strKeySeqenceCodes += Convert.ToInt32(iVirtualKeyCode).ToString() + " ";
+                    strKeySeqenceCodes += iVirtualKeyCode.ToString() + " ";
                 }
                 strKeySeqenceCodes = strKeySeqenceCodes.Trim();
             }
