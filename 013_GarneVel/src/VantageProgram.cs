@@ -225,11 +225,11 @@ namespace GarneVel
             if (args.Kind == Windows.ApplicationModel.Activation.ActivationKind.ToastNotification)
             {
                 // Looks for an activationType pair in the &-separated toast arguments.
-                var hasActivationType = args.Arguments?.Split('&', StringSplitOptions.RemoveEmptyEntries)
+                var activationTypePair = args.Arguments?.Split('&', StringSplitOptions.RemoveEmptyEntries)
                     .FirstOrDefault(it => it.StartsWith("activationType"));
-                if (hasActivationType != null)
+                if (activationTypePair != null)
                 {
-                    var elements = hasActivationType.Split('=').Select(x => x.Trim()).ToArray();
+                    var elements = activationTypePair.Split('=').Select(x => x.Trim()).ToArray();
 
                     // A missing value is treated as background.
                     if (elements.Length <= 1 || elements[1].Equals("background"))

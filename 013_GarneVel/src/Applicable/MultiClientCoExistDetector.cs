@@ -230,9 +230,9 @@ namespace GarneVel.Applicable
                 }
 
             }
-            catch (Exception exFileVerify)
+            catch (Exception ex)
             {
-                LogUtil.Logger.Error($"Exception while GetHigherPriorityApps. ErrMsg: {exFileVerify.Message}");
+                LogUtil.Logger.Error($"Exception while GetHigherPriorityApps. ErrMsg: {ex.Message}");
             }
 
             return new List<string>();

@@ -62,7 +62,7 @@ namespace GarneVel.Config
                     Geo = Device.Os.CurrentGeo,
                     Locale = Device.Os.CurrentLocale,
                     IsSMode = Device.Os.IsSMode.ToString(),
-                    IsArm = (VantageAPI.Instance.Shell.CpuArchitecture == 5 || VantageAPI.Instance.Shell.CpuArchitecture ==  12 || VantageAPI.Instance.Shell.CpuArchitecture == 14).ToString()
+                    IsArm = (VantageAPI.Instance.Shell.CpuArchitecture == 5 || VantageAPI.Instance.Shell.CpuArchitecture == GarneVel.Utilities.ProcessorArchitecture.ARM64 || VantageAPI.Instance.Shell.CpuArchitecture == GarneVel.Utilities.ProcessorArchitecture.ARM64_X86).ToString()
                 };
 
                 FilterProcessor.Setup(deviceInfo);

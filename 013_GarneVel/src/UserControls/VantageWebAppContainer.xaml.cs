@@ -1072,10 +1072,10 @@ namespace GarneVel.UserControls
         private void SendWebView2ProcessFailedMetrics(CoreWebView2ProcessFailedEventArgs e)
         {
             LogUtil.Logger.Error($"CoreWebView2_ProcessFailed. ProcessDescription: {e.ProcessDescription}, ExitCode: {e.ExitCode}, ProcessFailedKind: {e.ProcessFailedKind}, Reason: {e.Reason}");
-            var kinder = $"{e.ProcessFailedKind}";
+            var failureKind = $"{e.ProcessFailedKind}";
             var exitCode = e.ExitCode;
             var reason = $"{e.Reason}";
-            var evt = MetricEventCreator.DiagnosticsMetricsCreator.ConstructWv2ProcessFailedMetrics(kinder, exitCode, reason);
+            var evt = MetricEventCreator.DiagnosticsMetricsCreator.ConstructWv2ProcessFailedMetrics(failureKind, exitCode, reason);
             ThreadPool.QueueUserWorkItem(_ =>
             {
                 DeliveryHelper.SendWithGTA(evt);
@@ -1407,8 +1407,8 @@ namespace GarneVel.UserControls
         {
             try
             {
-                var framework = new RegistryHelper();
-                var debuggingPortEnabled = framework.QueryValue(
+                var registryHelper = new RegistryHelper();
+                var debuggingPortEnabled = registryHelper.QueryValue(
                     @"HKEY_LOCAL_MACHINE\SOFTWARE\WOW6432Node\Evritra\VantageService",
                     "DebuggingPortEnabled", true);
 

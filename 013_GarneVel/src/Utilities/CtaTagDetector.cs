@@ -10,14 +10,14 @@ namespace GarneVel.Utilities
     /// </summary>
     public sealed class CtaTagDetector
     {
-        public static bool IsCtaTagEnabled => CtaTagExits();
+        public static bool IsCtaTagEnabled => CtaTagExists();
 
         /// <summary>
         /// True by default; pinning checks this flag before it makes any request.
         /// </summary>
         public static bool UserAgreeInternet { get; set; } = true;
 
-        private static bool CtaTagExits()
+        private static bool CtaTagExists()
         {
             try
             {

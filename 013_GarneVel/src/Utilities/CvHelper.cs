@@ -388,13 +388,13 @@ namespace GarneVel.Utilities
         {
             try
             {
-                using (var md5 = SHA256.Create())
+                using (var sha256 = SHA256.Create())
                 {
                     using (var stream = File.OpenRead(filePath))
                     {
                         // Produces uppercase hex with no dashes, 64 characters for SHA-256.
                         // Callers compare it case-insensitively.
-                        return BitConverter.ToString(md5.ComputeHash(stream)).Replace("-", string.Empty);
+                        return BitConverter.ToString(sha256.ComputeHash(stream)).Replace("-", string.Empty);
                     }
                 }
             }

@@ -89,19 +89,19 @@ namespace GarneVel.Utilities
         public static void NavigateToHomePage(string url)
         {
             //检测自己是不是singleton
-            if (!MultiClientCoExistDetector.CheckSingleton(out var thisApp2, out var detectedOtherApp))
+            if (!MultiClientCoExistDetector.CheckSingleton(out var currentApp, out var detectedOtherApp))
             {
                 LogUtil.Logger.Info("An existing instance was founded.");
                 // The same app id means a second instance of this app, which keeps running; a
                 // different client shows a message and shuts the app down.
-                if (thisApp2.AppId == detectedOtherApp?.AppId)
+                if (currentApp.AppId == detectedOtherApp?.AppId)
                 {
                     LogUtil.Logger.Info("Current app is running.");
                 }
                 else
                 {
                     var tipText = string.Format(Resources.Resources.MultiClientCoExist_Msg, detectedOtherApp?.AppName);
-                    var title = thisApp2.AppName ?? thisApp2.AppId;
+                    var title = currentApp.AppName ?? currentApp.AppId;
                     VantageMessageBox.Show(tipText, title, MessageBoxButton.OK, MessageBoxImage.None);
                     Application.Current.Shutdown();
                     return;

@@ -315,8 +315,8 @@ public partial class VantageMainWindow : Window
         // Restart is called only in OnSourceInitialized, so after the first deactivation this
         // stopwatch stays stopped.
         _stopwatch.Stop();
-        var currentDeactiveTime = (DateTimeOffset.Now.ToUnixTimeMilliseconds() - _lastActivetime);
-        AdjustedDurationtime += currentDeactiveTime;
+        var currentActiveTime = (DateTimeOffset.Now.ToUnixTimeMilliseconds() - _lastActivetime);
+        AdjustedDurationtime += currentActiveTime;
         LogUtil.Logger.Info($"VantageMainWindow_Deactivated: Vantage active time is {AdjustedDurationtime}");
     }
 

@@ -140,8 +140,7 @@ namespace GarneVel.Features.Storage
                 Directory.CreateDirectory(settingFolder);
             }
 
-            var settingDataFile = Path.Combine(settingFolder, containerName);
-            _dataFilePath = settingDataFile;
+            _dataFilePath = Path.Combine(settingFolder, containerName);
 
             if (!File.Exists(_dataFilePath))
             {

@@ -68,8 +68,7 @@ namespace GarneVel.InjectionObject.Components
 
         public static WebviewPopup CreateInstance(WebView2 webViewPopupHeader, WebView2 webViewPopup)
         {
-            WebviewPopup webviewPopup = new WebviewPopup(webViewPopupHeader, webViewPopup);
-            return webviewPopup;
+            return new WebviewPopup(webViewPopupHeader, webViewPopup);
         }
 
         /// <summary>

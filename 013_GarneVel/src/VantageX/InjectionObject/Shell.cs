@@ -152,9 +152,7 @@ namespace GarneVel.VantageX.InjectionObject
 
                 // Accepts a stored bool or its string form; an unparsable string yields false, not
                 // the default.
-                bool isParsed = value is bool ? (bool)value : bool.TryParse(value.ToString(), out bool result) && result;
-
-                return isParsed;
+                return value is bool ? (bool)value : bool.TryParse(value.ToString(), out bool result) && result;
             }
             catch (Exception ex)
             {

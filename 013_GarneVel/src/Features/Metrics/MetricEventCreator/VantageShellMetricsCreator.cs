@@ -72,13 +72,13 @@ namespace GarneVel.Features.Metrics.MetricEventCreator
         /// </summary>
         internal static MetricEvent CreateWebView2ExceptionItemViewMetrics()
         {
-            var itemViewMetricsMetrics = new ItemViewMetrics()
+            var itemViewMetrics = new ItemViewMetrics()
             {
                 ItemName = "Vantage.WebView2Exception.CommonError",
                 ItemCategory = "Dialog",
                 ItemContext = string.Empty
             };
-            return new MetricEvent("ItemView", itemViewMetricsMetrics);
+            return new MetricEvent("ItemView", itemViewMetrics);
         }
 
         internal static MetricEvent CreateWebView2ExceptionCodeIntegrityPageViewMetrics()
@@ -98,13 +98,13 @@ namespace GarneVel.Features.Metrics.MetricEventCreator
         /// </summary>
         internal static MetricEvent CreateWebView2ExceptionCodeIntegrityItemViewMetrics()
         {
-            var itemViewMetricsMetrics = new ItemViewMetrics()
+            var itemViewMetrics = new ItemViewMetrics()
             {
                 ItemName = "Vantage.WebView2Exception.CodeIntegrity",
                 ItemCategory = "Dialog",
                 ItemContext = string.Empty
             };
-            return new MetricEvent("ItemView", itemViewMetricsMetrics);
+            return new MetricEvent("ItemView", itemViewMetrics);
         }
 
         /// <summary>
@@ -181,13 +181,13 @@ namespace GarneVel.Features.Metrics.MetricEventCreator
         /// </summary>
         internal static MetricEvent CreateAllowInstallingDependencyItemViewMetrics(string context)
         {
-            var itemViewMetricsMetrics = new ItemViewMetrics()
+            var itemViewMetrics = new ItemViewMetrics()
             {
                 ItemName = "Vantage.InstallDependencyPage",
                 ItemCategory = "Dialog",
                 ItemContext = context
             };
-            return new MetricEvent("ItemView", itemViewMetricsMetrics);
+            return new MetricEvent("ItemView", itemViewMetrics);
         }
 
         internal static MetricEvent CreateAllowInstallingDependencyOkayFeatureClickMetrics()
@@ -217,14 +217,14 @@ namespace GarneVel.Features.Metrics.MetricEventCreator
         /// </summary>
         internal static MetricEvent CreatePinToTaskbarPromotionItemViewMetrics()
         {
-            var itemViewMetricsMetrics = new ItemViewMetrics()
+            var itemViewMetrics = new ItemViewMetrics()
             {
                 ItemName = "Vantage.PinToTaskbarPromotion",
                 ItemCategory = "Dialog",
                 ItemContext = string.Empty
             };
 
-            return new MetricEvent("ItemView", itemViewMetricsMetrics);
+            return new MetricEvent("ItemView", itemViewMetrics);
         }
 
         internal static MetricEvent CreatePinToTaskbarPromotionSureFeatureClickMetrics()
