@@ -28,7 +28,7 @@ namespace DraveNix
 
                 RpcClient rpcClient = new RpcClient("8EEFA2E8-D033-4A08-A484-139C0B09371D");//ADDIN_ID
                 string responseContent = rpcClient.MakeRequest(payload);
-                string rpcResponse = ((Response)(SerializeUtil.Serialization<Response>.FromJson(responseContent))).Payload;
+                string rpcResponse = SerializeUtil.Serialization<Response>.FromJson(responseContent).Payload;
                 JObject json = SerializeUtil.Serialization<JObject>.FromJson(rpcResponse);
                 strLeonovoId = json["userName"].ToString();
 

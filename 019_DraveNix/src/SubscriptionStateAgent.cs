@@ -238,14 +238,14 @@ namespace DraveNix
         public CachedSubscrptionState GetCachedSubscriptionState()
         {
             CachedSubscrptionState state = new CachedSubscrptionState();
-            string write_sugtime = AddinSetting.CurrentUser.Read(_expireSubscriptionStateKey);
-            if (string.IsNullOrEmpty(write_sugtime))
+            string cachedStateJson = AddinSetting.CurrentUser.Read(_expireSubscriptionStateKey);
+            if (string.IsNullOrEmpty(cachedStateJson))
             {
                 state.SubscribeState = CacheState.NotSubscribed;
             }
             else
             {
-                state = write_sugtime.FromJson<CachedSubscrptionState>();
+                state = cachedStateJson.FromJson<CachedSubscrptionState>();
             }
 
             return state;

@@ -495,10 +495,10 @@ namespace Evritra.PublishedContent.Services
                 parameters.Count = numberOfArticles * 4;
                 // Both tasks start before either is awaited, so the two service requests run at
                 // the same time.
-                var categoryToastedArticlesTask = GetFamilyTargetedArticlesAsync(machineInformation, appTagCollection, currentVersion, subscriptionData);
+                var familyTargetedArticlesTask = GetFamilyTargetedArticlesAsync(machineInformation, appTagCollection, currentVersion, subscriptionData);
                 var categoryArticlesTask = GetArticlesAsync(parameters, requiredValues, machineInformation, appTagCollection, currentVersion, subscriptionData);
 
-                List<EvritraArticle> targetedArticles = await categoryToastedArticlesTask;
+                List<EvritraArticle> targetedArticles = await familyTargetedArticlesTask;
                 List<EvritraArticle> categoryArticles = await categoryArticlesTask;
 
                 // Family-targeted articles are added first, so they take the front places before

@@ -34,8 +34,8 @@ namespace SLRecs
         {
             // Matches are copied to a separate list first, because the loop below removes from and
             // appends to the original list.
-            var slRecordsSettings = list.Where(x => x.Key.Equals(SLRecsConstants.PromotionsSettingsKey, StringComparison.OrdinalIgnoreCase)).ToList();
-            slRecordsSettings.ForEach(x =>
+            var slRecsSettings = list.Where(x => x.Key.Equals(SLRecsConstants.PromotionsSettingsKey, StringComparison.OrdinalIgnoreCase)).ToList();
+            slRecsSettings.ForEach(x =>
             {
                 var insideSettings = Serialization<AddinManifest>.FromXml(x.Value).SettingList;
                 // An embedded value holding no settings leaves the original entry in place rather
