@@ -137,13 +137,13 @@ namespace GenericMessagingAddin
 
                 // A null toast result counts as Error, as does any completion reason not mapped to
                 // a displayed state.
-                DisplayResult dioplayResult = result == null ? DisplayResult.Error : ToastCompleteReasonToDisplayResult(result.CompletionReason);
-                var dcResult = new { DisplayResult = dioplayResult.ToString(), result?.ResultArguments };
+                DisplayResult displayResult = result == null ? DisplayResult.Error : ToastCompleteReasonToDisplayResult(result.CompletionReason);
+                var dcResult = new { DisplayResult = displayResult.ToString(), result?.ResultArguments };
                 LogUtil.Logger.Info($"PopupMessage: Message {message.Id} has been displayed. Display result: {dcResult.ToJson()}");
                 return new Response
                 {
-                    ErrorCode = dioplayResult == DisplayResult.Error ? -1 : 0,
-                    ErrorDesc = dioplayResult == DisplayResult.Error ? "Failed" : "Succeed",
+                    ErrorCode = displayResult == DisplayResult.Error ? -1 : 0,
+                    ErrorDesc = displayResult == DisplayResult.Error ? "Failed" : "Succeed",
                     Payload = dcResult.ToJson() ?? "",
                     Type = ResponseType.Invoked
                 };
@@ -1380,30 +1380,30 @@ namespace GenericMessagingAddin
             // canPopupAtSameTime selects the SameTimeAllowed scenario, which is written onto the
             // toast XML. Otherwise the template's own scenario is kept.
             ModernToast.ToastResult result = await ShowToastAsync(message, canPopupAtSameTime ? MeesageScenario.SameTimeAllowed : MeesageScenario.Normal, toastDialogId);
-            DisplayResult dioplayResult = result == null ? DisplayResult.Error : ToastCompleteReasonToDisplayResult(result.CompletionReason);
-            LogUtil.Logger.Info($"TriggerMessage: Message {message.Id} has been displayed. Display result: {dioplayResult.ToString()}");
-            SendMessageDisplayMetrics(message, dioplayResult);
+            DisplayResult displayResult = result == null ? DisplayResult.Error : ToastCompleteReasonToDisplayResult(result.CompletionReason);
+            LogUtil.Logger.Info($"TriggerMessage: Message {message.Id} has been displayed. Display result: {displayResult.ToString()}");
+            SendMessageDisplayMetrics(message, displayResult);
             // Only TriggerMessageAsyncEx asks for the event, because its caller got no display
             // result in the synchronous response.
             if (!needNotify)
             {
-                return dioplayResult;
+                return displayResult;
             }
 
             // This blocks the thread for 2 seconds before the failure event, so the notification
             // center record can be inserted before listeners react. It runs on the background task
             // from TriggerMessageAsyncEx.
-            if (dioplayResult == DisplayResult.Error)
+            if (displayResult == DisplayResult.Error)
             {
                 // give agent or webapp to insert the notificationcenter record.
                 Task.Delay(2000).Wait();
             }
 
-            string description = dioplayResult == DisplayResult.Error ? GetErrorDescription(message.AppUserModelId) : dioplayResult.ToString();
+            string description = displayResult == DisplayResult.Error ? GetErrorDescription(message.AppUserModelId) : displayResult.ToString();
 
             var resultToEvent = new
             {
-                Result = dioplayResult == DisplayResult.Error ? PayloadTypes.Messaging.Result.Fail : PayloadTypes.Messaging.Result.Success,
+                Result = displayResult == DisplayResult.Error ? PayloadTypes.Messaging.Result.Fail : PayloadTypes.Messaging.Result.Success,
                 Description = description,
                 ToastDialogId = toastDialogId
             };
@@ -1415,7 +1415,7 @@ namespace GenericMessagingAddin
             }
 
             LogUtil.Logger.Info($"Dispatch MsgDisplayResult_Notification, result : {fireReturn}");
-            return dioplayResult;
+            return displayResult;
         }
 
         private async Task<Tuple<bool, Response>> EvaluateMessageAsync(TriggerMessageQueueRequest request, Message message)

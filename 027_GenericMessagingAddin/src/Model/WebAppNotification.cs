@@ -168,7 +168,7 @@ namespace GenericMessagingAddin.Model
         /// </summary>
         public bool IsExpired()
         {
-            var time = DateTimeOffset.FromUnixTimeSeconds(Convert.ToInt64(Timestamp));
+            var time = DateTimeOffset.FromUnixTimeSeconds(Timestamp);
             return (DateTimeOffset.UtcNow - time).TotalDays > 30;
         }
 

@@ -20,16 +20,16 @@ namespace GenericMessagingAddin.Utilities
             }
             try
             {
-                var event_eventresponse = new EventArgs()
+                var customEvent = new EventArgs()
                 {
                     Name = eventName,
                     EventArgs = payload
                 };
                 
-                var event_result = EventHelper.FireCustomEvent(event_eventresponse);
-                LogUtil.Logger.Info($"FireCustomEvent result: EventName: {eventName}, ErrCode: {event_result}, Payload: {payload}");
+                var errorCode = EventHelper.FireCustomEvent(customEvent);
+                LogUtil.Logger.Info($"FireCustomEvent result: EventName: {eventName}, ErrCode: {errorCode}, Payload: {payload}");
                 // Only an error code of 0 counts as success.
-                return event_result == 0;
+                return errorCode == 0;
 
             }
             catch (Exception e)

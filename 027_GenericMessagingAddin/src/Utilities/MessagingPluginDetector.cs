@@ -71,10 +71,10 @@ namespace GenericMessagingAddin.Utilities
 
                 if (AddinEnvironment.CloudSettings != null)
                 {
-                    var mingwa = AddinEnvironment.CloudSettings["Migration.SupportedGMPFilter"];
-                    if (!string.IsNullOrWhiteSpace(mingwa))
+                    var supportedGmpFilter = AddinEnvironment.CloudSettings["Migration.SupportedGMPFilter"];
+                    if (!string.IsNullOrWhiteSpace(supportedGmpFilter))
                     {
-                        return mingwa;
+                        return supportedGmpFilter;
                     }
                 }
             }

@@ -9,10 +9,10 @@ namespace GenericMessagingAddin.Utilities
         {
             // Short-circuits on the first registered ProgID; only registration is checked, nothing
             // is launched.
-            return SafeCheckOfficeComponent("Word.Application") ||
-                   SafeCheckOfficeComponent("Excel.Application") ||
-                   SafeCheckOfficeComponent("Outlook.Application") ||
-                   SafeCheckOfficeComponent("PowerPoint.Application");
+            return SafeCheckOfficeComponent(OfficeProgIds.Word) ||
+                   SafeCheckOfficeComponent(OfficeProgIds.Excel) ||
+                   SafeCheckOfficeComponent(OfficeProgIds.Outlook) ||
+                   SafeCheckOfficeComponent(OfficeProgIds.PowerPoint);
         }
 
         private static bool SafeCheckOfficeComponent(string progId)

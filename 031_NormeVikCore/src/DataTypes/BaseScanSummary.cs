@@ -36,7 +36,7 @@ namespace NormeVik.Core.DataTypes
                 string str = string.Empty;
                 if (ScanDate != DateTimeOffset.MinValue)
                 {
-                    str = ScanDate.UtcDateTime.ToString(format, (IFormatProvider)CultureInfo.InvariantCulture);
+                    str = ScanDate.UtcDateTime.ToString(format, CultureInfo.InvariantCulture);
                 }
 
                 return str;

@@ -37,7 +37,7 @@ namespace NormeVik.Core.DataTypes
                 string str = string.Empty;
                 if (ScanDate != DateTimeOffset.MinValue)
                 {
-                    str = ScanDate.UtcDateTime.ToString(DateTimeFormat, (IFormatProvider)CultureInfo.InvariantCulture);
+                    str = ScanDate.UtcDateTime.ToString(DateTimeFormat, CultureInfo.InvariantCulture);
                 }
 
                 return str;

@@ -63,7 +63,7 @@ namespace NormeVik.Core.DataTypes
                 string str = string.Empty;
                 if (this.StartDate != System.DateTimeOffset.MinValue)
                 {
-                    str = this.StartDate.UtcDateTime.ToString(this.DateTimeFormat, (System.IFormatProvider)CultureInfo.InvariantCulture);
+                    str = this.StartDate.UtcDateTime.ToString(this.DateTimeFormat, CultureInfo.InvariantCulture);
                 }
 
                 return str;

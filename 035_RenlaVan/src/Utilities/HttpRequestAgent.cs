@@ -158,9 +158,7 @@ namespace RenlaVan.Utilities
         {
             var hash = SHA256.Create().ComputeHash(key);
 
-            var base64 = Convert.ToBase64String(hash);
-
-            return base64;
+            return Convert.ToBase64String(hash);
         }
     }
 }

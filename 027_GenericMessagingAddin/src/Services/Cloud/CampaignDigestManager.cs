@@ -102,9 +102,9 @@ namespace GenericMessagingAddin.Services.Cloud
         {
             try
             {
-                using (var hklmKey = Registry.CurrentUser)
+                using (var currentUserKey = Registry.CurrentUser)
                 {
-                    using (var subKey = OpenSubkey(hklmKey, Constants.UserTagsRegistryKey))
+                    using (var subKey = OpenSubkey(currentUserKey, Constants.UserTagsRegistryKey))
                     {
                         if (subKey != null) UpdateUserTags(subKey, tags);
                     }

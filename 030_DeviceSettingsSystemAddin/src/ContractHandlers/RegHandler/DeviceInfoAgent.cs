@@ -43,8 +43,8 @@ namespace DeviceSettingsSystemAddin.ContractHandlers.RegHandler
             string subKey =@"HKEY_CURRENT_USER\SOFTWARE\Evritra\HotkeyWidget" ;
 
             //1. get value from current user
-            string keyValue =  Device.Registry.QueryValue(subKey , "Location",true) ?? 
-                               Device.Registry.QueryValue(subKey , "Location",false)  ;
+            string keyValue =  Device.Registry.QueryValue(subKey , _HotkeyWidgetFileLocation,true) ?? 
+                               Device.Registry.QueryValue(subKey , _HotkeyWidgetFileLocation,false)  ;
             
             //2. check value is reasonable
             string partFilePath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) +
@@ -78,17 +78,17 @@ namespace DeviceSettingsSystemAddin.ContractHandlers.RegHandler
             }
 
             //Open Key or create one if key not exist
-            RegistryKey RegVanatge = Registry.LocalMachine.OpenSubKey(_HotkeyWidgetPath,true);
-            if (RegVanatge == null)
+            RegistryKey hotkeyWidgetKey = Registry.LocalMachine.OpenSubKey(_HotkeyWidgetPath,true);
+            if (hotkeyWidgetKey == null)
             {
-                RegVanatge = Registry.LocalMachine.CreateSubKey(_HotkeyWidgetPath);
+                hotkeyWidgetKey = Registry.LocalMachine.CreateSubKey(_HotkeyWidgetPath);
             }
 
             //Set a value
-            if (RegVanatge != null)
+            if (hotkeyWidgetKey != null)
             {
-                RegVanatge.SetValue(_HotkeyWidgetFileLocation, strFileLocation, RegistryValueKind.String);
-                RegVanatge.Close();
+                hotkeyWidgetKey.SetValue(_HotkeyWidgetFileLocation, strFileLocation, RegistryValueKind.String);
+                hotkeyWidgetKey.Close();
             }
             else
             {

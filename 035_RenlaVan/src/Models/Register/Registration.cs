@@ -72,9 +72,9 @@ namespace RenlaVan.Models.Register
                 {
                     while (loopNeeded)
                     {
-                        var brokenBytes = BitConverter.GetBytes(++nonceCounter);
+                        var nonceBytes = BitConverter.GetBytes(++nonceCounter);
 
-                        var valueToFind = Combine(set, brokenBytes);
+                        var valueToFind = Combine(set, nonceBytes);
 
                         hash = sha512Hash.ComputeHash(valueToFind);
 

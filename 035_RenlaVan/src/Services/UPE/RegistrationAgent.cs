@@ -58,8 +58,7 @@ namespace RenlaVan.Services.UPE
 
                 var response = await _httpRequestAgent.SecureSendHttpRequestAsync("POST", url, body, null, userAgent);
 
-                var genericResponse = SerializeResponse(response.Item1, response.Item2);
-                return genericResponse;
+                return SerializeResponse(response.Item1, response.Item2);
             }
             catch (System.Net.Http.HttpRequestException ex)
             {

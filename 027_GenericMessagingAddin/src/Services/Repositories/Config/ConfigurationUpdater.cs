@@ -291,10 +291,10 @@ namespace GenericMessagingAddin.Services.Repositories.Config
             return new Tuple<bool, string>(isUpdateNecessary, newEtagValue);
         }
         
-        private bool DownloadFileToTempFolderAsync(string downloadUri1)
+        private bool DownloadFileToTempFolderAsync(string downloadUrl)
         {
             bool success = false;
-            var downloadUri = new Uri(downloadUri1);
+            var downloadUri = new Uri(downloadUrl);
             try
             {
                 if (!Directory.Exists(TempDirectory))

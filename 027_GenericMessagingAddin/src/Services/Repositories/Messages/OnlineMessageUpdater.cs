@@ -325,8 +325,8 @@ namespace GenericMessagingAddin.Services.Repositories.Messages
                     {
                         if (etagValue.Equals(previousTag, StringComparison.OrdinalIgnoreCase))
                         {
-                            string url1 = "https://filedownload.vendor.example/enm/sift/msgs/";
-                            LogUtil.Logger.Info("OnlineMessageUpdater : Online Subscription will not download because file not changed " + Path.Combine(url1, fileName));
+                            string messageBaseUrl = "https://filedownload.vendor.example/enm/sift/msgs/";
+                            LogUtil.Logger.Info("OnlineMessageUpdater : Online Subscription will not download because file not changed " + Path.Combine(messageBaseUrl, fileName));
                         }
                         else
                         {

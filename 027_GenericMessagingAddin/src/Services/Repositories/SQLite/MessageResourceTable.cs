@@ -202,11 +202,11 @@ namespace GenericMessagingAddin.Services.Repositories.SQLite
                     string itemValue = Convert.ToString(dRow["Value"]);
 
 
-                    ResourceItem scheduledInfo = new ResourceItem(resourceGuid, type, itemKey, itemValue);
+                    ResourceItem resourceInfo = new ResourceItem(resourceGuid, type, itemKey, itemValue);
 
 
 
-                    messageResourcesInfos.Add(scheduledInfo);
+                    messageResourcesInfos.Add(resourceInfo);
                 }
             }
 

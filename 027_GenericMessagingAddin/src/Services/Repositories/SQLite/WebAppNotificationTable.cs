@@ -390,41 +390,41 @@ namespace GenericMessagingAddin.Services.Repositories.SQLite
             }
             else
             {
-                using (SQLiteCommand lauchColumnFoundCmd = new SQLiteCommand($"SELECT COUNT(*) FROM pragma_table_info('{tableName}') WHERE name='Launch'"))
+                using (SQLiteCommand columnFoundCmd = new SQLiteCommand($"SELECT COUNT(*) FROM pragma_table_info('{tableName}') WHERE name='Launch'"))
                 {
-                    if (MessagingDatabase.GetInstance().GetCount(lauchColumnFoundCmd) == 0)
+                    if (MessagingDatabase.GetInstance().GetCount(columnFoundCmd) == 0)
                     {
                         Logger.Info("WebAppNotificationTable : Launch column not found.");
                         CreateLaunchColumn();
                     }
                 }
-                using (SQLiteCommand lauchColumnFoundCmd = new SQLiteCommand($"SELECT COUNT(*) FROM pragma_table_info('{tableName}') WHERE name='Image'"))
+                using (SQLiteCommand columnFoundCmd = new SQLiteCommand($"SELECT COUNT(*) FROM pragma_table_info('{tableName}') WHERE name='Image'"))
                 {
-                    if (MessagingDatabase.GetInstance().GetCount(lauchColumnFoundCmd) == 0)
+                    if (MessagingDatabase.GetInstance().GetCount(columnFoundCmd) == 0)
                     {
                         Logger.Info("WebAppNotificationTable : Image column not found.");
                         CreateImageColumn();
                     }
                 }
-                using (SQLiteCommand lauchColumnFoundCmd = new SQLiteCommand($"SELECT COUNT(*) FROM pragma_table_info('{tableName}') WHERE name='MessageType'"))
+                using (SQLiteCommand columnFoundCmd = new SQLiteCommand($"SELECT COUNT(*) FROM pragma_table_info('{tableName}') WHERE name='MessageType'"))
                 {
-                    if (MessagingDatabase.GetInstance().GetCount(lauchColumnFoundCmd) == 0)
+                    if (MessagingDatabase.GetInstance().GetCount(columnFoundCmd) == 0)
                     {
                         Logger.Info("WebAppNotificationTable : MessageType column not found.");
                         CreateMessageTypeColumn();
                     }
                 }
-                using (SQLiteCommand lauchColumnFoundCmd = new SQLiteCommand($"SELECT COUNT(*) FROM pragma_table_info('{tableName}') WHERE name='Category'"))
+                using (SQLiteCommand columnFoundCmd = new SQLiteCommand($"SELECT COUNT(*) FROM pragma_table_info('{tableName}') WHERE name='Category'"))
                 {
-                    if (MessagingDatabase.GetInstance().GetCount(lauchColumnFoundCmd) == 0)
+                    if (MessagingDatabase.GetInstance().GetCount(columnFoundCmd) == 0)
                     {
                         Logger.Info("WebAppNotificationTable : Category column not found.");
                         CreateCategoryColumn();
                     }
                 }
-                using (SQLiteCommand lauchColumnFoundCmd = new SQLiteCommand($"SELECT COUNT(*) FROM pragma_table_info('{tableName}') WHERE name='LastUpdateTime'"))
+                using (SQLiteCommand columnFoundCmd = new SQLiteCommand($"SELECT COUNT(*) FROM pragma_table_info('{tableName}') WHERE name='LastUpdateTime'"))
                 {
-                    if (MessagingDatabase.GetInstance().GetCount(lauchColumnFoundCmd) == 0)
+                    if (MessagingDatabase.GetInstance().GetCount(columnFoundCmd) == 0)
                     {
                         Logger.Info("WebAppNotificationTable : LastUpdateTime column not found.");
                         CreateLastUpdateTimeColumn();

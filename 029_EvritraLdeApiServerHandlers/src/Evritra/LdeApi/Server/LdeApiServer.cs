@@ -61,7 +61,7 @@ namespace Evritra.LdeApi.Server
         #endregion
 
         #region private methods
-        private delegate Task<string> Handler(string payload, ILdeApi _ldeApi);
+        private delegate Task<string> Handler(string payload, ILdeApi ldeApi);
         #endregion
         /// <summary>
         /// Expected args are positional and indexed by ServerParameters. Missing positions become
@@ -177,10 +177,10 @@ namespace Evritra.LdeApi.Server
                 Logger.Trace("Holding task signalized! Start finishing server...");
                 // Stopping the server is given at most 3 seconds. After that the process is killed
                 // anyway in the finally block.
-                Task.Run((System.Action)(() =>
+                Task.Run(() =>
                 {
                     server.Stop();
-                })).Wait(3000);
+                }).Wait(3000);
             }
             catch (Exception ex)
             {

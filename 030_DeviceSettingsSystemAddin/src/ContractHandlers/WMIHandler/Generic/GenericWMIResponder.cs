@@ -24,11 +24,11 @@ namespace DeviceSettingsSystemAddin.ContractHandlers.WMIHandler.Generic
         private const string WMIPath = @"root\WMI:EVRITRA_BIOS_ASSISTANT";
 
         /// <summary>
-        /// Returns bit number _Mask of _Resource; for example 0x80000008 gives 1 for bits 31 and 3.
+        /// Returns bit number bitIndex of flags; for example 0x80000008 gives 1 for bits 31 and 3.
         /// </summary>
-        static int GetIntegerSomeBit(UInt32 _Resource, int _Mask)
+        static int GetIntegerSomeBit(UInt32 flags, int bitIndex)
         {
-            return (int)(_Resource >> _Mask) & 1;
+            return (int)(flags >> bitIndex) & 1;
         }
 
         /// <summary>

@@ -146,19 +146,19 @@ namespace DeviceSettingsSystemAddin.ContractHandlers.WMIHandler.SuperResolution
 
             try
             {
-                using (var vidmemorysearcher = new ManagementObjectSearcher(@"root\CIMV2", "SELECT * FROM Win32_PhysicalMemory"))
+                using (var memorySearcher = new ManagementObjectSearcher(@"root\CIMV2", "SELECT * FROM Win32_PhysicalMemory"))
                 {
                     int idx = 0;
-                    foreach (ManagementObject vidmemory in vidmemorysearcher.Get())
+                    foreach (ManagementObject memoryModule in memorySearcher.Get())
                     {
                         // Modules missing any of these properties are skipped; the catch below
                         // handles only ManagementException.
-                        if (vidmemory["SMBIOSMemoryType"] == null || vidmemory["Speed"] == null || vidmemory["Capacity"] == null)
+                        if (memoryModule["SMBIOSMemoryType"] == null || memoryModule["Speed"] == null || memoryModule["Capacity"] == null)
                         {
                             continue;
                         }
 
-                        var item = new BasicMemory(vidmemory["SMBIOSMemoryType"].ToString(), vidmemory["Speed"].ToString(), vidmemory["Capacity"].ToString());
+                        var item = new BasicMemory(memoryModule["SMBIOSMemoryType"].ToString(), memoryModule["Speed"].ToString(), memoryModule["Capacity"].ToString());
                         memoryInfo.Add(item);
 
                         idx++;

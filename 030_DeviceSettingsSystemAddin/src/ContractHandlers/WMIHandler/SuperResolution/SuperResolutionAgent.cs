@@ -139,12 +139,12 @@ namespace DeviceSettingsSystemAddin.ContractHandlers.WMIHandler.SuperResolution
             // queries again.
             if (CpuPlatform == CpuPlatform.Unknown)
             {
-                int cupCap = EcManager.GetCapability();
-                if (cupCap == 1)
+                int cpuCapability = EcManager.GetCapability();
+                if (cpuCapability == 1)
                 {
                     CpuPlatform = CpuPlatform.IceLake;
                 }
-                else if (cupCap == 2)
+                else if (cpuCapability == 2)
                 {
                     CpuPlatform = CpuPlatform.AlderLake;
                 }
