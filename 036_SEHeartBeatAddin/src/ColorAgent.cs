@@ -148,9 +148,9 @@ namespace SEHeartBeatAddin
                     Logger.Info("Xrite state Error! Not in range");
                 }
             }
-            catch (Exception formatException)
+            catch (Exception exception)
             {
-                Logger.Info("Warning!!! Message: " + formatException.Message);
+                Logger.Info("Warning!!! Message: " + exception.Message);
                 return;
             }
         }

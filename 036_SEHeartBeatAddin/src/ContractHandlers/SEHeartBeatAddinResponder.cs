@@ -111,9 +111,7 @@ namespace SEHeartBeatAddin.ContractHandlers
 
             var finalJson = new Wrapper { settingList = settingList };
             
-            var payload = JsonConvert.SerializeObject(finalJson, Formatting.Indented);
-
-            return payload;
+            return JsonConvert.SerializeObject(finalJson, Formatting.Indented);
         }
 
 
@@ -124,12 +122,12 @@ namespace SEHeartBeatAddin.ContractHandlers
         public static bool CheckIfVantageInstalled()
         {
             string vanFamilyName = "E046963F.EvritraCompanion_k1h2ywk1493x8";
-            string vanBeatFamilyName = "E046963F.EvritraCompanionBeta_k1h2ywk1493x8";
+            string vanBetaFamilyName = "E046963F.EvritraCompanionBeta_k1h2ywk1493x8";
             string settingsForEnterpriseFamiliyName = "E046963F.EvritraSettingsforEnterprise_k1h2ywk1493x8";
 
             PackageManager p = new PackageManager();
             var vanFamilyNamePackage = p.FindPackagesForUser(String.Empty, vanFamilyName);
-            var vanBetaFamilyNamePackage = p.FindPackagesForUser(String.Empty, vanBeatFamilyName);
+            var vanBetaFamilyNamePackage = p.FindPackagesForUser(String.Empty, vanBetaFamilyName);
             var settingsForEnterpriseFamiliyNamePackage = p.FindPackagesForUser(String.Empty, settingsForEnterpriseFamiliyName);
 
             if (vanFamilyNamePackage.Any())

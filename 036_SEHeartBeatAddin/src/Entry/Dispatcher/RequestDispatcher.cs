@@ -60,8 +60,8 @@ namespace SEHeartBeatAddin.Entry.Dispatcher
         /// </summary>
         public static readonly Dictionary<string, Dictionary<string, CommandHandler>> ContractHandlerMap = new Dictionary<string, Dictionary<string, CommandHandler>>
         {
-            { "SystemManagement.SEMetrics",new Dictionary<string,CommandHandler> {
-                { "Get-SEHeartBeatMetrics", SEHeartBeatAddinResponder.GetSEHeartBeatMetricsCommand},
+            { ContractConstants.ContractName,new Dictionary<string,CommandHandler> {
+                { ContractConstants.GetSEHeartBeatMetrics, SEHeartBeatAddinResponder.GetSEHeartBeatMetricsCommand},
             } }
         };
     }
