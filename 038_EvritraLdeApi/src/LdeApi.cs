@@ -189,9 +189,7 @@ namespace Evritra.LdeApi
 		{
 			// No logging or ErrorHandling wrapper here, so exceptions propagate to the caller
 			// unchanged.
-			var modules = await _moduleService.GetAvailableModules();
-
-			return modules;
+			return await _moduleService.GetAvailableModules();
 		}
 
 		/// <summary>

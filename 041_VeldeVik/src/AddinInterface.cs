@@ -95,8 +95,7 @@ namespace VeldeVik
             {
                 var jsonObject = new Newtonsoft.Json.Linq.JObject();
                 jsonObject.Add("Message", ex.Message);
-                var resultObject = jsonObject;
-                outputJson = resultObject.ToString();
+                outputJson = jsonObject.ToString();
             }
 
             return success;
@@ -156,8 +155,7 @@ namespace VeldeVik
             {
                 var jsonObject = new Newtonsoft.Json.Linq.JObject();
                 jsonObject.Add("Message", ex.Message);
-                var resultObject = jsonObject;
-                outputJson = resultObject.ToString();
+                outputJson = jsonObject.ToString();
 
                 LogUtil.Logger.Error("ID:" + id + " Failed to call GetToken, " + ex.Message);
             }
@@ -237,8 +235,7 @@ namespace VeldeVik
             {
                  var jsonObject = new Newtonsoft.Json.Linq.JObject();
                 jsonObject.Add("Message", ex.Message);
-                var resultObject = jsonObject;
-                outputJson = resultObject.ToString();
+                outputJson = jsonObject.ToString();
 
                 LogUtil.Logger.Error("ID:" + id + " Failed to call GetTokenSilently, " + ex.Message);
             }
@@ -277,8 +274,7 @@ namespace VeldeVik
             {
                 var jsonObject = new Newtonsoft.Json.Linq.JObject();
                 jsonObject.Add("Message", ex.Message);
-                var resultObject = jsonObject;
-                outputJson = resultObject.ToString();
+                outputJson = jsonObject.ToString();
 
                 LogUtil.Logger.Error("ID:" + id + " Failed to call EnableSSO, " + ex.Message);
             }
@@ -325,8 +321,7 @@ namespace VeldeVik
             {
                 var jsonObject = new Newtonsoft.Json.Linq.JObject();
                 jsonObject.Add("Message", ex.Message);
-                var resultObject = jsonObject;
-                outputJson = resultObject.ToString();
+                outputJson = jsonObject.ToString();
 
                 LogUtil.Logger.Error("ID:" + id + " Failed to call GetUserProfile, " + ex.Message);
             }
@@ -365,8 +360,7 @@ namespace VeldeVik
             {
                 var jsonObject = new Newtonsoft.Json.Linq.JObject();
                 jsonObject.Add("Message", ex.Message);
-                var resultObject = jsonObject;
-                outputJson = resultObject.ToString();
+                outputJson = jsonObject.ToString();
 
                 LogUtil.Logger.Error("ID:" + id + " Failed to call ClearCredentials, " + ex.Message);
             }
@@ -409,8 +403,7 @@ namespace VeldeVik
             {
                 var jsonObject = new Newtonsoft.Json.Linq.JObject();
                 jsonObject.Add("Message", ex.Message);
-                var resultObject = jsonObject;
-                outputJson = resultObject.ToString();
+                outputJson = jsonObject.ToString();
 
                 LogUtil.Logger.Error("ID:" + id + " Failed to call CheckTokenExist, " + ex.Message);
             }
@@ -457,8 +450,7 @@ namespace VeldeVik
             {
                 var jsonObject = new Newtonsoft.Json.Linq.JObject();
                 jsonObject.Add("Message", ex.Message);
-                var resultObject = jsonObject;
-                outputJson = resultObject.ToString();
+                outputJson = jsonObject.ToString();
 
                 LogUtil.Logger.Error("ID:" + id + " Failed to call CheckTokenExist, " + ex.Message);
             }
@@ -501,8 +493,7 @@ namespace VeldeVik
             {
                 var jsonObject = new Newtonsoft.Json.Linq.JObject();
                 jsonObject.Add("Message", ex.Message);
-                var resultObject = jsonObject;
-                outputJson = resultObject.ToString();
+                outputJson = jsonObject.ToString();
 
                 LogUtil.Logger.Info("ID:" + id + " Failed to call SetSignOut, " + ex.Message);
             }
@@ -529,15 +520,13 @@ namespace VeldeVik
                 // on the boolean return, not on the text.
                 var jsonObject = new Newtonsoft.Json.Linq.JObject();
                 jsonObject.Add("message", "Save sucessed");
-                var resultObject = jsonObject;
-                outputJson = resultObject.ToString();
+                outputJson = jsonObject.ToString();
             }
             catch (Exception ex)
             {
                 var jsonObject = new Newtonsoft.Json.Linq.JObject();
                 jsonObject.Add("message", ex.Message);
-                var resultObject = jsonObject;
-                outputJson = resultObject.ToString();
+                outputJson = jsonObject.ToString();
 
                 LogUtil.Logger.Info("Failed to Save Browser login info, " + ex.Message);
             }
@@ -559,15 +548,13 @@ namespace VeldeVik
                 // value carries the outcome.
                 var jsonObject = new Newtonsoft.Json.Linq.JObject();
                 jsonObject.Add("message", "Delete Browser login info sucessed");
-                var resultObject = jsonObject;
-                outputJson = resultObject.ToString();
+                outputJson = jsonObject.ToString();
             }
             catch (Exception ex)
             {
                 var jsonObject = new Newtonsoft.Json.Linq.JObject();
                 jsonObject.Add("message", ex.Message);
-                var resultObject = jsonObject;
-                outputJson = resultObject.ToString();
+                outputJson = jsonObject.ToString();
 
                 LogUtil.Logger.Info("Failed to Delete Browser login info, " + ex.Message);
             }
@@ -686,8 +673,7 @@ namespace VeldeVik
                 {
                     var jsonObject = new Newtonsoft.Json.Linq.JObject();
                     jsonObject.Add("Message", "Response is null");
-                    var resultObject = jsonObject;
-                    outputJson = resultObject.ToString();
+                    outputJson = jsonObject.ToString();
 
                     LogUtil.Logger.Info("ID:" + id + "Call RequestUserSecret failed, response is null");
                 }
@@ -696,8 +682,7 @@ namespace VeldeVik
             {
                 var jsonObject = new Newtonsoft.Json.Linq.JObject();
                 jsonObject.Add("Message", ex.Message);
-                var resultObject = jsonObject;
-                outputJson = resultObject.ToString();
+                outputJson = jsonObject.ToString();
 
                 LogUtil.Logger.Info("ID:" + id + " Failed to call RequestUserSecret, " + ex.Message);
             }
@@ -764,8 +749,7 @@ namespace VeldeVik
                 {
                     var jsonObject = new Newtonsoft.Json.Linq.JObject();
                     jsonObject.Add("Message", "Response is null");
-                    var resultObject = jsonObject;
-                    outputJson = resultObject.ToString();
+                    outputJson = jsonObject.ToString();
 
                     LogUtil.Logger.Info("ID:" + id + "Call SetUserInfo failed, response is null");
                 }
@@ -774,8 +758,7 @@ namespace VeldeVik
             {
                 var jsonObject = new Newtonsoft.Json.Linq.JObject();
                 jsonObject.Add("Message", ex.Message);
-                var resultObject = jsonObject;
-                outputJson = resultObject.ToString();
+                outputJson = jsonObject.ToString();
 
                 LogUtil.Logger.Info("ID:" + id + " Failed to call SetUserInfo, " + ex.Message);
             }

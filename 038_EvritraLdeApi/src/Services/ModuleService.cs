@@ -403,9 +403,9 @@ namespace Evritra.LdeApi.Services
 
             while (!_loadModuleErrorConcurrentBag.IsEmpty)
             {
-                if (_loadModuleErrorConcurrentBag.TryTake(out var pathItem))
+                if (_loadModuleErrorConcurrentBag.TryTake(out var moduleError))
                 {
-                    moduleNameWithErrorList.Add(pathItem);
+                    moduleNameWithErrorList.Add(moduleError);
                 }
             }
 

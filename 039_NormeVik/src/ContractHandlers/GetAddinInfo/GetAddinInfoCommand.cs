@@ -27,14 +27,12 @@ namespace NormeVik.ContractHandlers.GetAddinInfo
                     ServerMode = LdeApiManager.ServerInitMode.ToServerInitModeType()
                 };
 
-                var returnResponse = new Response()
+                return new Response()
                 {
                     Type = ResponseType.Success,
                     Payload = responsePayload.ToJson(),
                     ErrorDesc = "Success"
                 };
-
-                return returnResponse;
             }
             catch (Exception ex)
             {

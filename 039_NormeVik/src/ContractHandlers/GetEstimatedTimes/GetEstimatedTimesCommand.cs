@@ -29,14 +29,12 @@ namespace NormeVik.ContractHandlers.GetEstimatedTimes
                     TotalMilliseconds = responseResult.Result.TotalMilliseconds
                 };
 
-                var returnResponse = new Response()
+                return new Response()
                 {
                     Type = ResponseType.Success,
                     Payload = JsonConvert.SerializeObject(payloadData),
                     ErrorDesc = "Success"
                 };
-
-                return returnResponse;
             }
             catch (Exception ex)
             {
