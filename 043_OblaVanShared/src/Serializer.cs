@@ -59,7 +59,7 @@ namespace OblaVan.Shared
             {
                 PreserveObjectReferences = false
             };
-            XmlWriterSettings readerSettings = new XmlWriterSettings()
+            XmlWriterSettings writerSettings = new XmlWriterSettings()
             {
                 Indent = true,
                 OmitXmlDeclaration = false,
@@ -70,7 +70,7 @@ namespace OblaVan.Shared
             using (StringWriter sw = new StringWriter())
             {
                 DataContractSerializer serializer = new DataContractSerializer(typeof(T), settings);
-                using (XmlWriter xmlWriter = XmlWriter.Create(sw, readerSettings))
+                using (XmlWriter xmlWriter = XmlWriter.Create(sw, writerSettings))
                 {
                     serializer.WriteObject(xmlWriter, instance);
                 }
@@ -114,7 +114,7 @@ namespace OblaVan.Shared
         internal static string Serialize<T>(T instance)
         {
             string str = null;
-            XmlWriterSettings readerSettings = new XmlWriterSettings()
+            XmlWriterSettings writerSettings = new XmlWriterSettings()
             {
                 Indent = true,
                 OmitXmlDeclaration = false,
@@ -125,7 +125,7 @@ namespace OblaVan.Shared
             using (StringWriter sw = new StringWriter())
             {
                 XmlSerializer serializer = new XmlSerializer(typeof(T));
-                using (XmlWriter xmlWriter = XmlWriter.Create(sw, readerSettings))
+                using (XmlWriter xmlWriter = XmlWriter.Create(sw, writerSettings))
                 {
                     serializer.Serialize(xmlWriter, instance);
                 }

@@ -135,8 +135,8 @@ namespace OblaVan.Shared.UWPSettings
         public bool CheckSigninOrUp()
         {
             string SigninDate = DateFirstSignin;
-            string UpDate = DateFirstSignup;
-            if (string.IsNullOrEmpty(SigninDate) && string.IsNullOrEmpty(UpDate))
+            string SignupDate = DateFirstSignup;
+            if (string.IsNullOrEmpty(SigninDate) && string.IsNullOrEmpty(SignupDate))
             {
 
                 return false;
