@@ -135,9 +135,9 @@ namespace MultimediaAddin.ContractHandlers
 
         public static bool ReadRegBool(string path, string item, bool defaultValue = false)
         {
-            int test = defaultValue ? 1 : 0;
+            int defaultDword = defaultValue ? 1 : 0;
             // Any stored value above zero reads as true; zero and negative values read as false.
-            return ReadRegDword(path, item, test) > 0 ? true : false;
+            return ReadRegDword(path, item, defaultDword) > 0 ? true : false;
         }
 
         public static string ReadRegString(string path, string item)
@@ -188,8 +188,8 @@ namespace MultimediaAddin.ContractHandlers
 
         public static void WriteRegBool(string path, string item, bool value)
         {
-            int test = value ? 1 : 0;
-            WriteRegDword(path, item, test);
+            int dwordValue = value ? 1 : 0;
+            WriteRegDword(path, item, dwordValue);
         }
 
         public static void WriteRegString(string path, string item, string value)

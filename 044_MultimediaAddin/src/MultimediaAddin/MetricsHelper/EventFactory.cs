@@ -34,9 +34,8 @@ namespace MultimediaAddin.MetricsHelper
             , string region
             , string serialNumber)
         {
-            var userEvent = new UserEventObject(Constants.EventNames.BatterySalesToastEx, 
+            return new UserEventObject(Constants.EventNames.BatterySalesToastEx, 
                 (isShowToast, reason, mtm, region, serialNumber));
-            return userEvent;
         }
     }
 }

@@ -43,8 +43,7 @@ namespace MultimediaAddin.ContractHandlers.Battery
         static string BatteryInfoPath()
         {
             // The path is fixed to the folder taken from DolbyRuntimeDefs.AssemblyDir.
-            string path = MultimediaAddin.ContractHandlers.Dolby.CoreDolby.DolbyRuntimeDefs.AssemblyDir + @"\" + @"BatteryInfo.dll";
-            return path;
+            return MultimediaAddin.ContractHandlers.Dolby.CoreDolby.DolbyRuntimeDefs.AssemblyDir + @"\" + @"BatteryInfo.dll";
         }
 
         /// <summary>

@@ -199,8 +199,8 @@ namespace MultimediaAddin.ContractHandlers.Camera
                 {
                     for (int i = 0; i < input.keyValueList[0].item.Count(); i++)
                     {
-                        string temp1 = input.keyValueList[0].item[i].key;
-                        string temp2 = input.keyValueList[0].item[i].value;
+                        string location = input.keyValueList[0].item[i].key;
+                        string state = input.keyValueList[0].item[i].value;
                         int iret = 255;
 
                         try
@@ -209,20 +209,20 @@ namespace MultimediaAddin.ContractHandlers.Camera
                             // the string "NULL" is skipped the same way. A skipped item adds no
                             // response entry.
                             string strCameraDeviceInstanceId = "NULL";
-                            if (CameraRuntimeDefs.Location[temp1] == CameraLocation.Front)
+                            if (CameraRuntimeDefs.Location[location] == CameraLocation.Front)
                             {
                                 strCameraDeviceInstanceId = FrontCameraName;
                             }
-                            else if (CameraRuntimeDefs.Location[temp1] == CameraLocation.Rear)
+                            else if (CameraRuntimeDefs.Location[location] == CameraLocation.Rear)
                             {
                                 strCameraDeviceInstanceId = RearCameraName;
                             }
                             if (strCameraDeviceInstanceId != "NULL")
                             {
-                                iret = CameraDS.Instance.SetCameraPrivacy(strCameraDeviceInstanceId, CameraRuntimeDefs.State01[temp2], bVersionDisabled);
+                                iret = CameraDS.Instance.SetCameraPrivacy(strCameraDeviceInstanceId, CameraRuntimeDefs.State01[state], bVersionDisabled);
                                 MmDictionaryKeyValueListItem responseItem = new MmDictionaryKeyValueListItem()
                                 {
-                                    key = temp1,
+                                    key = location,
                                     value = iret.ToString()
                                 };
                                 responseItems.Add(responseItem);
@@ -231,7 +231,7 @@ namespace MultimediaAddin.ContractHandlers.Camera
                                 iret = CameraDS.Instance.GetCameraPrivacy(strCameraDeviceInstanceId, bVersionDisabled, ref eSystemPermission);
                                 responseItem = new MmDictionaryKeyValueListItem()
                                 {
-                                    key = temp1 + "Status",
+                                    key = location + "Status",
                                     value = eSystemPermission == CameraRuntimeDefs.PrivacyPermissionType.Allowed ? CameraRuntimeDefs.StateOnOff[iret] : CameraRuntimeDefs.StateOnOff[-2],
                                 };
                                 responseItems.Add(responseItem);
@@ -244,7 +244,7 @@ namespace MultimediaAddin.ContractHandlers.Camera
                             // appears twice.
                             MmDictionaryKeyValueListItem responseItem = new MmDictionaryKeyValueListItem()
                             {
-                                key = temp1,
+                                key = location,
                                 value = iret.ToString()
                             };
                             responseItems.Add(responseItem);
@@ -397,19 +397,19 @@ namespace MultimediaAddin.ContractHandlers.Camera
                             // key 1 and carries any enabled value set by earlier items.
                             for (int i = 0; i < input.keyValueList[0].item.Count(); i++)
                             {
-                                string temp1 = input.keyValueList[0].item[i].key;
-                                string temp2 = input.keyValueList[0].item[i].value;
+                                string settingKey = input.keyValueList[0].item[i].key;
+                                string settingValue = input.keyValueList[0].item[i].value;
 
-                                if (string.Compare(temp1, "CameraBGBlurEnabled") == 0)
+                                if (string.Compare(settingKey, "CameraBGBlurEnabled") == 0)
                                 {
                                     // uint.Parse throws on non-numeric or negative text. The inner
                                     // catch logs it, and the remaining items and the enabled
                                     // change are skipped.
-                                    tempData.ctrl = uint.Parse(temp2);
+                                    tempData.ctrl = uint.Parse(settingValue);
                                 }
-                                if (string.Compare(temp1, "CameraBGBlurMode") == 0)
+                                if (string.Compare(settingKey, "CameraBGBlurMode") == 0)
                                 {
-                                    tempData.mode = uint.Parse(temp2);
+                                    tempData.mode = uint.Parse(settingValue);
                                     iret = SetBGBlur(1, tempData.data);
                                     if (iret == 0)
                                     {

@@ -73,10 +73,10 @@ namespace MultimediaAddin.ContractHandlers.Microphone
             try
             {
                 // 1. HKLM,$(Microphone_Path) - Setting from "Device" page
-                RegistryKey hklm = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64);
-                if (hklm != null)
+                RegistryKey baseKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64);
+                if (baseKey != null)
                 {
-                    RegistryKey microphoneDev_key = hklm.OpenSubKey(microphone_path, false);
+                    RegistryKey microphoneDev_key = baseKey.OpenSubKey(microphone_path, false);
                     if (microphoneDev_key != null)
                     {
                         object o = microphoneDev_key.GetValue(valueItem);
@@ -96,7 +96,7 @@ namespace MultimediaAddin.ContractHandlers.Microphone
                         }
                         microphoneDev_key.Close();
                     }
-                    hklm.Close();
+                    baseKey.Close();
                 }
                 else
                 {
@@ -104,10 +104,10 @@ namespace MultimediaAddin.ContractHandlers.Microphone
                 }
 
                 // 2. HKCU,$(Microphone_Path) - Setting from "Privacy popup"
-                hklm = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Registry64);
-                if (hklm != null)
+                baseKey = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Registry64);
+                if (baseKey != null)
                 {
-                    RegistryKey microphonePrivacy_key = hklm.OpenSubKey(microphone_path, false);
+                    RegistryKey microphonePrivacy_key = baseKey.OpenSubKey(microphone_path, false);
                     if (microphonePrivacy_key != null)
                     {
                         object o = microphonePrivacy_key.GetValue(valueItem);
@@ -124,7 +124,7 @@ namespace MultimediaAddin.ContractHandlers.Microphone
                         }
                         microphonePrivacy_key.Close();
                     }
-                    hklm.Close();
+                    baseKey.Close();
                 }
                 else
                 {
@@ -132,10 +132,10 @@ namespace MultimediaAddin.ContractHandlers.Microphone
                 }
 
                 // 3. HKCU,$(Microphone_Path_DesktopApps) - Setting from "Privacy popup / Let Desktop apps Access your microphone" toggle
-                hklm = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Registry64);
-                if (hklm != null)
+                baseKey = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Registry64);
+                if (baseKey != null)
                 {
-                    RegistryKey microphoneDesktopApp_key = hklm.OpenSubKey(desktopApp_path, false);
+                    RegistryKey microphoneDesktopApp_key = baseKey.OpenSubKey(desktopApp_path, false);
                     if (microphoneDesktopApp_key != null)
                     {
                         object o = microphoneDesktopApp_key.GetValue(valueItem);
@@ -152,7 +152,7 @@ namespace MultimediaAddin.ContractHandlers.Microphone
                         }
                         microphoneDesktopApp_key.Close();
                     }
-                    hklm.Close();
+                    baseKey.Close();
                 }
                 else
                 {
@@ -161,10 +161,10 @@ namespace MultimediaAddin.ContractHandlers.Microphone
 
                 // 4.1 HKCU,$(Microphone_Path_Vantage_Product) - Setting from "Privacy popup / Let apps Access your microphone"
                 //    Either #4.1 or #4.2 being <Allow> is enough for the last check.
-                hklm = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Registry64);
-                if (hklm != null)
+                baseKey = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Registry64);
+                if (baseKey != null)
                 {
-                    RegistryKey vantageProdApp_key = hklm.OpenSubKey(vantage_path, false);
+                    RegistryKey vantageProdApp_key = baseKey.OpenSubKey(vantage_path, false);
                     if (vantageProdApp_key != null)
                     {
                         object o = vantageProdApp_key.GetValue(valueItem);
@@ -181,7 +181,7 @@ namespace MultimediaAddin.ContractHandlers.Microphone
                         }
                         vantageProdApp_key.Close();
                     }
-                    hklm.Close();
+                    baseKey.Close();
                 }
                 else
                 {
@@ -191,10 +191,10 @@ namespace MultimediaAddin.ContractHandlers.Microphone
                 // 4.2 HKCU,$(Microphone_Path_Vantage_Beta)
                 if (result_Vantage == null)
                 {
-                    hklm = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Registry64);
-                    if (hklm != null)
+                    baseKey = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Registry64);
+                    if (baseKey != null)
                     {
-                        RegistryKey vantageBetaApp_key = hklm.OpenSubKey(vantageBeta_path, false);
+                        RegistryKey vantageBetaApp_key = baseKey.OpenSubKey(vantageBeta_path, false);
                         if (vantageBetaApp_key != null)
                         {
                             object o = vantageBetaApp_key.GetValue(valueItem);
@@ -211,7 +211,7 @@ namespace MultimediaAddin.ContractHandlers.Microphone
                             }
                             vantageBetaApp_key.Close();
                         }
-                        hklm.Close();
+                        baseKey.Close();
                     }
                     else
                     {

@@ -421,19 +421,19 @@ namespace MultimediaAddin.ContractHandlers.Microphone
         /// </summary>
         private bool IsToggleOn()
         {
-            RegistryKey hku = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Registry64);
-            RegistryKey baipaer = hku.OpenSubKey(@"software\evritra\metrics");
-            if (baipaer == null)
+            RegistryKey hkcu = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Registry64);
+            RegistryKey metricsKey = hkcu.OpenSubKey(@"software\evritra\metrics");
+            if (metricsKey == null)
             {
-                hku.Close();
+                hkcu.Close();
                 return false;
             }
-            object o1 = baipaer.GetValue("com.evritra.companion");
-            baipaer.Close();
-            hku.Close();
-            if (o1 == null)
+            object toggleValue = metricsKey.GetValue("com.evritra.companion");
+            metricsKey.Close();
+            hkcu.Close();
+            if (toggleValue == null)
                 return false;
-            else if (o1.ToString() == "1")
+            else if (toggleValue.ToString() == "1")
                 return true;
             else
                 return false;

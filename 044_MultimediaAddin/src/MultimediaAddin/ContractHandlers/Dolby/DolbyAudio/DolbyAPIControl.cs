@@ -476,7 +476,7 @@ namespace MultimediaAddin.ContractHandlers.Dolby.DolbyAudio
             }
         }
 
-        private void StartRegMonitor(uint hive, string dirt, DolbyHelper.RegSAM samDesired, Action action)
+        private void StartRegMonitor(uint hive, string subKeyPath, DolbyHelper.RegSAM samDesired, Action action)
         {
             // The monitor runs on its own thread, and nothing here stops it. The notification must
             // be re-armed after each signal because it fires only once. The key handle is never
@@ -485,7 +485,7 @@ namespace MultimediaAddin.ContractHandlers.Dolby.DolbyAudio
             {
                 try
                 {
-                    if (string.IsNullOrWhiteSpace(dirt))
+                    if (string.IsNullOrWhiteSpace(subKeyPath))
                         return;
 
                     IntPtr hkResult = IntPtr.Zero;
@@ -494,9 +494,9 @@ namespace MultimediaAddin.ContractHandlers.Dolby.DolbyAudio
                         | DolbyHelper.REG_NOTIFY_CHANGE_LAST_SET
                         | DolbyHelper.REG_NOTIFY_CHANGE_SECURITY;
 
-                    int nRet = DolbyHelper.RegOpenKeyEx(hive, dirt, DolbyHelper.RegOption.NonVolatile, (DolbyHelper.RegSAM.Notify | samDesired), ref hkResult);
+                    int nRet = DolbyHelper.RegOpenKeyEx(hive, subKeyPath, DolbyHelper.RegOption.NonVolatile, (DolbyHelper.RegSAM.Notify | samDesired), ref hkResult);
 
-                    LogUtil.Logger.Info($"**********start reg monitor: {nRet} {hive} {samDesired} {dirt}");
+                    LogUtil.Logger.Info($"**********start reg monitor: {nRet} {hive} {samDesired} {subKeyPath}");
                     if (nRet == 0)
                     {
                         try
@@ -652,14 +652,12 @@ namespace MultimediaAddin.ContractHandlers.Dolby.DolbyAudio
 
         private int QueryDolbyDispatch(string driverType, string dolbyInterface)
         {
-            int ret = DolbyEntry.Entry("dolby", driverType + " " + dolbyInterface + " get");
-            return ret;
+            return DolbyEntry.Entry("dolby", driverType + " " + dolbyInterface + " get");
         }
         private int SetDolbyDispatch(string driverType, string dolbyInterface, string value)
         {
             LogUtil.Logger.Info("SetDolbyDispatch: Driver type: " + driverType + ",Dolby interface:" + dolbyInterface + ",value:" + value);
-            int ret = DolbyEntry.Entry("dolby", driverType + " " + dolbyInterface + " set " + value);
-            return ret;
+            return DolbyEntry.Entry("dolby", driverType + " " + dolbyInterface + " set " + value);
         }
 
 

@@ -471,7 +471,7 @@ namespace MultimediaAddin.ContractHandlers.Dolby.DolbyAudio
             }
             catch (Exception e)
             {
-                LogUtil.Logger.Info("GetDolbyProfileState: " + (string)e.Message);
+                LogUtil.Logger.Info("GetDolbyProfileState: " + e.Message);
             }
 
             return DolbyHelper.GenerateResponse(get_dolby_profile_response.ToJson());
@@ -585,7 +585,7 @@ namespace MultimediaAddin.ContractHandlers.Dolby.DolbyAudio
                 }
                 catch (Exception e)
                 {
-                    LogUtil.Logger.Info("SetDolbyProfileState: " + (string)e.Message);
+                    LogUtil.Logger.Info("SetDolbyProfileState: " + e.Message);
                 }
             }
 

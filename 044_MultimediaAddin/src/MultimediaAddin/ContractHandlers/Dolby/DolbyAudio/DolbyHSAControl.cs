@@ -175,7 +175,7 @@ namespace MultimediaAddin.ContractHandlers.Dolby.DolbyAudio
             {
                 LogUtil.Logger.Error("GetVersionNumber: " + e.Message);
             }
-            return String.Format(string.Format("{0}.{1}.{2}.{3}", major, minor, maintenance, developer));
+            return string.Format("{0}.{1}.{2}.{3}", major, minor, maintenance, developer);
         }
 
         /// <summary>

@@ -36,15 +36,15 @@ namespace MultimediaAddin.ContractHandlers.Dolby.DolbyAudio
                     {
                         try
                         {
-                            string exeDir = Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData) + "\\Evritra\\Vantage\\AddinData\\MultimediaAddin";
+                            string logDir = Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData) + "\\Evritra\\Vantage\\AddinData\\MultimediaAddin";
 
-                            if (!Directory.Exists(exeDir))
+                            if (!Directory.Exists(logDir))
                             {
-                                Directory.CreateDirectory(exeDir);
+                                Directory.CreateDirectory(logDir);
                             }
 
                             // Appends to the existing file rather than truncating it.
-                            StreamWriter _stream = new StreamWriter(exeDir + "\\DolbyDebugLog.txt", true);
+                            StreamWriter _stream = new StreamWriter(logDir + "\\DolbyDebugLog.txt", true);
                             while (true)
                             {
                                 if (m_Data.Count > 0)
