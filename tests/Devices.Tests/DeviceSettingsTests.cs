@@ -92,8 +92,7 @@ namespace Devices.Tests
         [InlineData("Binary", "01", "0", null)]
         public void WidgetPathRegistrationWritesEachValueKind(string kind, string value, string status, object stored)
         {
-            string subKey = @"SOFTWARE\DevicesTests\" + Guid.NewGuid().ToString("N");
-            string Entry(string k, string v) => "{\"key\":\"" + k + "\",\"value\":\"" + v.Replace(@"\", @"\\") + "\"}";
+            string subKey = @"SOFTWARE\Evritra\HotkeyWidget\" + Guid.NewGuid().ToString("N");
             string keys = Entry("Hive", "HKCU") + "," + Entry("SubKey", subKey);
             var response = Send("SystemManagement.Regedit", "RegisterWidgetPath",
                 "{\"settingList\":[" + keys + "," + Entry("ItemName", "Location") + "," + Entry("ItemValue", value) + "," + Entry("ItemType", kind) + "]}");
@@ -103,6 +102,21 @@ namespace Devices.Tests
             Assert.Equal("1", Setting(Send("SystemManagement.Regedit", "UnRegisterWidgetPath", "{\"settingList\":[" + keys + "]}"), "Status"));
             Assert.Null(Registry.CurrentUser.OpenSubKey(subKey));
         }
+
+        [Fact]
+        public void AKeyOutsideTheWidgetKeyIsNeitherWrittenNorDeleted()
+        {
+            string subKey = @"SOFTWARE\DevicesTests\" + Guid.NewGuid().ToString("N");
+            Registry.CurrentUser.CreateSubKey(subKey).Dispose();
+            string keys = Entry("Hive", "HKCU") + "," + Entry("SubKey", subKey);
+            Assert.Equal("0", Setting(Send("SystemManagement.Regedit", "RegisterWidgetPath",
+                "{\"settingList\":[" + keys + "," + Entry("ItemName", "Location") + "," + Entry("ItemValue", "abc") + "," + Entry("ItemType", "String") + "]}"), "Status"));
+            Assert.Equal("0", Setting(Send("SystemManagement.Regedit", "UnRegisterWidgetPath", "{\"settingList\":[" + keys + "]}"), "Status"));
+            Assert.Null(Registry.GetValue(@"HKEY_CURRENT_USER\" + subKey, "Location", null));
+            Registry.CurrentUser.DeleteSubKey(subKey);
+        }
+
+        private static string Entry(string k, string v) => "{\"key\":\"" + k + "\",\"value\":\"" + v.Replace(@"\", @"\\") + "\"}";
 
         [Fact]
         public void AnUnknownCommandIs404()

@@ -226,7 +226,9 @@ namespace DeviceSettingsSystemAddin.ContractHandlers.RegHandler
                 
             }
 
-            return (hive != String.Empty && subKey != String.Empty);
+            // Only the hotkey widget's key and its subkeys may be written or deleted.
+            return (hive != String.Empty && subKey != String.Empty &&
+                    (subKey + @"\").StartsWith(_HotkeyWidgetPath + @"\", StringComparison.OrdinalIgnoreCase));
         }
         
         
