@@ -17,10 +17,10 @@ namespace GarneVel.AddinHost
             // handle the message and send response back
             ActivateEvent.Wait();
             var stopwatch = Stopwatch.StartNew();
-            Request requestHeader = Request.FromJson(requestbody);
             Response ret;
             try
             {
+                Request requestHeader = Request.FromJson(requestbody);
                 // Only the parent process recorded at startup is served; every other caller gets
                 // 403.
                 ret = clientPid == TrustPid ? AddinInstance.Instance.HandleRequest(requestHeader) : DenyResponse;

@@ -95,6 +95,8 @@ namespace Pipeline.Tests
                     var malformed = Answer(start);
                     Assert.NotEqual(0, (int)malformed["errorcode"]);
                     Assert.False(string.IsNullOrEmpty((string)malformed["errordesc"]));
+                    start.StandardInput.WriteLine("not json");
+                    Assert.NotEqual(0, (int)Answer(start)["errorcode"]);
                 }
                 finally
                 {
