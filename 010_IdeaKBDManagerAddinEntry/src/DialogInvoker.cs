@@ -263,8 +263,9 @@ namespace IdeaKBDManagerAddin.Entry
                 proc.StartInfo.UseShellExecute = false;
                 proc.StartInfo.RedirectStandardOutput = true;
                 proc.Start();
-                proc.WaitForExit();
+                // Read before the wait, so a child that fills the pipe is not left blocked.
                 content = proc.StandardOutput.ReadToEnd();
+                proc.WaitForExit();
             }
 
             _selectedFileInfo = new SelectFileInfo();
