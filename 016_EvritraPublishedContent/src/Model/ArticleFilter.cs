@@ -16,15 +16,15 @@ namespace Evritra.PublishedContent.Model
     {
         /// <summary>
         /// Each read copies BrandCollection into a new array, so edits to the returned array don't
-        /// change the filter. BrandCollection starts null and must be assigned first, or ToArray
-        /// throws.
+        /// change the filter. While BrandCollection is null the read gives null, which is not
+        /// written.
         /// </summary>
         [DataMember(Name = "BrandList", EmitDefaultValue = false)]
         public ArticleNegatableBrand[] BrandList
         {
             get
             {
-                return this.BrandCollection.ToArray();
+                return this.BrandCollection?.ToArray();
             }
 
             set
@@ -48,7 +48,7 @@ namespace Evritra.PublishedContent.Model
         {
             get
             {
-                return this.CountryCollection.ToArray();
+                return this.CountryCollection?.ToArray();
             }
 
             set
@@ -68,7 +68,7 @@ namespace Evritra.PublishedContent.Model
         {
             get
             {
-                return this.FamilyCollection.ToArray();
+                return this.FamilyCollection?.ToArray();
             }
 
             set
@@ -88,7 +88,7 @@ namespace Evritra.PublishedContent.Model
         {
             get
             {
-                return this.LangCollection.ToArray();
+                return this.LangCollection?.ToArray();
             }
 
             set
@@ -108,7 +108,7 @@ namespace Evritra.PublishedContent.Model
         {
             get
             {
-                return this.MtmCollection.ToArray();
+                return this.MtmCollection?.ToArray();
             }
 
             set
@@ -128,7 +128,7 @@ namespace Evritra.PublishedContent.Model
         {
             get
             {
-                return this.SubBrandCollection.ToArray();
+                return this.SubBrandCollection?.ToArray();
             }
 
             set
@@ -148,7 +148,7 @@ namespace Evritra.PublishedContent.Model
         {
             get
             {
-                return this.TagCollection.ToArray();
+                return this.TagCollection?.ToArray();
             }
 
             set
