@@ -222,6 +222,9 @@ namespace MultimediaAddin.ContractHandlers.AppScenario
                     // requested.
                     if(!bexit)
                         CommonRequest.RequestKeepAlive();
+
+                    DependDll.StopWinEventMonitor();
+                    DependDll.StopAudioSessionMonitor();
                 }
             }
             catch (Exception ex)
@@ -317,7 +320,7 @@ namespace MultimediaAddin.ContractHandlers.AppScenario
         /// <summary>
         /// Loads the app list from the cloud setting "AppScenario". A null result leaves
         /// processList null, which WinEventReceived checks for. Because the delegates are created
-        /// last, any failure earlier leaves them unset.
+        /// and registered last, any failure earlier leaves them unset and the monitors off.
         /// </summary>
         private void AppMonitor()
         {
@@ -331,7 +334,8 @@ namespace MultimediaAddin.ContractHandlers.AppScenario
                     var app = item.Process.Find(x => x.AppType == "Desktop");
                     if (app != null)
                     {
-                        // Joined only for logging; for example, names ["a","b"] log as "a,b".
+                        // Joined for the log and for the audio-session monitor; for example,
+                        // names ["a","b"] give "a,b".
                         var names = app.Name.ToArray();
                         music = String.Join(",", names);
                     }
@@ -342,6 +346,12 @@ namespace MultimediaAddin.ContractHandlers.AppScenario
                 CommonRequest.WriteRegDword(AppScenarioRegPath, regPreviousDolbyMode, (int)AppScenarioAgent.previousMode);
                 winEventDelegate = new WinEventCallbackDelegate(WinEventReceived);
                 audioSessionDelegate = new AudioSessionCallbackDelegate(audioSessionReceived);
+                // The fields keep the delegates alive while native code holds them. Each monitor
+                // starts on its own thread, so one that keeps its thread does not hold this call.
+                DependDll.WinEventCallbackRegistry(winEventDelegate);
+                DependDll.AudioSessionCallbackRegistry(audioSessionDelegate);
+                new System.Threading.Thread(() => DependDll.RunWinEventMonitor(IntPtr.Zero, IntPtr.Zero, string.Empty, 0)) { IsBackground = true }.Start();
+                new System.Threading.Thread(() => DependDll.RunAudioSessionMonitor(IntPtr.Zero, IntPtr.Zero, music)) { IsBackground = true }.Start();
             }
             catch (Exception ex)
             {
