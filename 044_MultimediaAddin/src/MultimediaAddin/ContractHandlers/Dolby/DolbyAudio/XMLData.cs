@@ -32,11 +32,11 @@ namespace MultimediaAddin.ContractHandlers.Dolby.DolbyAudio
         /// </summary>
         public DolbyModeCapabilityList()
         {
-            Items = new DolbyModeCapability();
+            Items = new List<DolbyModeCapability>();
         }
 
         [System.Xml.Serialization.XmlElementAttribute("Capability", Form = System.Xml.Schema.XmlSchemaForm.Unqualified, IsNullable = true)]
-        public DolbyModeCapability Items { get; set; }
+        public List<DolbyModeCapability> Items { get; set; }
     }
 
     [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.0.30319.18020")]
