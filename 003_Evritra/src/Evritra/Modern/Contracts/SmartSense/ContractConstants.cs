@@ -135,7 +135,7 @@ namespace Evritra.Modern.Contracts.SmartSense
                         szCQL = "CQL",
                         szTIO = "TIO",
                         szMYH = "MYH",
-                        szSTP = "STD",
+                        szSTP = "STP",
                         szCQH = "CQH",
                         szDCC = "DCC",
                         szSFN = "SFN",
@@ -253,9 +253,6 @@ namespace Evritra.Modern.Contracts.SmartSense
         public string szIsITSSvcRunning { get; private set; }
         public string szIsPMDrvInstalled { get; private set; }
         public string szIsEMDrvInstalled { get; private set; }
-        /// <summary>
-        /// szSTD and szSTP hold the same text, so a key lookup cannot tell these two apart.
-        /// </summary>
         public string szSTD { get; private set; }
         public string szCQL { get; private set; }
         public string szTIO { get; private set; }
