@@ -38,7 +38,7 @@ namespace HeartbeatMetrics.Model.ThinkKBDManager
                                                         DataTypeCommonResponse = "CommonResponse",
                                                         PrimaryFunction = "PrimaryFunction",
                                                         KBDLayoutName = "KBDLayoutName",
-                                                        KBDMachineType = "KBDMachineType ",
+                                                        KBDMachineType = "KBDMachineType",
                                                         FnStickKey = "FnStickKey",
                                                         FnLock = "FnLock",
                                                         FnCtrlSwap = "FnCtrlSwap",
