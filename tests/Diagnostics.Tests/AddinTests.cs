@@ -1,6 +1,9 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Linq;
+using System.Threading;
 using Evritra.VantageService.Utilities.Contract;
 using Evritra.VantageService.Utilities.EventHub.Subscription;
 using Evritra.VantageService.Utilities.EventHub.Subscription.SubArgs;
@@ -8,10 +11,13 @@ using NormeVik.Core.Services;
 using NormeVik.Core.Wrapper.Interfaces;
 using NormeVik.Engine.Services;
 using NormeVik.Entry;
+using NormeVik.Services;
 using Xunit;
 
 namespace Diagnostics.Tests
 {
+    // A caller's exit cancels the scan and resets the engine's mode, so these run apart from the scans.
+    [Collection("engine")]
     public class AddinTests
     {
         private const string Contract = "SystemManagement.HardwareScan.General";
@@ -23,6 +29,36 @@ namespace Diagnostics.Tests
 
             Assert.Equal(0, response.ErrorCode);
             Assert.Contains("\"LegacyPlugin\":false", response.Payload);
+        }
+
+        [Fact]
+        public void EachWatchedCallerIsReportedWhenItExits()
+        {
+            // Two callers watched at once, as after a handover that timed out.
+            var ended = new BlockingCollection<int>();
+            using (var first = Process.Start("sleep", "60"))
+            using (var second = Process.Start("sleep", "60"))
+            {
+                try
+                {
+                    ProcessMonitorService.GetInstance().GarneVelProcessWatcher(first.Id, ended.Add);
+                    ProcessMonitorService.GetInstance().GarneVelProcessWatcher(second.Id, ended.Add);
+                    Thread.Sleep(3000);
+                    first.Kill();
+                    Assert.True(ended.TryTake(out var pid, 30000));
+                    Assert.Equal(first.Id, pid);
+                    second.Kill();
+                    Assert.True(ended.TryTake(out pid, 30000));
+                    Assert.Equal(second.Id, pid);
+                }
+                finally
+                {
+                    foreach (var caller in new[] { first, second }.Where(p => !p.HasExited))
+                    {
+                        caller.Kill();
+                    }
+                }
+            }
         }
 
         [Theory]

@@ -17,7 +17,6 @@ namespace NormeVik.Services
     {
         // Singleton
         private static readonly Lazy<ProcessMonitorService> _instance = new Lazy<ProcessMonitorService>(() => new ProcessMonitorService());
-        private TaskCompletionSource<bool> _garneVelTaskControl;
         private int _processId;
         private Action<int> _terminateApplicationCallback;
         private static readonly object _controlAccess = new object();
@@ -60,27 +59,27 @@ namespace NormeVik.Services
                         nameof(GarneVelProcessWatcher));
 
                     Process garneVelProcess = null;
+                    // Continuations run asynchronously, so setting the result from the Exited
+                    // handler does not run the waiting code inside that handler. Each watcher has
+                    // its own source, so one caller's exit releases only its own watcher.
+                    var garneVelTaskControl = new TaskCompletionSource<bool>(
+                        TaskCreationOptions.RunContinuationsAsynchronously);
                     try
                     {
-                        // Continuations run asynchronously, so setting the result from the Exited
-                        // handler does not run the waiting code inside that handler.
-                        _garneVelTaskControl = new TaskCompletionSource<bool>(
-                            TaskCreationOptions.RunContinuationsAsynchronously);
-
                         garneVelProcess = GetProcessById(processId);
 
                         // A caller that is already gone still goes through the full termination
                         // workflow, so state is reset and waiters are released.
                         if (garneVelProcess == null || garneVelProcess.HasExited)
                         {
-                            await TerminateApplicationWorkflowAsync(processId);
+                            await TerminateApplicationWorkflowAsync(processId, garneVelTaskControl);
                             return;
                         }
 
-                        RegisterProcessExitCallback(garneVelProcess);
+                        RegisterProcessExitCallback(garneVelProcess, garneVelTaskControl);
 
                         // Wait for process to exit
-                        await _garneVelTaskControl.Task;
+                        await garneVelTaskControl.Task;
                         return;
                     }
                     catch (Exception exception)
@@ -88,7 +87,7 @@ namespace NormeVik.Services
                         // Clearing the pid lets a later request from the same caller start a new
                         // watcher after a failure.
                         _processId = 0;
-                        _garneVelTaskControl.TrySetResult(false);
+                        garneVelTaskControl.TrySetResult(false);
 
                         LoggerFactory.Error<ProcessMonitorService>("Exception", exception, nameof(GarneVelProcessWatcher));
                         return;
@@ -106,7 +105,8 @@ namespace NormeVik.Services
         /// Registers a callback that triggers when the specified process exits.
         /// </summary>
         /// <param name="targetProcess">Target process</param>
-        private void RegisterProcessExitCallback(Process targetProcess)
+        /// <param name="garneVelTaskControl">The source its watcher awaits</param>
+        private void RegisterProcessExitCallback(Process targetProcess, TaskCompletionSource<bool> garneVelTaskControl)
         {
             try
             {
@@ -121,7 +121,7 @@ namespace NormeVik.Services
                 {
                     try
                     {
-                        await TerminateApplicationWorkflowAsync(targetProcess.Id);
+                        await TerminateApplicationWorkflowAsync(targetProcess.Id, garneVelTaskControl);
                     }
                     catch (Exception)
                     {
@@ -145,7 +145,8 @@ namespace NormeVik.Services
         /// and terminates the addin application.
         /// </summary>
         /// <param name="callerPid">The PID of the process that requested termination.</param>
-        private async Task TerminateApplicationWorkflowAsync(int callerPid)
+        /// <param name="garneVelTaskControl">The source the caller's watcher awaits.</param>
+        private async Task TerminateApplicationWorkflowAsync(int callerPid, TaskCompletionSource<bool> garneVelTaskControl)
         {
             LoggerFactory.Info<ProcessMonitorService>("Start", nameof(TerminateApplicationWorkflowAsync));
 
@@ -162,7 +163,7 @@ namespace NormeVik.Services
                 // This lets the next Configure reset the init mode once more for the new caller.
                 ConfigureAddinService.GetInstance().Reset();
                 // This releases the watcher task awaiting this source.
-                _garneVelTaskControl.TrySetResult(true);
+                garneVelTaskControl.TrySetResult(true);
                 AddinLifeCycleManager.CancelKeepAlive();
             }
             catch (Exception exception)
