@@ -63,13 +63,9 @@ namespace GenericMessagingAddin.Services.Evaluation
             {
                 // Only devices present now are listed, so hardware that was seen before but is now
                 // absent is not matched.
-                var deviceInfoSet = SetupAPI.SetupDiGetClassDevs(ref guid, null, IntPtr.Zero, SetupAPI.DIGCF.DIGCF_PRESENT);
                 // The handle is closed when the method leaves, including after an early return
                 // true; closing it destroys the list.
-                using var dispose = new DisposeAction(() =>
-                {
-                    deviceInfoSet.Close();
-                });
+                using var deviceInfoSet = SetupAPI.SetupDiGetClassDevs(ref guid, null, IntPtr.Zero, SetupAPI.DIGCF.DIGCF_PRESENT);
 
                 if (deviceInfoSet != IntPtr.Zero)
                 {
